@@ -1,0 +1,22 @@
+/*
+ * Declares the language-change event TranslationSource raises and the Normal/Label choice Loc.Get
+ * takes.
+ */
+using System;
+using System.CodeDom.Compiler;
+using System.Resources;
+using Zenmevel.Localization.Languages;
+
+namespace Zenmevel.Localization
+{
+    public interface ILanguageChanged
+    {
+        event Action LanguageChanged;
+    }
+
+    public enum LocStringType
+    {
+        Normal,
+        Label
+    }
+}

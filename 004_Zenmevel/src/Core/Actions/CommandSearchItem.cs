@@ -1,0 +1,31 @@
+using System.Collections.Generic;
+using Zenmevel.Common.StringMatcher;
+using Zenmevel.Core.Commands;
+using Zenmevel.Core.Search;
+
+namespace Zenmevel.Core.Actions
+{
+    class CommandSearchItem : SearchItemBase, IMatcherHolder
+    {
+        private ICommandViewModel _cmdVm;
+        private IStringMatcher _map;
+        private bool _isEnabled;
+
+        public CommandSearchItem(ICommandViewModel cmdVm)
+        {
+            CommandViewModel = cmdVm;
+        }
+
+        public ICommandViewModel CommandViewModel { get => _cmdVm; set => _cmdVm = value; }
+        public IStringMatcher StringMatcher { get => _map; set => _map = value; }
+        public bool IsEnabled { get => _isEnabled; set => _isEnabled = value; }
+
+        protected override IDictionary<string, object> GetDefaultAnalyticsInfo()
+        {
+            return new Dictionary<string, object> {
+                { "item_type", "file" },
+                { "command_key", CommandViewModel.Title }
+            };
+        }
+    }
+}

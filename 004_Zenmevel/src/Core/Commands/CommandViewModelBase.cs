@@ -1,0 +1,29 @@
+namespace Zenmevel.Core.Commands
+{
+    using System.Threading.Tasks;
+    using Zenmevel.Views.Icons;
+
+    internal abstract class CommandViewModelBase : ICommandViewModel
+    {
+        private readonly PackIconKind nez;
+
+        protected CommandViewModelBase(PackIconKind icon)
+        {
+            this.nez = icon;
+        }
+
+        public abstract string Title { get; }
+
+        public Task<IIcon> LoadIcon(int size)
+        {
+            return Task.FromResult<IIcon>(new PackIcon(this.nez));
+        }
+
+        public abstract Task Execute();
+
+        public virtual bool CanExecute()
+        {
+            return true;
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Zenmevel.Core.Extension
+{
+    interface ISearchExtensionRegistrar
+    {
+        void RegisterExtension(ISearchExtension extension);
+    }
+}

@@ -1,0 +1,11 @@
+namespace Zenmevel.Core.ExternalApi
+{
+    enum ExternalHttpApiStatus
+    {
+        Disabled,
+        Starting,
+        Running,
+        Stopping,
+        Failed
+    }
+}

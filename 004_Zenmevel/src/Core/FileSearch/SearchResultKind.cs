@@ -1,0 +1,9 @@
+namespace Zenmevel.Core.FileSearch
+{
+    internal enum SearchResultKind
+    {
+        Primary,
+        Secondary,
+        KeyValue,
+    }
+}

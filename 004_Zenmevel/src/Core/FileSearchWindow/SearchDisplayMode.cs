@@ -1,0 +1,9 @@
+namespace Zenmevel.Core.FileSearchWindow
+{
+    internal enum SearchDisplayMode
+    {
+        Standard,
+        Compact,
+        Extended
+    }
+}

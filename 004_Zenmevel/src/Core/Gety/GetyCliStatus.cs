@@ -1,0 +1,10 @@
+namespace Zenmevel.Core.Gety
+{
+    public enum GetyCliStatus
+    {
+        Ok,
+        NotRunning,
+        QuotaExceeded,
+        Failed
+    }
+}

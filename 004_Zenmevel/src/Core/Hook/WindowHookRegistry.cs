@@ -1,0 +1,92 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using static Zenmevel.Interop.Win32;
+
+namespace Zenmevel.Core.Hook;
+
+internal class WindowHookRegistry
+{
+    private struct HookEntry
+    {
+        internal nint Window;
+        internal int ItemKey;
+        internal nint TargetWindow;
+        internal uint ThreadId;
+        internal nint Result;
+    }
+
+    private List<HookEntry> entries = new List<HookEntry>();
+
+    public bool TryRegisterWindow(nint window, int itemKey, nint targetWindow)
+    {
+        var query = new ThreadWindowQuery();
+        query.ItemKey = itemKey;
+        query.ThreadId = GetWindowThreadProcessId(window, IntPtr.Zero);
+        try
+        {
+            var entry = entries.First(query.MatchesEntry);
+            entry.Window = window;
+            entries.Add(entry);
+        }
+        catch (InvalidOperationException)
+        {
+            var entry = new HookEntry
+            {
+                Window = window,
+                ItemKey = query.ItemKey,
+                TargetWindow = targetWindow,
+                ThreadId = query.ThreadId
+            };
+            entry.Result = SendMessage(targetWindow, HookConstants.WindowMessageId,
+                (IntPtr)HookConstants.PackWords(33571, (uint)query.ItemKey),
+                (IntPtr)query.ThreadId);
+            if (entry.Result == IntPtr.Zero) return false;
+            entries.Add(entry);
+        }
+
+        return true;
+    }
+
+    public void UnregisterWindow(nint window, int itemKey)
+    {
+        var query = new RemoveQuery();
+        query.Window = window;
+        query.ItemKey = itemKey;
+        var index = entries.FindIndex(query.MatchesWindowAndKey);
+        if (index < 0) return;
+        query.Entry = entries[index];
+        if (entries.Count(query.MatchesThreadAndKey) == 1)
+            SendMessage(query.Entry.TargetWindow, HookConstants.WindowMessageId,
+                new IntPtr(33572), query.Entry.Result);
+        entries.RemoveAt(index);
+    }
+
+    private sealed class ThreadWindowQuery
+    {
+        public uint ThreadId;
+        public int ItemKey;
+
+        internal bool MatchesEntry(HookEntry entry)
+        {
+            return entry.ThreadId == ThreadId && entry.ItemKey == ItemKey;
+        }
+    }
+
+    private sealed class RemoveQuery
+    {
+        public nint Window;
+        public int ItemKey;
+        public HookEntry Entry;
+
+        internal bool MatchesWindowAndKey(HookEntry entry)
+        {
+            return entry.Window == Window && entry.ItemKey == ItemKey;
+        }
+
+        internal bool MatchesThreadAndKey(HookEntry entry)
+        {
+            return entry.ThreadId == Entry.ThreadId && entry.ItemKey == Entry.ItemKey;
+        }
+    }
+}

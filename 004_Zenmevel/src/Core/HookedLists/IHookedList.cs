@@ -1,0 +1,25 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using System.Windows.Media;
+using JetBrains.Annotations;
+
+namespace Zenmevel.Core.HookedLists
+{
+    interface IHookedListSource
+    {
+        List<HookedListBase> Entries { get; }
+        HookedListBase Root { get; }
+    }
+
+    interface IHookedListItem
+    {
+        string Name { get; }
+        Task OpenAsync();
+        Task DoubleClickAsync();
+
+        [ItemCanBeNull]
+        Task<string> GetPath();
+
+        Task<ImageSource> GetIconAsync(int size);
+    }
+}

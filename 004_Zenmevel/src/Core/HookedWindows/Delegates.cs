@@ -1,0 +1,6 @@
+using System.Threading.Tasks;
+
+namespace Zenmevel.Core.HookedWindows
+{
+    delegate Task<string> WindowTitleProvider();
+}

@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace Zenmevel.Core.HookedWindows
+{
+    internal interface IAsyncInitializer
+    {
+        Task InitializeAsync();
+    }
+}

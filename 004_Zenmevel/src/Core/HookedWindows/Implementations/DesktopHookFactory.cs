@@ -1,0 +1,34 @@
+namespace Zenmevel.Core.HookedWindows.Implementations;
+
+internal class DesktopHookFactory : IHookedWindowInfo
+{
+    public string DisplayName => SystemNames.DesktopName;
+
+    public string WindowClassName => StringResources.GetString(49857);
+
+    public bool SupportsCopy => false;
+
+    public bool SupportsPaste => false;
+
+    public bool ProcessesKeys => false;
+
+    public bool CaptureMouse => true;
+
+    public bool IsAsync => true;
+
+    public bool RequiresSetup => true;
+
+    public bool CanClose => true;
+
+    public HookedWindowState Category => HookedWindowState.Other;
+
+#pragma warning disable CS0618
+    public WindowHostBase ComputeLayout(LayoutRequest request)
+    {
+        if (request.pwu != "Progman" && request.pwu != "WorkerW")
+            return null;
+
+        return new DesktopHook();
+    }
+#pragma warning restore CS0618
+}

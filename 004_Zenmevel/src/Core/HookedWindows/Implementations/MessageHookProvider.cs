@@ -1,0 +1,37 @@
+namespace Zenmevel.Core.HookedWindows.Implementations
+{
+    internal class MessageHookProvider : IHookedWindowInfo
+    {
+        public string DisplayName => StringResources.GetString(52627);
+
+        public string ProviderId => StringResources.GetString(52613);
+
+        public bool IsEnabledByDefault => true;
+
+        public bool IsHidden => false;
+
+        public bool IsExperimental => false;
+
+        public bool RequiresForeground => false;
+
+        public bool SupportsNavigation => true;
+
+        public bool SupportsSelection => false;
+
+        public bool IsVisibleInMenu => false;
+
+        public HookedWindowState Kind => HookedWindowState.Window;
+
+        public WindowHostBase ComputeLayout(LayoutRequest request)
+        {
+            if (request.ClassName != StringResources.GetString(52691))
+                return null;
+
+            if (!request.HasChildWindow(StringResources.GetString(52534)) &&
+                !request.HasChildWindow(StringResources.GetString(51762)))
+                return null;
+
+            return new MessageHookWindow();
+        }
+    }
+}

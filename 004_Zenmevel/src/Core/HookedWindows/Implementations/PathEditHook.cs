@@ -1,0 +1,31 @@
+using System;
+using System.Threading.Tasks;
+using Zenmevel.Core.Utils;
+using Zenmevel.Interop;
+
+namespace Zenmevel.Core.HookedWindows.Implementations;
+
+internal class PathEditHook : WindowHostBase, DesktopWindowHook
+{
+    private static uint EM_SETSEL = 0xB1;
+
+    public Task<bool> SetPathAsync(string path) => Task.Run(() =>
+    {
+        var ptrPathComboBox = Win32.GetDlgItem(WindowHandle, 1021);
+        if (WindowUtils.fku(ptrPathComboBox) != "ComboBoxEx32")
+            return false;
+
+        var ptrEditBox = Win32.GetDlgItem(ptrPathComboBox, 1001);
+        if (ptrEditBox == IntPtr.Zero)
+            return false;
+
+        path = path.TrimEnd('\\');
+        hookService.izb(ptrEditBox, path);
+        hookService.iza(ptrEditBox, EM_SETSEL, (IntPtr)path.Length, (IntPtr)path.Length);
+
+        // Simulate typing a backslash (WM_CHAR)
+        hookService.iza(ptrEditBox, 258u, new IntPtr('\\'), IntPtr.Zero);
+
+        return true;
+    });
+}

@@ -1,0 +1,44 @@
+using System;
+using Zenmevel.Core.Utils;
+using static Zenmevel.Interop.Shell;
+using static Zenmevel.Interop.Win32;
+
+namespace Zenmevel.Core.HookedWindows.Implementations;
+
+internal class SaveDialogHookFactory : IHookedWindowInfo
+{
+    public string DisplayName => StringResources.GetString(49254);
+
+    public string ParentClassName => StringResources.GetString(49245);
+
+    public bool SupportsCopy => false;
+
+    public bool SupportsBrowse => true;
+
+    public bool ProcessesKeys => false;
+
+    public bool CaptureMouse => false;
+
+    public bool IsAsync => true;
+
+    public bool RequiresSetup => false;
+
+    public bool CanClose => false;
+
+    public HookedWindowState Category => HookedWindowState.OpenSaveDialog;
+
+    public WindowHostBase ComputeLayout(LayoutRequest request)
+    {
+        if (request.pwu != "#32770" || !request.epf("TBrowserJunctionHwnd"))
+            return null;
+
+        var hwndYouCanDragYourFoldersHere = GetDlgItem(request.pwt, 1021);
+        if (WindowUtils.fku(hwndYouCanDragYourFoldersHere) != "ComboBoxEx32")
+            return null;
+
+        if (WindowUtils.fli(request.pwt, "ZenmevelFindBox") == IntPtr.Zero)
+            return null;
+
+        return new PathEditHook();
+    }
+}

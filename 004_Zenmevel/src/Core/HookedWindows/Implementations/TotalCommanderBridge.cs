@@ -1,0 +1,95 @@
+using System;
+using System.Text;
+using Zenmevel.Core.Hook;
+using Zenmevel.Core.Utils;
+using Zenmevel.Interop;
+
+namespace Zenmevel.Core.HookedWindows.Implementations;
+
+internal class TotalCommanderBridge
+{
+    private const string TotalCommanderClass = "TTOTAL_CMD";
+    private const uint CommandMessage = 1075u;
+    private const int CommandA = 524;
+    private const int CommandB = 529;
+    private const int CommandC = 2004;
+    private HookClient hook;
+    
+    public TotalCommanderBridge(HookClient client)
+    {
+        hook = client;
+    }
+    
+    internal bool SendPathToTotalCommander(IntPtr window, string sourcePath, string targetPath = null, bool leftRight = false, bool newTab = false)
+    {
+        bool num;
+        if (window == IntPtr.Zero || string.IsNullOrEmpty(sourcePath) && string.IsNullOrEmpty(targetPath))
+            num = false;
+        else {
+            var numArray = new byte[1040];
+            var startIndex = 0;
+            AppendPath(sourcePath, numArray, ref startIndex);
+            numArray[startIndex++] = 13;
+            AppendPath(targetPath, numArray, ref startIndex);
+            numArray[startIndex++] = 0;
+            if (!leftRight)
+                numArray[startIndex++] = 83;
+            if (newTab)
+                numArray[startIndex++] = 84;
+            numArray[startIndex++] = 0;
+            hook.SendCopyData(window, IntPtr.Zero, new IntPtr(17475), startIndex, numArray, 0u);
+            num = true;
+        }
+        return num;
+    }
+    
+    internal string GetCurrentPath(IntPtr window)
+    {
+        string name = null;
+        var windowByPath = WindowUtils.fli(window, StringResources.GetString(57517));
+        if (windowByPath == IntPtr.Zero)
+            windowByPath = WindowUtils.fli(window, StringResources.GetString(58054));
+        if (windowByPath != IntPtr.Zero)
+            windowByPath = Win32.GetParent(windowByPath);
+        var windowByClass = WindowUtils.fli(windowByPath, StringResources.GetString(57906));
+        if (windowByClass == IntPtr.Zero)
+            windowByClass = WindowUtils.fli(windowByPath, StringResources.GetString(57899));
+        if (windowByClass != IntPtr.Zero) {
+            name = hook.GetWindowText(windowByClass);
+            name = name?.Trim();
+            if (!string.IsNullOrEmpty(name) && name[name.Length - 1] == '>')
+                name = name.Remove(name.Length - 1);
+        }
+        if (string.IsNullOrEmpty(name)) {
+            var typeList = FindPathControl(window);
+            if (typeList != IntPtr.Zero) {
+                hook.SendMessage(window, 1075u, new IntPtr(0x7D4), IntPtr.Zero);
+                hook.SendMessage(window, 1075u, new IntPtr(2019), IntPtr.Zero);
+                name = hook.GetWindowText(typeList);
+                hook.SendMessage(window, 1075u, new IntPtr(0x7D4), IntPtr.Zero);
+            }
+        }
+        return name;
+    }
+    
+    private IntPtr FindPathControl(IntPtr window)
+    {
+        return WindowUtils.flh(window,
+            control => WindowUtils.fku(control) == StringResources.GetString(52880) && Win32.GetDlgCtrlID(control) == 1001);
+    }
+    
+    private void AppendPath(string text, byte[] buffer, ref int offset)
+    {
+        if (string.IsNullOrEmpty(text))
+            return;
+        var utf8Encoding = new UTF8Encoding(true);
+        var preamble = utf8Encoding.GetPreamble();
+        Array.Copy(preamble, 0, buffer, offset, preamble.Length);
+        offset += preamble.Length;
+        var count = utf8Encoding.GetBytes(text, 0, text.Length, buffer, offset);
+        offset += count;
+        if (buffer[offset - 1] == 92)
+            return;
+        buffer[offset++] = 92;
+    }
+}

@@ -1,0 +1,7 @@
+namespace Zenmevel.Core.OptionsWindow
+{
+    public interface IStagedOptionsItemRemover
+    {
+        void RemoveSelectedItem();
+    }
+}

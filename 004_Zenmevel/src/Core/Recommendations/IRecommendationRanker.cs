@@ -1,0 +1,12 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace Zenmevel.Core.Recommendations
+{
+    internal interface IRecommendationRanker
+    {
+        Task<IReadOnlyList<IndexedFile>> RankAsync(IReadOnlyList<string> paths, TimeSpan maxAge, string query, int limit, DateTime now, CancellationToken cancellationToken);
+    }
+}

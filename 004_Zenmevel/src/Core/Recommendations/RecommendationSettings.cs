@@ -1,0 +1,96 @@
+using System.ComponentModel;
+using Zenmevel.Common;
+using Zenmevel.Core.Actions;
+using Zenmevel.Core.Search;
+using Zenmevel.Core.Settings;
+using Zenmevel.Views.Icons;
+using Newtonsoft.Json;
+
+namespace Zenmevel.Core.Recommendations {
+	internal sealed class RecommendationSettings : SettingSection<RecommendationSettings> {
+		private bool enabled = true;
+
+		private uint hideFileHotkey = HotkeyUtils.MakeHotkey(System.Windows.Input.Key.H, System.Windows.Input.ModifierKeys.Control);
+
+		private axb exclusions = new axb();
+
+		private awp recentFiles = new awp();
+
+		[JsonProperty("Enabled")]
+		[DefaultValue(true)]
+		public bool Enabled {
+			get {
+				return enabled;
+			}
+			set {
+				if (enabled == value)
+					return;
+
+				enabled = value;
+				fxg(IndexerPropertyName.nzk);
+				fxg(IndexerPropertyName.Enabled);
+			}
+		}
+
+		[JsonProperty("HideFileHotkey")]
+		public uint HideFileHotkey {
+			get {
+				return hideFileHotkey;
+			}
+			set {
+				if (hideFileHotkey == value)
+					return;
+
+				hideFileHotkey = value;
+				fxg(IndexerPropertyName.HideFileHotkey);
+			}
+		}
+
+		[JsonProperty("Exclusions", NullValueHandling = NullValueHandling.Ignore)]
+		public axb Exclusions {
+			get {
+				return exclusions;
+			}
+			set {
+				if (object.Equals(exclusions, value))
+					return;
+
+				exclusions = value;
+				fxg(IndexerPropertyName.nwv);
+			}
+		}
+
+		[JsonProperty("RecentFiles", NullValueHandling = NullValueHandling.Ignore)]
+		public awp RecentFiles {
+			get {
+				return recentFiles;
+			}
+			set {
+				if (object.Equals(recentFiles, value))
+					return;
+
+				recentFiles = value;
+				fxg(IndexerPropertyName.nzk);
+				fxg(IndexerPropertyName.nzd);
+			}
+		}
+
+		[JsonIgnore]
+		public bool IsActive => Enabled && RecentFiles.Enabled;
+
+		public RecommendationSettings()
+			: base(StringResources.GetString(6848)) {
+		}
+
+		public bool ShouldRecommend(string a, System.Collections.Generic.IEnumerable<string> b) {
+			if (!IsActive) {
+				return false;
+			}
+			return RecentFiles.gqs(a, b);
+		}
+
+		public bool IsExcluded(string a) {
+			return Exclusions.gsz(a);
+		}
+	}
+}

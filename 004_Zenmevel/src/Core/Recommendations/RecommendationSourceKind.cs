@@ -1,0 +1,10 @@
+namespace Zenmevel.Core.Recommendations
+{
+    internal enum RecommendationSourceKind
+    {
+        DirectoryRecent,
+        DialogHistory,
+        ZenmevelHistory,
+        WindowsRecent
+    }
+}

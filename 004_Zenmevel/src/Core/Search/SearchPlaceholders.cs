@@ -1,0 +1,7 @@
+namespace Zenmevel.Core.Search
+{
+    class SearchPlaceholders
+    {
+        public const string QueryPlaceholder = "{query}";
+    }
+}

@@ -1,0 +1,9 @@
+namespace Zenmevel.Core;
+
+internal class ShellItem : ShellItemBase
+{
+	public ShellItem(nint pidl)
+	{
+		een(pidl);
+	}
+}

@@ -1,0 +1,11 @@
+using System.Windows;
+
+namespace Zenmevel.Core.Utils;
+
+internal class ClipboardHelper
+{
+    public static void SetText(string t)
+    {
+        Clipboard.SetDataObject(t);
+    }
+}

@@ -1,0 +1,25 @@
+using System.Threading.Tasks;
+using Zenmevel.Core.HookedWindows;
+
+namespace Zenmevel.Core.ViewModels
+{
+    interface ISearchBarFactory
+    {
+        FixedSearchBarViewModel Create(HookedWindowBase window);
+    }
+
+    interface ISearchModeResolver
+    {
+        Task<SearchMode> GetSearchModeAsync();
+    }
+
+    interface IFlexibleSearchBarFactory
+    {
+        SearchBarViewModel CreateSearchBar(HookedWindowBase window);
+    }
+
+    interface ISearchItemViewModelFactory
+    {
+        ISearchItemViewModel CreateViewModel(Zenmevel.Core.Search.ISearchItem item);
+    }
+}

@@ -1,0 +1,11 @@
+using Zenmevel.Core.Menus.ViewModels;
+
+namespace Zenmevel.Main.Views;
+
+public class AddFavoriteDialogFactory : IAddFavoriteDialogFactory
+{
+    public IAddFavoriteDialog CreateDialog()
+    {
+        return new AddFavoriteWindow();
+    }
+}

@@ -1,0 +1,8 @@
+namespace Zenmevel.Views
+{
+    public enum PathPickerMode
+    {
+        File,
+        Folder
+    }
+}

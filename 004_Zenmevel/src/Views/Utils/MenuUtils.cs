@@ -1,0 +1,10 @@
+namespace Zenmevel.Views.Utils
+{
+    public class MenuUtils
+    {
+        public static string Escape(string header)
+        {
+            return header.Replace("_", "__");
+        }
+    }
+}

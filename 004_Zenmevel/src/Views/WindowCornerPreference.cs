@@ -1,0 +1,10 @@
+namespace Zenmevel.Views
+{
+    public enum WindowCornerPreference
+    {
+        Default,
+        DoNotRound,
+        Round,
+        RoundSmall
+    }
+}

@@ -1,0 +1,191 @@
+/*
+ * Carries a query string with paging, case and scope settings and a list of SourceConfig hits, as
+ * an immutable value object. The constructor and `init` accessors set the readonly fields once.
+ * Equals, GetHashCode and the operators compare all six fields plus EqualityContract. The hits
+ * list is compared and copied by reference, not by its contents. ToString frames PrintMembers
+ * output with MessageCatalog labels.
+ */
+using System;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Collections.Generic;
+
+namespace uniffi.zenmevel_engine {
+    internal class SearchRequest: System.IEquatable<SearchRequest> {
+        
+        readonly string _query;
+        readonly ulong _offset;
+        readonly ulong _limit;
+        readonly bool _caseSensitive;
+        readonly string _scope;
+        /// <summary>
+        /// The reference is readonly but the List itself is not, so items added to or removed from
+        /// it after construction show up through Hits.
+        /// </summary>
+        readonly List<SourceConfig> _hits;
+
+        /// <summary>
+        /// Keeps the caller's list object itself, without copying its items, so the caller and this
+        /// instance share it.
+        /// </summary>
+        public SearchRequest(string query, ulong offset, ulong limit, bool caseSensitive, string scope, List<SourceConfig> hits) {
+            this._query = query;
+            this._offset = offset;
+            this._limit = limit;
+            this._caseSensitive = caseSensitive;
+            this._scope = scope;
+            this._hits = hits;
+        }
+
+        protected virtual Type EqualityContract {
+            get {
+                return typeof(SearchRequest);
+            }
+        }
+
+        public string Query {
+            get => _query;
+            init => _query = value;
+        }
+
+        public ulong Offset {
+            get => _offset;
+            init => _offset = value;
+        }
+
+        public ulong Limit {
+            get => _limit;
+            init => _limit = value;
+        }
+
+        public bool CaseSensitive {
+            get => _caseSensitive;
+            init => _caseSensitive = value;
+        }
+
+        public string Scope {
+            get => _scope;
+            init => _scope = value;
+        }
+
+        public List<SourceConfig> Hits {
+            get => _hits;
+            // Replacing Hits in an object initializer swaps in a different list object; it never
+            // merges the items.
+            init => _hits = value;
+        }
+
+        public override string ToString() {
+            System.Text.StringBuilder builder = new System.Text.StringBuilder();
+            builder.Append(MessageCatalog.GetString(51230));
+            builder.Append(MessageCatalog.GetString(51206));
+            // PrintMembers here always returns true, so a space precedes the closing brace.
+            if (PrintMembers(builder)) {
+                builder.Append(' ');
+            }
+            builder.Append('}');
+            return builder.ToString();
+        }
+
+        protected virtual bool PrintMembers(System.Text.StringBuilder builder) {
+            // Guards against stack exhaustion when members print other objects that print in turn.
+            RuntimeHelpers.EnsureSufficientExecutionStack();
+            builder.Append(MessageCatalog.GetString(51320));
+            builder.Append($@"{Query}");
+            builder.Append(MessageCatalog.GetString(51305));
+            builder.Append($@"{Offset}");
+            builder.Append(MessageCatalog.GetString(51291));
+            builder.Append($@"{Limit}");
+            builder.Append(MessageCatalog.GetString(51278));
+            builder.Append($@"{CaseSensitive}");
+            builder.Append(MessageCatalog.GetString(51627));
+            builder.Append($@"{Scope}");
+            builder.Append(MessageCatalog.GetString(51592));
+            // List<T> does not override ToString, so this appends the list's type name rather than
+            // its items.
+            builder.Append($@"{Hits}");
+            return true;
+        }
+        
+        public static bool operator !=(SearchRequest left, SearchRequest right) => !(left == right);
+        /// <summary>
+        /// Null on both sides is equal; null on one side only is unequal.
+        /// </summary>
+        public static bool operator ==(SearchRequest left, SearchRequest right) {
+            return ReferenceEquals(left, right)
+                || (left is not null
+                    && left.Equals(right));
+        }
+
+        public override int GetHashCode() {
+
+            unchecked {
+                var hash = EqualityComparer<Type>.Default.GetHashCode(EqualityContract);
+                hash = (hash * -1521134295) + EqualityComparer<string>.Default.GetHashCode(Query);
+                hash = (hash * -1521134295) + EqualityComparer<ulong>.Default.GetHashCode(Offset);
+                hash = (hash * -1521134295) + EqualityComparer<ulong>.Default.GetHashCode(Limit);
+                hash = (hash * -1521134295) + EqualityComparer<bool>.Default.GetHashCode(CaseSensitive);
+                hash = (hash * -1521134295) + EqualityComparer<string>.Default.GetHashCode(Scope);
+                // The list hashes by identity, so two requests with distinct lists holding the
+                // same items usually hash differently.
+                hash = (hash * -1521134295) + EqualityComparer<List<SourceConfig>>.Default.GetHashCode(Hits);
+                return hash;
+            }
+        }
+
+        public override bool Equals(object obj) {
+            // Non-SearchRequest arguments turn into null through `as` and yield false.
+            return this.Equals(obj as SearchRequest);
+        }
+
+        /// <summary>
+        /// The final check compares the hits lists by reference: equal only if both hold the same
+        /// list object, or both are null.
+        /// </summary>
+        public virtual bool Equals(SearchRequest obj) {
+            return ReferenceEquals(this, obj)
+                || (obj is not null
+                    && EqualityContract == obj.EqualityContract
+                    && EqualityComparer<string>.Default.Equals(this._query, obj._query)
+                    && EqualityComparer<ulong>.Default.Equals(this._offset, obj._offset)
+                    && EqualityComparer<ulong>.Default.Equals(this._limit, obj._limit)
+                    && EqualityComparer<bool>.Default.Equals(this._caseSensitive, obj._caseSensitive)
+                    && EqualityComparer<string>.Default.Equals(this._scope, obj._scope)
+                    && EqualityComparer<List<SourceConfig>>.Default.Equals(this._hits, obj._hits));
+        }
+
+        /// <summary>
+        /// The copy shares the hits list with the original, so a change to the list through either
+        /// one shows in both.
+        /// </summary>
+        public virtual SearchRequest Clone() {
+            return new SearchRequest(this);
+        }
+
+        /// <summary>
+        /// Copies field by field; _hits copies only the reference.
+        /// </summary>
+        protected SearchRequest(SearchRequest original) {
+            this._query = original._query;
+            this._offset = original._offset;
+            this._limit = original._limit;
+            this._caseSensitive = original._caseSensitive;
+            this._scope = original._scope;
+            this._hits = original._hits;
+        }
+
+        /// <summary>
+        /// Deconstruction hands out the same list object that the instance holds, not a copy.
+        /// </summary>
+        public void Deconstruct(out string query, out ulong offset, out ulong limit, out bool caseSensitive, out string scope, out List<SourceConfig> hits) {
+            query = this.Query;
+            offset = this.Offset;
+            limit = this.Limit;
+            caseSensitive = this.CaseSensitive;
+            scope = this.Scope;
+            hits = this.Hits;
+        }
+        
+    }
+
+}
