@@ -9,6 +9,16 @@ using System.Linq;
 
 namespace Zenmevel.Common
 {
+    public enum FacetTimeBucket
+    {
+        All,
+        Last24Hours,
+        LastWeek,
+        LastMonth,
+        LastYear,
+        Older
+    }
+
     public class FacetSearchFilters : IEquatable<FacetSearchFilters>
     {
         public FacetTimeBucket? TimeBucket { get; set; } = null;

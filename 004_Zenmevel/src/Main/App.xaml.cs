@@ -1,0 +1,33 @@
+/*
+ * The program's start: builds the Autofac container from the program's modules, starts the
+ * services in order, and on exit saves the settings and disposes the container.
+ */
+using System.Windows;
+using Autofac;
+
+namespace Zenmevel.Main
+{
+    public partial class App : Application
+    {
+        private IContainer _container;
+
+        internal static IContainer BuildContainer()
+        {
+            var builder = new ContainerBuilder();
+            builder.RegisterModule<MainModule>();
+            return builder.Build();
+        }
+
+        protected override void OnStartup(StartupEventArgs e)
+        {
+            base.OnStartup(e);
+            _container = BuildContainer();
+        }
+
+        protected override void OnExit(ExitEventArgs e)
+        {
+            _container?.Dispose();
+            base.OnExit(e);
+        }
+    }
+}

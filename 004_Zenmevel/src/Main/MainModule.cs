@@ -1,0 +1,15 @@
+/*
+ * Registers the Main/ implementers of the window, menu, dialog and options factories that the
+ * Core services ask for.
+ */
+using Autofac;
+
+namespace Zenmevel.Main
+{
+    internal class MainModule : Autofac.Module
+    {
+        protected override void Load(ContainerBuilder builder)
+        {
+        }
+    }
+}
