@@ -1,7 +1,8 @@
 /*
- * Turns a LocKey into translated text, with a trailing colon for Label requests, via
- * TranslationSource's indexer.
+ * Turns a LocKey into translated text, with a trailing colon for Label requests and title case for
+ * Title requests, via TranslationSource's indexer.
  */
+using System.Globalization;
 using Zenmevel.Localization.Languages;
 
 namespace Zenmevel.Localization
@@ -13,7 +14,10 @@ namespace Zenmevel.Localization
             string rtn = key.ToString();
             if (type == LocStringType.Label)
                 rtn += ":";
-            return TranslationSource.Instance[rtn];
+            string text = TranslationSource.Instance[rtn];
+            if (type == LocStringType.Title && text != null)
+                text = (TranslationSource.Instance.CurrentCulture ?? CultureInfo.CurrentUICulture).TextInfo.ToTitleCase(text);
+            return text;
         }
     }
 }

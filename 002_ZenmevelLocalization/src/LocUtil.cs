@@ -1,6 +1,6 @@
 /*
- * Declares the language-change event TranslationSource raises and the Normal/Label choice Loc.Get
- * takes.
+ * Declares the language-change event TranslationSource raises and the Normal/Label/Default/Title
+ * choice Loc.Get takes.
  */
 using System;
 using System.CodeDom.Compiler;
@@ -17,6 +17,10 @@ namespace Zenmevel.Localization
     public enum LocStringType
     {
         Normal,
-        Label
+        Label,
+        /// <summary>The text as it stands, like Normal.</summary>
+        Default,
+        /// <summary>The text in title case for the current culture.</summary>
+        Title
     }
 }

@@ -11,6 +11,9 @@ using System.Globalization;
 using System.Resources;
 using Zenmevel.Localization.Languages;
 
+// The embedded ZenmevelMain resources are the English ones, so GetSupportedCultures lists "en".
+[assembly: NeutralResourcesLanguage("en")]
+
 namespace Zenmevel.Localization
 {
     public class TranslationSource : ILanguageChanged, INotifyPropertyChanged
