@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.CSharp;
+using NLog;
 using Xunit;
 using Zenmevel.FileAppPlugin;
 using Zenmevel.FileAppPlugin.Host;
@@ -81,12 +82,15 @@ namespace TestPlugin {
         }
 
         [Fact]
-        public async Task LoadPluginFrom_WithoutManifestFile_ReturnsNull()
+        public async Task LoadPluginFrom_WithoutManifestFile_ReturnsNull_AndLogsTheError()
         {
+            var log = new NLog.Targets.MemoryTarget { Layout = "${message}|${exception:format=Type}" };
+            NLog.LogManager.Setup().LoadConfiguration(c => c.ForLogger().FilterMinLevel(NLog.LogLevel.Error).WriteTo(log));
             string dir = Path.Combine(Path.GetTempPath(), "zenmevel-plugin-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             Assert.False(FileAppPluginHostBase.IsPluginDirectory(dir));
             Assert.Null(await FileAppPluginHostBase.LoadPluginFrom(dir, () => new TestHost()));
+            Assert.Contains(log.Logs, l => l.Contains(nameof(FileNotFoundException)));
         }
     }
 }

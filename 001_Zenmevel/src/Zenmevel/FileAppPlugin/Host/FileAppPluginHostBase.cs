@@ -30,7 +30,7 @@ namespace Zenmevel.FileAppPlugin.Host {
                 manifest = Manifest.ReadFrom(directory);
             }
             catch (IOException e) {
-                LoadLogger.Error("Failed to read the manifest file", e);
+                LoadLogger.Error(e, "Failed to read the manifest file");
                 return default(T);
             }
 
