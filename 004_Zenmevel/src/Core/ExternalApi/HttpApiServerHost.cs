@@ -17,7 +17,13 @@ internal class HttpApiServerHost : IExternalHttpApi
 
     public int RequestCount => _dispatcher.RequestCount;
 
-    public Task StartAsync(int port) => _dispatcher.StartAsync(port);
+    public int Port { get; private set; }
+
+    public async Task StartAsync(int port)
+    {
+        await _dispatcher.StartAsync(port);
+        Port = port;
+    }
 
     public Task StopAsync() => _dispatcher.StopAsync();
 }
