@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -7,7 +8,13 @@ using System.Threading;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using Xunit;
+using Zenmevel.Common;
 using Zenmevel.Core.ExternalApi;
+#if HTTP_API_JOINED // the joined tests below need ZenmevelSettings, FileSearchSettings, SearchSessionToken, ... (issues 3, 4)
+using Zenmevel.Core.FileSearch;
+using Zenmevel.Core.Search;
+using Zenmevel.Core.Settings;
+#endif
 
 namespace Zenmevel.Tests
 {
@@ -17,7 +24,7 @@ namespace Zenmevel.Tests
     // HTTP status line. Every socket is on 127.0.0.1.
     public class RequestDispatcherTests
     {
-        private static int FreePort()
+        internal static int FreePort()
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
@@ -26,7 +33,7 @@ namespace Zenmevel.Tests
             return port;
         }
 
-        private static async Task<string> SendAsync(int port, string head, byte[] body = null)
+        internal static async Task<string> SendAsync(int port, string head, byte[] body = null)
         {
             using (var client = new TcpClient())
             {
@@ -46,7 +53,7 @@ namespace Zenmevel.Tests
             $"POST {ExternalHttpApiDefaults.SearchPath}?x=1 HTTP/1.1\r\nHost: 127.0.0.1\r\nContent-Type: application/json\r\n" +
             $"{extraHeaders}Content-Length: {Encoding.UTF8.GetByteCount(body)}\r\n\r\n{body}";
 
-        private static JObject Json(string answer) => JObject.Parse(answer.Substring(answer.IndexOf('{')));
+        internal static JObject Json(string answer) => JObject.Parse(answer.Substring(answer.IndexOf('{')));
 
         private static Task<HttpApiResult> Echo(HttpRequest request, CancellationToken token) =>
             Task.FromResult(new HttpApiResult(200, new JObject
@@ -157,4 +164,159 @@ namespace Zenmevel.Tests
             Assert.DoesNotContain("{{", doc);
         }
     }
+
+#if HTTP_API_JOINED
+    // Through the program's own chain: HttpApiServerHost -> RequestDispatcher -> SearchHttpHandler ->
+    // SearchHandler over a results source. The route and the type names are hidden-string tokens,
+    // so the requests use those tokens (consistent with SearchHttpHandler/SearchHandler).
+    public class HttpApiServerTests
+    {
+        private static readonly string Route  = StringResources.GetString(59405);
+        private static readonly string Method = StringResources.GetString(59473);
+
+        private class FakeResults : ISearchResultsSource
+        {
+            public PathDbSearchParam Param;
+            public SearchSessionToken Token;
+            public int Offset, Limit;
+            public bool Fail;
+
+            public Task<SearchResultsSummary> SearchAsync(PathDbSearchParam param, SearchSessionToken token)
+            {
+                if (Fail)
+                    throw new InvalidOperationException("engine gone");
+                Param = param;
+                Token = token;
+                return Task.FromResult(new SearchResultsSummary { TotalCount = 3 });
+            }
+
+            public Task<List<PathDbSearchResult>> GetSearchResults(SearchSessionToken token, int offset, int limit)
+            {
+                Offset = offset;
+                Limit  = limit;
+                return Task.FromResult(new List<PathDbSearchResult>
+                {
+                    new PathDbSearchResult { Path = "/work/invoice.pdf", FileName = "invoice.pdf", Size = 120, CombinedScore = 9, DateModified = new DateTime(2024, 5, 1) },
+                    new PathDbSearchResult { Path = "/work/invoices", IsFolder = true, Size = 4096 },
+                    new PathDbSearchResult { Path = "/work/old.pdf", IsDeleted = true }
+                });
+            }
+        }
+
+        private static async Task<(HttpApiServerHost Host, int Port)> StartAsync(FakeResults source)
+        {
+            var host = new HttpApiServerHost(new SearchHandler(source, new FileSearchSettings()));
+            int port = RequestDispatcherTests.FreePort();
+            await host.StartAsync(port);
+            return (host, port);
+        }
+
+        private static string Request(string method, string path, string body, string contentType = "application/json", string extra = "") =>
+            $"{method} {path} HTTP/1.1\r\nHost: 127.0.0.1\r\nContent-Type: {contentType}\r\n{extra}Content-Length: {Encoding.UTF8.GetByteCount(body)}\r\n\r\n{body}";
+
+        [Fact]
+        public async Task SearchOverTokenRoute_AnswersPagedResultsFromTheSource_WithoutDeletedItems()
+        {
+            var source = new FakeResults();
+            var (host, port) = await StartAsync(source);
+            try
+            {
+                string body = "{\"query\":\" invoice \",\"limit\":5,\"offset\":2,\"search_in\":[\"/work\"],\"types\":[\"" +
+                              StringResources.GetString(40344) + "\"],\"extensions\":[\".PDF\",\"docx\"]}";
+                JObject json = RequestDispatcherTests.Json(await RequestDispatcherTests.SendAsync(port, Request(Method, Route, body)));
+
+                Assert.True((bool)json["ok"]);
+                Assert.Equal("invoice", (string)json["data"]["query"]);
+                Assert.Equal(3, (int)json["data"]["total"]);
+                Assert.Equal(2, (int)json["data"]["count"]);
+                JToken file = json["data"]["results"][0], folder = json["data"]["results"][1];
+                Assert.Equal("invoice.pdf", (string)file["name"]);
+                Assert.Equal(StringResources.GetString(39386), (string)file["type"]);
+                Assert.Equal(120, (long)file["size_bytes"]);
+                Assert.Equal(9, (long)file["score"]);
+                Assert.Equal("invoices", (string)folder["name"]);
+                Assert.Equal(StringResources.GetString(39381), (string)folder["type"]);
+                Assert.Equal(JTokenType.Null, folder["size_bytes"].Type);
+
+                Assert.Equal((2, 5), (source.Offset, source.Limit));
+                Assert.Equal(-1, source.Param.MaxResults);
+                Assert.Equal(new[] { Path.GetFullPath("/work") }, source.Param.PriorFolders);
+                Assert.True(source.Param.OnlySearchInPriorFolders);
+                Assert.True(source.Param.SearchFiles);
+                Assert.False(source.Param.SearchFolders);
+                Assert.Equal("pdf" + StringResources.GetString(39200) + "docx", source.Param.FileExtensions);
+            }
+            finally
+            {
+                await host.StopAsync();
+            }
+        }
+
+        [Fact]
+        public async Task RefusedWrongRouteMethodMediaBodyAndFailingSource_AnswerTheirErrorCodes_OverTokenRoute()
+        {
+            var source = new FakeResults();
+            var (host, port) = await StartAsync(source);
+            try
+            {
+                async Task<string> Error(string request) =>
+                    (string)RequestDispatcherTests.Json(await RequestDispatcherTests.SendAsync(port, request))["error"];
+
+                Assert.Equal("FORBIDDEN", await Error(Request(Method, Route, "{\"query\":\"a\"}", extra: "Origin: http://page.invalid\r\n")));
+                Assert.Equal("RESOURCE_NOT_FOUND", await Error(Request(Method, ExternalHttpApiDefaults.SearchPath, "{\"query\":\"a\"}")));
+                Assert.Equal("METHOD_NOT_ALLOWED", await Error(Request("GET", Route, "")));
+                Assert.Equal("UNSUPPORTED_MEDIA_TYPE", await Error(Request(Method, Route, "{\"query\":\"a\"}", "text/plain")));
+                Assert.Equal("REQUEST_VALIDATION_FAILED", await Error(Request(Method, Route, "{\"query\":")));
+                Assert.Equal("REQUEST_VALIDATION_FAILED", await Error(Request(Method, Route, "{\"query\":\"a\",\"limit\":101}")));
+                Assert.Null(source.Param);
+
+                source.Fail = true;
+                Assert.Equal("INTERNAL_ERROR", await Error(Request(Method, Route, "{\"query\":\"a\"}")));
+            }
+            finally
+            {
+                await host.StopAsync();
+            }
+        }
+
+        [Fact]
+        public async Task Service_StartsFromSettings_RestartsOnPortChange_StopsWhenDisabled_FailsOnBusyPort()
+        {
+            var settings = new ZenmevelSettings { HttpApiEnabled = true, HttpApiPort = RequestDispatcherTests.FreePort() };
+            var host = new HttpApiServerHost(new SearchHandler(new FakeResults(), new FileSearchSettings()));
+            var service = new ExternalHttpApiService(host, settings);
+
+            await service.ApplySettingsAsync();
+            Assert.Equal(ExternalHttpApiStatus.Running, service.Status);
+            Assert.Equal(settings.HttpApiPort, service.Port);
+
+            int newPort = RequestDispatcherTests.FreePort();
+            settings.HttpApiPort = newPort;
+            for (int i = 0; i < 100 && service.Port != newPort; i++)
+                await Task.Delay(20);
+            Assert.Equal(newPort, service.Port);
+            Assert.Equal(newPort, host.Port);
+
+            settings.HttpApiEnabled = false;
+            for (int i = 0; i < 100 && host.IsRunning; i++)
+                await Task.Delay(20);
+            Assert.Equal(ExternalHttpApiStatus.Disabled, service.Status);
+            Assert.Null(service.Port);
+
+            var busy = new TcpListener(IPAddress.Loopback, 0);
+            busy.Start();
+            try
+            {
+                await service.ApplyConfigAsync(true, ((IPEndPoint)busy.LocalEndpoint).Port);
+                Assert.Equal(ExternalHttpApiStatus.Failed, service.Status);
+                Assert.NotNull(service.ErrorMessage);
+                Assert.False(host.IsRunning);
+            }
+            finally
+            {
+                busy.Stop();
+            }
+        }
+    }
+#endif
 }

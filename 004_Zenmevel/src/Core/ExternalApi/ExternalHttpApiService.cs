@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Threading.Tasks;
 using Zenmevel.Core.Settings;
 using NLog;
@@ -11,12 +12,14 @@ internal class ExternalHttpApiService
 
     private readonly IExternalHttpApi _server;
     private readonly ZenmevelSettings  _settings;
+    private Task _applying = Task.CompletedTask;
 
     public ExternalHttpApiService(IExternalHttpApi server, ZenmevelSettings settings)
     {
         _server   = server;
         _settings = settings;
         Status      = ExternalHttpApiStatus.Disabled;
+        _settings.PropertyChanged += OnSettingsChanged;
     }
 
     public ExternalHttpApiStatus Status { get; private set; }
@@ -61,6 +64,15 @@ internal class ExternalHttpApiService
 
     /// <summary>按当前设置应用开关与端口。</summary>
     public Task ApplySettingsAsync() => ApplyConfigAsync(_settings.HttpApiEnabled, _settings.HttpApiPort);
+
+    /// <summary>开关或端口设置变化时按新设置重新应用；多次变化依次应用。</summary>
+    private void OnSettingsChanged(object sender, PropertyChangedEventArgs e)
+    {
+        if (e.PropertyName != nameof(ZenmevelSettings.HttpApiEnabled) && e.PropertyName != nameof(ZenmevelSettings.HttpApiPort))
+            return;
+
+        _applying = _applying.ContinueWith(_ => ApplySettingsAsync(), TaskScheduler.Default).Unwrap();
+    }
 
     /// <summary>开关关闭则停用服务；开启时若已在同一端口运行则保持，否则先停后启。</summary>
     public async Task ApplyConfigAsync(bool enabled, int port)
