@@ -1,5 +1,4 @@
 using System;
-using Zenmevel.Common.Extensions;
 using Newtonsoft.Json.Linq;
 
 namespace Zenmevel.Core.Settings
@@ -32,7 +31,7 @@ namespace Zenmevel.Core.Settings
 		public virtual JToken SaveSetting()
 		{
 			JObject obj = new JObject();
-			obj[StringResources.GetString(19)] = Items.SaveDiff();
+			obj[StringResources.GetString(1890)] = Items.SaveDiff();
 			return obj;
 		}
 	}

@@ -69,14 +69,14 @@ namespace Zenmevel.Core.Settings
 
             foreach (var removedKey in defaults.Keys.Except(Data.Keys))
             {
-                result[removedKey] = new JObject { [StringResources.GetString(1815)] = true };
+                result[removedKey] = new JObject { [StringResources.GetString(1985)] = true };
             }
 
             foreach (var pair in Data)
             {
                 if (_isSimpleValue)
                 {
-                    if (defaults.TryGetValue(pair.Key, out var defaultValue) &&
+                    if (!defaults.TryGetValue(pair.Key, out var defaultValue) ||
                         !EqualityComparer<TValue>.Default.Equals(defaultValue, pair.Value))
                     {
                         result[pair.Key] = JToken.FromObject(pair.Value, _serializer);

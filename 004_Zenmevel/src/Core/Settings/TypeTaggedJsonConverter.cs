@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Mages.Core;
 using Newtonsoft.Json;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -89,10 +88,11 @@ namespace Zenmevel.Core.Settings
 
         private void ReplaceTypeInfo(JObject jsonObj)
         {
-            var typeName = jsonObj[CustomTypeKey];
+            var typeName = jsonObj[TypeKey];
             if (typeName != null)
             {
                 var type = Type.GetType(typeName.ToString());
+                jsonObj.Remove(TypeKey);
                 if (type != null && typeof(T).IsAssignableFrom(type))
                 {
                     var typeKeyword = this.namesByType[type];
