@@ -48,7 +48,7 @@ namespace Zenmevel.Core.Settings
 
                     try
                     {
-                        var backupFilePath = Path.Combine(Path.GetDirectoryName(jsonFilePath), $"{Path.GetFileNameWithoutExtension(jsonFilePath)}.invalid-{DateTime.Now}{Path.GetExtension(jsonFilePath)}");
+                        var backupFilePath = Path.Combine(Path.GetDirectoryName(jsonFilePath), $"{Path.GetFileNameWithoutExtension(jsonFilePath)}.invalid-{DateTime.Now:yyyyMMdd-HHmmss}{Path.GetExtension(jsonFilePath)}");
                         File.Copy(jsonFilePath, backupFilePath);
                     }
                     catch (Exception backupErr)

@@ -17,7 +17,7 @@ internal class SafeFileWriter
             else
             {
                 var tempPath = Path.Combine(Path.GetDirectoryName(path),
-                    $"{Path.GetFileNameWithoutExtension(path)}_{DateTime.Now}{Path.GetExtension(path)}");
+                    $"{Path.GetFileNameWithoutExtension(path)}_{DateTime.Now:yyyyMMdd-HHmmss-fff}{Path.GetExtension(path)}");
                 File.WriteAllText(tempPath, text);
                 File.Replace(tempPath, path, null);
             }
