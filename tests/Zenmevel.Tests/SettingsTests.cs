@@ -1,4 +1,5 @@
 using System;
+using Autofac;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -48,6 +49,22 @@ namespace Zenmevel.Tests
             Assert.DoesNotContain(web2.Websites, w => w.Id == removed.Id);
             Assert.Equal(web.Websites.Select(w => w.Keyword), web2.Websites.Select(w => w.Keyword));
             Assert.Equal("GitHub", web2.Websites.Last().Title);
+        }
+
+        [Fact]
+        public void StartModule_SavesEverySectionToThePreferencesFile()
+        {
+            PathService.DataFolder = folder;
+            var builder = new ContainerBuilder();
+            builder.RegisterModule<Zenmevel.Main.MainModule>();
+            using (var container = builder.Build())
+            {
+                container.Resolve<SettingsFileManager>().Save();
+            }
+
+            var saved = JObject.Parse(File.ReadAllText(PathService.Get(PathType.Preferences)));
+            Assert.Equal(new[] { "FileSearch", "FileSearchWindowSettings", "General", "WebSearch" },
+                saved.Properties().Select(p => p.Name).OrderBy(n => n, StringComparer.Ordinal));
         }
 
         [Fact]

@@ -4,6 +4,7 @@
  */
 using System.Windows;
 using Autofac;
+using Zenmevel.Core.Settings;
 
 namespace Zenmevel.Main
 {
@@ -22,10 +23,12 @@ namespace Zenmevel.Main
         {
             base.OnStartup(e);
             _container = BuildContainer();
+            _container.Resolve<SettingsFileManager>().Load();
         }
 
         protected override void OnExit(ExitEventArgs e)
         {
+            _container?.Resolve<SettingsFileManager>().Save();
             _container?.Dispose();
             base.OnExit(e);
         }

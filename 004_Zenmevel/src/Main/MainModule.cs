@@ -3,6 +3,10 @@
  * Core services ask for.
  */
 using Autofac;
+using Zenmevel.Core.FileSearch;
+using Zenmevel.Core.FileSearchWindow;
+using Zenmevel.Core.Settings;
+using Zenmevel.Core.WebSearch;
 
 namespace Zenmevel.Main
 {
@@ -10,6 +14,15 @@ namespace Zenmevel.Main
     {
         protected override void Load(ContainerBuilder builder)
         {
+            // Settings sections and their file, as CoreServicesModule registers them; they move
+            // there once that module compiles.
+            builder.RegisterType<FileSearchSettings>().AsSelf().As<ISaveSetting>().SingleInstance();
+            builder.RegisterType<FileSearchWindowSettings>().AsSelf().As<ISaveSetting>().SingleInstance();
+            builder.RegisterType<WebSearchSettings>().AsSelf().As<ISaveSetting>().SingleInstance();
+            builder.RegisterType<ZenmevelSettings>().AsSelf().As<ISaveSetting>().SingleInstance();
+            builder.RegisterType<SettingsFileManager>()
+                .WithParameter(new TypedParameter(typeof(string), PathService.Get(PathType.Preferences))).AsSelf()
+                .SingleInstance();
         }
     }
 }
