@@ -423,7 +423,7 @@ namespace Zenmevel.Core.Settings.Zenmevel5
                 // Ignore builtin websites
                 if (string.IsNullOrEmpty(website.Id))
                 {
-                    webSearchSettings.pwv.Add(new WebsiteItem
+                    webSearchSettings.Websites.Add(new WebsiteItem
                     {
                         Keyword = website.Keyword,
                         Title = website.Title,
@@ -436,7 +436,7 @@ namespace Zenmevel.Core.Settings.Zenmevel5
                     try
                     {
                         var id = Guid.Parse(website.Id);
-                        var builtInWebsite = webSearchSettings.pwv.First(w => w.Id == id);
+                        var builtInWebsite = webSearchSettings.Websites.First(w => w.Id == id);
 
                         if (!string.IsNullOrEmpty(website.Title))
                         {
