@@ -72,6 +72,8 @@ namespace Zenmevel.Common
     {
         int Length { get; }
         char this[int index] { get; }
+        /// <summary>True when every character is below 128, so matchers can skip pinyin lookups.</summary>
+        bool OnlyAscii { get; }
     }
     /// <summary>
     /// Wraps a whole string; indexing and Length go straight to it.
@@ -88,6 +90,7 @@ namespace Zenmevel.Common
             get => String[index];
         }
         public int Length => String.Length;
+        public bool OnlyAscii => this.IsAllAscii();
         public string String { get; }
         public override string ToString() => String;
     }
@@ -105,6 +108,7 @@ namespace Zenmevel.Common
             Length = length;
         }
         public int Length { get; }
+        public bool OnlyAscii => this.IsAllAscii();
         public char this[int index]
         {
             [MethodImpl(MethodImplOptions.AggressiveInlining)]
@@ -125,12 +129,18 @@ namespace Zenmevel.Common
             _start = start;
             Length = length;
         }
+        /// <summary>The rest of stringPiece from start on.</summary>
+        public SubStringPiece(IStringPiece stringPiece, int start)
+            : this(stringPiece, start, stringPiece.Length - start)
+        {
+        }
         public char this[int index]
         {
             [MethodImpl(MethodImplOptions.AggressiveInlining)]
             get => StringPiece[_start + index];
         }
         public int Length { get; }
+        public bool OnlyAscii => this.IsAllAscii();
         public IStringPiece StringPiece { get; }
         public override string ToString() => StringPiece.ToString().Substring(_start, Length);
     }
@@ -242,6 +252,27 @@ namespace Zenmevel.Common
     }
     public static class StringPieceExtensions
     {
+        internal static bool IsAllAscii(this IStringPiece str)
+        {
+            for (int i = 0; i < str.Length; i++)
+                if (str[i] >= 128)
+                    return false;
+            return true;
+        }
+        /// <summary>Ordinal prefix test, character by character.</summary>
+        public static bool StartsWith(this IStringPiece str, IStringPiece prefix)
+        {
+            if (prefix.Length > str.Length)
+                return false;
+            for (int i = 0; i < prefix.Length; i++)
+                if (str[i] != prefix[i])
+                    return false;
+            return true;
+        }
+        public static bool StartsWith(this IStringPiece str, string prefix)
+        {
+            return str.StartsWith(new StringStringPiece(prefix));
+        }
         /// <summary>
         /// Copies the characters one at a time into a builder sized to Length; this works for any
         /// implementation, whatever its ToString does.
@@ -392,11 +423,37 @@ namespace Zenmevel.Common
         public CancellationToken CancellationToken { get; set; }
         public List<string> PriorFolders { get; set; }
         public bool OnlySearchInPriorFolders { get; set; }
-        public List<IStringMatcher> FolderPartMatchers { get; set; }
+        /// <summary>Groups of matchers; every matcher of every group must match the folder part.</summary>
+        public List<List<IStringMatcher>> FolderPartMatchers { get; set; }
         public string DriveRoot { get; set; }
         public string FileExtensions { get; set; }
         public bool OnlyMatchBaseName { get; set; }
         public bool IsProSearchResult { get; set; }
+        /// <summary>Set when the query can match nothing; searchers then return no results.</summary>
+        public bool MatchesNothing { get; set; }
+        public string ExcludeExtensions { get; set; }
+        public List<SearchQueryToken> QueryTokens { get; set; }
+        public (DateTimeOffset, DateTimeOffset)? DateModifiedRange { get; set; }
+        public ulong? SizeMin { get; set; }
+        public ulong? SizeMax { get; set; }
+        public FacetSearchFilters FacetFilters { get; set; }
+    }
+    public enum SearchQueryTokenKind
+    {
+        Exact,
+        Filter
+    }
+    public class SearchQueryToken
+    {
+        public bool Negated { get; set; }
+        public SearchQueryTokenKind Kind { get; set; }
+        public string Text { get; set; }
+    }
+    /// <summary>Which indexer holds a result: a whole NTFS volume or another (folder) source.</summary>
+    public enum IndexerType
+    {
+        Ntfs,
+        Other
     }
     public class PathDbSearchResult
     {
@@ -407,6 +464,10 @@ namespace Zenmevel.Common
         public int MatchScore { get; set; }
         public bool InPriorFolder { get; set; }
         public bool IsLowPriority { get; set; }
+        public ulong? Size { get; set; }
+        public ulong CombinedScore { get; set; }
+        public IndexerType? IndexerType { get; set; }
+        public bool IsDeleted { get; set; }
     }
     public class StringUtils
     {

@@ -18,6 +18,7 @@ namespace Zenmevel.Core.Actions
 
         public ICommandViewModel CommandViewModel { get => _cmdVm; set => _cmdVm = value; }
         public IStringMatcher StringMatcher { get => _map; set => _map = value; }
+        IStringMatcher IMatcherHolder.Matcher => StringMatcher;
         public bool IsEnabled { get => _isEnabled; set => _isEnabled = value; }
 
         protected override IDictionary<string, object> GetDefaultAnalyticsInfo()

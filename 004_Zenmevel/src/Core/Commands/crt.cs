@@ -140,6 +140,8 @@ namespace Zenmevel.Core.Commands
             }
         }
 
+        public string Key => autoCompletionKeyword;
+
         public override HistoryKey GetHistoryKey()
         {
             return historyKey;

@@ -15,5 +15,7 @@ namespace Zenmevel.Core.Search
         public string Query => _query;
 
         public string AutoCompletionKeyword => _autoCompletionKeyword;
+
+        public string Key => _autoCompletionKeyword;
     }
 }

@@ -24,7 +24,7 @@ namespace Zenmevel.Core.Search {
 
 		public IReadOnlyCollection<String> Keywords => keywords;
 
-		public override IDictionary<String, Object> GetAnalyticsInfo() {
+		protected override IDictionary<String, Object> GetDefaultAnalyticsInfo() {
 			return new Dictionary<String, Object> {
 				["Root_Match_Type"] = "file_app"
 			};

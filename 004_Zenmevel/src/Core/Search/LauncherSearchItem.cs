@@ -77,6 +77,10 @@ namespace Zenmevel.Core.Search
 			}
 		}
 
+		int IRankedSearchItem.Rank => MatchScore;
+
+		IStringMatcher IMatcherHolder.Matcher => Matcher3;
+
 		public IStringMatcher Matcher3
 		{
 			get

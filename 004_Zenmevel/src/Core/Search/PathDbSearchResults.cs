@@ -47,12 +47,14 @@ namespace Zenmevel.Core.Search
         public string UsedKeyword { get => _usedKeyword; set => _usedKeyword = value; }
 
         public IStringMatcher StringMatcher { get; set; }
+        IStringMatcher IMatcherHolder.Matcher => StringMatcher;
         public string SecondaryText { get; set; }
 
         public ulong? Size { get; set; }
         public DateTime DateModified { get; set; }
 
         public int MatchScore { get; set; } = 1;
+        int IRankedSearchItem.Rank => MatchScore;
 
         public ulong CombinedScore { get; set; }
         public bool InPriorFolder { get; set; }
@@ -176,7 +178,7 @@ namespace Zenmevel.Core.Search
 
             if (@new is AutoCompletionSearchItem) return false;
 
-            if (interest != null || interest is IKeywordAutoCompletion || interest is IKeyedSearchItem)
+            if (interest != null && (interest is IKeywordAutoCompletion || interest is IKeyedSearchItem))
             {
                 return true;
             }

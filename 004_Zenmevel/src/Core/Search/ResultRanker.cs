@@ -31,7 +31,7 @@ namespace Zenmevel.Core.Search
 
             foreach (var searchItem in results)
             {
-                if (searchItem is ExtensionItem)
+                if (searchItem is ActionSearchItem)
                 {
                     extensionItems.Add(searchItem);
                     continue;
@@ -64,23 +64,24 @@ namespace Zenmevel.Core.Search
                     if (record == null)
                     {
                         record = new HistoryRecord();
+                        item.RecordTask = Task.FromResult(record);
                     }
-                    if (!record.qjy.HasValue)
+                    if (!record.EditedTime.HasValue)
                     {
-                        record.qjy = DateTime.MinValue;
+                        record.EditedTime = DateTime.MinValue;
                     }
                 }
-                if (record != null && (record.qjx != null || record.qjy != null || record.qjz != null))
+                if (record != null && (record.OpenedTime != null || record.EditedTime != null || record.CreatedTime != null))
                 {
-                    if (record.qjx != null)
+                    if (record.OpenedTime != null)
                     {
                         lastOpened.Add(item);
                     }
-                    else if (record.qjy != null)
+                    else if (record.EditedTime != null)
                     {
                         lastUsed.Add(item);
                     }
-                    else if (record.qjz != null)
+                    else if (record.CreatedTime != null)
                     {
                         if (IsWeakMatch(item.Item))
                         {
@@ -110,8 +111,8 @@ namespace Zenmevel.Core.Search
                     unranked.Add(item);
                 }
             }
-            lastOpened.Sort((a, b) => b.RecordTask.Result.qjx.Value.CompareTo(a.RecordTask.Result.qjx.Value));
-            lastUsed.Sort((a, b) => b.RecordTask.Result.qjy.Value.CompareTo(a.RecordTask.Result.qjy.Value));
+            lastOpened.Sort((a, b) => b.RecordTask.Result.OpenedTime.Value.CompareTo(a.RecordTask.Result.OpenedTime.Value));
+            lastUsed.Sort((a, b) => b.RecordTask.Result.EditedTime.Value.CompareTo(a.RecordTask.Result.EditedTime.Value));
             SortByMatchScore(created);
             SortByCreated(weakCreated);
             SortByMatchScore(goodRanked);
@@ -158,7 +159,7 @@ namespace Zenmevel.Core.Search
 
         private void SortByCreated(List<HistorySearcher.HistoryEntry> items)
         {
-            items.Sort((a, b) => b.RecordTask.Result.qjz.Value.CompareTo(a.RecordTask.Result.qjz.Value));
+            items.Sort((a, b) => b.RecordTask.Result.CreatedTime.Value.CompareTo(a.RecordTask.Result.CreatedTime.Value));
         }
 
         internal static ulong GetSortScore(HistorySearcher.HistoryEntry item)

@@ -41,6 +41,8 @@ namespace Zenmevel.Core.Search
 
 		public string Keyword => keyword;
 
+		public string Key => keyword;
+
 		public string AutoCompletionKeyword => autoCompletionKeyword;
 
 		public string Query => query;
