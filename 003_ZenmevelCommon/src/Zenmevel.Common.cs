@@ -363,6 +363,10 @@ namespace Zenmevel.Common
 
     public delegate Microsoft.Win32.SafeHandles.SafeFileHandle CreateFileDelegate(string path, uint access, uint flags);
     /// <summary>
+    /// Opens a file for another process: the returned raw handle is valid in the process pid.
+    /// </summary>
+    public delegate IntPtr CreateRemoteFileDelegate(int pid, string path, uint access, uint flags);
+    /// <summary>
     /// The EnumMember values give the lowercase names used by data-contract serialization; higher
     /// priorities have larger sbyte values.
     /// </summary>

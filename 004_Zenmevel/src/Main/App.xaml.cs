@@ -2,6 +2,8 @@
  * The program's start: builds the Autofac container from the program's modules, starts the
  * services in order, and on exit saves the settings and disposes the container.
  */
+using System;
+using System.IO;
 using System.Windows;
 using Autofac;
 
@@ -10,6 +12,7 @@ namespace Zenmevel.Main
     public partial class App : Application
     {
         private IContainer _container;
+        private IDisposable _logging;
 
         internal static IContainer BuildContainer()
         {
@@ -21,12 +24,16 @@ namespace Zenmevel.Main
         protected override void OnStartup(StartupEventArgs e)
         {
             base.OnStartup(e);
+            _logging = LoggingSetup.Configure(
+                Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Zenmevel", "Logs", "Zenmevel.log"),
+                Environment.GetEnvironmentVariable("SENTRY_DSN"));
             _container = BuildContainer();
         }
 
         protected override void OnExit(ExitEventArgs e)
         {
             _container?.Dispose();
+            _logging?.Dispose();
             base.OnExit(e);
         }
     }

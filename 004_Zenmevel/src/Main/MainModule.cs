@@ -3,6 +3,7 @@
  * Core services ask for.
  */
 using Autofac;
+using Zenmevel.Core.Interfaces;
 
 namespace Zenmevel.Main
 {
@@ -10,6 +11,7 @@ namespace Zenmevel.Main
     {
         protected override void Load(ContainerBuilder builder)
         {
+            builder.RegisterType<ShutdownApplication>().As<IShutdownApplication>().SingleInstance();
         }
     }
 }

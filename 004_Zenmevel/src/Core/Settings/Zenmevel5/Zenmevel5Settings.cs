@@ -116,8 +116,8 @@ namespace Zenmevel.Core.Settings.Zenmevel5
                     CustomFolderIndex customFolderIndex = new CustomFolderIndex
                     {
                         Path = customIndex.Path,
-                        UpdateType = CustomIndexUpdateType.Folder,
-                        UpdateIntervalType = CustomIndexUpdateIntervalType.Minutes,
+                        UpdateType = CustomIndexUpdateType.Interval,
+                        UpdateIntervalType = CustomIndexUpdateIntervalType.Minute,
                         UpdateInterval = customIndex.UpdateMinutes
                     };
                     searchSettings.CustomFolderIndexes.Add(customFolderIndex);
@@ -159,8 +159,12 @@ namespace Zenmevel.Core.Settings.Zenmevel5
 
         private void ImportGeneralSettings(Zenmevel5Preferences preferences)
         {
-            zenmevelSettings.OpenFolderPath = preferences.General?.DefaultFileManager?.Path;
-            zenmevelSettings.OpenFolderParam = preferences.General?.DefaultFileManager?.Param;
+            var fileManager = preferences.General?.DefaultFileManager;
+            if (!string.IsNullOrEmpty(fileManager?.Path))
+            {
+                zenmevelSettings.OpenFolderPath = fileManager.Path;
+                zenmevelSettings.OpenFolderParam = fileManager.Param;
+            }
             if (preferences.Hotkeys != null)
             {
                 if (preferences.Hotkeys.PopupMenu > 0)
@@ -343,7 +347,7 @@ namespace Zenmevel.Core.Settings.Zenmevel5
         {
             var vk = hotkey & 0xff;
             var modifier = (hotkey >> 8) & 0xff;
-            return (uint)((vk << 8) | modifier);
+            return (uint)((modifier << 8) | vk);
         }
 
         private void ImportActions(Zenmevel5Preferences preferences)
@@ -370,6 +374,7 @@ namespace Zenmevel.Core.Settings.Zenmevel5
                 var item = action.ToObject<Zenmevel5CustomAction>();
                 actionRegistry.Actions.Add(new CustomCommand
                 {
+                    Id = Guid.NewGuid(),
                     Keyword = item.Keyword,
                     Hotkey = ConvertHotkey(item.Hotkey),
                     Title = item.Title,
@@ -399,6 +404,7 @@ namespace Zenmevel.Core.Settings.Zenmevel5
 
                 commandListSettings.Commands.Add(new CustomCommand
                 {
+                    Id = Guid.NewGuid(),
                     Title = command.Title,
                     Keyword = command.Keyword,
                     Path = command.Path,
@@ -504,7 +510,7 @@ namespace Zenmevel.Core.Settings.Zenmevel5
         private string ConvertParameter(string param)
         {
             // Different format
-            param = param.Replace("{expanded_path}", "{expandedPath}");
+            param = param?.Replace("{expanded_path}", "{expandedPath}");
             return param;
         }
     }

@@ -1,0 +1,7 @@
+namespace Zenmevel.Core.Interfaces
+{
+    public interface IShutdownApplication
+    {
+        void Shutdown();
+    }
+}
