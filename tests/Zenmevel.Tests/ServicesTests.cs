@@ -15,13 +15,16 @@ namespace Zenmevel.Tests
     public class ServicesTests
     {
         [Fact]
-        public void LoggingSetup_SentryTargetTurnsLogEventsIntoBreadcrumbs()
+        public void Logging_SentryTargetTurnsLogEventsIntoBreadcrumbs()
         {
             var logFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".log");
-            var sentry = LoggingSetup.Configure(logFile, "http://key@localhost:9/1");
+            // The program's own configuration in a factory of the test's, so that tests setting
+            // NLog's global configuration at the same time don't interfere.
+            var factory = new LogFactory { Configuration = LoggingSetup.CreateConfiguration(logFile) };
+            var sentry = SentrySdk.Init(options => options.Dsn = "http://key@localhost:9/1");
             try
             {
-                var logger = LogManager.GetLogger("Svc");
+                var logger = factory.GetLogger("Svc");
                 logger.Trace("not kept");
                 logger.Debug("dbg");
                 logger.Warn("careful");
@@ -35,7 +38,7 @@ namespace Zenmevel.Tests
             }
             finally
             {
-                LogManager.Configuration = null;
+                factory.Dispose();
                 sentry.Dispose();
                 File.Delete(logFile);
             }

@@ -14,10 +14,15 @@ internal static class LoggingSetup
 {
     public static IDisposable Configure(string logFile, string sentryDsn)
     {
+        LogManager.Configuration = CreateConfiguration(logFile);
+        return SentrySdk.Init(options => options.Dsn = sentryDsn ?? "");
+    }
+
+    internal static LoggingConfiguration CreateConfiguration(string logFile)
+    {
         var config = new LoggingConfiguration();
         config.AddRule(LogLevel.Debug, LogLevel.Fatal, new FileTarget("file") { FileName = logFile });
         config.AddRule(LogLevel.Debug, LogLevel.Fatal, new SentryLogTarget { Name = "sentry", Layout = "${logger}: ${message}" });
-        LogManager.Configuration = config;
-        return SentrySdk.Init(options => options.Dsn = sentryDsn ?? "");
+        return config;
     }
 }
