@@ -33,7 +33,7 @@ internal class PathSearchItemFactory(IProBadgeViewModel proBadgeViewModel)
                 }
                 else
                 {
-                    var restrictedAction = new ProOpenHandler(proBadgeViewModel);
+                    var restrictedAction = new ProUpgradeOpener(proBadgeViewModel);
                     viewModel = new PathSearchItemViewModel(result, restrictedAction, restrictedAction, deadPathReporter)
                     {
                         IsProResult = true
