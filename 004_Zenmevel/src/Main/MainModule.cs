@@ -7,6 +7,7 @@ using Zenmevel.Core.FileSearch;
 using Zenmevel.Core.FileSearchWindow;
 using Zenmevel.Core.Settings;
 using Zenmevel.Core.WebSearch;
+using Zenmevel.Core.Interfaces;
 
 namespace Zenmevel.Main
 {
@@ -23,6 +24,7 @@ namespace Zenmevel.Main
             builder.RegisterType<SettingsFileManager>()
                 .WithParameter(new TypedParameter(typeof(string), PathService.Get(PathType.Preferences))).AsSelf()
                 .SingleInstance();
+            builder.RegisterType<ShutdownApplication>().As<IShutdownApplication>().SingleInstance();
         }
     }
 }
