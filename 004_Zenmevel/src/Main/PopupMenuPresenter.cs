@@ -2,7 +2,7 @@ using System.Windows;
 using System.Windows.Input;
 using Zenmevel.Core.Menus;
 using Zenmevel.Core.Utils;
-using Zenmevel.Interop.Win32;
+using static Zenmevel.Interop.Win32;
 using Zenmevel.Views;
 using Zenmevel.Views.ViewModels;
 

@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 using System.Windows.Media;
 using Zenmevel.Core.Hook;
 using Zenmevel.Core.Utils;
-using Zenmevel.Interop.Shell;
+using static Zenmevel.Interop.Shell;
 
 namespace Zenmevel.Core.HookedLists;
 

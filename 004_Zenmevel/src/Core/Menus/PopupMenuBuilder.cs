@@ -11,7 +11,7 @@ using Zenmevel.Core.Menus.ViewModels;
 using Zenmevel.Core.Models;
 using Zenmevel.Core.Services;
 using Zenmevel.FileAppPlugin;
-using Zenmevel.Interop.Shell;
+using static Zenmevel.Interop.Shell;
 using Zenmevel.Localization;
 using Zenmevel.Views;
 using Zenmevel.Views.Icons;

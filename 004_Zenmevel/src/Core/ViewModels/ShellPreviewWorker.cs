@@ -8,7 +8,7 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Threading;
 using Zenmevel.Interop.PreviewHandler;
-using Zenmevel.Interop.Shell;
+using static Zenmevel.Interop.Shell;
 using NLog;
 using static Zenmevel.Interop.PreviewHandler.PreviewHandlerNativeMethods;
 using Thread = System.Threading.Thread;

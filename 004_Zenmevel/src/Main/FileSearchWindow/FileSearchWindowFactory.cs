@@ -5,7 +5,7 @@ using System.Windows.Interop;
 using Zenmevel.Core.Analytics;
 using Zenmevel.Core.FileSearchWindow;
 using Zenmevel.Core.Utils;
-using Zenmevel.Interop.Win32;
+using static Zenmevel.Interop.Win32;
 
 namespace Zenmevel.Main.FileSearchWindow
 {

@@ -1,7 +1,7 @@
 using System;
 using Zenmevel.Core.Utils;
 using Zenmevel.FileAppPlugin;
-using Zenmevel.Interop.Shell;
+using static Zenmevel.Interop.Shell;
 using Zenmevel.Localization;
 using Zenmevel.Views.Icons;
 
