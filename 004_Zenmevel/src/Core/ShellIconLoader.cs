@@ -32,7 +32,7 @@ internal sealed class ShellIconLoader
 				flags |= Win32.SHGFI.SmallIcon;
 			}
 			Win32.SHFILEINFO psfi = default(Win32.SHFILEINFO);
-			Win32.SHGetFileInfo(item.eeo(), 0u, ref psfi, (uint)Marshal.SizeOf(psfi), (uint)flags);
+			Win32.SHGetFileInfo(item.PIDL(), 0u, ref psfi, (uint)Marshal.SizeOf(psfi), (uint)flags);
 			return psfi;
 		});
 	}

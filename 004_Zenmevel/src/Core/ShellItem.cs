@@ -4,6 +4,6 @@ internal class ShellItem : ShellItemBase
 {
 	public ShellItem(nint pidl)
 	{
-		een(pidl);
+		SetPidl(pidl);
 	}
 }

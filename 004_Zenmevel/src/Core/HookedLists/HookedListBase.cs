@@ -52,7 +52,7 @@ internal abstract class HookedListBase : IDisposable
     
     public Rect GetBounds()
     {
-        return WindowUtils.flk(windowHandle);
+        return WindowUtils.GetWindowBounds(windowHandle);
     }
     
     public abstract Task<List<IHookedListItem>> GetItemsAsync();

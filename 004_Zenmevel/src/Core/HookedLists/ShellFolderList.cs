@@ -57,7 +57,7 @@ internal class ShellFolderList : HookedListBase, IWindowTextReader
             return null;
         foreach (var ppidl in list)
         {
-            var path = PidlHelpers.GetFileSystemPath(PidlHelpers.CombinePidls(parent, ppidl).eeo());
+            var path = PidlHelpers.GetFileSystemPath(PidlHelpers.CombinePidls(parent, ppidl).PIDL());
             if (!string.IsNullOrEmpty(path))
                 return path;
         }

@@ -50,7 +50,7 @@ internal class ShellListItem : IHookedListItem
     {
         const SVSIF flags = SVSIF.SVSI_SELECT | SVSIF.SVSI_DESELECTOTHERS | SVSIF.SVSI_ENSUREVISIBLE |
                             SVSIF.SVSI_FOCUSED | SVSIF.SVSI_TRANSLATEPT | SVSIF.SVSI_NOTAKEFOCUS;
-        hook.izm(viewHandle, child.eeo(), (uint)flags);
+        hook.izm(viewHandle, child.PIDL(), (uint)flags);
     }
     
     private void ActivateOwner()
@@ -77,7 +77,7 @@ internal class ShellListItem : IHookedListItem
     
     private string ReadPath()
     {
-        return PidlHelpers.GetFileSystemPath(fullItem.Value.eeo());
+        return PidlHelpers.GetFileSystemPath(fullItem.Value.PIDL());
     }
     
     public async Task<ImageSource> __neff8cf1c8c7be4f5905ec17b(int size)

@@ -22,7 +22,7 @@ internal class WindowInfo
     {
         handle = window;
         parentHandle = Win32.GetParent(window);
-        className = Core.Utils.WindowUtils.fku(window);
-        parentClassName = Core.Utils.WindowUtils.fku(ParentHandle);
+        className = Core.Utils.WindowUtils.GetWindowClass(window);
+        parentClassName = Core.Utils.WindowUtils.GetWindowClass(ParentHandle);
     }
 }

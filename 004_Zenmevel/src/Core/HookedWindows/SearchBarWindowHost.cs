@@ -146,6 +146,6 @@ internal class SearchBarWindowHost : HookedWindowBase
 
     private void UpdatePlacement()
     {
-        SearchBar.PlacementBounds = WindowUtils.fll(base.Hook.WindowHandle);
+        SearchBar.PlacementBounds = WindowUtils.GetWindowBounds(base.Hook.WindowHandle);
     }
 }

@@ -100,7 +100,7 @@ internal class WindowHostBase : IDisposable
 
     public virtual Rect GetPlacementBounds()
     {
-        return WindowUtils.fll(WindowHandle);
+        return WindowUtils.GetWindowBounds(WindowHandle);
     }
 
     private nint WndProc(nint hwnd, int msg, nint wParam, nint lParam, ref bool handled)

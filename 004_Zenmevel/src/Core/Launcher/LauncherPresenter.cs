@@ -124,7 +124,7 @@ namespace Zenmevel.Core.Launcher
 				return;
 			}
 
-			var hwnd = WindowUtils.fkz();
+			var hwnd = WindowUtils.GetForegroundWindow();
 			if (!IsOwnWindow(hwnd))
 			{
 				var hookedWindow = hookedWindowManager.GetOrCreateWindow(hwnd, true);
@@ -263,7 +263,7 @@ namespace Zenmevel.Core.Launcher
 
 		private void ShowPopupMenu()
 		{
-			var hwnd = WindowUtils.fkz();
+			var hwnd = WindowUtils.GetForegroundWindow();
 			var hookedWindow = hookedWindowManager.GetOrCreateWindow(hwnd, true);
 			if (hookedWindow != null)
 			{
@@ -291,7 +291,7 @@ namespace Zenmevel.Core.Launcher
 		private void HandleMiddleClickAtCursor()
 		{
 			if (
-				WindowUtils.fku(WindowUtils.fkv()) ==
+				WindowUtils.GetWindowClass(WindowUtils.GetForegroundWindow()) ==
 				": fake window")
 			{
 				return;
@@ -300,7 +300,7 @@ namespace Zenmevel.Core.Launcher
 			Win32.GetCursorPos(out var lpPoint);
 			var searchWindow = Win32.WindowFromPoint(lpPoint);
 
-			var hwnd = WindowUtils.fky(searchWindow);
+			var hwnd = WindowUtils.GetRootWindow(searchWindow);
 			var hookedWindow = hookedWindowManager.GetOrCreateWindow(hwnd, true);
 			hookedWindow?.HandleMiddleClick();
 		}

@@ -16,7 +16,7 @@ public class PathUtils
             var size = item.Capacity;
             try
             {
-                if (Win32.QueryFullProcessImageName(apphwnd, 0, item, out size))
+                if (Win32.QueryFullProcessImageName(apphwnd, 0, item, ref size))
                     return item.ToString();
             }
             finally

@@ -23,7 +23,7 @@ internal class PidlHelpers
     public static bool ArePidlsEqual(ShellItem parent, ShellItem child)
     {
         Shell.SHGetDesktopFolder(out var desktopShellFolder);
-        var r = desktopShellFolder.CompareIDs(0, parent.PIDL(), child.PIDL());
+        var r = desktopShellFolder.CompareIDs(IntPtr.Zero, parent.PIDL(), child.PIDL());
         return r >= 0 && (r & 0xFFFF) == 0;
     }
 

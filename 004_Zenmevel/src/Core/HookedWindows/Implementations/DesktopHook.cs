@@ -18,9 +18,9 @@ internal class DesktopHook : HookedWindowBase
 
     public override nint GetWindowHandle()
     {
-        nint shellViewWnd = WindowUtils.fli(WindowHandle, "SysListView32");
+        nint shellViewWnd = WindowUtils.FindChildWindow(WindowHandle, "SysListView32");
         if (shellViewWnd != IntPtr.Zero)
-            return WindowUtils.fli(shellViewWnd, "DirectUIHWND");
+            return WindowUtils.FindChildWindow(shellViewWnd, "DirectUIHWND");
 
         return IntPtr.Zero;
     }

@@ -51,7 +51,7 @@ internal class ExplorerAddressHook : CommonFileDialogWindow
             if (parentPidl == null)
                 return false;
 
-            var pidlPtr = Shell.ILFindLastID(item.eeo());
+            var pidlPtr = Shell.ILFindLastID(item.PIDL());
             if (pidlPtr == IntPtr.Zero)
                 return false;
 

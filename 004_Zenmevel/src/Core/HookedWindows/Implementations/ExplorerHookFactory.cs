@@ -32,7 +32,7 @@ internal class ExplorerHookFactory : IHookedWindowInfo
         if (request.pwu != "#32770" || !request.epf("TBrowserJunctionHwnd"))
             return null;
 
-        var toolbar1WindowParent = WindowUtils.fli(request.pwt, "Toolbar1WindowParent");
+        var toolbar1WindowParent = WindowUtils.FindChildWindow(request.pwt, "Toolbar1WindowParent");
         if (toolbar1WindowParent == IntPtr.Zero)
             return null;
 

@@ -47,7 +47,7 @@ namespace Zenmevel.Core.HookedWindows.Implementations
                 if (parentPathMaybe == null)
                     return;
 
-                var fileNameItemId = Shell.ILFindLastID(absolutePathMaybe.GetPidl());
+                var fileNameItemId = Shell.ILFindLastID(absolutePathMaybe.PIDL());
                 if (fileNameItemId == IntPtr.Zero)
                     return;
 

@@ -72,7 +72,7 @@ namespace Zenmevel.Core.HookedWindows.Implementations
             {
                 var folder = hookService.GetDialogFileFolder(WindowHandle);
                 if (folder == null) return null;
-                return PidlHelpers.GetFileSystemPath(folder.GetPidl());
+                return PidlHelpers.GetFileSystemPath(folder.PIDL());
             }, CancellationToken.None, TaskCreationOptions.None, TaskSchedulers.ShellScheduler);
         }
 

@@ -12,7 +12,7 @@ internal class PathEditHook : WindowHostBase, DesktopWindowHook
     public Task<bool> SetPathAsync(string path) => Task.Run(() =>
     {
         var ptrPathComboBox = Win32.GetDlgItem(WindowHandle, 1021);
-        if (WindowUtils.fku(ptrPathComboBox) != "ComboBoxEx32")
+        if (WindowUtils.GetWindowClass(ptrPathComboBox) != "ComboBoxEx32")
             return false;
 
         var ptrEditBox = Win32.GetDlgItem(ptrPathComboBox, 1001);

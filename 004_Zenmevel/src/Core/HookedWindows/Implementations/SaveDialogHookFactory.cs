@@ -33,10 +33,10 @@ internal class SaveDialogHookFactory : IHookedWindowInfo
             return null;
 
         var hwndYouCanDragYourFoldersHere = GetDlgItem(request.pwt, 1021);
-        if (WindowUtils.fku(hwndYouCanDragYourFoldersHere) != "ComboBoxEx32")
+        if (WindowUtils.GetWindowClass(hwndYouCanDragYourFoldersHere) != "ComboBoxEx32")
             return null;
 
-        if (WindowUtils.fli(request.pwt, "ZenmevelFindBox") == IntPtr.Zero)
+        if (WindowUtils.FindChildWindow(request.pwt, "ZenmevelFindBox") == IntPtr.Zero)
             return null;
 
         return new PathEditHook();

@@ -33,9 +33,9 @@ internal class SearchBoxHook : WindowHostBase, IHookedWindow, DesktopWindowHook,
         if (ptrList != IntPtr.Zero)
         {
             var ptrParent = Win32.GetParent(ptrList);
-            if (ptrParent != IntPtr.Zero && WindowUtils.fku(ptrParent) == StringResources.GetString(55429))
+            if (ptrParent != IntPtr.Zero && WindowUtils.GetWindowClass(ptrParent) == StringResources.GetString(55429))
             {
-                var ptrChild = WindowUtils.fli(ptrParent, StringResources.GetString(55354));
+                var ptrChild = WindowUtils.FindChildWindow(ptrParent, StringResources.GetString(55354));
                 return hookService.ize(ptrChild == IntPtr.Zero ? ptrParent : ptrChild);
             }
         }
@@ -49,9 +49,9 @@ internal class SearchBoxHook : WindowHostBase, IHookedWindow, DesktopWindowHook,
 
     private nint GetSearchBoxHandle()
     {
-        var ptrOuterWnd = WindowUtils.fli(WindowHandle, StringResources.GetString(50138));
+        var ptrOuterWnd = WindowUtils.FindChildWindow(WindowHandle, StringResources.GetString(50138));
         if (ptrOuterWnd != IntPtr.Zero)
-            return WindowUtils.fli(ptrOuterWnd, StringResources.GetString(49962));
+            return WindowUtils.FindChildWindow(ptrOuterWnd, StringResources.GetString(49962));
 
         return IntPtr.Zero;
     }

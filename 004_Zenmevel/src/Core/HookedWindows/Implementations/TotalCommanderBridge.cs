@@ -46,14 +46,14 @@ internal class TotalCommanderBridge
     internal string GetCurrentPath(IntPtr window)
     {
         string name = null;
-        var windowByPath = WindowUtils.fli(window, StringResources.GetString(57517));
+        var windowByPath = WindowUtils.FindChildWindow(window, StringResources.GetString(57517));
         if (windowByPath == IntPtr.Zero)
-            windowByPath = WindowUtils.fli(window, StringResources.GetString(58054));
+            windowByPath = WindowUtils.FindChildWindow(window, StringResources.GetString(58054));
         if (windowByPath != IntPtr.Zero)
             windowByPath = Win32.GetParent(windowByPath);
-        var windowByClass = WindowUtils.fli(windowByPath, StringResources.GetString(57906));
+        var windowByClass = WindowUtils.FindChildWindow(windowByPath, StringResources.GetString(57906));
         if (windowByClass == IntPtr.Zero)
-            windowByClass = WindowUtils.fli(windowByPath, StringResources.GetString(57899));
+            windowByClass = WindowUtils.FindChildWindow(windowByPath, StringResources.GetString(57899));
         if (windowByClass != IntPtr.Zero) {
             name = hook.GetWindowText(windowByClass);
             name = name?.Trim();
@@ -74,8 +74,8 @@ internal class TotalCommanderBridge
     
     private IntPtr FindPathControl(IntPtr window)
     {
-        return WindowUtils.flh(window,
-            control => WindowUtils.fku(control) == StringResources.GetString(52880) && Win32.GetDlgCtrlID(control) == 1001);
+        return WindowUtils.FindChildWindow(window,
+            control => WindowUtils.GetWindowClass(control) == StringResources.GetString(52880) && Win32.GetDlgCtrlID(control) == 1001);
     }
     
     private void AppendPath(string text, byte[] buffer, ref int offset)

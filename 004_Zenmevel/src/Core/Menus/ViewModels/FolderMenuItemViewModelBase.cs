@@ -72,7 +72,7 @@ namespace Zenmevel.Core.Menus.ViewModels
 
         private string GetShellItemPath()
         {
-            return PidlHelpers.GetFileSystemPath(ShellItem.eeo());
+            return PidlHelpers.GetFileSystemPath(ShellItem.PIDL());
         }
 
         private void ShellExecuteItem()
@@ -81,7 +81,7 @@ namespace Zenmevel.Core.Menus.ViewModels
             info.fMask = 4u;
             info.cbSize = Marshal.SizeOf(info);
             info.nShow = 1;
-            info.lpIDList = ShellItem.eeo();
+            info.lpIDList = ShellItem.PIDL();
 
             Win32.ShellExecuteEx(ref info);
         }

@@ -78,7 +78,7 @@ namespace Zenmevel.Core.Menus.ViewModels
 
                 if (item != null)
                 {
-                    name = PidlHelpers.GetName(item.GetPidl(), SIGDN.NORMALDISPLAY);
+                    name = PidlHelpers.GetName(item.PIDL(), SIGDN.NORMALDISPLAY);
 
                     var attributes = SFGAO.FOLDER | SFGAO.FILESYSTEM;
                     if (PidlHelpers.GetAttributes(item, ref attributes))
