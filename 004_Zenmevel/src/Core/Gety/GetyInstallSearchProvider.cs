@@ -7,6 +7,7 @@ using Zenmevel.Core.Actions;
 using Zenmevel.Core.Commands;
 using Zenmevel.Core.Search;
 using Zenmevel.Localization;
+using CommandSearchItem = Zenmevel.Core.Actions.CommandSearchItem;
 
 namespace Zenmevel.Core.Gety
 {

@@ -18,6 +18,7 @@ using Zenmevel.Core.Menus.ViewModels;
 using Zenmevel.Core.Analytics;
 using Zenmevel.Core.Commands;
 using Zenmevel.Core.Services;
+using HotkeyRegistrar = Zenmevel.Core.Services.HotkeyRegistrar;
 
 namespace Zenmevel.Core.Launcher
 {

@@ -17,6 +17,8 @@ using Zenmevel.Core.Settings;
 using Zenmevel.Core.Extension;
 using Zenmevel.Core.ViewModels;
 using Zenmevel.Core.WebSearch;
+using CommandSearchProvider = Zenmevel.Core.Commands.CommandSearchProvider;
+using SearchItemViewModelFactory = Zenmevel.Core.Gety.SearchItemViewModelFactory;
 
 namespace Zenmevel.Core.Launcher
 {

@@ -34,6 +34,8 @@ using Zenmevel.Core.WebSearch;
 using Zenmevel.FileAppPlugin;
 using Zenmevel.Localization;
 using Zenmevel.Views.ViewModels;
+using HotkeyRegistrar = Zenmevel.Core.Services.HotkeyRegistrar;
+using Module = Autofac.Module;
 
 namespace Zenmevel.Core.Modules
 {

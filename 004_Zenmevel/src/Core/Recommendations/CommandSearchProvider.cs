@@ -15,6 +15,7 @@ using Zenmevel.Core.Commands;
 using Zenmevel.Core.Search;
 using Zenmevel.Localization;
 using Zenmevel.Views.Icons;
+using CommandSearchItem = Zenmevel.Core.Actions.CommandSearchItem;
 
 namespace Zenmevel.Core.Recommendations
 {
