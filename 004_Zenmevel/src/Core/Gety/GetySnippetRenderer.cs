@@ -1,12 +1,10 @@
 using System.Collections;
 using Zenmevel.Core.Analytics;
 using Zenmevel.Core.History;
-using Zenmevel.Core.Native;
 using Zenmevel.Core.Utils;
 using Zenmevel.Core.ViewModels;
 using Zenmevel.FileAppPlugin;
 using Zenmevel.Localization;
-using Zenmevel.UI;
 
 namespace Zenmevel.Core.Gety
 {

@@ -2,13 +2,11 @@ using System;
 using System.Diagnostics;
 using Zenmevel.Core.Analytics;
 using Zenmevel.Core.History;
-using Zenmevel.Core.Native;
 using Zenmevel.Core.Search;
 using Zenmevel.Core.Utils;
 using Zenmevel.Core.ViewModels;
 using Zenmevel.FileAppPlugin;
 using Zenmevel.Localization;
-using Zenmevel.UI;
 
 namespace Zenmevel.Core.Gety
 {
