@@ -5,6 +5,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Xunit;
 using Zenmevel.Core.Gety;
+using Zenmevel.Core.Settings;
 
 namespace Zenmevel.Tests
 {
@@ -100,6 +101,86 @@ namespace Zenmevel.Tests
             Assert.Equal("\"say \\\"hi\\\"\"", GetyCliClient.QuoteArgument("say \"hi\""));
             Assert.Equal("\"C:\\a b\\\\\"", GetyCliClient.QuoteArgument("C:\\a b\\"));
             Assert.Equal("\"a\\\\\\\"b\"", GetyCliClient.QuoteArgument("a\\\"b"));
+        }
+    }
+
+    public class GetyHandoffGateTests
+    {
+        private readonly ZenmevelSettings _settings = new ZenmevelSettings();
+        private DateTime _now = new DateTime(2024, 3, 4, 10, 0, 0);
+        private int _saves;
+
+        private GetyHandoffGate Gate() => new GetyHandoffGate(_settings, () => _saves++, () => _now);
+
+        private GetyHandoffGate PastGrace()
+        {
+            _settings.GetyFirstSeenDate = _now.AddDays(-7);
+            return Gate();
+        }
+
+        [Fact]
+        public void FirstSessionOnlyRecordsTheDateAndTheGraceLastsSevenDays()
+        {
+            var gate = Gate();
+            Assert.False(gate.CanShowPromo());
+            Assert.Equal(_now, _settings.GetyFirstSeenDate);
+            Assert.Equal(1, _saves);
+
+            _now = _now.AddDays(7).AddMinutes(-1);
+            Assert.False(gate.CanShowPromo());
+            _now = _now.AddMinutes(1);
+            Assert.True(gate.CanShowPromo());
+        }
+
+        [Fact]
+        public void AtMostOneMomentADayAndThreeAWeek()
+        {
+            var gate = PastGrace();
+            for (var day = 0; day < 3; day++)
+            {
+                Assert.True(gate.CanShowPromo());
+                gate.RecordShown();
+                Assert.False(gate.CanShowPromo());
+                _now = _now.AddDays(1);
+            }
+
+            Assert.False(gate.CanShowPromo());
+            _now = _now.AddDays(4);
+            Assert.True(gate.CanShowPromo());
+            gate.RecordShown();
+            Assert.Equal(3, _settings.GetyHandoffRecentShownTimes.Count);
+        }
+
+        [Fact]
+        public void DismissSilencesSevenDaysThenThirtyUntilRestoredAndDisableStopsIt()
+        {
+            var gate = PastGrace();
+            gate.RecordDismissed();
+            Assert.Equal(_now.AddDays(7), _settings.GetyHandoffSilencedUntil);
+            _now = _now.AddDays(7);
+            Assert.True(gate.CanShowPromo());
+
+            gate.RecordDismissed();
+            Assert.Equal(2, gate.DismissCount);
+            _now = _now.AddDays(29);
+            Assert.False(gate.CanShowPromo());
+            _now = _now.AddDays(1);
+            Assert.True(gate.CanShowPromo());
+
+            gate.Disable();
+            Assert.False(gate.CanShowPromo());
+            gate.RecordDismissed();
+            gate.RestorePrompts();
+            Assert.True(gate.CanShowPromo());
+            Assert.Equal(0, gate.DismissCount);
+        }
+
+        [Fact]
+        public void VariantIsAssignedOnceAsAppOrBrowser()
+        {
+            var variant = Gate().GetOrAssignVariant();
+            Assert.Contains(variant, new[] { "app", "browser" });
+            Assert.Equal(variant, Gate().GetOrAssignVariant());
         }
     }
 }

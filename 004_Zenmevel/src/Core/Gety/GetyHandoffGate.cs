@@ -103,7 +103,7 @@ namespace Zenmevel.Core.Gety
         {
             if (string.IsNullOrEmpty(_settings.GetyHandoffVariant))
             {
-                _settings.GetyHandoffVariant = _random.Next(2) == 0 ? "A" : "B";
+                _settings.GetyHandoffVariant = _random.Next(2) == 0 ? "app" : "browser";
                 _save();
             }
 

@@ -104,7 +104,7 @@ namespace Zenmevel.Core.Gety
                 return GetyUrls.SourceAction;
             }
 
-            if (_trigger is not null && _trigger.StartsWith("zenmevel_search"))
+            if (_trigger is not null && _trigger.StartsWith(GetyUrls.SourceKeyword))
             {
                 return GetyUrls.SourceKeyword;
             }
