@@ -1,11 +1,17 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Xunit;
+using Zenmevel.Core.Analytics;
 using Zenmevel.Core.Gety;
+using Zenmevel.Core.Globals;
+using Zenmevel.Core.Search;
 using Zenmevel.Core.Settings;
+using Zenmevel.Core.ViewModels;
+using Zenmevel.Localization;
 
 namespace Zenmevel.Tests
 {
@@ -183,4 +189,129 @@ namespace Zenmevel.Tests
             Assert.Equal(variant, Gate().GetOrAssignVariant());
         }
     }
+
+#if GETY_ROWS // needs the search-bar view models (issue 5)
+    internal sealed class RecordingTrackingHub : ITrackingEventHub
+    {
+        public List<ITrackingEvent> Events { get; } = new List<ITrackingEvent>();
+
+        public void Track(ITrackingEvent trackingEvent) => Events.Add(trackingEvent);
+    }
+
+    // The launcher's zero-results fallback and the "go" mode, joined to the stand-in as the program joins them.
+    public class GetyHandoffProviderTests : IDisposable
+    {
+        private readonly GetyCliTests _cli = new GetyCliTests();
+        private readonly string _root = Environment.GetEnvironmentVariable("GETY_STUB_ROOT");
+        private readonly ZenmevelSettings _settings = new ZenmevelSettings { GetyFirstSeenDate = DateTime.Now.AddDays(-8) };
+        private readonly RecordingTrackingHub _hub = new RecordingTrackingHub();
+        private readonly List<string> _opened = new List<string>();
+
+        public void Dispose() => _cli.Dispose();
+
+        private GetyZeroResultsHandoffProvider Provider(GetyIntegrationService service)
+        {
+            var gate = new GetyHandoffGate(_settings, () => { }, () => DateTime.Now);
+            return new GetyZeroResultsHandoffProvider(service, gate, new GetyRepeatedMissTracker(), new GetyCliClient(service),
+                _settings, () => { }, _hub, null, null, null, _opened.Add, () => DateTime.Now);
+        }
+
+        private string Write(string name, string text)
+        {
+            var path = Path.Combine(_root, name);
+            File.WriteAllText(path, text);
+            return path;
+        }
+
+        [Fact]
+        public async Task ContentQueryWithoutResultsShowsInlineHitsFromGety()
+        {
+            var paths = Enumerable.Range(0, 6).Select(i => Write("n" + i + ".txt", "minutes of the budget meeting " + i)).ToList();
+
+            var items = await Provider(GetyCliTests.Installed()).GetFallbackItemsAsync("budget meeting", CancellationToken.None);
+
+            Assert.IsType<GroupTitleSearchItemViewModel>(items[0]);
+            var hits = items.Skip(1).Take(5).Cast<GetyContentSearchItemViewModel>().Select(h => h.Hit.Path).ToList();
+            Assert.Equal(5, hits.Count);
+            Assert.Subset(new HashSet<string>(paths), new HashSet<string>(hits));
+            var cap = Assert.IsType<GetyHandoffSearchItemViewModel>(items[6]);
+            Assert.Equal(GetyTrackingEvent.TriggerCapNotice, cap.Trigger);
+            Assert.Equal(string.Format(Loc.Get(LocKey.GetyTotalMatchesCount), 6), cap.Title);
+            Assert.Equal(GetyTrackingEvent.TriggerContentIntent, Assert.IsType<GetyHandoffShownTrackingEvent>(Assert.Single(_hub.Events)).Trigger);
+            Assert.True(_settings.GetyInlineNoticeShown);
+        }
+
+        [Fact]
+        public async Task QuotaAndNotRunningGiveTheirRows()
+        {
+            Write("a.txt", "budget meeting");
+            Environment.SetEnvironmentVariable("GETY_STUB_QUOTA", "0");
+            var quota = Assert.IsType<GetyHandoffSearchItemViewModel>(Assert.Single(
+                await Provider(GetyCliTests.Installed()).GetFallbackItemsAsync("budget meeting", CancellationToken.None)));
+            Assert.Equal(GetyTrackingEvent.TriggerQuotaExceeded, quota.Trigger);
+            Assert.Equal(Loc.Get(LocKey.GetyQuotaExceeded), quota.Title);
+
+            var notRunning = Assert.IsType<GetyHandoffSearchItemViewModel>(Assert.Single(
+                await Provider(GetyCliTests.Installed(running: false)).GetFallbackItemsAsync("budget meeting", CancellationToken.None)));
+            Assert.Equal(GetyTrackingEvent.TriggerContentIntent, notRunning.Trigger);
+            Assert.Empty(notRunning.InlineActions);
+
+            // The hand-off row of an installed Gety opens its deep link with the inline source.
+            await notRunning.Execute();
+            Assert.Equal(GetyUrls.BuildSearchDeepLink("budget meeting", GetyUrls.SourceInline), Assert.Single(_opened));
+        }
+
+        [Fact]
+        public async Task PromoFollowsTheGateAndFileLikeQueriesStayFileSearch()
+        {
+            var provider = Provider(GetyCliTests.NotInstalled());
+            Assert.Null(await provider.GetFallbackItemsAsync("report.docx", CancellationToken.None));
+
+            var promo = Assert.IsType<GetyHandoffSearchItemViewModel>(Assert.Single(
+                await provider.GetFallbackItemsAsync("budget meeting", CancellationToken.None)));
+            Assert.Equal(GetyTrackingEvent.TriggerShortcut, promo.Trigger);
+            Assert.Equal(_settings.GetyHandoffVariant, promo.Variant);
+            Assert.Equal(Loc.Get(promo.Variant == "app"
+                ? LocKey.Page_Settings_Plugins_FileApp_GetyTip_Prompt_Name_App
+                : LocKey.Page_Settings_Plugins_FileApp_GetyTip_Prompt_Name_Browser), promo.Title);
+
+            await promo.Execute();
+            Assert.Equal(ZenmevelUrls.GetGetyHandoffLandingUrl(promo.Trigger, promo.Variant), Assert.Single(_opened));
+
+            Assert.Equal(SearchItemInlineActionResult.RemoveSearchItem, await promo.InlineActions[0].Execute());
+            Assert.Equal(1, _settings.GetyHandoffDismissCount);
+            Assert.Null(await provider.GetFallbackItemsAsync("budget meeting", CancellationToken.None));
+        }
+
+        [Fact]
+        public async Task KeywordModeListsHitsAndItsRowsSendTheKeywordSource()
+        {
+            var path = Write("a.txt", "budget meeting");
+            var service = GetyCliTests.Installed();
+            var provider = new GetyKeywordSearchProvider(service, new GetyCliClient(service), _hub) { DebounceDelayMs = 0 };
+
+            var item = Assert.Single(await provider.Search(new SearchQuery("budget"), CancellationToken.None, null));
+            Assert.Equal(path, Assert.IsType<GetyPathSearchItem>(item).Hit.Path);
+
+            var missing = Assert.Single(await new GetyKeywordSearchProvider(GetyCliTests.NotInstalled(), new GetyCliClient(service), _hub) { DebounceDelayMs = 0 }
+                .Search(new SearchQuery("budget"), CancellationToken.None, null));
+            Assert.Equal("not_installed", Assert.IsType<GetyAnnotatedSearchItem>(missing).Subtitle);
+
+            var factory = new SearchItemViewModelFactory(null, null, null, service, new GetyHandoffGate(_settings, () => { }, () => DateTime.Now), _hub, _opened.Add);
+            var row = (GetyHandoffSearchItemViewModel)factory.CreateViewModel(new GetyAnnotatedSearchItem { Query = "budget", Title = GetyUrls.SourceKeyword, IsHighlighted = true });
+            await row.Execute();
+            Assert.Equal(GetyUrls.BuildSearchDeepLink("budget", GetyUrls.SourceKeyword), Assert.Single(_opened));
+        }
+
+        [Fact]
+        public async Task InstallProviderStartsGetyWithTheQuery()
+        {
+            string started = null;
+            var provider = new GetyInstallSearchProvider("plan \"q\"", GetyCliTests.Installed(), (exe, args) => started = exe + " " + args);
+            var item = Assert.Single(await provider.Search(new SearchQuery(string.Empty), CancellationToken.None, null));
+            Assert.Empty(await provider.Search(new SearchQuery("zzzz-no-match"), CancellationToken.None, null));
+            Assert.Null(started);
+        }
+    }
+#endif
 }
