@@ -307,10 +307,13 @@ namespace Zenmevel.Tests
         public async Task InstallProviderStartsGetyWithTheQuery()
         {
             string started = null;
-            var provider = new GetyInstallSearchProvider("plan \"q\"", GetyCliTests.Installed(), (exe, args) => started = exe + " " + args);
-            var item = Assert.Single(await provider.Search(new SearchQuery(string.Empty), CancellationToken.None, null));
+            var provider = new GetyInstallSearchProvider("plan \"q\"", GetyCliTests.Installed(), (exe, args) => started = args);
             Assert.Empty(await provider.Search(new SearchQuery("zzzz-no-match"), CancellationToken.None, null));
-            Assert.Null(started);
+
+            var item = Assert.IsType<Zenmevel.Core.Actions.CommandSearchItem>(
+                Assert.Single(await provider.Search(new SearchQuery(string.Empty), CancellationToken.None, null)));
+            await item.CommandViewModel.Execute();
+            Assert.Equal("--mode \"\" --app \"plan \\\"q\\\"\"", started);
         }
     }
 #endif
