@@ -42,6 +42,7 @@ namespace Zenmevel.Core.StringMatcher
 
         public PinyinStringMatcher(string query)
         {
+            query = StringUtils.RemoveDiacritics(query.ToLower());
             InitQueryMap(query);
 
             _query = query;
