@@ -5,11 +5,53 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Linq;
 using Xunit;
+using Zenmevel.Core.Search;
 using Zenmevel.Core.WebSearch;
 
 namespace Zenmevel.Tests
 {
+    public class WebSearchTests
+    {
+        private static Task<List<ISearchItem>> Search(ISearchProvider provider, string text) =>
+            provider.Search(new SearchQuery(text), CancellationToken.None, null);
+
+        [Fact]
+        public async Task KeywordWebsiteQuery_YieldsItsUrlItem()
+        {
+            var websites = new List<WebsiteItem>
+            {
+                new WebsiteItem { Keyword = "g", Title = "Search", Url = "https://search.test/?q={query}" },
+                new WebsiteItem { Keyword = "home", Title = "Home", Url = "https://home.test/" },
+                new WebsiteItem { Keyword = "gh", Title = "Off", Url = "https://off.test/?q={query}", Enabled = false },
+            };
+            var provider = new Zenmevel.Core.Search.WebsiteSearchProvider(websites);
+
+            var item = Assert.IsType<WebSearchItem>(Assert.Single(await Search(provider, "G red fox")));
+            Assert.Equal("https://search.test/?q={query}", item.Url);
+            Assert.Equal("red fox", item.Query);
+            Assert.Equal("g", item.Keyword);
+            Assert.Equal("g$", item.AutoCompletionKeyword);
+
+            // A typed keyword prefix offers the websites it begins; one without {query} takes no text.
+            Assert.Equal(new[] { "Search", "Home" }, (await Search(provider, "")).Cast<WebSearchItem>().Select(i => i.Title));
+            Assert.Equal("home", ((WebSearchItem)Assert.Single(await Search(provider, "ho"))).AutoCompletionKeyword);
+            Assert.Empty(await Search(provider, "home page"));
+            Assert.Empty(await Search(provider, "gx fox"));
+        }
+
+        [Fact]
+        public async Task TypedUrl_YieldsTheOpenItem()
+        {
+            var item = Assert.IsType<WebSearchItem>(Assert.Single(await Search(new HelpSearchProvider(), "www.example.com/a?b=1")));
+            Assert.Equal("https://www.example.com/a?b=1", item.Url);
+            Assert.Equal("http://example.com/x", HelpSearchProvider.GetUrlFromQuery("http://example.com/x"));
+            Assert.Null(HelpSearchProvider.GetUrlFromQuery("ftp://example.com/x"));
+            Assert.Empty(await Search(new HelpSearchProvider(), "report 2024.docx"));
+        }
+    }
+
     public class WebSuggestionTests
     {
         // A suggestion server on 127.0.0.1 that answers "q" with two suggestions, or fails with 500.
@@ -48,13 +90,24 @@ namespace Zenmevel.Tests
         }
 
         [Fact]
-        public async Task Suggestions_ComeFromTheWebsitesSuggestionUrl()
+        public async Task WebsiteMode_ShowsTheTypedTextFirst_ThenSuggestionsFromTheSuggestionUrl()
         {
             using (var server = new SuggestionServer())
             {
-                var suggester = new CustomWebsiteSuggester(server.Prefix + "complete?q={query}");
-                var suggestions = await suggester.GetSuggestionsAsync("red fox", CancellationToken.None);
-                Assert.Equal(new[] { "red fox one", "red fox two" }, suggestions);
+                var website = new WebsiteItem { Keyword = "f", Title = "Foxes", Url = "http://127.0.0.1/s?q={query}",
+                    SuggestionProvider = WebSearchSuggestionProviderType.Custom, SuggestionUrl = server.Prefix + "complete?q={query}" };
+                var query = new SearchQuery("red fox");
+                var suggested = await new Zenmevel.Core.WebSearch.WebsiteSearchProvider(website, new CustomWebsiteSuggester(website.SuggestionUrl))
+                    .Search(query, CancellationToken.None, null);
+                var typed = await new WebSuggestSearchProvider(website).Search(query, CancellationToken.None, null);
+                // A suggestion that repeats the typed text is shown once.
+                suggested.Add(new WebSearchItem(website.Title, website.Url, null, "RED FOX", null, null));
+                var rows = (await new WebSuggestHistoryService().FilterAsync(suggested.Concat(typed).ToList(), CancellationToken.None))
+                    .Cast<WebSearchItem>().ToList();
+
+                Assert.Equal(new[] { "red fox", "red fox one", "red fox two" }, rows.Select(r => r.Query));
+                Assert.All(rows, r => Assert.Equal(website.Url, r.Url));
+                Assert.Equal("f", rows[0].Keyword);
                 Assert.Equal(new[] { "red fox" }, server.Queries);
             }
         }

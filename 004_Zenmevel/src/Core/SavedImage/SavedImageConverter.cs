@@ -15,6 +15,8 @@ namespace Zenmevel.Core.SavedImage
 
 		public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
 		{
+			if (reader.TokenType == JsonToken.Null)
+				return null;
 			JObject json = JObject.Load(reader);
 			ISavedImage image = InitializeImage(json);
 			serializer.Populate(json.CreateReader(), image);

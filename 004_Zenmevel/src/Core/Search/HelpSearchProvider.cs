@@ -11,8 +11,8 @@ namespace Zenmevel.Core.Search
     {
         private static readonly Regex _regex = new Regex(
     @"(?:https?\:\/\/|www\.)" + // protocol/subdomain doesn't matter
-    @"(?:[a-z0-9\-\x{0080}-\x{00ff}]{2,}\.)+" +
-    @"(?:[a-z]{2,}|[\-\x{0080}-\x{00ff}]{3,}|xn\-\-[a-z0-9]{2,})" +
+    @"(?:[a-z0-9\-\u0080-\u00ff]{2,}\.)+" +
+    @"(?:[a-z]{2,}|[\-\u0080-\u00ff]{3,}|xn\-\-[a-z0-9]{2,})" +
     @"(\:[0-9]{2,5})?" + // Port number optional
     @"(\/(?:" +
     "(?:[a-z0-9\\" +
@@ -37,7 +37,7 @@ namespace Zenmevel.Core.Search
                 items.Add(new WebSearchItem(
                     urlResult,
                     url,
-                    query.Query));
+                    null, query.Query, null, null));
             }
 
             return Task.FromResult(items);

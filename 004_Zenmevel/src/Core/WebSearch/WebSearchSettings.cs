@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using Newtonsoft.Json;
+using Zenmevel.Core.SavedImage;
 using Zenmevel.Core.Services;
 using Zenmevel.Core.Settings;
 
@@ -29,6 +31,9 @@ namespace Zenmevel.Core.WebSearch
         public WebSearchSuggestionProviderType SuggestionProvider { get; set; }
 
         public string SuggestionUrl { get; set; }
+
+        [JsonConverter(typeof(SavedImageConverter))]
+        public ISavedImage Icon { get; set; }
     }
 
     /// <summary>
