@@ -1,8 +1,8 @@
 namespace uniffi.zenmevel_engine;
 
-internal class SlotsConverter : FfiConverterRustBuffer<SlotsRecord>
+internal class SlotStatisticsConverter : FfiConverterRustBuffer<SlotStatistics>
 {
-    public override SlotsRecord Read(FfiBuffer buf)
+    public override SlotStatistics Read(FfiBuffer buf)
     {
         ulong slotCount = UInt64Converter.Instance.Read(buf);
         ulong psn = UInt64Converter.Instance.Read(buf);
@@ -12,34 +12,34 @@ internal class SlotsConverter : FfiConverterRustBuffer<SlotsRecord>
         ulong psr = UInt64Converter.Instance.Read(buf);
         ulong pss = UInt64Converter.Instance.Read(buf);
         ulong pst = UInt64Converter.Instance.Read(buf);
-        return new SlotsRecord(slotCount, psn, pso, psp, psq, psr, pss, pst);
+        return new SlotStatistics(slotCount, psn, pso, psp, psq, psr, pss, pst);
     }
 
-    public override int SizeOf(SlotsRecord value)
+    public override int SizeOf(SlotStatistics value)
     {
         return
               UInt64Converter.Instance.SizeOf(value.slotCount)
-            + UInt64Converter.Instance.SizeOf(value.psn)
-            + UInt64Converter.Instance.SizeOf(value.pso)
-            + UInt64Converter.Instance.SizeOf(value.psp)
-            + UInt64Converter.Instance.SizeOf(value.psq)
-            + UInt64Converter.Instance.SizeOf(value.psr)
-            + UInt64Converter.Instance.SizeOf(value.pss)
-            + UInt64Converter.Instance.SizeOf(value.pst);
+            + UInt64Converter.Instance.SizeOf(value.ByteLength)
+            + UInt64Converter.Instance.SizeOf(value.Generation)
+            + UInt64Converter.Instance.SizeOf(value.FirstIndex)
+            + UInt64Converter.Instance.SizeOf(value.LastIndex)
+            + UInt64Converter.Instance.SizeOf(value.Capacity)
+            + UInt64Converter.Instance.SizeOf(value.Checksum)
+            + UInt64Converter.Instance.SizeOf(value.Revision);
     }
 
-    public override void Write(SlotsRecord value, FfiBuffer buf)
+    public override void Write(SlotStatistics value, FfiBuffer buf)
     {
         UInt64Converter.Instance.Write(value.slotCount, buf);
-        UInt64Converter.Instance.Write(value.psn, buf);
-        UInt64Converter.Instance.Write(value.pso, buf);
-        UInt64Converter.Instance.Write(value.psp, buf);
-        UInt64Converter.Instance.Write(value.psq, buf);
-        UInt64Converter.Instance.Write(value.psr, buf);
-        UInt64Converter.Instance.Write(value.pss, buf);
-        UInt64Converter.Instance.Write(value.pst, buf);
+        UInt64Converter.Instance.Write(value.ByteLength, buf);
+        UInt64Converter.Instance.Write(value.Generation, buf);
+        UInt64Converter.Instance.Write(value.FirstIndex, buf);
+        UInt64Converter.Instance.Write(value.LastIndex, buf);
+        UInt64Converter.Instance.Write(value.Capacity, buf);
+        UInt64Converter.Instance.Write(value.Checksum, buf);
+        UInt64Converter.Instance.Write(value.Revision, buf);
     }
-    public static SlotsConverter Instance = new SlotsConverter();
+    public static SlotStatisticsConverter Instance = new SlotStatisticsConverter();
 }
 
 
@@ -48,7 +48,7 @@ internal class PageConverter : FfiConverterRustBuffer<PageRecord>
 {
     public override PageRecord Read(FfiBuffer buf)
     {
-        var psv = ErrorHandlers.Instance.Read(buf);
+        var psv = StringConverter.Instance.Read(buf);
         ulong psw = UInt64Converter.Instance.Read(buf);
         bool psx = BooleanConverter.Instance.Read(buf);
         ulong psy = UInt64Converter.Instance.Read(buf);
@@ -59,7 +59,7 @@ internal class PageConverter : FfiConverterRustBuffer<PageRecord>
     public override int SizeOf(PageRecord value)
     {
         return
-              ErrorHandlers.Instance.SizeOf(value.psv)
+              StringConverter.Instance.SizeOf(value.psv)
             + UInt64Converter.Instance.SizeOf(value.psw)
             + BooleanConverter.Instance.SizeOf(value.psx)
             + UInt64Converter.Instance.SizeOf(value.psy)
@@ -68,7 +68,7 @@ internal class PageConverter : FfiConverterRustBuffer<PageRecord>
 
     public override void Write(PageRecord value, FfiBuffer buf)
     {
-        ErrorHandlers.Instance.Write(value.psv, buf);
+        StringConverter.Instance.Write(value.psv, buf);
         UInt64Converter.Instance.Write(value.psw, buf);
         BooleanConverter.Instance.Write(value.psx, buf);
         UInt64Converter.Instance.Write(value.psy, buf);
@@ -78,38 +78,38 @@ internal class PageConverter : FfiConverterRustBuffer<PageRecord>
 }
 
 
-internal class ListingConverter : FfiConverterRustBuffer<ListingRecord>
+internal class SearchRequestConverter : FfiConverterRustBuffer<SearchRequest>
 {
-    public override ListingRecord Read(FfiBuffer buf)
+    public override SearchRequest Read(FfiBuffer buf)
     {
-        var ptb = ErrorHandlers.Instance.Read(buf);
+        var ptb = StringConverter.Instance.Read(buf);
         ulong ptc = UInt64Converter.Instance.Read(buf);
         ulong ptd = UInt64Converter.Instance.Read(buf);
         bool pte = BooleanConverter.Instance.Read(buf);
         string ptf = NullableStringConverter.Instance.Read(buf);
-        var ptg = MapConverter.Instance.Read(buf);
-        return new ListingRecord(ptb, ptc, ptd, pte, ptf, ptg);
+        var ptg = ListConverters.SourceConfigs.Read(buf);
+        return new SearchRequest(ptb, ptc, ptd, pte, ptf, ptg);
     }
 
-    public override int SizeOf(ListingRecord value)
+    public override int SizeOf(SearchRequest value)
     {
         return
-              ErrorHandlers.Instance.SizeOf(value.ptb)
-            + UInt64Converter.Instance.SizeOf(value.ptc)
-            + UInt64Converter.Instance.SizeOf(value.ptd)
-            + BooleanConverter.Instance.SizeOf(value.pte)
-            + NullableStringConverter.Instance.SizeOf(value.ptf)
-            + MapConverter.Instance.SizeOf(value.ptg);
+              StringConverter.Instance.SizeOf(value.Query)
+            + UInt64Converter.Instance.SizeOf(value.Offset)
+            + UInt64Converter.Instance.SizeOf(value.Limit)
+            + BooleanConverter.Instance.SizeOf(value.CaseSensitive)
+            + NullableStringConverter.Instance.SizeOf(value.Scope)
+            + ListConverters.SourceConfigs.SizeOf(value.Hits);
     }
 
-    public override void Write(ListingRecord value, FfiBuffer buf)
+    public override void Write(SearchRequest value, FfiBuffer buf)
     {
-        ErrorHandlers.Instance.Write(value.ptb, buf);
-        UInt64Converter.Instance.Write(value.ptc, buf);
-        UInt64Converter.Instance.Write(value.ptd, buf);
-        BooleanConverter.Instance.Write(value.pte, buf);
-        NullableStringConverter.Instance.Write(value.ptf, buf);
-        MapConverter.Instance.Write(value.ptg, buf);
+        StringConverter.Instance.Write(value.Query, buf);
+        UInt64Converter.Instance.Write(value.Offset, buf);
+        UInt64Converter.Instance.Write(value.Limit, buf);
+        BooleanConverter.Instance.Write(value.CaseSensitive, buf);
+        NullableStringConverter.Instance.Write(value.Scope, buf);
+        ListConverters.SourceConfigs.Write(value.Hits, buf);
     }
-    public static ListingConverter Instance = new ListingConverter();
+    public static SearchRequestConverter Instance = new SearchRequestConverter();
 }

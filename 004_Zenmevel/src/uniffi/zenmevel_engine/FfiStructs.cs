@@ -1,113 +1,113 @@
 using System;
 
 namespace uniffi.zenmevel_engine {
-    internal class FiveFieldRecordConverter : FfiConverterRustBuffer<FiveFieldRecord> {
-        public override FiveFieldRecord Read(FfiBuffer stream) {
-            return new FiveFieldRecord(
+    internal class SearchQuery3Converter : FfiConverterRustBuffer<SearchQuery3> {
+        public override SearchQuery3 Read(FfiBuffer stream) {
+            return new SearchQuery3(
                 UInt64Converter.Instance.Read(stream),
                 NullableStringConverter.Instance.Read(stream),
-                MapConverters.Instance.Read(stream),
+                ListConverters.NamedPairs.Read(stream),
                 NullableObjectConverter.Instance.Read(stream),
                 BooleanConverter.Instance.Read(stream)
             );
         }
-        public override int SizeOf(FiveFieldRecord value) {
-            return UInt64Converter.Instance.SizeOf(value.Number) +
-                NullableStringConverter.Instance.SizeOf(value.Text) +
-                MapConverters.Instance.SizeOf(value.Entries) +
-                NullableObjectConverter.Instance.SizeOf(value.Payload) +
-                BooleanConverter.Instance.SizeOf(value.Flag);
+        public override int SizeOf(SearchQuery3 value) {
+            return UInt64Converter.Instance.SizeOf(value.Id) +
+                NullableStringConverter.Instance.SizeOf(value.Name) +
+                ListConverters.NamedPairs.SizeOf(value.Items) +
+                NullableObjectConverter.Instance.SizeOf(value.Filter) +
+                BooleanConverter.Instance.SizeOf(value.Enabled);
         }
-        public override void Write(FiveFieldRecord value, FfiBuffer stream) {
-            UInt64Converter.Instance.Write(value.Number, stream);
-            NullableStringConverter.Instance.Write(value.Text, stream);
-            MapConverters.Instance.Write(value.Entries, stream);
-            NullableObjectConverter.Instance.Write(value.Payload, stream);
-            BooleanConverter.Instance.Write(value.Flag, stream);
+        public override void Write(SearchQuery3 value, FfiBuffer stream) {
+            UInt64Converter.Instance.Write(value.Id, stream);
+            NullableStringConverter.Instance.Write(value.Name, stream);
+            ListConverters.NamedPairs.Write(value.Items, stream);
+            NullableObjectConverter.Instance.Write(value.Filter, stream);
+            BooleanConverter.Instance.Write(value.Enabled, stream);
         }
 
-        public static FiveFieldRecordConverter Instance = new FiveFieldRecordConverter();
+        public static SearchQuery3Converter Instance = new SearchQuery3Converter();
     }
 
-    internal class TwoFieldRecordConverterA : FfiConverterRustBuffer<TwoFieldRecordA> {
-        public override TwoFieldRecordA Read(FfiBuffer stream) {
-            return new TwoFieldRecordA(
+    internal class PriorityRankConverter : FfiConverterRustBuffer<PriorityRank> {
+        public override PriorityRank Read(FfiBuffer stream) {
+            return new PriorityRank(
                 PriorityConverter.Instance.Read(stream),
                 UInt32Converter.Instance.Read(stream)
             );
         }
-        public override int SizeOf(TwoFieldRecordA value) {
-            return PriorityConverter.Instance.SizeOf(value.Priority) +
-                UInt32Converter.Instance.SizeOf(value.Count);
+        public override int SizeOf(PriorityRank value) {
+            return PriorityConverter.Instance.SizeOf(value.Level) +
+                UInt32Converter.Instance.SizeOf(value.Rank);
         }
-        public override void Write(TwoFieldRecordA value, FfiBuffer stream) {
-            PriorityConverter.Instance.Write(value.Priority, stream);
-            UInt32Converter.Instance.Write(value.Count, stream);
+        public override void Write(PriorityRank value, FfiBuffer stream) {
+            PriorityConverter.Instance.Write(value.Level, stream);
+            UInt32Converter.Instance.Write(value.Rank, stream);
         }
 
-        public static TwoFieldRecordConverterA Instance = new TwoFieldRecordConverterA();
+        public static PriorityRankConverter Instance = new PriorityRankConverter();
     }
 
-    internal class TwoFieldRecordConverterB : FfiConverterRustBuffer<TwoFieldRecordB> {
-        public override TwoFieldRecordB Read(FfiBuffer stream) {
-            return new TwoFieldRecordB(
+    internal class PriorityNoteConverter : FfiConverterRustBuffer<PriorityNote> {
+        public override PriorityNote Read(FfiBuffer stream) {
+            return new PriorityNote(
                 PriorityConverter.Instance.Read(stream),
-                ErrorHandlers.Instance.Read(stream)
+                StringConverter.Instance.Read(stream)
             );
         }
-        public override int SizeOf(TwoFieldRecordB value) {
-            return PriorityConverter.Instance.SizeOf(value.Priority) +
-                ErrorHandlers.Instance.SizeOf(value.Value);
+        public override int SizeOf(PriorityNote value) {
+            return PriorityConverter.Instance.SizeOf(value.Level) +
+                StringConverter.Instance.SizeOf(value.Text);
         }
-        public override void Write(TwoFieldRecordB value, FfiBuffer stream) {
-            PriorityConverter.Instance.Write(value.Priority, stream);
-            ErrorHandlers.Instance.Write(value.Value, stream);
+        public override void Write(PriorityNote value, FfiBuffer stream) {
+            PriorityConverter.Instance.Write(value.Level, stream);
+            StringConverter.Instance.Write(value.Text, stream);
         }
 
-        public static TwoFieldRecordConverterB Instance = new TwoFieldRecordConverterB();
+        public static PriorityNoteConverter Instance = new PriorityNoteConverter();
     }
 
-    internal class FourFieldRecordConverter : FfiConverterRustBuffer<FourFieldRecord> {
-        public override FourFieldRecord Read(FfiBuffer stream) {
-            return new FourFieldRecord(
+    internal class PriorityEntryConverter : FfiConverterRustBuffer<PriorityEntry> {
+        public override PriorityEntry Read(FfiBuffer stream) {
+            return new PriorityEntry(
                 PriorityConverter.Instance.Read(stream),
-                ErrorHandlers.Instance.Read(stream),
+                StringConverter.Instance.Read(stream),
                 BooleanConverter.Instance.Read(stream),
                 BooleanConverter.Instance.Read(stream)
             );
         }
-        public override int SizeOf(FourFieldRecord value) {
-            return PriorityConverter.Instance.SizeOf(value.Priority) +
-                ErrorHandlers.Instance.SizeOf(value.Value) +
-                BooleanConverter.Instance.SizeOf(value.FirstFlag) +
-                BooleanConverter.Instance.SizeOf(value.SecondFlag);
+        public override int SizeOf(PriorityEntry value) {
+            return PriorityConverter.Instance.SizeOf(value.Level) +
+                StringConverter.Instance.SizeOf(value.Label) +
+                BooleanConverter.Instance.SizeOf(value.IsPinned) +
+                BooleanConverter.Instance.SizeOf(value.IsHidden);
         }
-        public override void Write(FourFieldRecord value, FfiBuffer stream) {
-            PriorityConverter.Instance.Write(value.Priority, stream);
-            ErrorHandlers.Instance.Write(value.Value, stream);
-            BooleanConverter.Instance.Write(value.FirstFlag, stream);
-            BooleanConverter.Instance.Write(value.SecondFlag, stream);
+        public override void Write(PriorityEntry value, FfiBuffer stream) {
+            PriorityConverter.Instance.Write(value.Level, stream);
+            StringConverter.Instance.Write(value.Label, stream);
+            BooleanConverter.Instance.Write(value.IsPinned, stream);
+            BooleanConverter.Instance.Write(value.IsHidden, stream);
         }
 
-        public static FourFieldRecordConverter Instance = new FourFieldRecordConverter();
+        public static PriorityEntryConverter Instance = new PriorityEntryConverter();
     }
 
-    internal class TwoFieldRecordConverterC : FfiConverterRustBuffer<TwoFieldRecordC> {
-        public override TwoFieldRecordC Read(FfiBuffer stream) {
-            return new TwoFieldRecordC(
+    internal class PriorityLabelConverter : FfiConverterRustBuffer<PriorityLabel> {
+        public override PriorityLabel Read(FfiBuffer stream) {
+            return new PriorityLabel(
                 PriorityConverter.Instance.Read(stream),
-                ErrorHandlers.Instance.Read(stream)
+                StringConverter.Instance.Read(stream)
             );
         }
-        public override int SizeOf(TwoFieldRecordC value) {
-            return PriorityConverter.Instance.SizeOf(value.Priority) +
-                ErrorHandlers.Instance.SizeOf(value.Value);
+        public override int SizeOf(PriorityLabel value) {
+            return PriorityConverter.Instance.SizeOf(value.Level) +
+                StringConverter.Instance.SizeOf(value.Label);
         }
-        public override void Write(TwoFieldRecordC value, FfiBuffer stream) {
-            PriorityConverter.Instance.Write(value.Priority, stream);
-            ErrorHandlers.Instance.Write(value.Value, stream);
+        public override void Write(PriorityLabel value, FfiBuffer stream) {
+            PriorityConverter.Instance.Write(value.Level, stream);
+            StringConverter.Instance.Write(value.Label, stream);
         }
 
-        public static TwoFieldRecordConverterC Instance = new TwoFieldRecordConverterC();
+        public static PriorityLabelConverter Instance = new PriorityLabelConverter();
     }
 }

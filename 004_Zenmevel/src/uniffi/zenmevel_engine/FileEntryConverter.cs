@@ -2,41 +2,41 @@ namespace uniffi.zenmevel_engine;
 
 using System;
 
-internal class FileEntryConverter: FfiConverterRustBuffer<FileEntry> {
-    public static FileEntryConverter Instance = new FileEntryConverter();
+internal class FileRecordConverter: FfiConverterRustBuffer<FileRecord> {
+    public static FileRecordConverter Instance = new FileRecordConverter();
 
-    public override FileEntry Read(FfiBuffer buf) {
-      return new FileEntry(
-      Int64Converters.NumericConverter.Read(buf),
-      CoreConverters.PrimitiveConverter.Read(buf),
-      CoreConverters.PrimitiveConverter.Read(buf),
-      BoolCodec.BooleanConverter.Read(buf),
-      CountConverters.Instance.Read(buf),
-      BoolCodec.BooleanConverter.Read(buf),
-      BoolCodec.BooleanConverter.Read(buf),
+    public override FileRecord Read(FfiBuffer buf) {
+      return new FileRecord(
+      StringConverter.Instance.Read(buf),
+      UInt64Converter.Instance.Read(buf),
+      UInt64Converter.Instance.Read(buf),
+      BooleanConverter.Instance.Read(buf),
+      UInt32Converter.Instance.Read(buf),
+      BooleanConverter.Instance.Read(buf),
+      BooleanConverter.Instance.Read(buf),
       NullableStringConverter.Instance.Read(buf));
     }
 
-    public override int SizeOf(FileEntry value) {
+    public override int SizeOf(FileRecord value) {
       return 
-      Int64Converters.NumericConverter.SizeOf(value.Id) +
-      CoreConverters.PrimitiveConverter.SizeOf(value.Unsigned1) +
-      CoreConverters.PrimitiveConverter.SizeOf(value.Unsigned2) +
-      BoolCodec.BooleanConverter.SizeOf(value.Flag1) +
-      CountConverters.Instance.SizeOf(value.Count) +
-      BoolCodec.BooleanConverter.SizeOf(value.Flag2) +
-      BoolCodec.BooleanConverter.SizeOf(value.Flag3) +
-      NullableStringConverter.Instance.SizeOf(value.OptionalText);
+      StringConverter.Instance.SizeOf(value.Name) +
+      UInt64Converter.Instance.SizeOf(value.Size) +
+      UInt64Converter.Instance.SizeOf(value.Modified) +
+      BooleanConverter.Instance.SizeOf(value.IsHidden) +
+      UInt32Converter.Instance.SizeOf(value.Attributes) +
+      BooleanConverter.Instance.SizeOf(value.IsReadOnly) +
+      BooleanConverter.Instance.SizeOf(value.IsLink) +
+      NullableStringConverter.Instance.SizeOf(value.Hash);
     }
 
-    public override void Write(FileEntry value, FfiBuffer buf) {
-      Int64Converters.NumericConverter.Write(value.Id, buf);
-      CoreConverters.PrimitiveConverter.Write(value.Unsigned1, buf);
-      CoreConverters.PrimitiveConverter.Write(value.Unsigned2, buf);
-      BoolCodec.BooleanConverter.Write(value.Flag1, buf);
-      CountConverters.Instance.Write(value.Count, buf);
-      BoolCodec.BooleanConverter.Write(value.Flag2, buf);
-      BoolCodec.BooleanConverter.Write(value.Flag3, buf);
-      NullableStringConverter.Instance.Write(value.OptionalText, buf);
+    public override void Write(FileRecord value, FfiBuffer buf) {
+      StringConverter.Instance.Write(value.Name, buf);
+      UInt64Converter.Instance.Write(value.Size, buf);
+      UInt64Converter.Instance.Write(value.Modified, buf);
+      BooleanConverter.Instance.Write(value.IsHidden, buf);
+      UInt32Converter.Instance.Write(value.Attributes, buf);
+      BooleanConverter.Instance.Write(value.IsReadOnly, buf);
+      BooleanConverter.Instance.Write(value.IsLink, buf);
+      NullableStringConverter.Instance.Write(value.Hash, buf);
     }
 }

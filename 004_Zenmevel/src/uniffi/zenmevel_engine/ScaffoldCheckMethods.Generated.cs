@@ -87,7 +87,7 @@ internal class RustCallHelper {
         }
         if (status.IsPanic()) {
             if (status.error_buf.Length > 0ul) {
-                throw new UnexpectedErrorException(Int64Converters.NumericConverter.Lift(status.error_buf));
+                throw new UnexpectedErrorException(StringConverter.Instance.Lift(status.error_buf));
             }
             throw new UnexpectedErrorException(StringResources.GetString(20667));
         }

@@ -21,58 +21,58 @@ internal class SearchQuery2 : System.IEquatable<uniffi.zenmevel_engine.SearchQue
     /// because List&lt;T&gt; does not override Equals. Two queries built from separate lists with
     /// identical items are therefore unequal.
     /// </summary>
-    readonly System.Collections.Generic.List<uniffi.zenmevel_engine.PathFilter> _pathFilters;
-    readonly uniffi.zenmevel_engine.StringMatcherType _matchMode;
+    readonly System.Collections.Generic.List<uniffi.zenmevel_engine.PathFilter> _queryTokens;
+    readonly uniffi.zenmevel_engine.StringMatcherType _matcherType;
     /// <summary>
     /// A null value here and in the other ulong? limits means no value was supplied. Equals and
     /// GetHashCode treat two nulls as equal, and PrintMembers prints an empty string for null.
     /// </summary>
     readonly ulong? _maxResults;
-    readonly System.Collections.Generic.List<string> _nameFilters;
-    readonly System.Collections.Generic.List<uniffi.zenmevel_engine.AttributeFilter> _attributeFilters;
-    readonly bool _includeHidden;
-    readonly bool _followLinks;
+    readonly System.Collections.Generic.List<string> _priorFolders;
+    readonly System.Collections.Generic.List<uniffi.zenmevel_engine.AttributeFilter> _folderMatchers;
+    readonly bool _includeFiles;
+    readonly bool _includeFolders;
     readonly ulong? _minSize;
     readonly ulong? _maxSize;
     readonly System.Collections.Generic.List<string> _fileExtensions;
     readonly System.Collections.Generic.List<string> _excludeExtensions;
-    readonly ulong? _minModified;
-    readonly ulong? _maxModified;
+    readonly ulong? _modifiedAfter;
+    readonly ulong? _modifiedBefore;
+    readonly bool _onlyMatchBaseName;
+    readonly uniffi.zenmevel_engine.SortBy _sortBy;
     readonly bool _sortDescending;
-    readonly uniffi.zenmevel_engine.SortBy _sortField;
-    readonly bool _includeFolders;
-    readonly bool _caseSensitive;
+    readonly bool _fullPathSearch;
     /// <summary>
-    /// Scope may be null, which is the constructor default; equality then relies on the comparer's
+    /// FacetFilter may be null, which is the constructor default; equality then relies on the comparer's
     /// null handling, and PrintMembers appends nothing for it.
     /// </summary>
-    readonly uniffi.zenmevel_engine.FiveFieldRecord _scope;
+    readonly uniffi.zenmevel_engine.FiveFieldRecord _facetFilter;
     /// <summary>
     /// Stores each argument exactly as given, with no validation. Null lists, a MinSize larger than
     /// MaxSize or an empty pattern are all accepted. The passed lists are kept rather than copied,
-    /// so the caller's later edits show through. When omitted, caseSensitive is false and scope is
+    /// so the caller's later edits show through. When omitted, fullPathSearch is false and facetFilter is
     /// null.
     /// </summary>
-    public SearchQuery2(string pattern, System.Collections.Generic.List<uniffi.zenmevel_engine.PathFilter> pathFilters, uniffi.zenmevel_engine.StringMatcherType matchMode, ulong? maxResults, System.Collections.Generic.List<string> nameFilters, System.Collections.Generic.List<uniffi.zenmevel_engine.AttributeFilter> attributeFilters, bool includeHidden, bool followLinks, ulong? minSize, ulong? maxSize, System.Collections.Generic.List<string> fileExtensions, System.Collections.Generic.List<string> excludeExtensions, ulong? minModified, ulong? maxModified, bool sortDescending, uniffi.zenmevel_engine.SortBy sortField, bool includeFolders, bool caseSensitive = false, uniffi.zenmevel_engine.FiveFieldRecord scope = null) {
+    public SearchQuery2(string pattern, System.Collections.Generic.List<uniffi.zenmevel_engine.PathFilter> queryTokens, uniffi.zenmevel_engine.StringMatcherType matcherType, ulong? maxResults, System.Collections.Generic.List<string> priorFolders, System.Collections.Generic.List<uniffi.zenmevel_engine.AttributeFilter> folderMatchers, bool includeFiles, bool includeFolders, ulong? minSize, ulong? maxSize, System.Collections.Generic.List<string> fileExtensions, System.Collections.Generic.List<string> excludeExtensions, ulong? modifiedAfter, ulong? modifiedBefore, bool onlyMatchBaseName, uniffi.zenmevel_engine.SortBy sortBy, bool sortDescending, bool fullPathSearch = false, uniffi.zenmevel_engine.FiveFieldRecord facetFilter = null) {
         this._pattern = pattern;
-        this._pathFilters = pathFilters;
-        this._matchMode = matchMode;
+        this._queryTokens = queryTokens;
+        this._matcherType = matcherType;
         this._maxResults = maxResults;
-        this._nameFilters = nameFilters;
-        this._attributeFilters = attributeFilters;
-        this._includeHidden = includeHidden;
-        this._followLinks = followLinks;
+        this._priorFolders = priorFolders;
+        this._folderMatchers = folderMatchers;
+        this._includeFiles = includeFiles;
+        this._includeFolders = includeFolders;
         this._minSize = minSize;
         this._maxSize = maxSize;
         this._fileExtensions = fileExtensions;
         this._excludeExtensions = excludeExtensions;
-        this._minModified = minModified;
-        this._maxModified = maxModified;
+        this._modifiedAfter = modifiedAfter;
+        this._modifiedBefore = modifiedBefore;
+        this._onlyMatchBaseName = onlyMatchBaseName;
+        this._sortBy = sortBy;
         this._sortDescending = sortDescending;
-        this._sortField = sortField;
-        this._includeFolders = includeFolders;
-        this._caseSensitive = caseSensitive;
-        this._scope = scope;
+        this._fullPathSearch = fullPathSearch;
+        this._facetFilter = facetFilter;
     }
     /// <summary>
     /// Used first in Equals and as the seed of GetHashCode. A subclass that overrides it to return
@@ -93,33 +93,33 @@ internal class SearchQuery2 : System.IEquatable<uniffi.zenmevel_engine.SearchQue
         get { return this._pattern; }
         init { this._pattern = value; }
     }
-    public System.Collections.Generic.List<uniffi.zenmevel_engine.PathFilter> PathFilters {
-        get { return this._pathFilters; }
-        init { this._pathFilters = value; }
+    public System.Collections.Generic.List<uniffi.zenmevel_engine.PathFilter> QueryTokens {
+        get { return this._queryTokens; }
+        init { this._queryTokens = value; }
     }
-    public uniffi.zenmevel_engine.StringMatcherType MatchMode {
-        get { return this._matchMode; }
-        init { this._matchMode = value; }
+    public uniffi.zenmevel_engine.StringMatcherType MatcherType {
+        get { return this._matcherType; }
+        init { this._matcherType = value; }
     }
     public ulong? maxResults {
         get { return this._maxResults; }
         init { this._maxResults = value; }
     }
-    public System.Collections.Generic.List<string> NameFilters {
-        get { return this._nameFilters; }
-        init { this._nameFilters = value; }
+    public System.Collections.Generic.List<string> PriorFolders {
+        get { return this._priorFolders; }
+        init { this._priorFolders = value; }
     }
-    public System.Collections.Generic.List<uniffi.zenmevel_engine.AttributeFilter> AttributeFilters {
-        get { return this._attributeFilters; }
-        init { this._attributeFilters = value; }
+    public System.Collections.Generic.List<uniffi.zenmevel_engine.AttributeFilter> FolderMatchers {
+        get { return this._folderMatchers; }
+        init { this._folderMatchers = value; }
     }
-    public bool IncludeHidden {
-        get { return this._includeHidden; }
-        init { this._includeHidden = value; }
+    public bool IncludeFiles {
+        get { return this._includeFiles; }
+        init { this._includeFiles = value; }
     }
-    public bool FollowLinks {
-        get { return this._followLinks; }
-        init { this._followLinks = value; }
+    public bool IncludeFolders {
+        get { return this._includeFolders; }
+        init { this._includeFolders = value; }
     }
     public ulong? MinSize {
         get { return this._minSize; }
@@ -137,33 +137,33 @@ internal class SearchQuery2 : System.IEquatable<uniffi.zenmevel_engine.SearchQue
         get { return this._excludeExtensions; }
         init { this._excludeExtensions = value; }
     }
-    public ulong? MinModified {
-        get { return this._minModified; }
-        init { this._minModified = value; }
+    public ulong? ModifiedAfter {
+        get { return this._modifiedAfter; }
+        init { this._modifiedAfter = value; }
     }
-    public ulong? MaxModified {
-        get { return this._maxModified; }
-        init { this._maxModified = value; }
+    public ulong? ModifiedBefore {
+        get { return this._modifiedBefore; }
+        init { this._modifiedBefore = value; }
+    }
+    public bool OnlyMatchBaseName {
+        get { return this._onlyMatchBaseName; }
+        init { this._onlyMatchBaseName = value; }
+    }
+    public uniffi.zenmevel_engine.SortBy SortBy {
+        get { return this._sortBy; }
+        init { this._sortBy = value; }
     }
     public bool SortDescending {
         get { return this._sortDescending; }
         init { this._sortDescending = value; }
     }
-    public uniffi.zenmevel_engine.SortBy SortField {
-        get { return this._sortField; }
-        init { this._sortField = value; }
+    public bool FullPathSearch {
+        get { return this._fullPathSearch; }
+        init { this._fullPathSearch = value; }
     }
-    public bool IncludeFolders {
-        get { return this._includeFolders; }
-        init { this._includeFolders = value; }
-    }
-    public bool CaseSensitive {
-        get { return this._caseSensitive; }
-        init { this._caseSensitive = value; }
-    }
-    public uniffi.zenmevel_engine.FiveFieldRecord Scope {
-        get { return this._scope; }
-        init { this._scope = value; }
+    public uniffi.zenmevel_engine.FiveFieldRecord FacetFilter {
+        get { return this._facetFilter; }
+        init { this._facetFilter = value; }
     }
     /// <summary>
     /// Builds the text in three parts: a type-name prefix and an opening delimiter fetched from
@@ -189,7 +189,7 @@ internal class SearchQuery2 : System.IEquatable<uniffi.zenmevel_engine.SearchQue
     /// </summary>
     protected virtual bool PrintMembers(System.Text.StringBuilder builder) {
         // Throws InsufficientExecutionStackException instead of letting deeply nested printing,
-        // for example through Scope's own ToString, overflow the stack.
+        // for example through FacetFilter's own ToString, overflow the stack.
         System.Runtime.CompilerServices.RuntimeHelpers.EnsureSufficientExecutionStack();
         builder.Append(MessageCatalog.GetString(51671));
         builder.Append(this.Pattern);
@@ -197,21 +197,21 @@ internal class SearchQuery2 : System.IEquatable<uniffi.zenmevel_engine.SearchQue
         // StringBuilder.Append(object) calls List<T>.ToString, which yields the list's type name
         // and not its items, so filter contents never appear in the output. A null list appends
         // nothing.
-        builder.Append(this.PathFilters);
+        builder.Append(this.QueryTokens);
         builder.Append(MessageCatalog.GetString(51482));
-        builder.Append(this.MatchMode.ToString());
+        builder.Append(this.MatcherType.ToString());
         builder.Append(MessageCatalog.GetString(51558));
         // Nullable<ulong>.ToString returns an empty string when there is no value, so an unset
         // limit prints as its label with nothing after it.
         builder.Append(this.maxResults.ToString());
         builder.Append(MessageCatalog.GetString(51542));
-        builder.Append(this.NameFilters);
+        builder.Append(this.PriorFolders);
         builder.Append(MessageCatalog.GetString(51903));
-        builder.Append(this.AttributeFilters);
+        builder.Append(this.FolderMatchers);
         builder.Append(MessageCatalog.GetString(51886));
-        builder.Append(this.IncludeHidden.ToString());
+        builder.Append(this.IncludeFiles.ToString());
         builder.Append(MessageCatalog.GetString(51862));
-        builder.Append(this.FollowLinks.ToString());
+        builder.Append(this.IncludeFolders.ToString());
         builder.Append(MessageCatalog.GetString(51962));
         builder.Append(this.MinSize.ToString());
         builder.Append(MessageCatalog.GetString(51943));
@@ -221,21 +221,21 @@ internal class SearchQuery2 : System.IEquatable<uniffi.zenmevel_engine.SearchQue
         builder.Append(MessageCatalog.GetString(52075));
         builder.Append(this.excludeExtensions);
         builder.Append(MessageCatalog.GetString(54459));
-        builder.Append(this.MinModified.ToString());
+        builder.Append(this.ModifiedAfter.ToString());
         builder.Append(MessageCatalog.GetString(54433));
-        builder.Append(this.MaxModified.ToString());
+        builder.Append(this.ModifiedBefore.ToString());
         builder.Append(MessageCatalog.GetString(54728));
-        builder.Append(this.SortDescending.ToString());
+        builder.Append(this.OnlyMatchBaseName.ToString());
         builder.Append(MessageCatalog.GetString(54577));
-        builder.Append(this.SortField.ToString());
+        builder.Append(this.SortBy.ToString());
         builder.Append(MessageCatalog.GetString(54573));
-        builder.Append(this.IncludeFolders.ToString());
+        builder.Append(this.SortDescending.ToString());
         builder.Append(MessageCatalog.GetString(54557));
-        builder.Append(this.CaseSensitive.ToString());
+        builder.Append(this.FullPathSearch.ToString());
         builder.Append(MessageCatalog.GetString(54650));
-        // Scope is the last member, and nothing follows it before ToString adds the space and the
+        // FacetFilter is the last member, and nothing follows it before ToString adds the space and the
         // closing brace.
-        builder.Append(this.Scope);
+        builder.Append(this.FacetFilter);
         return true;
     }
 
@@ -263,7 +263,7 @@ internal class SearchQuery2 : System.IEquatable<uniffi.zenmevel_engine.SearchQue
     /// be added here and in Equals together.
     /// </summary>
     public override int GetHashCode() {
-        return ((((((((((((((((((System.Collections.Generic.EqualityComparer<System.Type>.Default.GetHashCode(this.EqualityContract) * -1521134295 + System.Collections.Generic.EqualityComparer<string>.Default.GetHashCode(this._pattern)) * -1521134295 + System.Collections.Generic.EqualityComparer<System.Collections.Generic.List<uniffi.zenmevel_engine.PathFilter>>.Default.GetHashCode(this._pathFilters)) * -1521134295 + System.Collections.Generic.EqualityComparer<uniffi.zenmevel_engine.StringMatcherType>.Default.GetHashCode(this._matchMode)) * -1521134295 + System.Collections.Generic.EqualityComparer<ulong?>.Default.GetHashCode(this._maxResults)) * -1521134295 + System.Collections.Generic.EqualityComparer<System.Collections.Generic.List<string>>.Default.GetHashCode(this._nameFilters)) * -1521134295 + System.Collections.Generic.EqualityComparer<System.Collections.Generic.List<uniffi.zenmevel_engine.AttributeFilter>>.Default.GetHashCode(this._attributeFilters)) * -1521134295 + System.Collections.Generic.EqualityComparer<bool>.Default.GetHashCode(this._includeHidden)) * -1521134295 + System.Collections.Generic.EqualityComparer<bool>.Default.GetHashCode(this._followLinks)) * -1521134295 + System.Collections.Generic.EqualityComparer<ulong?>.Default.GetHashCode(this._minSize)) * -1521134295 + System.Collections.Generic.EqualityComparer<ulong?>.Default.GetHashCode(this._maxSize)) * -1521134295 + System.Collections.Generic.EqualityComparer<System.Collections.Generic.List<string>>.Default.GetHashCode(this._fileExtensions)) * -1521134295 + System.Collections.Generic.EqualityComparer<System.Collections.Generic.List<string>>.Default.GetHashCode(this._excludeExtensions)) * -1521134295 + System.Collections.Generic.EqualityComparer<ulong?>.Default.GetHashCode(this._minModified)) * -1521134295 + System.Collections.Generic.EqualityComparer<ulong?>.Default.GetHashCode(this._maxModified)) * -1521134295 + System.Collections.Generic.EqualityComparer<bool>.Default.GetHashCode(this._sortDescending)) * -1521134295 + System.Collections.Generic.EqualityComparer<uniffi.zenmevel_engine.SortBy>.Default.GetHashCode(this._sortField)) * -1521134295 + System.Collections.Generic.EqualityComparer<bool>.Default.GetHashCode(this._includeFolders)) * -1521134295 + System.Collections.Generic.EqualityComparer<bool>.Default.GetHashCode(this._caseSensitive)) * -1521134295 + System.Collections.Generic.EqualityComparer<uniffi.zenmevel_engine.FiveFieldRecord>.Default.GetHashCode(this._scope);
+        return ((((((((((((((((((System.Collections.Generic.EqualityComparer<System.Type>.Default.GetHashCode(this.EqualityContract) * -1521134295 + System.Collections.Generic.EqualityComparer<string>.Default.GetHashCode(this._pattern)) * -1521134295 + System.Collections.Generic.EqualityComparer<System.Collections.Generic.List<uniffi.zenmevel_engine.PathFilter>>.Default.GetHashCode(this._queryTokens)) * -1521134295 + System.Collections.Generic.EqualityComparer<uniffi.zenmevel_engine.StringMatcherType>.Default.GetHashCode(this._matcherType)) * -1521134295 + System.Collections.Generic.EqualityComparer<ulong?>.Default.GetHashCode(this._maxResults)) * -1521134295 + System.Collections.Generic.EqualityComparer<System.Collections.Generic.List<string>>.Default.GetHashCode(this._priorFolders)) * -1521134295 + System.Collections.Generic.EqualityComparer<System.Collections.Generic.List<uniffi.zenmevel_engine.AttributeFilter>>.Default.GetHashCode(this._folderMatchers)) * -1521134295 + System.Collections.Generic.EqualityComparer<bool>.Default.GetHashCode(this._includeFiles)) * -1521134295 + System.Collections.Generic.EqualityComparer<bool>.Default.GetHashCode(this._includeFolders)) * -1521134295 + System.Collections.Generic.EqualityComparer<ulong?>.Default.GetHashCode(this._minSize)) * -1521134295 + System.Collections.Generic.EqualityComparer<ulong?>.Default.GetHashCode(this._maxSize)) * -1521134295 + System.Collections.Generic.EqualityComparer<System.Collections.Generic.List<string>>.Default.GetHashCode(this._fileExtensions)) * -1521134295 + System.Collections.Generic.EqualityComparer<System.Collections.Generic.List<string>>.Default.GetHashCode(this._excludeExtensions)) * -1521134295 + System.Collections.Generic.EqualityComparer<ulong?>.Default.GetHashCode(this._modifiedAfter)) * -1521134295 + System.Collections.Generic.EqualityComparer<ulong?>.Default.GetHashCode(this._modifiedBefore)) * -1521134295 + System.Collections.Generic.EqualityComparer<bool>.Default.GetHashCode(this._onlyMatchBaseName)) * -1521134295 + System.Collections.Generic.EqualityComparer<uniffi.zenmevel_engine.SortBy>.Default.GetHashCode(this._sortBy)) * -1521134295 + System.Collections.Generic.EqualityComparer<bool>.Default.GetHashCode(this._sortDescending)) * -1521134295 + System.Collections.Generic.EqualityComparer<bool>.Default.GetHashCode(this._fullPathSearch)) * -1521134295 + System.Collections.Generic.EqualityComparer<uniffi.zenmevel_engine.FiveFieldRecord>.Default.GetHashCode(this._facetFilter);
     }
 
     /// <summary>
@@ -281,44 +281,44 @@ internal class SearchQuery2 : System.IEquatable<uniffi.zenmevel_engine.SearchQue
     /// null, and lists match only when they are the same instance.
     /// </summary>
     public virtual bool Equals(uniffi.zenmevel_engine.SearchQuery2 other) {
-        return object.ReferenceEquals(this, other) || (other is object && this.EqualityContract == other.EqualityContract && System.Collections.Generic.EqualityComparer<string>.Default.Equals(this._pattern, other._pattern) && System.Collections.Generic.EqualityComparer<System.Collections.Generic.List<uniffi.zenmevel_engine.PathFilter>>.Default.Equals(this._pathFilters, other._pathFilters) && System.Collections.Generic.EqualityComparer<uniffi.zenmevel_engine.StringMatcherType>.Default.Equals(this._matchMode, other._matchMode) && System.Collections.Generic.EqualityComparer<ulong?>.Default.Equals(this._maxResults, other._maxResults) && System.Collections.Generic.EqualityComparer<System.Collections.Generic.List<string>>.Default.Equals(this._nameFilters, other._nameFilters) && System.Collections.Generic.EqualityComparer<System.Collections.Generic.List<uniffi.zenmevel_engine.AttributeFilter>>.Default.Equals(this._attributeFilters, other._attributeFilters) && System.Collections.Generic.EqualityComparer<bool>.Default.Equals(this._includeHidden, other._includeHidden) && System.Collections.Generic.EqualityComparer<bool>.Default.Equals(this._followLinks, other._followLinks) && System.Collections.Generic.EqualityComparer<ulong?>.Default.Equals(this._minSize, other._minSize) && System.Collections.Generic.EqualityComparer<ulong?>.Default.Equals(this._maxSize, other._maxSize) && System.Collections.Generic.EqualityComparer<System.Collections.Generic.List<string>>.Default.Equals(this._fileExtensions, other._fileExtensions) && System.Collections.Generic.EqualityComparer<System.Collections.Generic.List<string>>.Default.Equals(this._excludeExtensions, other._excludeExtensions) && System.Collections.Generic.EqualityComparer<ulong?>.Default.Equals(this._minModified, other._minModified) && System.Collections.Generic.EqualityComparer<ulong?>.Default.Equals(this._maxModified, other._maxModified) && System.Collections.Generic.EqualityComparer<bool>.Default.Equals(this._sortDescending, other._sortDescending) && System.Collections.Generic.EqualityComparer<uniffi.zenmevel_engine.SortBy>.Default.Equals(this._sortField, other._sortField) && System.Collections.Generic.EqualityComparer<bool>.Default.Equals(this._includeFolders, other._includeFolders) && System.Collections.Generic.EqualityComparer<bool>.Default.Equals(this._caseSensitive, other._caseSensitive) && System.Collections.Generic.EqualityComparer<uniffi.zenmevel_engine.FiveFieldRecord>.Default.Equals(this._scope, other._scope));
+        return object.ReferenceEquals(this, other) || (other is object && this.EqualityContract == other.EqualityContract && System.Collections.Generic.EqualityComparer<string>.Default.Equals(this._pattern, other._pattern) && System.Collections.Generic.EqualityComparer<System.Collections.Generic.List<uniffi.zenmevel_engine.PathFilter>>.Default.Equals(this._queryTokens, other._queryTokens) && System.Collections.Generic.EqualityComparer<uniffi.zenmevel_engine.StringMatcherType>.Default.Equals(this._matcherType, other._matcherType) && System.Collections.Generic.EqualityComparer<ulong?>.Default.Equals(this._maxResults, other._maxResults) && System.Collections.Generic.EqualityComparer<System.Collections.Generic.List<string>>.Default.Equals(this._priorFolders, other._priorFolders) && System.Collections.Generic.EqualityComparer<System.Collections.Generic.List<uniffi.zenmevel_engine.AttributeFilter>>.Default.Equals(this._folderMatchers, other._folderMatchers) && System.Collections.Generic.EqualityComparer<bool>.Default.Equals(this._includeFiles, other._includeFiles) && System.Collections.Generic.EqualityComparer<bool>.Default.Equals(this._includeFolders, other._includeFolders) && System.Collections.Generic.EqualityComparer<ulong?>.Default.Equals(this._minSize, other._minSize) && System.Collections.Generic.EqualityComparer<ulong?>.Default.Equals(this._maxSize, other._maxSize) && System.Collections.Generic.EqualityComparer<System.Collections.Generic.List<string>>.Default.Equals(this._fileExtensions, other._fileExtensions) && System.Collections.Generic.EqualityComparer<System.Collections.Generic.List<string>>.Default.Equals(this._excludeExtensions, other._excludeExtensions) && System.Collections.Generic.EqualityComparer<ulong?>.Default.Equals(this._modifiedAfter, other._modifiedAfter) && System.Collections.Generic.EqualityComparer<ulong?>.Default.Equals(this._modifiedBefore, other._modifiedBefore) && System.Collections.Generic.EqualityComparer<bool>.Default.Equals(this._onlyMatchBaseName, other._onlyMatchBaseName) && System.Collections.Generic.EqualityComparer<uniffi.zenmevel_engine.SortBy>.Default.Equals(this._sortBy, other._sortBy) && System.Collections.Generic.EqualityComparer<bool>.Default.Equals(this._sortDescending, other._sortDescending) && System.Collections.Generic.EqualityComparer<bool>.Default.Equals(this._fullPathSearch, other._fullPathSearch) && System.Collections.Generic.EqualityComparer<uniffi.zenmevel_engine.FiveFieldRecord>.Default.Equals(this._facetFilter, other._facetFilter));
     }
 
     /// <summary>
     /// Virtual, so a subclass can return a copy of its own type. The copy constructor makes a
-    /// shallow copy: the clone equals the original and shares its lists and Scope object.
+    /// shallow copy: the clone equals the original and shares its lists and FacetFilter object.
     /// </summary>
     public virtual SearchQuery2 Clone() {
         return new SearchQuery2(this);
     }
 
     /// <summary>
-    /// Copies every field straight from original, including the five list references and Scope.
+    /// Copies every field straight from original, including the five list references and FacetFilter.
     /// Changing a list through either instance therefore affects both, while value fields such as
     /// sizes and flags are independent. It assumes original is non-null and throws
     /// NullReferenceException otherwise.
     /// </summary>
     protected SearchQuery2(SearchQuery2 original) {
         this._pattern = original._pattern;
-        // Only the reference is copied here, so both instances point to the same PathFilters list.
-        this._pathFilters = original._pathFilters;
-        this._matchMode = original._matchMode;
+        // Only the reference is copied here, so both instances point to the same QueryTokens list.
+        this._queryTokens = original._queryTokens;
+        this._matcherType = original._matcherType;
         this._maxResults = original._maxResults;
-        this._nameFilters = original._nameFilters;
-        this._attributeFilters = original._attributeFilters;
-        this._includeHidden = original._includeHidden;
-        this._followLinks = original._followLinks;
+        this._priorFolders = original._priorFolders;
+        this._folderMatchers = original._folderMatchers;
+        this._includeFiles = original._includeFiles;
+        this._includeFolders = original._includeFolders;
         this._minSize = original._minSize;
         this._maxSize = original._maxSize;
         this._fileExtensions = original._fileExtensions;
         this._excludeExtensions = original._excludeExtensions;
-        this._minModified = original._minModified;
-        this._maxModified = original._maxModified;
+        this._modifiedAfter = original._modifiedAfter;
+        this._modifiedBefore = original._modifiedBefore;
+        this._onlyMatchBaseName = original._onlyMatchBaseName;
+        this._sortBy = original._sortBy;
         this._sortDescending = original._sortDescending;
-        this._sortField = original._sortField;
-        this._includeFolders = original._includeFolders;
-        this._caseSensitive = original._caseSensitive;
-        this._scope = original._scope;
+        this._fullPathSearch = original._fullPathSearch;
+        this._facetFilter = original._facetFilter;
     }
 
     /// <summary>
@@ -327,25 +327,25 @@ internal class SearchQuery2 : System.IEquatable<uniffi.zenmevel_engine.SearchQue
     /// passed straight back to the constructor. Like Clone, it hands out the stored list
     /// references, not copies.
     /// </summary>
-    public void Deconstruct(out string pattern, out System.Collections.Generic.List<uniffi.zenmevel_engine.PathFilter> pathFilters, out uniffi.zenmevel_engine.StringMatcherType matchMode, out ulong? maxResults, out System.Collections.Generic.List<string> nameFilters, out System.Collections.Generic.List<uniffi.zenmevel_engine.AttributeFilter> attributeFilters, out bool includeHidden, out bool followLinks, out ulong? minSize, out ulong? maxSize, out System.Collections.Generic.List<string> fileExtensions, out System.Collections.Generic.List<string> excludeExtensions, out ulong? minModified, out ulong? maxModified, out bool sortDescending, out uniffi.zenmevel_engine.SortBy sortField, out bool includeFolders, out bool caseSensitive, out uniffi.zenmevel_engine.FiveFieldRecord scope) {
+    public void Deconstruct(out string pattern, out System.Collections.Generic.List<uniffi.zenmevel_engine.PathFilter> queryTokens, out uniffi.zenmevel_engine.StringMatcherType matcherType, out ulong? maxResults, out System.Collections.Generic.List<string> priorFolders, out System.Collections.Generic.List<uniffi.zenmevel_engine.AttributeFilter> folderMatchers, out bool includeFiles, out bool includeFolders, out ulong? minSize, out ulong? maxSize, out System.Collections.Generic.List<string> fileExtensions, out System.Collections.Generic.List<string> excludeExtensions, out ulong? modifiedAfter, out ulong? modifiedBefore, out bool onlyMatchBaseName, out uniffi.zenmevel_engine.SortBy sortBy, out bool sortDescending, out bool fullPathSearch, out uniffi.zenmevel_engine.FiveFieldRecord facetFilter) {
         pattern = this.Pattern;
-        pathFilters = this.PathFilters;
-        matchMode = this.MatchMode;
+        queryTokens = this.QueryTokens;
+        matcherType = this.MatcherType;
         maxResults = this.maxResults;
-        nameFilters = this.NameFilters;
-        attributeFilters = this.AttributeFilters;
-        includeHidden = this.IncludeHidden;
-        followLinks = this.FollowLinks;
+        priorFolders = this.PriorFolders;
+        folderMatchers = this.FolderMatchers;
+        includeFiles = this.IncludeFiles;
+        includeFolders = this.IncludeFolders;
         minSize = this.MinSize;
         maxSize = this.MaxSize;
         fileExtensions = this.fileExtensions;
         excludeExtensions = this.excludeExtensions;
-        minModified = this.MinModified;
-        maxModified = this.MaxModified;
+        modifiedAfter = this.ModifiedAfter;
+        modifiedBefore = this.ModifiedBefore;
+        onlyMatchBaseName = this.OnlyMatchBaseName;
+        sortBy = this.SortBy;
         sortDescending = this.SortDescending;
-        sortField = this.SortField;
-        includeFolders = this.IncludeFolders;
-        caseSensitive = this.CaseSensitive;
-        scope = this.Scope;
+        fullPathSearch = this.FullPathSearch;
+        facetFilter = this.FacetFilter;
     }
 }

@@ -11,17 +11,17 @@ namespace uniffi.zenmevel_engine {
         public override SearchQuery2 Read(FfiBuffer stream) {
             return new SearchQuery2(
             NullableStringConverter.Instance.Read(stream),
-            IndexClassConverter.Instance.Read(stream),
+            ListConverters.PathFilters.Read(stream),
             StringMatcherTypeConverter.Instance.Read(stream),
             NullableUInt64Converter.Instance.Read(stream),
-            StringListConverter.Instance.Read(stream),
-            SortOrderConverter.Instance.Read(stream),
+            ListConverters.Strings.Read(stream),
+            ListConverters.AttributeFilters.Read(stream),
             BooleanConverter.Instance.Read(stream),
             BooleanConverter.Instance.Read(stream),
             NullableUInt64Converter.Instance.Read(stream),
             NullableUInt64Converter.Instance.Read(stream),
-            StringListConverter.Instance.Read(stream),
-            StringListConverter.Instance.Read(stream),
+            ListConverters.Strings.Read(stream),
+            ListConverters.Strings.Read(stream),
             NullableUInt64Converter.Instance.Read(stream),
             NullableUInt64Converter.Instance.Read(stream),
             BooleanConverter.Instance.Read(stream),
@@ -34,47 +34,47 @@ namespace uniffi.zenmevel_engine {
 
         public override int SizeOf(SearchQuery2 value) {
             return
-                NullableStringConverter.Instance.SizeOf(value.pattern) +
-                IndexClassConverter.Instance.SizeOf(value.indexClass) +
-                StringMatcherTypeConverter.Instance.SizeOf(value.matcherType) +
+                NullableStringConverter.Instance.SizeOf(value.Pattern) +
+                ListConverters.PathFilters.SizeOf(value.QueryTokens) +
+                StringMatcherTypeConverter.Instance.SizeOf(value.MatcherType) +
                 NullableUInt64Converter.Instance.SizeOf(value.maxResults) +
-                StringListConverter.Instance.SizeOf(value.drives) +
-                SortOrderConverter.Instance.SizeOf(value.sortOrder) +
-                BooleanConverter.Instance.SizeOf(value.includeFiles) +
-                BooleanConverter.Instance.SizeOf(value.includeFolders) +
-                NullableUInt64Converter.Instance.SizeOf(value.minSizeKb) +
-                NullableUInt64Converter.Instance.SizeOf(value.maxSizeKb) +
-                StringListConverter.Instance.SizeOf(value.fileExtensions) +
-                StringListConverter.Instance.SizeOf(value.excludeExtensions) +
-                NullableUInt64Converter.Instance.SizeOf(value.modifiedAfter) +
-                NullableUInt64Converter.Instance.SizeOf(value.modifiedBefore) +
-                BooleanConverter.Instance.SizeOf(value.acrossVolumes) +
-                SortByConverter.Instance.SizeOf(value.sortBy) +
-                BooleanConverter.Instance.SizeOf(value.sortDescending) +
-                BooleanConverter.Instance.SizeOf(value.fullPathSearch) +
-                NullableObjectConverter.Instance.SizeOf(value.filter);
+                ListConverters.Strings.SizeOf(value.PriorFolders) +
+                ListConverters.AttributeFilters.SizeOf(value.FolderMatchers) +
+                BooleanConverter.Instance.SizeOf(value.IncludeFiles) +
+                BooleanConverter.Instance.SizeOf(value.IncludeFolders) +
+                NullableUInt64Converter.Instance.SizeOf(value.MinSize) +
+                NullableUInt64Converter.Instance.SizeOf(value.MaxSize) +
+                ListConverters.Strings.SizeOf(value.fileExtensions) +
+                ListConverters.Strings.SizeOf(value.excludeExtensions) +
+                NullableUInt64Converter.Instance.SizeOf(value.ModifiedAfter) +
+                NullableUInt64Converter.Instance.SizeOf(value.ModifiedBefore) +
+                BooleanConverter.Instance.SizeOf(value.OnlyMatchBaseName) +
+                SortByConverter.Instance.SizeOf(value.SortBy) +
+                BooleanConverter.Instance.SizeOf(value.SortDescending) +
+                BooleanConverter.Instance.SizeOf(value.FullPathSearch) +
+                NullableObjectConverter.Instance.SizeOf(value.FacetFilter);
         }
 
         public override void Write(SearchQuery2 value, FfiBuffer stream) {
-            NullableStringConverter.Instance.Write(value.pattern, stream);
-            IndexClassConverter.Instance.Write(value.indexClass, stream);
-            StringMatcherTypeConverter.Instance.Write(value.matcherType, stream);
+            NullableStringConverter.Instance.Write(value.Pattern, stream);
+            ListConverters.PathFilters.Write(value.QueryTokens, stream);
+            StringMatcherTypeConverter.Instance.Write(value.MatcherType, stream);
             NullableUInt64Converter.Instance.Write(value.maxResults, stream);
-            StringListConverter.Instance.Write(value.drives, stream);
-            SortOrderConverter.Instance.Write(value.sortOrder, stream);
-            BooleanConverter.Instance.Write(value.includeFiles, stream);
-            BooleanConverter.Instance.Write(value.includeFolders, stream);
-            NullableUInt64Converter.Instance.Write(value.minSizeKb, stream);
-            NullableUInt64Converter.Instance.Write(value.maxSizeKb, stream);
-            StringListConverter.Instance.Write(value.fileExtensions, stream);
-            StringListConverter.Instance.Write(value.excludeExtensions, stream);
-            NullableUInt64Converter.Instance.Write(value.modifiedAfter, stream);
-            NullableUInt64Converter.Instance.Write(value.modifiedBefore, stream);
-            BooleanConverter.Instance.Write(value.acrossVolumes, stream);
-            SortByConverter.Instance.Write(value.sortBy, stream);
-            BooleanConverter.Instance.Write(value.sortDescending, stream);
-            BooleanConverter.Instance.Write(value.fullPathSearch, stream);
-            NullableObjectConverter.Instance.Write(value.filter, stream);
+            ListConverters.Strings.Write(value.PriorFolders, stream);
+            ListConverters.AttributeFilters.Write(value.FolderMatchers, stream);
+            BooleanConverter.Instance.Write(value.IncludeFiles, stream);
+            BooleanConverter.Instance.Write(value.IncludeFolders, stream);
+            NullableUInt64Converter.Instance.Write(value.MinSize, stream);
+            NullableUInt64Converter.Instance.Write(value.MaxSize, stream);
+            ListConverters.Strings.Write(value.fileExtensions, stream);
+            ListConverters.Strings.Write(value.excludeExtensions, stream);
+            NullableUInt64Converter.Instance.Write(value.ModifiedAfter, stream);
+            NullableUInt64Converter.Instance.Write(value.ModifiedBefore, stream);
+            BooleanConverter.Instance.Write(value.OnlyMatchBaseName, stream);
+            SortByConverter.Instance.Write(value.SortBy, stream);
+            BooleanConverter.Instance.Write(value.SortDescending, stream);
+            BooleanConverter.Instance.Write(value.FullPathSearch, stream);
+            NullableObjectConverter.Instance.Write(value.FacetFilter, stream);
         }
     }
 }

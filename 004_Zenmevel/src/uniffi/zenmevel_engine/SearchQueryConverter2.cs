@@ -1,53 +1,53 @@
 namespace uniffi.zenmevel_engine;
 
 
-internal class SearchQueryConverter2: FfiConverterRustBuffer<SearchQuery2> {
-    public static SearchQueryConverter2 Instance = new SearchQueryConverter2();
+internal class SourceConfigConverter: FfiConverterRustBuffer<SourceConfig> {
+    public static SourceConfigConverter Instance = new SourceConfigConverter();
 
-    public override SearchQuery2 Read(FfiBuffer buf) {
-      return new SearchQuery2(
-      Int64Converters.NumericConverter.Read(buf),
-      Int64Converters.NumericConverter.Read(buf),
-      BoolCodec.BooleanConverter.Read(buf),
-      BoolCodec.BooleanConverter.Read(buf),
+    public override SourceConfig Read(FfiBuffer buf) {
+      return new SourceConfig(
+      StringConverter.Instance.Read(buf),
+      StringConverter.Instance.Read(buf),
+      BooleanConverter.Instance.Read(buf),
+      BooleanConverter.Instance.Read(buf),
       NullableUInt64Converter.Instance.Read(buf),
-      CoreConverters.PrimitiveConverter.Read(buf),
-      FloatCodec.Instance.Read(buf),
-      ByteArrayCodec.Instance.Read(buf),
-      ByteArrayCodec.Instance.Read(buf),
-      CoreConverters.PrimitiveConverter.Read(buf),
+      UInt64Converter.Instance.Read(buf),
+      ByteConverter.Instance.Read(buf),
+      Int32Converter.Instance.Read(buf),
+      Int32Converter.Instance.Read(buf),
+      UInt64Converter.Instance.Read(buf),
       SourceKindConverter.Instance.Read(buf),
-      TimestampCodec.Instance.Read(buf));
+      ListConverters.ConfigItems.Read(buf));
     }
 
-    public override int SizeOf(SearchQuery2 value) {
+    public override int SizeOf(SourceConfig value) {
       return 
-      Int64Converters.NumericConverter.SizeOf(value.Number1) +
-      Int64Converters.NumericConverter.SizeOf(value.Number2) +
-      BoolCodec.BooleanConverter.SizeOf(value.Flag1) +
-      BoolCodec.BooleanConverter.SizeOf(value.Flag2) +
-      NullableUInt64Converter.Instance.SizeOf(value.OptionalNumber) +
-      CoreConverters.PrimitiveConverter.SizeOf(value.Unsigned1) +
-      FloatCodec.Instance.SizeOf(value.Ratio) +
-      ByteArrayCodec.Instance.SizeOf(value.Bytes1) +
-      ByteArrayCodec.Instance.SizeOf(value.Bytes2) +
-      CoreConverters.PrimitiveConverter.SizeOf(value.Unsigned2) +
+      StringConverter.Instance.SizeOf(value.Path) +
+      StringConverter.Instance.SizeOf(value.Label) +
+      BooleanConverter.Instance.SizeOf(value.Recursive) +
+      BooleanConverter.Instance.SizeOf(value.FollowLinks) +
+      NullableUInt64Converter.Instance.SizeOf(value.MaxBytes) +
+      UInt64Converter.Instance.SizeOf(value.Offset) +
+      ByteConverter.Instance.SizeOf(value.Priority) +
+      Int32Converter.Instance.SizeOf(value.Depth) +
+      Int32Converter.Instance.SizeOf(value.Limit) +
+      UInt64Converter.Instance.SizeOf(value.Seed) +
       SourceKindConverter.Instance.SizeOf(value.Kind) +
-      TimestampCodec.Instance.SizeOf(value.Timestamp);
+      ListConverters.ConfigItems.SizeOf(value.Items);
     }
 
-    public override void Write(SearchQuery2 value, FfiBuffer buf) {
-      Int64Converters.NumericConverter.Write(value.Number1, buf);
-      Int64Converters.NumericConverter.Write(value.Number2, buf);
-      BoolCodec.BooleanConverter.Write(value.Flag1, buf);
-      BoolCodec.BooleanConverter.Write(value.Flag2, buf);
-      NullableUInt64Converter.Instance.Write(value.OptionalNumber, buf);
-      CoreConverters.PrimitiveConverter.Write(value.Unsigned1, buf);
-      FloatCodec.Instance.Write(value.Ratio, buf);
-      ByteArrayCodec.Instance.Write(value.Bytes1, buf);
-      ByteArrayCodec.Instance.Write(value.Bytes2, buf);
-      CoreConverters.PrimitiveConverter.Write(value.Unsigned2, buf);
+    public override void Write(SourceConfig value, FfiBuffer buf) {
+      StringConverter.Instance.Write(value.Path, buf);
+      StringConverter.Instance.Write(value.Label, buf);
+      BooleanConverter.Instance.Write(value.Recursive, buf);
+      BooleanConverter.Instance.Write(value.FollowLinks, buf);
+      NullableUInt64Converter.Instance.Write(value.MaxBytes, buf);
+      UInt64Converter.Instance.Write(value.Offset, buf);
+      ByteConverter.Instance.Write(value.Priority, buf);
+      Int32Converter.Instance.Write(value.Depth, buf);
+      Int32Converter.Instance.Write(value.Limit, buf);
+      UInt64Converter.Instance.Write(value.Seed, buf);
       SourceKindConverter.Instance.Write(value.Kind, buf);
-      TimestampCodec.Instance.Write(value.Timestamp, buf);
+      ListConverters.ConfigItems.Write(value.Items, buf);
     }
 }

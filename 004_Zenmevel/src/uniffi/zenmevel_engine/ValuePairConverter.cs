@@ -4,19 +4,19 @@ internal class ValuePairConverter : FfiConverterRustBuffer<ValuePair> {
 
         public override ValuePair Read(FfiBuffer stream) {
             return new ValuePair(
-                Int64Converters.NumericConverter.Read(stream),
-                CoreConverters.PrimitiveConverter.Read(stream)
+                StringConverter.Instance.Read(stream),
+                UInt64Converter.Instance.Read(stream)
             );
         }
 
         public override int SizeOf(ValuePair value) {
-            return Int64Converters.NumericConverter.SizeOf(value.key) +
-                CoreConverters.PrimitiveConverter.SizeOf(value.value);
+            return StringConverter.Instance.SizeOf(value.Path) +
+                UInt64Converter.Instance.SizeOf(value.Size);
         }
 
         public override void Write(ValuePair value, FfiBuffer stream) {
-            Int64Converters.NumericConverter.Write(value.key, stream);
-            CoreConverters.PrimitiveConverter.Write(value.value, stream);
+            StringConverter.Instance.Write(value.Path, stream);
+            UInt64Converter.Instance.Write(value.Size, stream);
         }
     }
     internal class NamedPairConverter : FfiConverterRustBuffer<NamedPair> {
@@ -24,19 +24,19 @@ internal class ValuePairConverter : FfiConverterRustBuffer<ValuePair> {
 
         public override NamedPair Read(FfiBuffer stream) {
             return new NamedPair(
-                Int64Converters.NumericConverter.Read(stream),
-                FlagConverters.FlagConverter.Read(stream)
+                StringConverter.Instance.Read(stream),
+                ListConverters.Strings.Read(stream)
             );
         }
 
         public override int SizeOf(NamedPair value) {
-            return Int64Converters.NumericConverter.SizeOf(value.name) +
-                FlagConverters.FlagConverter.SizeOf(value.flag);
+            return StringConverter.Instance.SizeOf(value.Name) +
+                ListConverters.Strings.SizeOf(value.Items);
         }
 
         public override void Write(NamedPair value, FfiBuffer stream) {
-            Int64Converters.NumericConverter.Write(value.name, stream);
-            FlagConverters.FlagConverter.Write(value.flag, stream);
+            StringConverter.Instance.Write(value.Name, stream);
+            ListConverters.Strings.Write(value.Items, stream);
         }
     }
     internal class FiveFieldConverter : FfiConverterRustBuffer<FiveFieldRecord> {
@@ -44,28 +44,28 @@ internal class ValuePairConverter : FfiConverterRustBuffer<ValuePair> {
 
         public override FiveFieldRecord Read(FfiBuffer stream) {
             return new FiveFieldRecord(
-                BoolCodec.BooleanConverter.Read(stream),
-                BoolCodec.BooleanConverter.Read(stream),
-                FlagConverters.FlagConverter.Read(stream),
-                FlagConverters.FlagConverter.Read(stream),
-                BoolConverters.BoolConverter.Read(stream)
+                BooleanConverter.Instance.Read(stream),
+                BooleanConverter.Instance.Read(stream),
+                ListConverters.Strings.Read(stream),
+                ListConverters.Strings.Read(stream),
+                NullableTimeBucketConverter.Instance.Read(stream)
             );
         }
 
         public override int SizeOf(FiveFieldRecord value) {
-            return BoolCodec.BooleanConverter.SizeOf(value.enabled) +
-                BoolCodec.BooleanConverter.SizeOf(value.visible) +
-                FlagConverters.FlagConverter.SizeOf(value.primaryFlag) +
-                FlagConverters.FlagConverter.SizeOf(value.secondaryFlag) +
-                BoolConverters.BoolConverter.SizeOf(value.option);
+            return BooleanConverter.Instance.SizeOf(value.IncludeFiles) +
+                BooleanConverter.Instance.SizeOf(value.IncludeFolders) +
+                ListConverters.Strings.SizeOf(value.IncludedPaths) +
+                ListConverters.Strings.SizeOf(value.ExcludedPaths) +
+                NullableTimeBucketConverter.Instance.SizeOf(value.TimeFilter);
         }
 
         public override void Write(FiveFieldRecord value, FfiBuffer stream) {
-            BoolCodec.BooleanConverter.Write(value.enabled, stream);
-            BoolCodec.BooleanConverter.Write(value.visible, stream);
-            FlagConverters.FlagConverter.Write(value.primaryFlag, stream);
-            FlagConverters.FlagConverter.Write(value.secondaryFlag, stream);
-            BoolConverters.BoolConverter.Write(value.option, stream);
+            BooleanConverter.Instance.Write(value.IncludeFiles, stream);
+            BooleanConverter.Instance.Write(value.IncludeFolders, stream);
+            ListConverters.Strings.Write(value.IncludedPaths, stream);
+            ListConverters.Strings.Write(value.ExcludedPaths, stream);
+            NullableTimeBucketConverter.Instance.Write(value.TimeFilter, stream);
         }
     }
     internal class FileIndexEntryConverter : FfiConverterRustBuffer<FileIndexEntry> {
@@ -73,34 +73,34 @@ internal class ValuePairConverter : FfiConverterRustBuffer<ValuePair> {
 
         public override FileIndexEntry Read(FfiBuffer stream) {
             return new FileIndexEntry(
-                BoolCodec.BooleanConverter.Read(stream),
-                CoreConverters.PrimitiveConverter.Read(stream),
-                CoreConverters.PrimitiveConverter.Read(stream),
-                CoreConverters.PrimitiveConverter.Read(stream),
-                TimestampConverters.TimestampConverter.Read(stream),
-                TimestampConverters.TimestampConverter.Read(stream),
-                TimestampConverters.TimestampConverter.Read(stream)
+                BooleanConverter.Instance.Read(stream),
+                UInt64Converter.Instance.Read(stream),
+                UInt64Converter.Instance.Read(stream),
+                UInt64Converter.Instance.Read(stream),
+                ListConverters.ValuePairs.Read(stream),
+                ListConverters.ValuePairs.Read(stream),
+                ListConverters.ValuePairs.Read(stream)
             );
         }
 
         public override int SizeOf(FileIndexEntry value) {
-            return BoolCodec.BooleanConverter.SizeOf(value.isActive) +
-                CoreConverters.PrimitiveConverter.SizeOf(value.totalSize) +
-                CoreConverters.PrimitiveConverter.SizeOf(value.folderCount) +
-                CoreConverters.PrimitiveConverter.SizeOf(value.fileCount) +
-                TimestampConverters.TimestampConverter.SizeOf(value.startTime) +
-                TimestampConverters.TimestampConverter.SizeOf(value.endTime) +
-                TimestampConverters.TimestampConverter.SizeOf(value.lastUpdateTime);
+            return BooleanConverter.Instance.SizeOf(value.IsReady) +
+                UInt64Converter.Instance.SizeOf(value.TotalSize) +
+                UInt64Converter.Instance.SizeOf(value.IndexedSize) +
+                UInt64Converter.Instance.SizeOf(value.fileCount) +
+                ListConverters.ValuePairs.SizeOf(value.Added) +
+                ListConverters.ValuePairs.SizeOf(value.Removed) +
+                ListConverters.ValuePairs.SizeOf(value.Changed);
         }
 
         public override void Write(FileIndexEntry value, FfiBuffer stream) {
-            BoolCodec.BooleanConverter.Write(value.isActive, stream);
-            CoreConverters.PrimitiveConverter.Write(value.totalSize, stream);
-            CoreConverters.PrimitiveConverter.Write(value.folderCount, stream);
-            CoreConverters.PrimitiveConverter.Write(value.fileCount, stream);
-            TimestampConverters.TimestampConverter.Write(value.startTime, stream);
-            TimestampConverters.TimestampConverter.Write(value.endTime, stream);
-            TimestampConverters.TimestampConverter.Write(value.lastUpdateTime, stream);
+            BooleanConverter.Instance.Write(value.IsReady, stream);
+            UInt64Converter.Instance.Write(value.TotalSize, stream);
+            UInt64Converter.Instance.Write(value.IndexedSize, stream);
+            UInt64Converter.Instance.Write(value.fileCount, stream);
+            ListConverters.ValuePairs.Write(value.Added, stream);
+            ListConverters.ValuePairs.Write(value.Removed, stream);
+            ListConverters.ValuePairs.Write(value.Changed, stream);
         }
     }
 }

@@ -14,22 +14,22 @@ namespace uniffi.zenmevel_engine {
 
         public override TreeNodeRecord Read(FfiBuffer buffer)
         {
-            return new TreeNodeRecord(TreeNodeKindConverter.Instance.Read(buffer), NullableUInt32Converter.Instance.Read(buffer), Int32Converter.Instance.Read(buffer), ErrorHandlers.Instance.Read(buffer), UInt32Converter.Instance.Read(buffer), UInt32Converter.Instance.Read(buffer), UInt32Converter.Instance.Read(buffer), BooleanConverter.Instance.Read(buffer), BooleanConverter.Instance.Read(buffer));
+            return new TreeNodeRecord(TreeNodeKindConverter.Instance.Read(buffer), NullableUInt32Converter.Instance.Read(buffer), (ushort)Int32Converter.Instance.Read(buffer), StringConverter.Instance.Read(buffer), UInt32Converter.Instance.Read(buffer), UInt32Converter.Instance.Read(buffer), UInt32Converter.Instance.Read(buffer), BooleanConverter.Instance.Read(buffer), BooleanConverter.Instance.Read(buffer));
         }
 
         public override int SizeOf(TreeNodeRecord value)
         {
-            return TreeNodeKindConverter.Instance.SizeOf(value.Kind) + NullableUInt32Converter.Instance.SizeOf(value.Parent) + Int32Converter.Instance.SizeOf(value.Depth) + ErrorHandlers.Instance.SizeOf(value.Name) + UInt32Converter.Instance.SizeOf(value.FirstIndex) + UInt32Converter.Instance.SizeOf(value.LastIndex) + UInt32Converter.Instance.SizeOf(value.ChildCount) + BooleanConverter.Instance.SizeOf(value.hasChildren) + BooleanConverter.Instance.SizeOf(value.IsExpanded);
+            return TreeNodeKindConverter.Instance.SizeOf(value.Kind) + NullableUInt32Converter.Instance.SizeOf(value.ParentId) + Int32Converter.Instance.SizeOf(value.Depth) + StringConverter.Instance.SizeOf(value.Name) + UInt32Converter.Instance.SizeOf(value.StartOffset) + UInt32Converter.Instance.SizeOf(value.EndOffset) + UInt32Converter.Instance.SizeOf(value.ChildCount) + BooleanConverter.Instance.SizeOf(value.hasChildren) + BooleanConverter.Instance.SizeOf(value.IsExpanded);
         }
 
         public override void Write(TreeNodeRecord value, FfiBuffer buffer)
         {
             TreeNodeKindConverter.Instance.Write(value.Kind, buffer);
-            NullableUInt32Converter.Instance.Write(value.Parent, buffer);
+            NullableUInt32Converter.Instance.Write(value.ParentId, buffer);
             Int32Converter.Instance.Write(value.Depth, buffer);
-            ErrorHandlers.Instance.Write(value.Name, buffer);
-            UInt32Converter.Instance.Write(value.FirstIndex, buffer);
-            UInt32Converter.Instance.Write(value.LastIndex, buffer);
+            StringConverter.Instance.Write(value.Name, buffer);
+            UInt32Converter.Instance.Write(value.StartOffset, buffer);
+            UInt32Converter.Instance.Write(value.EndOffset, buffer);
             UInt32Converter.Instance.Write(value.ChildCount, buffer);
             BooleanConverter.Instance.Write(value.hasChildren, buffer);
             BooleanConverter.Instance.Write(value.IsExpanded, buffer);
@@ -45,19 +45,19 @@ namespace uniffi.zenmevel_engine {
 
         public override ItemRecord Read(FfiBuffer buffer)
         {
-            return new ItemRecord(ErrorHandlers.Instance.Read(buffer), UInt64Converter.Instance.Read(buffer), EntryConverter.Instance.Read(buffer));
+            return new ItemRecord(StringConverter.Instance.Read(buffer), UInt64Converter.Instance.Read(buffer), ListConverters.TreeNodes.Read(buffer));
         }
 
         public override int SizeOf(ItemRecord value)
         {
-            return ErrorHandlers.Instance.SizeOf(value.Path) + UInt64Converter.Instance.SizeOf(value.Id) + EntryConverter.Instance.SizeOf(value.Entry);
+            return StringConverter.Instance.SizeOf(value.Title) + UInt64Converter.Instance.SizeOf(value.Total) + ListConverters.TreeNodes.SizeOf(value.Nodes);
         }
 
         public override void Write(ItemRecord value, FfiBuffer buffer)
         {
-            ErrorHandlers.Instance.Write(value.Path, buffer);
-            UInt64Converter.Instance.Write(value.Id, buffer);
-            EntryConverter.Instance.Write(value.Entry, buffer);
+            StringConverter.Instance.Write(value.Title, buffer);
+            UInt64Converter.Instance.Write(value.Total, buffer);
+            ListConverters.TreeNodes.Write(value.Nodes, buffer);
         }
 
         public ItemRecordConverter() {
@@ -157,13 +157,13 @@ namespace uniffi.zenmevel_engine {
         {
             int tag = buffer.ReadInt();
             switch (tag) {
-                case 1: return new EngineError.TextFailure(ErrorHandlers.Instance.Read(buffer));
+                case 1: return new EngineError.TextFailure(StringConverter.Instance.Read(buffer));
                 case 2: return new EngineError.EmptyFailure();
                 case 3: return new EngineError.UnitFailure();
                 case 4: return new EngineError.NumberFailure(UInt64Converter.Instance.Read(buffer));
                 case 5: return new EngineError.FlagFailure();
                 case 6: return new EngineError.MarkerFailure();
-                case 7: return new EngineError.LabelFailure(ErrorHandlers.Instance.Read(buffer));
+                case 7: return new EngineError.LabelFailure(StringConverter.Instance.Read(buffer));
                 default: throw new InternalUniffiException(String.Format(MessageCatalog.GetString(25976), tag));
             }
         }
@@ -171,7 +171,7 @@ namespace uniffi.zenmevel_engine {
         public override int SizeOf(EngineError value)
         {
             switch(value) {
-                case EngineError.TextFailure inner_value: return 4 + ErrorHandlers.Instance.SizeOf(inner_value.Message);
+                case EngineError.TextFailure inner_value: return 4 + StringConverter.Instance.SizeOf(inner_value.Message);
                 case EngineError.EmptyFailure _ when value is EngineError.EmptyFailure:
                     return 4;
                 case EngineError.UnitFailure _ when value is EngineError.UnitFailure:
@@ -181,7 +181,7 @@ namespace uniffi.zenmevel_engine {
                     return 4;
                 case EngineError.MarkerFailure _ when value is EngineError.MarkerFailure:
                     return 4;
-                case EngineError.LabelFailure inner_value: return 4 + ErrorHandlers.Instance.SizeOf(inner_value.Text);
+                case EngineError.LabelFailure inner_value: return 4 + StringConverter.Instance.SizeOf(inner_value.Text);
             }
 
             throw new InternalUniffiException(String.Format(MessageCatalog.GetString(26296), value));
@@ -192,7 +192,7 @@ namespace uniffi.zenmevel_engine {
             switch(value) {
                 case EngineError.TextFailure inner_value:
                     buffer.WriteInt(1);
-                    ErrorHandlers.Instance.Write(inner_value.Message, buffer);
+                    StringConverter.Instance.Write(inner_value.Message, buffer);
                     return;
                 case EngineError.EmptyFailure _ when value is EngineError.EmptyFailure:
                     buffer.WriteInt(2);
@@ -212,7 +212,7 @@ namespace uniffi.zenmevel_engine {
                     return;
                 case EngineError.LabelFailure inner_value:
                     buffer.WriteInt(7);
-                    ErrorHandlers.Instance.Write(inner_value.Text, buffer);
+                    StringConverter.Instance.Write(inner_value.Text, buffer);
                     return;
             }
             throw new InternalUniffiException(String.Format(MessageCatalog.GetString(26348), value));
@@ -555,7 +555,7 @@ namespace uniffi.zenmevel_engine {
             if (buffer.ReadByte() == 0) {
                 return null;
             }
-            return ErrorHandlers.Instance.Read(buffer);
+            return StringConverter.Instance.Read(buffer);
         }
 
         public override int SizeOf(string value)
@@ -563,7 +563,7 @@ namespace uniffi.zenmevel_engine {
             if (value == null) {
                 return 1;
             }
-            return 1 + ErrorHandlers.Instance.SizeOf((string)value);
+            return 1 + StringConverter.Instance.SizeOf((string)value);
         }
 
         public override void Write(string value, FfiBuffer buffer)
@@ -573,7 +573,7 @@ namespace uniffi.zenmevel_engine {
                 return;
             }
             buffer.WriteByte(1);
-            ErrorHandlers.Instance.Write((string)value, buffer);
+            StringConverter.Instance.Write((string)value, buffer);
         }
 
 
@@ -617,8 +617,8 @@ namespace uniffi.zenmevel_engine {
         public static NullableObjectConverter Instance = new NullableObjectConverter();
     }
 
-    internal class NullableHandleConverter : FfiConverterRustBuffer<ObjectType> {
-        public override ObjectType Read(FfiBuffer buffer)
+    internal class NullableHandleConverter : FfiConverterRustBuffer<IndexStatus> {
+        public override IndexStatus Read(FfiBuffer buffer)
         {
             if (buffer.ReadByte() == 0) {
                 return null;
@@ -626,22 +626,22 @@ namespace uniffi.zenmevel_engine {
             return IndexStatusConverter.Instance.Read(buffer);
         }
 
-        public override int SizeOf(ObjectType value)
+        public override int SizeOf(IndexStatus value)
         {
             if (value == null) {
                 return 1;
             }
-            return 1 + IndexStatusConverter.Instance.SizeOf((ObjectType)value);
+            return 1 + IndexStatusConverter.Instance.SizeOf((IndexStatus)value);
         }
 
-        public override void Write(ObjectType value, FfiBuffer buffer)
+        public override void Write(IndexStatus value, FfiBuffer buffer)
         {
             if (value == null) {
                 buffer.WriteByte(0);
                 return;
             }
             buffer.WriteByte(1);
-            IndexStatusConverter.Instance.Write((ObjectType)value, buffer);
+            IndexStatusConverter.Instance.Write((IndexStatus)value, buffer);
         }
 
 

@@ -4,86 +4,86 @@ namespace uniffi.zenmevel_engine {
     using System.Runtime.CompilerServices;
 
     /// Helper class to read Uniffi objects.
-    internal class EngineStateConverter: FfiConverterRustBuffer<EngineState>
+    internal class CustomFolderSpecConverter: FfiConverterRustBuffer<CustomFolderSpec>
     {
-        public override EngineState Read(FfiBuffer a) {
-            return new EngineState(
-                ErrorHandlers.INSTANCE.Read(a),
-                FourFieldRecordConverter2.Instance.Read(a),
-                FlagConverters.INSTANCE.Read(a),
+        public override CustomFolderSpec Read(FfiBuffer a) {
+            return new CustomFolderSpec(
+                StringConverter.Instance.Read(a),
+                ScoringWeightsConverter.Instance.Read(a),
+                ListConverters.Strings.Read(a),
                 CustomIndexUpdateConverter.Instance.Read(a),
-                UInt32Converter.INSTANCE.Read(a),
-                UInt32Converter.INSTANCE.Read(a),
-                UInt32Converter.INSTANCE.Read(a),
-                BooleanConverter.INSTANCE.Read(a)
+                UInt32Converter.Instance.Read(a),
+                UInt32Converter.Instance.Read(a),
+                UInt32Converter.Instance.Read(a),
+                BooleanConverter.Instance.Read(a)
                 );
         }
 
         /// Calculate the size of the buffer needed to store this object.
         ///
         /// This is uses to estimate the size of a data container that will be passed across the FFI.
-        public override int SizeOf(EngineState a) {
+        public override int SizeOf(CustomFolderSpec a) {
             return 
-                ErrorHandlers.INSTANCE.SizeOf(a.Id)
-                + FourFieldRecordConverter2.Instance.SizeOf(a.Record)
-                + FlagConverters.INSTANCE.SizeOf(a.Flags)
+                StringConverter.Instance.SizeOf(a.Path)
+                + ScoringWeightsConverter.Instance.SizeOf(a.Weights)
+                + ListConverters.Strings.SizeOf(a.Excludes)
                 + CustomIndexUpdateConverter.Instance.SizeOf(a.UpdateType)
-                + UInt32Converter.INSTANCE.SizeOf(a.FirstCount)
-                + UInt32Converter.INSTANCE.SizeOf(a.SecondCount)
-                + UInt32Converter.INSTANCE.SizeOf(a.ThirdCount)
-                + BooleanConverter.INSTANCE.SizeOf(a.Enabled)
+                + UInt32Converter.Instance.SizeOf(a.IntervalSeconds)
+                + UInt32Converter.Instance.SizeOf(a.TimeOfDaySeconds)
+                + UInt32Converter.Instance.SizeOf(a.Weekday)
+                + BooleanConverter.Instance.SizeOf(a.OnlyWhenIdle)
             ;
         }
 
         /// Write a Uniffi object into a buffer.
         ///
         /// This is used to pass an object as a data-container type such inside a `Vec` or record.
-        public override void Write(EngineState a, FfiBuffer b) {
-            ErrorHandlers.INSTANCE.Write(a.Id, b);
-            FourFieldRecordConverter2.Instance.Write(a.Record, b);
-            FlagConverters.INSTANCE.Write(a.Flags, b);
+        public override void Write(CustomFolderSpec a, FfiBuffer b) {
+            StringConverter.Instance.Write(a.Path, b);
+            ScoringWeightsConverter.Instance.Write(a.Weights, b);
+            ListConverters.Strings.Write(a.Excludes, b);
             CustomIndexUpdateConverter.Instance.Write(a.UpdateType, b);
-            UInt32Converter.INSTANCE.Write(a.FirstCount, b);
-            UInt32Converter.INSTANCE.Write(a.SecondCount, b);
-            UInt32Converter.INSTANCE.Write(a.ThirdCount, b);
-            BooleanConverter.INSTANCE.Write(a.Enabled, b);
+            UInt32Converter.Instance.Write(a.IntervalSeconds, b);
+            UInt32Converter.Instance.Write(a.TimeOfDaySeconds, b);
+            UInt32Converter.Instance.Write(a.Weekday, b);
+            BooleanConverter.Instance.Write(a.OnlyWhenIdle, b);
         }
 
-        public static EngineStateConverter INSTANCE = new EngineStateConverter();
+        public static CustomFolderSpecConverter Instance = new CustomFolderSpecConverter();
     }
 
     /// Helper class to read Uniffi objects.
-    internal class TripleIntConverter: FfiConverterRustBuffer<TripleInt>
+    internal class PageRequestConverter: FfiConverterRustBuffer<PageRequest>
     {
-        public override TripleInt Read(FfiBuffer a) {
-            return new TripleInt(
-                UInt64Converter.INSTANCE.Read(a),
-                UInt64Converter.INSTANCE.Read(a),
-                UInt64Converter.INSTANCE.Read(a)
+        public override PageRequest Read(FfiBuffer a) {
+            return new PageRequest(
+                UInt64Converter.Instance.Read(a),
+                UInt64Converter.Instance.Read(a),
+                UInt64Converter.Instance.Read(a)
                 );
         }
 
         /// Calculate the size of the buffer needed to store this object.
         ///
         /// This is uses to estimate the size of a data container that will be passed across the FFI.
-        public override int SizeOf(TripleInt a) {
+        public override int SizeOf(PageRequest a) {
             return 
-                UInt64Converter.INSTANCE.SizeOf(a.First)
-                + UInt64Converter.INSTANCE.SizeOf(a.Second)
-                + UInt64Converter.INSTANCE.SizeOf(a.Third)
+                UInt64Converter.Instance.SizeOf(a.Cursor)
+                + UInt64Converter.Instance.SizeOf(a.Offset)
+                + UInt64Converter.Instance.SizeOf(a.Limit)
             ;
         }
 
         /// Write a Uniffi object into a buffer.
         ///
         /// This is used to pass an object as a data-container type such inside a `Vec` or record.
-        public override void Write(TripleInt a, FfiBuffer b) {
-            UInt64Converter.INSTANCE.Write(a.First, b);
-            UInt64Converter.INSTANCE.Write(a.Second, b);
-            UInt64Converter.INSTANCE.Write(a.Third, b);
+        public override void Write(PageRequest a, FfiBuffer b) {
+            UInt64Converter.Instance.Write(a.Cursor, b);
+            UInt64Converter.Instance.Write(a.Offset, b);
+            UInt64Converter.Instance.Write(a.Limit, b);
         }
 
-        public static TripleIntConverter INSTANCE = new TripleIntConverter();
+        public static PageRequestConverter Instance = new PageRequestConverter();
     }
 
     /// Helper class to read Uniffi objects.
@@ -91,7 +91,7 @@ namespace uniffi.zenmevel_engine {
     {
         public override SingleInt Read(FfiBuffer a) {
             return new SingleInt(
-                UInt64Converter.INSTANCE.Read(a)
+                UInt64Converter.Instance.Read(a)
                 );
         }
 
@@ -100,7 +100,7 @@ namespace uniffi.zenmevel_engine {
         /// This is uses to estimate the size of a data container that will be passed across the FFI.
         public override int SizeOf(SingleInt a) {
             return 
-                UInt64Converter.INSTANCE.SizeOf(a.Value)
+                UInt64Converter.Instance.SizeOf(a.Value)
             ;
         }
 
@@ -108,10 +108,10 @@ namespace uniffi.zenmevel_engine {
         ///
         /// This is used to pass an object as a data-container type such inside a `Vec` or record.
         public override void Write(SingleInt a, FfiBuffer b) {
-            UInt64Converter.INSTANCE.Write(a.Value, b);
+            UInt64Converter.Instance.Write(a.Value, b);
         }
 
-        public static SingleIntConverter INSTANCE = new SingleIntConverter();
+        public static SingleIntConverter Instance = new SingleIntConverter();
     }
 
     /// Helper class to read Uniffi objects.
@@ -119,10 +119,10 @@ namespace uniffi.zenmevel_engine {
     {
         public override PageInfo Read(FfiBuffer a) {
             return new PageInfo(
-                UInt64Converter.INSTANCE.Read(a),
-                UInt64Converter.INSTANCE.Read(a),
-                UInt64Converter.INSTANCE.Read(a),
-                UInt64Converter.INSTANCE.Read(a)
+                UInt64Converter.Instance.Read(a),
+                UInt64Converter.Instance.Read(a),
+                UInt64Converter.Instance.Read(a),
+                UInt64Converter.Instance.Read(a)
                 );
         }
 
@@ -131,10 +131,10 @@ namespace uniffi.zenmevel_engine {
         /// This is uses to estimate the size of a data container that will be passed across the FFI.
         public override int SizeOf(PageInfo a) {
             return 
-                UInt64Converter.INSTANCE.SizeOf(a.PageIndex)
-                + UInt64Converter.INSTANCE.SizeOf(a.pageCount)
-                + UInt64Converter.INSTANCE.SizeOf(a.PageSize)
-                + UInt64Converter.INSTANCE.SizeOf(a.TotalCount)
+                UInt64Converter.Instance.SizeOf(a.PageIndex)
+                + UInt64Converter.Instance.SizeOf(a.pageCount)
+                + UInt64Converter.Instance.SizeOf(a.PageSize)
+                + UInt64Converter.Instance.SizeOf(a.TotalCount)
             ;
         }
 
@@ -142,13 +142,13 @@ namespace uniffi.zenmevel_engine {
         ///
         /// This is used to pass an object as a data-container type such inside a `Vec` or record.
         public override void Write(PageInfo a, FfiBuffer b) {
-            UInt64Converter.INSTANCE.Write(a.PageIndex, b);
-            UInt64Converter.INSTANCE.Write(a.pageCount, b);
-            UInt64Converter.INSTANCE.Write(a.PageSize, b);
-            UInt64Converter.INSTANCE.Write(a.TotalCount, b);
+            UInt64Converter.Instance.Write(a.PageIndex, b);
+            UInt64Converter.Instance.Write(a.pageCount, b);
+            UInt64Converter.Instance.Write(a.PageSize, b);
+            UInt64Converter.Instance.Write(a.TotalCount, b);
         }
 
-        public static PageInfoConverter INSTANCE = new PageInfoConverter();
+        public static PageInfoConverter Instance = new PageInfoConverter();
     }
 
     /// Helper class to read Uniffi objects.
@@ -156,8 +156,8 @@ namespace uniffi.zenmevel_engine {
     {
         public override Pair Read(FfiBuffer a) {
             return new Pair(
-                UInt32Converter.INSTANCE.Read(a),
-                UInt32Converter.INSTANCE.Read(a)
+                UInt32Converter.Instance.Read(a),
+                UInt32Converter.Instance.Read(a)
                 );
         }
 
@@ -166,8 +166,8 @@ namespace uniffi.zenmevel_engine {
         /// This is uses to estimate the size of a data container that will be passed across the FFI.
         public override int SizeOf(Pair a) {
             return 
-                UInt32Converter.INSTANCE.SizeOf(a.First)
-                + UInt32Converter.INSTANCE.SizeOf(a.Second)
+                UInt32Converter.Instance.SizeOf(a.First)
+                + UInt32Converter.Instance.SizeOf(a.Second)
             ;
         }
 
@@ -175,10 +175,10 @@ namespace uniffi.zenmevel_engine {
         ///
         /// This is used to pass an object as a data-container type such inside a `Vec` or record.
         public override void Write(Pair a, FfiBuffer b) {
-            UInt32Converter.INSTANCE.Write(a.First, b);
-            UInt32Converter.INSTANCE.Write(a.Second, b);
+            UInt32Converter.Instance.Write(a.First, b);
+            UInt32Converter.Instance.Write(a.Second, b);
         }
 
-        public static PairConverter INSTANCE = new PairConverter();
+        public static PairConverter Instance = new PairConverter();
     }
 }

@@ -3,117 +3,117 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 
 namespace uniffi.zenmevel_engine {
-class SixFieldRecordConverter: FfiConverterRustBuffer<SixFieldRecord> {
-    public override SixFieldRecord Read(FfiBuffer a) {
-        return new SixFieldRecord(
-            Int64Converters.NumericConverter.Read(a),
-            FourFieldRecordConverter2.Instance.Read(a),
-            FlagConverters.Instance.Read(a),
+class AddNtfsVolumePayloadConverter: FfiConverterRustBuffer<AddNtfsVolumePayload> {
+    public override AddNtfsVolumePayload Read(FfiBuffer a) {
+        return new AddNtfsVolumePayload(
+            StringConverter.Instance.Read(a),
+            ScoringWeightsConverter.Instance.Read(a),
+            ListConverters.Strings.Read(a),
             NullableUInt64Converter.Instance.Read(a),
             NullableUInt64Converter.Instance.Read(a),
             NullableUInt64Converter.Instance.Read(a)
         );
     }
-    public override int SizeOf(SixFieldRecord a) {
+    public override int SizeOf(AddNtfsVolumePayload a) {
         return
-            Int64Converters.NumericConverter.SizeOf(a.Id) +
-            FourFieldRecordConverter2.Instance.SizeOf(a.Details) +
-            FlagConverters.Instance.SizeOf(a.Flag) +
-            NullableUInt64Converter.Instance.SizeOf(a.Value1) +
-            NullableUInt64Converter.Instance.SizeOf(a.Value2) +
-            NullableUInt64Converter.Instance.SizeOf(a.Value3)
+            StringConverter.Instance.SizeOf(a.Path) +
+            ScoringWeightsConverter.Instance.SizeOf(a.Weights) +
+            ListConverters.Strings.SizeOf(a.Excludes) +
+            NullableUInt64Converter.Instance.SizeOf(a.VolumeHandle) +
+            NullableUInt64Converter.Instance.SizeOf(a.RootHandle) +
+            NullableUInt64Converter.Instance.SizeOf(a.JournalHandle)
         ;
     }
-    public override void Write(SixFieldRecord a, FfiBuffer b) {
-        Int64Converters.NumericConverter.Write(a.Id, b);
-        FourFieldRecordConverter2.Instance.Write(a.Details, b);
-        FlagConverters.Instance.Write(a.Flag, b);
-        NullableUInt64Converter.Instance.Write(a.Value1, b);
-        NullableUInt64Converter.Instance.Write(a.Value2, b);
-        NullableUInt64Converter.Instance.Write(a.Value3, b);
+    public override void Write(AddNtfsVolumePayload a, FfiBuffer b) {
+        StringConverter.Instance.Write(a.Path, b);
+        ScoringWeightsConverter.Instance.Write(a.Weights, b);
+        ListConverters.Strings.Write(a.Excludes, b);
+        NullableUInt64Converter.Instance.Write(a.VolumeHandle, b);
+        NullableUInt64Converter.Instance.Write(a.RootHandle, b);
+        NullableUInt64Converter.Instance.Write(a.JournalHandle, b);
     }
-    public static SixFieldRecordConverter Instance = new SixFieldRecordConverter();
+    public static AddNtfsVolumePayloadConverter Instance = new AddNtfsVolumePayloadConverter();
 }
-class OneFieldRecordConverter: FfiConverterRustBuffer<OneFieldRecord> {
-    public override OneFieldRecord Read(FfiBuffer a) {
-        return new OneFieldRecord(
-            SingleValueConverters.Instance.Read(a)
+class AttributeFilterConverter: FfiConverterRustBuffer<AttributeFilter> {
+    public override AttributeFilter Read(FfiBuffer a) {
+        return new AttributeFilter(
+            ListConverters.QueryMatchers.Read(a)
         );
     }
-    public override int SizeOf(OneFieldRecord a) {
+    public override int SizeOf(AttributeFilter a) {
         return
-            SingleValueConverters.Instance.SizeOf(a.Value)
+            ListConverters.QueryMatchers.SizeOf(a.Value)
         ;
     }
-    public override void Write(OneFieldRecord a, FfiBuffer b) {
-        SingleValueConverters.Instance.Write(a.Value, b);
+    public override void Write(AttributeFilter a, FfiBuffer b) {
+        ListConverters.QueryMatchers.Write(a.Value, b);
     }
-    public static OneFieldRecordConverter Instance = new OneFieldRecordConverter();
+    public static AttributeFilterConverter Instance = new AttributeFilterConverter();
 }
-class TwoFieldRecordConverter: FfiConverterRustBuffer<TwoFieldRecord> {
-    public override TwoFieldRecord Read(FfiBuffer a) {
-        return new TwoFieldRecord(
-            Int64Converters.NumericConverter.Read(a),
+class PersistedSourceConverter: FfiConverterRustBuffer<PersistedSource> {
+    public override PersistedSource Read(FfiBuffer a) {
+        return new PersistedSource(
+            StringConverter.Instance.Read(a),
             PersistedSourceKindConverter.Instance.Read(a)
         );
     }
-    public override int SizeOf(TwoFieldRecord a) {
+    public override int SizeOf(PersistedSource a) {
         return
-            Int64Converters.NumericConverter.SizeOf(a.Id) +
+            StringConverter.Instance.SizeOf(a.Id) +
             PersistedSourceKindConverter.Instance.SizeOf(a.SourceKind)
         ;
     }
-    public override void Write(TwoFieldRecord a, FfiBuffer b) {
-        Int64Converters.NumericConverter.Write(a.Id, b);
+    public override void Write(PersistedSource a, FfiBuffer b) {
+        StringConverter.Instance.Write(a.Id, b);
         PersistedSourceKindConverter.Instance.Write(a.SourceKind, b);
     }
-    public static TwoFieldRecordConverter Instance = new TwoFieldRecordConverter();
+    public static PersistedSourceConverter Instance = new PersistedSourceConverter();
 }
-class FourFieldRecordConverter2: FfiConverterRustBuffer<FourFieldRecord2> {
-    public override FourFieldRecord2 Read(FfiBuffer a) {
-        return new FourFieldRecord2(
-            TextConverters.Instance.Read(a),
-            CountConverters2.Instance.Read(a),
-            FlagConverters2.Instance.Read(a),
-            ScoreConverters.Instance.Read(a)
+class ScoringWeightsConverter: FfiConverterRustBuffer<ScoringWeights> {
+    public override ScoringWeights Read(FfiBuffer a) {
+        return new ScoringWeights(
+            ListConverters.PriorityNotes.Read(a),
+            ListConverters.PriorityRanks.Read(a),
+            ListConverters.PriorityEntries.Read(a),
+            ListConverters.PriorityLabels.Read(a)
         );
     }
-    public override int SizeOf(FourFieldRecord2 a) {
+    public override int SizeOf(ScoringWeights a) {
         return
-            TextConverters.Instance.SizeOf(a.Text) +
-            CountConverters2.Instance.SizeOf(a.Count) +
-            FlagConverters2.Instance.SizeOf(a.Flag) +
-            ScoreConverters.Instance.SizeOf(a.Score)
+            ListConverters.PriorityNotes.SizeOf(a.Folders) +
+            ListConverters.PriorityRanks.SizeOf(a.Attributes) +
+            ListConverters.PriorityEntries.SizeOf(a.NamePatterns) +
+            ListConverters.PriorityLabels.SizeOf(a.Labels)
         ;
     }
-    public override void Write(FourFieldRecord2 a, FfiBuffer b) {
-        TextConverters.Instance.Write(a.Text, b);
-        CountConverters2.Instance.Write(a.Count, b);
-        FlagConverters2.Instance.Write(a.Flag, b);
-        ScoreConverters.Instance.Write(a.Score, b);
+    public override void Write(ScoringWeights a, FfiBuffer b) {
+        ListConverters.PriorityNotes.Write(a.Folders, b);
+        ListConverters.PriorityRanks.Write(a.Attributes, b);
+        ListConverters.PriorityEntries.Write(a.NamePatterns, b);
+        ListConverters.PriorityLabels.Write(a.Labels, b);
     }
-    public static FourFieldRecordConverter2 Instance = new FourFieldRecordConverter2();
+    public static ScoringWeightsConverter Instance = new ScoringWeightsConverter();
 }
-class ThreeFieldRecordConverter: FfiConverterRustBuffer<ThreeFieldRecord> {
-    public override ThreeFieldRecord Read(FfiBuffer a) {
-        return new ThreeFieldRecord(
-            Int64Converters.NumericConverter.Read(a),
+class PathFilterConverter: FfiConverterRustBuffer<PathFilter> {
+    public override PathFilter Read(FfiBuffer a) {
+        return new PathFilter(
+            StringConverter.Instance.Read(a),
             QueryTokenKindConverter.Instance.Read(a),
-            BoolCodec.BooleanConverter.Read(a)
+            BooleanConverter.Instance.Read(a)
         );
     }
-    public override int SizeOf(ThreeFieldRecord a) {
+    public override int SizeOf(PathFilter a) {
         return
-            Int64Converters.NumericConverter.SizeOf(a.Id) +
-            QueryTokenKindConverter.Instance.SizeOf(a.TokenKind) +
-            BoolCodec.BooleanConverter.SizeOf(a.Flag)
+            StringConverter.Instance.SizeOf(a.Text) +
+            QueryTokenKindConverter.Instance.SizeOf(a.Kind) +
+            BooleanConverter.Instance.SizeOf(a.Negated)
         ;
     }
-    public override void Write(ThreeFieldRecord a, FfiBuffer b) {
-        Int64Converters.NumericConverter.Write(a.Id, b);
-        QueryTokenKindConverter.Instance.Write(a.TokenKind, b);
-        BoolCodec.BooleanConverter.Write(a.Flag, b);
+    public override void Write(PathFilter a, FfiBuffer b) {
+        StringConverter.Instance.Write(a.Text, b);
+        QueryTokenKindConverter.Instance.Write(a.Kind, b);
+        BooleanConverter.Instance.Write(a.Negated, b);
     }
-    public static ThreeFieldRecordConverter Instance = new ThreeFieldRecordConverter();
+    public static PathFilterConverter Instance = new PathFilterConverter();
 }
 }

@@ -656,13 +656,13 @@ class SourceInfo:
     /// </summary>
     private readonly uint @itemCountValue;
     
-    private readonly ObjectType @details;
+    private readonly IndexStatus @details;
 
     /// <summary>
     /// The itemCount argument is stored into itemCountValue. Description may be null, and details
     /// is kept by reference.
     /// </summary>
-    public SourceInfo(string @title, SourceKind @kind, SourceState @state, bool @isEnabled, string? @description, uint @itemCount, ObjectType @details) {
+    public SourceInfo(string @title, SourceKind @kind, SourceState @state, bool @isEnabled, string? @description, uint @itemCount, IndexStatus @details) {
         this.@title = @title;
         this.@kind = @kind;
         this.@state = @state;
@@ -710,7 +710,7 @@ class SourceInfo:
         init => @itemCountValue = value;
     }
     
-    public ObjectType @Details {
+    public IndexStatus @Details {
         get => @details;
         init => @details = value;
     }
@@ -772,7 +772,7 @@ class SourceInfo:
         // Process field: Details
         __builder.Append("Details");
         __builder.Append("=");
-        // The text comes from ObjectType's own ToString through Append(object). A null details
+        // The text comes from IndexStatus's own ToString through Append(object). A null details
         // value prints as nothing.
         __builder.Append(@details);
 
@@ -788,7 +788,7 @@ class SourceInfo:
     
     /// <summary>
     /// Combines the type token and the seven fields in order with wrapping arithmetic. The Details
-    /// term relies on ObjectType's own GetHashCode.
+    /// term relies on IndexStatus's own GetHashCode.
     /// </summary>
     public override int GetHashCode() {
         unchecked {
@@ -799,7 +799,7 @@ class SourceInfo:
             hashCode = (hashCode * -1521134295) + EqualityComparer<bool>.Default.GetHashCode(@isEnabled);
             hashCode = (hashCode * -1521134295) + EqualityComparer<string?>.Default.GetHashCode(@description);
             hashCode = (hashCode * -1521134295) + EqualityComparer<uint>.Default.GetHashCode(@itemCountValue);
-            hashCode = (hashCode * -1521134295) + EqualityComparer<ObjectType>.Default.GetHashCode(@details);
+            hashCode = (hashCode * -1521134295) + EqualityComparer<IndexStatus>.Default.GetHashCode(@details);
             return hashCode;
         }
     }
@@ -813,7 +813,7 @@ class SourceInfo:
             return true;
         }
 
-        // Equality of Details is decided by ObjectType's Equals through the default comparer. The
+        // Equality of Details is decided by IndexStatus's Equals through the default comparer. The
         // description matches when both are null or both strings are equal.
         return other is not null && EqualityContract == other.EqualityContract &&
             
@@ -823,7 +823,7 @@ class SourceInfo:
             EqualityComparer<bool>.Default.Equals(@isEnabled, other.@isEnabled) &&
             EqualityComparer<string?>.Default.Equals(@description, other.@description) &&
             EqualityComparer<uint>.Default.Equals(@itemCountValue, other.@itemCountValue) &&
-            EqualityComparer<ObjectType>.Default.Equals(@details, other.@details);
+            EqualityComparer<IndexStatus>.Default.Equals(@details, other.@details);
     }
     
 
@@ -844,7 +844,7 @@ class SourceInfo:
     }
 
     // Deconstruction support for record
-    public void Deconstruct(out string @title, out SourceKind @kind, out SourceState @state, out bool @isEnabled, out string? @description, out uint @itemCount, out ObjectType @details) {
+    public void Deconstruct(out string @title, out SourceKind @kind, out SourceState @state, out bool @isEnabled, out string? @description, out uint @itemCount, out IndexStatus @details) {
         @title = this.@title;
         @kind = this.@kind;
         @state = this.@state;

@@ -1,82 +1,82 @@
 namespace uniffi.zenmevel_engine {
-internal class SearchStateConverter: FfiConverterRustBuffer<SearchState> {
-    public override SearchState Read(FfiBuffer buffer) {
-        return new SearchState(
-            sourceId: Int64Converters.NumericConverter.Read(buffer),
+internal class SourceInfoConverter: FfiConverterRustBuffer<SourceInfo> {
+    public override SourceInfo Read(FfiBuffer buffer) {
+        return new SourceInfo(
+            title: StringConverter.Instance.Read(buffer),
             kind: SourceKindConverter.Instance.Read(buffer),
             state: SourceStateConverter.Instance.Read(buffer),
-            enabled: BoolCodec.BooleanConverter.Read(buffer),
-            name: NullableStringConverter.Instance.Read(buffer),
-            itemCount: CountConverters.Instance.Read(buffer),
-            status: NullableHandleConverter.Instance.Read(buffer)
+            isEnabled: BooleanConverter.Instance.Read(buffer),
+            description: NullableStringConverter.Instance.Read(buffer),
+            itemCount: UInt32Converter.Instance.Read(buffer),
+            details: NullableHandleConverter.Instance.Read(buffer)
             );
     }
 
-    public override int SizeOf(SearchState value) {
+    public override int SizeOf(SourceInfo value) {
         return
-            Int64Converters.NumericConverter.SizeOf(value.sourceId) +
-            SourceKindConverter.Instance.SizeOf(value.kind) +
-            SourceStateConverter.Instance.SizeOf(value.state) +
-            BoolCodec.BooleanConverter.SizeOf(value.enabled) +
-            NullableStringConverter.Instance.SizeOf(value.name) +
-            CountConverters.Instance.SizeOf(value.itemCount) +
-            NullableHandleConverter.Instance.SizeOf(value.status);
+            StringConverter.Instance.SizeOf(value.Title) +
+            SourceKindConverter.Instance.SizeOf(value.Kind) +
+            SourceStateConverter.Instance.SizeOf(value.State) +
+            BooleanConverter.Instance.SizeOf(value.IsEnabled) +
+            NullableStringConverter.Instance.SizeOf(value.Description) +
+            UInt32Converter.Instance.SizeOf(value.itemCount) +
+            NullableHandleConverter.Instance.SizeOf(value.Details);
     }
 
-    public override void Write(SearchState value, FfiBuffer buffer) {
-        Int64Converters.NumericConverter.Write(value.sourceId, buffer);
-        SourceKindConverter.Instance.Write(value.kind, buffer);
-        SourceStateConverter.Instance.Write(value.state, buffer);
-        BoolCodec.BooleanConverter.Write(value.enabled, buffer);
-        NullableStringConverter.Instance.Write(value.name, buffer);
-        CountConverters.Instance.Write(value.itemCount, buffer);
-        NullableHandleConverter.Instance.Write(value.status, buffer);
+    public override void Write(SourceInfo value, FfiBuffer buffer) {
+        StringConverter.Instance.Write(value.Title, buffer);
+        SourceKindConverter.Instance.Write(value.Kind, buffer);
+        SourceStateConverter.Instance.Write(value.State, buffer);
+        BooleanConverter.Instance.Write(value.IsEnabled, buffer);
+        NullableStringConverter.Instance.Write(value.Description, buffer);
+        UInt32Converter.Instance.Write(value.itemCount, buffer);
+        NullableHandleConverter.Instance.Write(value.Details, buffer);
     }
 
 
-    public SearchStateConverter() {
+    public SourceInfoConverter() {
     }
-    public static SearchStateConverter Instance = new SearchStateConverter();
+    public static SourceInfoConverter Instance = new SourceInfoConverter();
 }
 
 internal class IndexStatusConverter: FfiConverterRustBuffer<IndexStatus> {
     public override IndexStatus Read(FfiBuffer buffer) {
         return new IndexStatus(
-            rootCount: CoreConverters.PrimitiveConverter.Read(buffer),
-            itemCount: CoreConverters.PrimitiveConverter.Read(buffer),
-            pendingCount: CoreConverters.PrimitiveConverter.Read(buffer),
-            slots: SlotsConverter.Instance.Read(buffer),
-            pageInfo1: PageInfoConverter.INSTANCE.Read(buffer),
-            pageInfo2: PageInfoConverter.INSTANCE.Read(buffer),
-            pageInfo3: PageInfoConverter.INSTANCE.Read(buffer),
-            pageInfo4: PageInfoConverter.INSTANCE.Read(buffer),
-            pageInfo5: PageInfoConverter.INSTANCE.Read(buffer)
+            rootCount: UInt64Converter.Instance.Read(buffer),
+            itemCount: UInt64Converter.Instance.Read(buffer),
+            pendingCount: UInt64Converter.Instance.Read(buffer),
+            slots: SlotStatisticsConverter.Instance.Read(buffer),
+            pageInfo1: PageInfoConverter.Instance.Read(buffer),
+            pageInfo2: PageInfoConverter.Instance.Read(buffer),
+            pageInfo3: PageInfoConverter.Instance.Read(buffer),
+            pageInfo4: PageInfoConverter.Instance.Read(buffer),
+            pageInfo5: PageInfoConverter.Instance.Read(buffer)
             );
     }
 
     public override int SizeOf(IndexStatus value) {
         return
-            CoreConverters.PrimitiveConverter.SizeOf(value.rootCount) +
-            CoreConverters.PrimitiveConverter.SizeOf(value.itemCount) +
-            CoreConverters.PrimitiveConverter.SizeOf(value.pendingCount) +
-            SlotsConverter.Instance.SizeOf(value.slots) +
-            PageInfoConverter.INSTANCE.SizeOf(value.pageInfo1) +
-            PageInfoConverter.INSTANCE.SizeOf(value.pageInfo2) +
-            PageInfoConverter.INSTANCE.SizeOf(value.pageInfo3) +
-            PageInfoConverter.INSTANCE.SizeOf(value.pageInfo4) +
-            PageInfoConverter.INSTANCE.SizeOf(value.pageInfo5);
+            UInt64Converter.Instance.SizeOf(value.rootCount) +
+            UInt64Converter.Instance.SizeOf(value.itemCount) +
+            UInt64Converter.Instance.SizeOf(value.pendingCount) +
+            SlotStatisticsConverter.Instance.SizeOf(value.slots) +
+            PageInfoConverter.Instance.SizeOf(value.pageInfo1) +
+            PageInfoConverter.Instance.SizeOf(value.pageInfo2) +
+            PageInfoConverter.Instance.SizeOf(value.pageInfo3) +
+            PageInfoConverter.Instance.SizeOf(value.pageInfo4) +
+            PageInfoConverter.Instance.SizeOf(value.pageInfo5);
     }
 
     public override void Write(IndexStatus value, FfiBuffer buffer) {
-        CoreConverters.PrimitiveConverter.Write(value.rootCount, buffer);
-        CoreConverters.PrimitiveConverter.Write(value.itemCount, buffer);
-        CoreConverters.PrimitiveConverter.Write(value.pendingCount, buffer);
-        SlotsConverter.Instance.Write(value.slots, buffer);
-        PageInfoConverter.INSTANCE.Write(value.pageInfo1, buffer);
-        PageInfoConverter.INSTANCE.Write(value.pageInfo2, buffer);
-        PageInfoConverter.INSTANCE.Write(value.pageInfo3, buffer);
-        PageInfoConverter.INSTANCE.Write(value.pageInfo4, buffer);
-        PageInfoConverter.INSTANCE.Write(value.pageInfo5, buffer);
+        UInt64Converter.Instance.Write(value.rootCount, buffer);
+        UInt64Converter.Instance.Write(value.itemCount, buffer);
+        UInt64Converter.Instance.Write(value.pendingCount, buffer);
+        SlotStatisticsConverter.Instance.Write(value.slots, buffer);
+        PageInfoConverter.Instance.Write(value.pageInfo1, buffer);
+        PageInfoConverter.Instance.Write(value.pageInfo2, buffer);
+        PageInfoConverter.Instance.Write(value.pageInfo3, buffer);
+        PageInfoConverter.Instance.Write(value.pageInfo4, buffer);
+        PageInfoConverter.Instance.Write(value.pageInfo5, buffer);
     }
 
 
@@ -85,71 +85,71 @@ internal class IndexStatusConverter: FfiConverterRustBuffer<IndexStatus> {
     public static IndexStatusConverter Instance = new IndexStatusConverter();
 }
 
-internal class ScanReportConverter: FfiConverterRustBuffer<ScanReport> {
-    public override ScanReport Read(FfiBuffer buffer) {
-        return new ScanReport(
-            sourceId: Int64Converters.NumericConverter.Read(buffer),
-            duration: Int64Converters.NumericConverter.Read(buffer),
+internal class SourceSnapshotConverter: FfiConverterRustBuffer<SourceSnapshot> {
+    public override SourceSnapshot Read(FfiBuffer buffer) {
+        return new SourceSnapshot(
+            name: StringConverter.Instance.Read(buffer),
+            root: StringConverter.Instance.Read(buffer),
             kind: SourceKindConverter.Instance.Read(buffer),
             state: SourceStateConverter.Instance.Read(buffer),
-            enabled: BoolCodec.BooleanConverter.Read(buffer),
-            name: NullableStringConverter.Instance.Read(buffer),
+            enabled: BooleanConverter.Instance.Read(buffer),
+            lastError: NullableStringConverter.Instance.Read(buffer),
             totalSize: NullableUInt64Converter.Instance.Read(buffer),
-            itemCount: CountConverters.Instance.Read(buffer)
+            itemCount: UInt32Converter.Instance.Read(buffer)
             );
     }
 
-    public override int SizeOf(ScanReport value) {
+    public override int SizeOf(SourceSnapshot value) {
         return
-            Int64Converters.NumericConverter.SizeOf(value.sourceId) +
-            Int64Converters.NumericConverter.SizeOf(value.duration) +
-            SourceKindConverter.Instance.SizeOf(value.kind) +
-            SourceStateConverter.Instance.SizeOf(value.state) +
-            BoolCodec.BooleanConverter.SizeOf(value.enabled) +
-            NullableStringConverter.Instance.SizeOf(value.name) +
-            NullableUInt64Converter.Instance.SizeOf(value.totalSize) +
-            CountConverters.Instance.SizeOf(value.itemCount);
+            StringConverter.Instance.SizeOf(value.Name) +
+            StringConverter.Instance.SizeOf(value.Root) +
+            SourceKindConverter.Instance.SizeOf(value.Kind) +
+            SourceStateConverter.Instance.SizeOf(value.State) +
+            BooleanConverter.Instance.SizeOf(value.Enabled) +
+            NullableStringConverter.Instance.SizeOf(value.LastError) +
+            NullableUInt64Converter.Instance.SizeOf(value.TotalSize) +
+            UInt32Converter.Instance.SizeOf(value.ItemCount);
     }
 
-    public override void Write(ScanReport value, FfiBuffer buffer) {
-        Int64Converters.NumericConverter.Write(value.sourceId, buffer);
-        Int64Converters.NumericConverter.Write(value.duration, buffer);
-        SourceKindConverter.Instance.Write(value.kind, buffer);
-        SourceStateConverter.Instance.Write(value.state, buffer);
-        BoolCodec.BooleanConverter.Write(value.enabled, buffer);
-        NullableStringConverter.Instance.Write(value.name, buffer);
-        NullableUInt64Converter.Instance.Write(value.totalSize, buffer);
-        CountConverters.Instance.Write(value.itemCount, buffer);
+    public override void Write(SourceSnapshot value, FfiBuffer buffer) {
+        StringConverter.Instance.Write(value.Name, buffer);
+        StringConverter.Instance.Write(value.Root, buffer);
+        SourceKindConverter.Instance.Write(value.Kind, buffer);
+        SourceStateConverter.Instance.Write(value.State, buffer);
+        BooleanConverter.Instance.Write(value.Enabled, buffer);
+        NullableStringConverter.Instance.Write(value.LastError, buffer);
+        NullableUInt64Converter.Instance.Write(value.TotalSize, buffer);
+        UInt32Converter.Instance.Write(value.ItemCount, buffer);
     }
 
 
-    public ScanReportConverter() {
+    public SourceSnapshotConverter() {
     }
-    public static ScanReportConverter Instance = new ScanReportConverter();
+    public static SourceSnapshotConverter Instance = new SourceSnapshotConverter();
 }
 
-internal class PagedResultConverter: FfiConverterRustBuffer<PagedResult> {
-    public override PagedResult Read(FfiBuffer buffer) {
-        return new PagedResult(
-            total: Int64Converters.NumericConverter.Read(buffer),
+internal class QueryMatcherConverter: FfiConverterRustBuffer<QueryMatcher> {
+    public override QueryMatcher Read(FfiBuffer buffer) {
+        return new QueryMatcher(
+            query: StringConverter.Instance.Read(buffer),
             matcherType: StringMatcherTypeConverter.Instance.Read(buffer)
             );
     }
 
-    public override int SizeOf(PagedResult value) {
+    public override int SizeOf(QueryMatcher value) {
         return
-            Int64Converters.NumericConverter.SizeOf(value.total) +
-            StringMatcherTypeConverter.Instance.SizeOf(value.matcherType);
+            StringConverter.Instance.SizeOf(value.Query) +
+            StringMatcherTypeConverter.Instance.SizeOf(value.MatcherType);
     }
 
-    public override void Write(PagedResult value, FfiBuffer buffer) {
-        Int64Converters.NumericConverter.Write(value.total, buffer);
-        StringMatcherTypeConverter.Instance.Write(value.matcherType, buffer);
+    public override void Write(QueryMatcher value, FfiBuffer buffer) {
+        StringConverter.Instance.Write(value.Query, buffer);
+        StringMatcherTypeConverter.Instance.Write(value.MatcherType, buffer);
     }
 
 
-    public PagedResultConverter() {
+    public QueryMatcherConverter() {
     }
-    public static PagedResultConverter Instance = new PagedResultConverter();
+    public static QueryMatcherConverter Instance = new QueryMatcherConverter();
 }
 }

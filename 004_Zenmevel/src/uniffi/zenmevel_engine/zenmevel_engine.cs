@@ -14,6 +14,11 @@ namespace uniffi.zenmevel_engine {
             handle = pointer;
         }
 
+        public ZenmevelEngine(string userId, string logPath, string dataDir)
+            : this(RustCallHelper.CallRust<IntPtr, EngineError>(EngineErrorConverter.Instance,
+                (ref RustCallStatus status) => ZenmevelEngineNative.NewEngine(StringConverter.Instance.Lower(userId), StringConverter.Instance.Lower(logPath), StringConverter.Instance.Lower(dataDir), ref status))) {
+        }
+
         ~ZenmevelEngine() {
             Release();
         }
@@ -74,72 +79,72 @@ namespace uniffi.zenmevel_engine {
             }
         }
 
-        public ScanReport GetRecordByPath(string path) {
-            return InvokeWithHandleResult(pointer => ScanReportConverter.Instance.Lift(
+        public SourceSnapshot GetRecordByPath(string path) {
+            return InvokeWithHandleResult(pointer => SourceSnapshotConverter.Instance.Lift(
                 RustCallHelper.CallRust<RustBuffer, EngineError>(EngineErrorConverter.Instance,
-                    (ref RustCallStatus status) => ZenmevelEngineNative.AddFolderSource(pointer, Int64Converters.NumericConverter.Lower(path), ref status))));
+                    (ref RustCallStatus status) => ZenmevelEngineNative.AddFolderSource(pointer, StringConverter.Instance.Lower(path), ref status))));
         }
 
-        public ScanReport GetRecordByQuery(EngineState state) {
-            return InvokeWithHandleResult(pointer => ScanReportConverter.Instance.Lift(
+        public SourceSnapshot GetRecordByQuery(CustomFolderSpec state) {
+            return InvokeWithHandleResult(pointer => SourceSnapshotConverter.Instance.Lift(
                 RustCallHelper.CallRust<RustBuffer, EngineError>(EngineErrorConverter.Instance,
-                    (ref RustCallStatus status) => ZenmevelEngineNative.AddFolderSourceWithOptions(pointer, EngineStateConverter.INSTANCE.Lower(state), ref status))));
+                    (ref RustCallStatus status) => ZenmevelEngineNative.AddFolderSourceWithOptions(pointer, CustomFolderSpecConverter.Instance.Lower(state), ref status))));
         }
 
-        public ScanReport AddNtfsSource(string volume) {
-            return InvokeWithHandleResult(pointer => ScanReportConverter.Instance.Lift(
+        public SourceSnapshot AddNtfsSource(string volume) {
+            return InvokeWithHandleResult(pointer => SourceSnapshotConverter.Instance.Lift(
                 RustCallHelper.CallRust<RustBuffer, EngineError>(EngineErrorConverter.Instance,
-                    (ref RustCallStatus status) => ZenmevelEngineNative.AddNtfsSource(pointer, Int64Converters.NumericConverter.Lower(volume), ref status))));
+                    (ref RustCallStatus status) => ZenmevelEngineNative.AddNtfsSource(pointer, StringConverter.Instance.Lower(volume), ref status))));
         }
 
-        public ScanReport GetRecordByFilter(SixFieldRecord options) {
-            return InvokeWithHandleResult(pointer => ScanReportConverter.Instance.Lift(
+        public SourceSnapshot GetRecordByFilter(AddNtfsVolumePayload options) {
+            return InvokeWithHandleResult(pointer => SourceSnapshotConverter.Instance.Lift(
                 RustCallHelper.CallRust<RustBuffer, EngineError>(EngineErrorConverter.Instance,
-                    (ref RustCallStatus status) => ZenmevelEngineNative.AddNtfsSourceWithOptions(pointer, SixFieldRecordConverter.Instance.Lower(options), ref status))));
+                    (ref RustCallStatus status) => ZenmevelEngineNative.AddNtfsSourceWithOptions(pointer, AddNtfsVolumePayloadConverter.Instance.Lower(options), ref status))));
         }
 
-        public ScanReport GetRecordByOptions(TwoFieldRecord options) {
-            return InvokeWithHandleResult(pointer => ScanReportConverter.Instance.Lift(
+        public SourceSnapshot GetRecordByOptions(PersistedSource options) {
+            return InvokeWithHandleResult(pointer => SourceSnapshotConverter.Instance.Lift(
                 RustCallHelper.CallRust<RustBuffer, EngineError>(EngineErrorConverter.Instance,
-                    (ref RustCallStatus status) => ZenmevelEngineNative.AddPersistedSource(pointer, TwoFieldRecordConverter.Instance.Lower(options), ref status))));
+                    (ref RustCallStatus status) => ZenmevelEngineNative.AddPersistedSource(pointer, PersistedSourceConverter.Instance.Lower(options), ref status))));
         }
 
         public void RemovePath(string requestId) {
             InvokeWithHandle(pointer => RustCallHelper.CallRustVoidDefault(
-                (ref RustCallStatus status) => ZenmevelEngineNative.CancelRequest(pointer, Int64Converters.NumericConverter.Lower(requestId), ref status)));
+                (ref RustCallStatus status) => ZenmevelEngineNative.CancelRequest(pointer, StringConverter.Instance.Lower(requestId), ref status)));
         }
 
         public void RemoveName(string path) {
             InvokeWithHandle(pointer => RustCallHelper.CallRustVoid<EngineError>(EngineErrorConverter.Instance,
-                (ref RustCallStatus status) => ZenmevelEngineNative.DumpSourcesRaw(pointer, Int64Converters.NumericConverter.Lower(path), ref status)));
+                (ref RustCallStatus status) => ZenmevelEngineNative.DumpSourcesRaw(pointer, StringConverter.Instance.Lower(path), ref status)));
         }
 
-        public FileIndexEntry UpdateRecord(string query, FiveFieldRecord options) {
+        public FileIndexEntry UpdateRecord(string query, SearchQuery3 options) {
             return InvokeWithHandleResult(pointer => FileIndexEntryConverter.Instance.Lift(
                 RustCallHelper.CallRust<RustBuffer, EngineError>(EngineErrorConverter.Instance,
-                    (ref RustCallStatus status) => ZenmevelEngineNative.GetFacetSummary(pointer, Int64Converters.NumericConverter.Lower(query), FiveFieldRecordConverter.Instance.Lower(options), ref status))));
+                    (ref RustCallStatus status) => ZenmevelEngineNative.GetFacetSummary(pointer, StringConverter.Instance.Lower(query), SearchQuery3Converter.Instance.Lower(options), ref status))));
         }
 
         public string GetDisplayText(string sourceId) {
-            return InvokeWithHandleResult(pointer => Int64Converters.NumericConverter.Lift(
+            return InvokeWithHandleResult(pointer => StringConverter.Instance.Lift(
                 RustCallHelper.CallRust<RustBuffer, EngineError>(EngineErrorConverter.Instance,
                     (ref RustCallStatus status) => ZenmevelEngineNative.GetIndexerDiagnostics(pointer, NullableStringConverter.Instance.Lower(sourceId), ref status))));
         }
 
-        public ListingRecord GetSearchResults(string requestId, TripleInt range) {
-            return InvokeWithHandleResult(pointer => ListingConverter.Instance.Lift(
+        public SearchRequest GetSearchResults(string requestId, PageRequest range) {
+            return InvokeWithHandleResult(pointer => SearchRequestConverter.Instance.Lift(
                 RustCallHelper.CallRust<RustBuffer, EngineError>(EngineErrorConverter.Instance,
-                    (ref RustCallStatus status) => ZenmevelEngineNative.GetSearchResults(pointer, Int64Converters.NumericConverter.Lower(requestId), TripleIntConverter.INSTANCE.Lower(range), ref status))));
+                    (ref RustCallStatus status) => ZenmevelEngineNative.GetSearchResults(pointer, StringConverter.Instance.Lower(requestId), PageRequestConverter.Instance.Lower(range), ref status))));
         }
 
-        public List<SearchState> ListPages() {
-            return InvokeWithHandleResult(pointer => SearchStateListConverter.Instance.Lift(
+        public List<SourceInfo> ListPages() {
+            return InvokeWithHandleResult(pointer => ListConverters.SourceInfos.Lift(
                 RustCallHelper.CallRust<RustBuffer, EngineError>(EngineErrorConverter.Instance,
                     (ref RustCallStatus status) => ZenmevelEngineNative.GetSourceDebugInfos(pointer, ref status))));
         }
 
-        public List<ScanReport> ListRecords() {
-            return InvokeWithHandleResult(pointer => ScanReportListConverter.Instance.Lift(
+        public List<SourceSnapshot> ListRecords() {
+            return InvokeWithHandleResult(pointer => ListConverters.SourceSnapshots.Lift(
                 RustCallHelper.CallRust<RustBuffer, EngineError>(EngineErrorConverter.Instance,
                     (ref RustCallStatus status) => ZenmevelEngineNative.GetSourceInfos(pointer, ref status))));
         }
@@ -147,41 +152,41 @@ namespace uniffi.zenmevel_engine {
         public ItemRecord SetPageTitle(string path, SingleInt depth) {
             return InvokeWithHandleResult(pointer => ItemRecordConverter.Instance.Lift(
                 RustCallHelper.CallRust<RustBuffer, EngineError>(EngineErrorConverter.Instance,
-                    (ref RustCallStatus status) => ZenmevelEngineNative.GetTree(pointer, Int64Converters.NumericConverter.Lower(path), SingleIntConverter.INSTANCE.Lower(depth), ref status))));
+                    (ref RustCallStatus status) => ZenmevelEngineNative.GetTree(pointer, StringConverter.Instance.Lower(path), SingleIntConverter.Instance.Lower(depth), ref status))));
         }
 
         public void DeletePage(string sessionId) {
             InvokeWithHandle(pointer => RustCallHelper.CallRustVoid<EngineError>(EngineErrorConverter.Instance,
-                (ref RustCallStatus status) => ZenmevelEngineNative.OpenSession(pointer, Int64Converters.NumericConverter.Lower(sessionId), ref status)));
+                (ref RustCallStatus status) => ZenmevelEngineNative.OpenSession(pointer, StringConverter.Instance.Lower(sessionId), ref status)));
         }
 
         public bool PageExists(string sourceId) {
-            return InvokeWithHandleResult(pointer => BoolCodec.BooleanConverter.Lift(
+            return InvokeWithHandleResult(pointer => BooleanConverter.Instance.Lift(
                 RustCallHelper.CallRust<sbyte, EngineError>(EngineErrorConverter.Instance,
-                    (ref RustCallStatus status) => ZenmevelEngineNative.PollSource(pointer, Int64Converters.NumericConverter.Lower(sourceId), ref status))));
+                    (ref RustCallStatus status) => ZenmevelEngineNative.PollSource(pointer, StringConverter.Instance.Lower(sourceId), ref status))));
         }
 
-        public ScanReport GetPageByPath(string path) {
-            return InvokeWithHandleResult(pointer => ScanReportConverter.Instance.Lift(
+        public SourceSnapshot GetPageByPath(string path) {
+            return InvokeWithHandleResult(pointer => SourceSnapshotConverter.Instance.Lift(
                 RustCallHelper.CallRust<RustBuffer, EngineError>(EngineErrorConverter.Instance,
-                    (ref RustCallStatus status) => ZenmevelEngineNative.RebuildFolderSource(pointer, Int64Converters.NumericConverter.Lower(path), ref status))));
+                    (ref RustCallStatus status) => ZenmevelEngineNative.RebuildFolderSource(pointer, StringConverter.Instance.Lower(path), ref status))));
         }
 
-        public ScanReport GetPageByName(string volume) {
-            return InvokeWithHandleResult(pointer => ScanReportConverter.Instance.Lift(
+        public SourceSnapshot GetPageByName(string volume) {
+            return InvokeWithHandleResult(pointer => SourceSnapshotConverter.Instance.Lift(
                 RustCallHelper.CallRust<RustBuffer, EngineError>(EngineErrorConverter.Instance,
-                    (ref RustCallStatus status) => ZenmevelEngineNative.RebuildNtfsSource(pointer, Int64Converters.NumericConverter.Lower(volume), ref status))));
+                    (ref RustCallStatus status) => ZenmevelEngineNative.RebuildNtfsSource(pointer, StringConverter.Instance.Lower(volume), ref status))));
         }
 
         public void RemoveEntry(string sessionId) {
             InvokeWithHandle(pointer => RustCallHelper.CallRustVoid<EngineError>(EngineErrorConverter.Instance,
-                (ref RustCallStatus status) => ZenmevelEngineNative.ReleaseSession(pointer, Int64Converters.NumericConverter.Lower(sessionId), ref status)));
+                (ref RustCallStatus status) => ZenmevelEngineNative.ReleaseSession(pointer, StringConverter.Instance.Lower(sessionId), ref status)));
         }
 
         public bool HasEntry(string sourceId) {
-            return InvokeWithHandleResult(pointer => BoolCodec.BooleanConverter.Lift(
+            return InvokeWithHandleResult(pointer => BooleanConverter.Instance.Lift(
                 RustCallHelper.CallRust<sbyte, EngineError>(EngineErrorConverter.Instance,
-                    (ref RustCallStatus status) => ZenmevelEngineNative.RemoveSource(pointer, Int64Converters.NumericConverter.Lower(sourceId), ref status))));
+                    (ref RustCallStatus status) => ZenmevelEngineNative.RemoveSource(pointer, StringConverter.Instance.Lower(sourceId), ref status))));
         }
 
         public void ClearAll() {
@@ -189,16 +194,16 @@ namespace uniffi.zenmevel_engine {
                 (ref RustCallStatus status) => ZenmevelEngineNative.SaveSources(pointer, ref status)));
         }
 
-        public FileEntry SetEntryValue(string sessionId, SearchQuery2 query) {
-            return InvokeWithHandleResult(pointer => FileEntryConverter.Instance.Lift(
+        public FileRecord SetEntryValue(string sessionId, SearchQuery2 query) {
+            return InvokeWithHandleResult(pointer => FileRecordConverter.Instance.Lift(
                 RustCallHelper.CallRust<RustBuffer, EngineError>(EngineErrorConverter.Instance,
-                    (ref RustCallStatus status) => ZenmevelEngineNative.Search(pointer, Int64Converters.NumericConverter.Lower(sessionId), SearchQueryConverter.Instance.Lower(query), ref status))));
+                    (ref RustCallStatus status) => ZenmevelEngineNative.Search(pointer, StringConverter.Instance.Lower(sessionId), SearchQueryConverter.Instance.Lower(query), ref status))));
         }
 
         public PageRecord SetTreeScope(string path, ulong nodeId, uint? depth) {
             return InvokeWithHandleResult(pointer => PageConverter.Instance.Lift(
                 RustCallHelper.CallRust<RustBuffer, EngineError>(EngineErrorConverter.Instance,
-                    (ref RustCallStatus status) => ZenmevelEngineNative.SetTreeScope(pointer, Int64Converters.NumericConverter.Lower(path), CoreConverters.PrimitiveConverter.Lower(nodeId), NullableUInt32Converter.Instance.Lower(depth), ref status))));
+                    (ref RustCallStatus status) => ZenmevelEngineNative.SetTreeScope(pointer, StringConverter.Instance.Lower(path), UInt64Converter.Instance.Lower(nodeId), NullableUInt32Converter.Instance.Lower(depth), ref status))));
         }
 
         public void Shutdown() {
@@ -206,27 +211,27 @@ namespace uniffi.zenmevel_engine {
                 (ref RustCallStatus status) => ZenmevelEngineNative.Shutdown(pointer, ref status)));
         }
 
-        public ScanReport GetPageByQuery(EngineState state) {
-            return InvokeWithHandleResult(pointer => ScanReportConverter.Instance.Lift(
+        public SourceSnapshot GetPageByQuery(CustomFolderSpec state) {
+            return InvokeWithHandleResult(pointer => SourceSnapshotConverter.Instance.Lift(
                 RustCallHelper.CallRust<RustBuffer, EngineError>(EngineErrorConverter.Instance,
-                    (ref RustCallStatus status) => ZenmevelEngineNative.UpdateFolderSourceOptions(pointer, EngineStateConverter.INSTANCE.Lower(state), ref status))));
+                    (ref RustCallStatus status) => ZenmevelEngineNative.UpdateFolderSourceOptions(pointer, CustomFolderSpecConverter.Instance.Lower(state), ref status))));
         }
 
-        public void UpdatePriorityRules(FourFieldRecord2 rules, List<string> paths) {
+        public void UpdateSettings(ScoringWeights rules, List<string> paths) {
             InvokeWithHandle(pointer => RustCallHelper.CallRustVoid<EngineError>(EngineErrorConverter.Instance,
-                (ref RustCallStatus status) => ZenmevelEngineNative.UpdatePriorityRules(pointer, FourFieldRecordConverter2.Instance.Lower(rules), FlagConverters.Instance.Lower(paths), ref status)));
+                (ref RustCallStatus status) => ZenmevelEngineNative.UpdatePriorityRules(pointer, ScoringWeightsConverter.Instance.Lower(rules), ListConverters.Strings.Lower(paths), ref status)));
         }
 
         public bool HasAnyTag(List<string> sourceIds, ulong timeoutMs) {
-            return InvokeWithHandleResult(pointer => BoolCodec.BooleanConverter.Lift(
+            return InvokeWithHandleResult(pointer => BooleanConverter.Instance.Lift(
                 RustCallHelper.CallRust<sbyte, EngineError>(EngineErrorConverter.Instance,
-                    (ref RustCallStatus status) => ZenmevelEngineNative.WaitForSourceIds(pointer, FlagConverters.Instance.Lower(sourceIds), CoreConverters.PrimitiveConverter.Lower(timeoutMs), ref status))));
+                    (ref RustCallStatus status) => ZenmevelEngineNative.WaitForSourceIds(pointer, ListConverters.Strings.Lower(sourceIds), UInt64Converter.Instance.Lower(timeoutMs), ref status))));
         }
 
-        public bool WaitForSources(ulong timeoutMs) {
-            return InvokeWithHandleResult(pointer => BoolCodec.BooleanConverter.Lift(
+        public bool WaitForAllIdle(ulong timeoutMs) {
+            return InvokeWithHandleResult(pointer => BooleanConverter.Instance.Lift(
                 RustCallHelper.CallRust<sbyte, EngineError>(EngineErrorConverter.Instance,
-                    (ref RustCallStatus status) => ZenmevelEngineNative.WaitForSources(pointer, CoreConverters.PrimitiveConverter.Lower(timeoutMs), ref status))));
+                    (ref RustCallStatus status) => ZenmevelEngineNative.WaitForSources(pointer, UInt64Converter.Instance.Lower(timeoutMs), ref status))));
         }
 
         private void DestroyHandle(ref RustCallStatus status) {
