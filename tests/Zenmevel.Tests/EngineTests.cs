@@ -1,0 +1,193 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using uniffi.zenmevel_engine;
+using Xunit;
+
+namespace Zenmevel.Tests
+{
+    /// <summary>
+    /// The uniffi binding's ZenmevelEngine over the native stand-in (libzenmevel_engine.so beside
+    /// the test binaries), on a folder each test writes.
+    /// </summary>
+    public class EngineTests : IDisposable
+    {
+        private readonly string root;
+        private readonly ZenmevelEngine engine;
+
+        public EngineTests()
+        {
+            root = Path.Combine(Path.GetTempPath(), "zenmevel-engine-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(root, "reports"));
+            File.WriteAllText(Path.Combine(root, "report1.txt"), "a");
+            File.WriteAllText(Path.Combine(root, "report2.txt"), "bb");
+            File.WriteAllText(Path.Combine(root, "report3.md"), "ccc");
+            File.WriteAllText(Path.Combine(root, "other.txt"), "dddd");
+            File.WriteAllText(Path.Combine(root, "reports", "report4.txt"), "eeeee");
+            engine = new ZenmevelEngine("test-user", Path.Combine(root, "engine.log"), root);
+            var snapshot = engine.GetRecordByQuery(new CustomFolderSpec(root, NoWeights(), new List<string>(), CustomIndexUpdateType.Never, 0, 0, 0, false));
+            Assert.Equal(SourceState.Ready, snapshot.State);
+            Assert.Equal(6u, snapshot.ItemCount);
+            engine.DeletePage("s1");
+        }
+
+        public void Dispose()
+        {
+            engine.Shutdown();
+            engine.Dispose();
+            Directory.Delete(root, true);
+        }
+
+        private static ScoringWeights NoWeights()
+        {
+            return new ScoringWeights(new List<PriorityNote>(), new List<PriorityRank>(), new List<PriorityEntry>(), new List<PriorityLabel>());
+        }
+
+        private static SearchQuery2 Query(string keyword, bool files = true, bool folders = true, List<string> extensions = null, SortBy sortBy = SortBy.CombinedScore, bool descending = false)
+        {
+            return new SearchQuery2(
+                pattern: "request-1",
+                queryTokens: new List<PathFilter> { new PathFilter(keyword, QueryTokenKind.Keyword, false) },
+                matcherType: StringMatcherType.Keyword,
+                maxResults: null,
+                priorFolders: new List<string>(),
+                folderMatchers: new List<AttributeFilter>(),
+                includeFiles: files,
+                includeFolders: folders,
+                minSize: null,
+                maxSize: null,
+                fileExtensions: extensions ?? new List<string>(),
+                excludeExtensions: new List<string>(),
+                modifiedAfter: null,
+                modifiedBefore: null,
+                onlyMatchBaseName: true,
+                sortBy: sortBy,
+                sortDescending: descending);
+        }
+
+        private List<SourceConfig> All(FileRecord summary)
+        {
+            return engine.GetSearchResults(summary.Name, new PageRequest(summary.Size, 0, 100)).Hits;
+        }
+
+        [Fact]
+        public void KeywordSearchPagesWithTheSessionCursor()
+        {
+            var summary = engine.SetEntryValue("s1", Query("REPORT"));
+            Assert.Equal("s1", summary.Name);
+            Assert.Equal(5ul, summary.Modified);
+
+            var seen = new List<string>();
+            for (ulong offset = 0; offset < 5; offset += 2)
+            {
+                var page = engine.GetSearchResults("s1", new PageRequest(summary.Size, offset, 2));
+                Assert.Equal(summary.Size, page.Offset);
+                seen.AddRange(page.Hits.Select(h => h.Label));
+            }
+            Assert.Equal(new[] { "report1.txt", "report2.txt", "report3.md", "report4.txt", "reports" }, seen.OrderBy(n => n, StringComparer.Ordinal));
+            var report4 = engine.GetSearchResults("s1", new PageRequest(summary.Size, 0, 5)).Hits.Single(h => h.Label == "report4.txt");
+            Assert.Equal(Path.Combine(root, "reports", "report4.txt"), report4.Path);
+            Assert.Equal(5ul, report4.MaxBytes);
+            Assert.False(report4.Recursive);
+        }
+
+        [Fact]
+        public void StaleCursorIsAnsweredWithTheCurrentOne()
+        {
+            var first = engine.SetEntryValue("s1", Query("report"));
+            var second = engine.SetEntryValue("s1", Query("other"));
+            var error = Assert.Throws<EngineError.NumberFailure>(() => engine.GetSearchResults("s1", new PageRequest(first.Size, 0, 10)));
+            Assert.Equal(second.Size, error.Value);
+            Assert.Equal("other.txt", All(second).Single().Label);
+        }
+
+        [Fact]
+        public void ExtensionAndFoldersOnlyFiltersNarrowTheHits()
+        {
+            var txt = All(engine.SetEntryValue("s1", Query("report", extensions: new List<string> { ".txt" })));
+            Assert.Equal(new[] { "report1.txt", "report2.txt", "report4.txt" }, txt.Select(h => h.Label).OrderBy(n => n));
+
+            var folders = All(engine.SetEntryValue("s1", Query("report", files: false)));
+            Assert.Equal("reports", folders.Single().Label);
+            Assert.True(folders.Single().Recursive);
+            Assert.Null(folders.Single().MaxBytes);
+        }
+
+        [Fact]
+        public void SortsByNameAndSize()
+        {
+            var byName = All(engine.SetEntryValue("s1", Query("report", sortBy: SortBy.FileName, descending: true)));
+            Assert.Equal(new[] { "reports", "report4.txt", "report3.md", "report2.txt", "report1.txt" }, byName.Select(h => h.Label));
+
+            var bySize = All(engine.SetEntryValue("s1", Query("report", folders: false, sortBy: SortBy.Size)));
+            Assert.Equal(new[] { "report1.txt", "report2.txt", "report3.md", "report4.txt" }, bySize.Select(h => h.Label));
+        }
+
+        [Fact]
+        public void FacetSummaryCountsResultsPerExtension()
+        {
+            var summary = engine.SetEntryValue("s1", Query("report"));
+            var facets = engine.UpdateRecord("s1", new SearchQuery3(summary.Size, "facet-1", new List<NamedPair>(), null, false));
+            Assert.True(facets.IsReady);
+            Assert.Equal(4ul, facets.fileCount);
+            Assert.Equal(1ul + 2 + 3 + 5, facets.IndexedSize);
+            var perExtension = facets.Added.ToDictionary(p => p.Path, p => p.Size);
+            Assert.Equal(3ul, perExtension["txt"]);
+            Assert.Equal(1ul, perExtension["md"]);
+
+            var grouped = engine.UpdateRecord("s1", new SearchQuery3(summary.Size, "facet-2",
+                new List<NamedPair> { new NamedPair("documents", new List<string> { "md" }) },
+                new FiveFieldRecord(includeFiles: true, includeFolders: false, includedPaths: new List<string> { "md" }, excludedPaths: new List<string>()), false));
+            Assert.Equal(1ul, grouped.Added.Single(p => p.Path == "documents").Size);
+            Assert.Equal(1ul, grouped.fileCount);
+        }
+
+        [Fact]
+        public void SourcesAndDiagnosticsNameTheIndexedFolder()
+        {
+            var source = engine.ListRecords().Single();
+            Assert.Equal(root, source.Root);
+            Assert.Equal(SourceKind.Folder, source.Kind);
+            Assert.Contains(root, engine.GetDisplayText(null));
+            Assert.Contains(root, engine.GetDisplayText(root));
+            Assert.DoesNotContain(root, engine.GetDisplayText("/no/such/source"));
+
+            Assert.True(engine.HasEntry(root));
+            Assert.Empty(engine.ListRecords());
+        }
+
+        [Fact]
+        public void PriorityRulesRankAndIgnoreHits()
+        {
+            var rules = new ScoringWeights(
+                new List<PriorityNote> { new PriorityNote(Priority.High, Path.Combine(root, "reports")) },
+                new List<PriorityRank>(),
+                new List<PriorityEntry> { new PriorityEntry(Priority.Ignored, "\\.md$", false, true) },
+                new List<PriorityLabel>());
+            engine.UpdateSettings(rules, new List<string> { Path.Combine(root, "other.txt") });
+
+            var hits = All(engine.SetEntryValue("s1", Query("r", folders: false)));
+            Assert.Equal("report4.txt", hits.First().Label);
+            Assert.DoesNotContain(hits, h => h.Label == "report3.md" || h.Label == "other.txt");
+        }
+
+        [Fact]
+        public void SearchOnAReleasedSessionFailsWithUnitFailure()
+        {
+            engine.RemoveEntry("s1");
+            Assert.Throws<EngineError.UnitFailure>(() => engine.SetEntryValue("s1", Query("report")));
+            Assert.Throws<EngineError.UnitFailure>(() => engine.RemoveEntry("s1"));
+        }
+
+        [Fact]
+        public void MissingFolderIsReportedAsASourceInError()
+        {
+            var missing = Path.Combine(root, "missing");
+            var snapshot = engine.GetRecordByQuery(new CustomFolderSpec(missing, NoWeights(), new List<string>(), CustomIndexUpdateType.Never, 0, 0, 0, false));
+            Assert.Equal(SourceState.Error, snapshot.State);
+            Assert.NotNull(snapshot.LastError);
+            Assert.Throws<EngineError.TextFailure>(() => engine.GetPageByPath(Path.Combine(root, "never-added")));
+        }
+    }
+}
