@@ -595,6 +595,7 @@ namespace Zenmevel.Common.FolderIndex
         Interval,
         Daily,
         Weekly,
+        Idle,
     }
     public enum CustomIndexUpdateIntervalType
     {

@@ -17,7 +17,7 @@ internal class SearchApiAdapter : ISearchResultsSource
 
 	public Task<SearchResultsSummary?> SearchAsync(PathDbSearchParam searchParam, SearchSessionToken searchSessionToken)
 	{
-		return searchEngine.kuw(searchParam, searchSessionToken);
+		return searchEngine.SearchByScore(searchParam, searchSessionToken);
 	}
 
 	public Task<List<PathDbSearchResult>> GetSearchResults(SearchSessionToken searchSessionToken, int Offset, int Count)

@@ -1178,9 +1178,9 @@ internal class FileSearchEngine : IEngineTestService
             entry = engine.UpdateRecord(session.SessionId, BuildFacetRequest(session.Cursor, requestId));
           }
 
-          // When IsReady is set no statistics are returned. Otherwise Added pairs become extension
+          // Until IsReady is set no statistics are returned. Then Added pairs become extension
           // counts and Removed pairs folder counts, keyed by Path with Size as the count.
-          if (entry.IsReady)
+          if (!entry.IsReady)
           {
             return null;
           }
@@ -1381,11 +1381,11 @@ internal class FileSearchEngine : IEngineTestService
 
     switch (custom.UpdateIntervalType)
     {
-      case CustomIndexUpdateIntervalType.Minutes:
+      case CustomIndexUpdateIntervalType.Minute:
         // e.g. 15 minutes gives 900 seconds and 2 hours gives 7200.
         updateIntervalSeconds = (uint)(custom.UpdateInterval * 60);
         break;
-      case CustomIndexUpdateIntervalType.Hours:
+      case CustomIndexUpdateIntervalType.Hour:
         updateIntervalSeconds = (uint)(custom.UpdateInterval * 3600);
         break;
       default:
@@ -1460,7 +1460,26 @@ internal class FileSearchEngine : IEngineTestService
     // A missing range or range end is sent as null.
     var timeMin = UnixSecondsFromDateTimeOffset(param.DateModifiedRange?.Item1);
     var timeMax = UnixSecondsFromDateTimeOffset(param.DateModifiedRange?.Item2);
-    return new uniffi.zenmevel_engine.SearchQuery2(q, tokens, matcherType, maxResults, priorFoldersK, folderMatchersK, searchFolders, searchFiles, timeMin, timeMax, fileExts, excludeExts, param.SizeMin, param.SizeMax, param.OnlyMatchBaseName, MapSortBy(sortBy, param.UseMatchScore), direction == ListSortDirection.Descending, false, ConvertFacetFilters(param.FacetFilters));
+    return new uniffi.zenmevel_engine.SearchQuery2(
+      pattern: q,
+      queryTokens: tokens,
+      matcherType: matcherType,
+      maxResults: maxResults,
+      priorFolders: priorFoldersK,
+      folderMatchers: folderMatchersK,
+      includeFiles: searchFiles,
+      includeFolders: searchFolders,
+      minSize: param.SizeMin,
+      maxSize: param.SizeMax,
+      fileExtensions: fileExts,
+      excludeExtensions: excludeExts,
+      modifiedAfter: timeMin,
+      modifiedBefore: timeMax,
+      onlyMatchBaseName: param.OnlyMatchBaseName,
+      sortBy: MapSortBy(sortBy, param.UseMatchScore),
+      sortDescending: direction == ListSortDirection.Descending,
+      fullPathSearch: false,
+      facetFilter: ConvertFacetFilters(param.FacetFilters));
   }
 
   private static uniffi.zenmevel_engine.FiveFieldRecord ConvertFacetFilters(FacetSearchFilters filters)
@@ -1472,11 +1491,11 @@ internal class FileSearchEngine : IEngineTestService
     }
 
     return new uniffi.zenmevel_engine.FiveFieldRecord(
-      filters.IncludeFolders,
-      filters.IncludeFiles,
-      filters.Extensions ?? new List<string>(),
-      filters.OtherFilesExcluding ?? new List<string>(),
-      ConvertTimeBucket(filters.TimeBucket));
+      includeFiles: filters.IncludeFiles,
+      includeFolders: filters.IncludeFolders,
+      includedPaths: filters.Extensions ?? new List<string>(),
+      excludedPaths: filters.OtherFilesExcluding ?? new List<string>(),
+      timeFilter: ConvertTimeBucket(filters.TimeBucket));
   }
 
   private static uniffi.zenmevel_engine.TimeBucket? ConvertTimeBucket(FacetTimeBucket? bucket)

@@ -123,7 +123,7 @@ internal class FileSearchProvider : ISearchProvider
         if (param.PriorFolders != null && !param.OnlySearchInPriorFolders)
         {
             param.OnlySearchInPriorFolders = true;
-            var priorResults = await _database.Search(param, context.GetTokenFor(this));
+            var priorResults = await _database.SearchPathDb(param, context.GetTokenFor(this));
 
             if (priorResults.Count < param.MaxResults)
             {
@@ -132,13 +132,13 @@ internal class FileSearchProvider : ISearchProvider
                 param.MaxResults -= priorResults.Count;
 
                 var results = priorResults;
-                results.AddRange(await _database.Search(param, context.GetTokenFor(this)));
+                results.AddRange(await _database.SearchPathDb(param, context.GetTokenFor(this)));
                 priorResults = results;
             }
 
             return priorResults.Where(r => !r.IsDeleted).Select(r => new PathSearchItem2(r, search){SecondaryText = prioritizedFolderPath, StringMatcher = param.StringMatcher}).ToList<ISearchItem>();
         }
 
-        return (await _database.Search(param, context.GetTokenFor(this))).Where(r => !r.IsDeleted).Select(r => new PathSearchItem2(r, search){SecondaryText = prioritizedFolderPath, StringMatcher = param.StringMatcher}).ToList<ISearchItem>();
+        return (await _database.SearchPathDb(param, context.GetTokenFor(this))).Where(r => !r.IsDeleted).Select(r => new PathSearchItem2(r, search){SecondaryText = prioritizedFolderPath, StringMatcher = param.StringMatcher}).ToList<ISearchItem>();
     }
 }

@@ -51,7 +51,7 @@ namespace Zenmevel.Core.Search
                 SearchFolders = false
             };
             param.MaxResults = 100;
-            var results = await file_indexer.kuv(param, session.GetTokenFor(this));
+            var results = await file_indexer.SearchPathDb(param, session.GetTokenFor(this));
             return results.GroupBy(result => result.FileName).Select(group =>
             {
                 var first = group.First();

@@ -56,7 +56,7 @@ internal class IndexingStatusViewModel : INotifyPropertyChanged
         watch.Start();
         IndexingInfo = string.Format(Loc.Get(LocKey.Tutorial_WelcomePage_IndexInfo), 0, 0.0.ToString("f2"));
         DispatcherTimer dispatcherTimer = new DispatcherTimer();
-        dispatcherTimer.Tick += async delegate { var info = await fileSearchManager_.GetIndexerInfo(); if (info is { })
+        dispatcherTimer.Tick += async delegate { var info = await fileSearchManager_.GetAllIndexerInfo(); if (info is { })
         {
             uint indexedCount = info.IndexedItemCount;
 

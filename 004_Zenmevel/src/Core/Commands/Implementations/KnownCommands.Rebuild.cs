@@ -21,7 +21,7 @@ namespace Zenmevel.Core.Commands.Implementations {
         [SuppressMessage("ReSharper", "AsyncVoidLambda", Justification = "Event handler")]
         protected override async Task ExecuteAsync(CommandContext commandArgs, string argString) {
             m_showNotification.Value.ShowNotification(null, Loc.Get(LocKey.RebuildIndex_BuildStart), NotificationIconType.None);
-            await m_indexers.TriggerRebuilding();
+            await m_indexers.RestartEngine();
             m_showNotification.Value.ShowNotification(null, Loc.Get(LocKey.RebuildIndex_BuildFinished), NotificationIconType.None);
         }
     }
