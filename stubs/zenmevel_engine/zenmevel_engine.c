@@ -796,7 +796,7 @@ static int match_entry(const Engine *e, const Query *q, const Entry *en, time_t 
     return q->words.count ? total / q->words.count : 1;
 }
 
-static int sort_key, sort_desc;
+static __thread int sort_key, sort_desc; /* read by compare_hits during qsort */
 
 static int compare_hits(const void *a, const void *b) {
     const Hit *x = a, *y = b;
