@@ -4,6 +4,9 @@ namespace Zenmevel.Core.FileSearchWindow
     {
         Standard,
         Compact,
-        Extended
+        Extended,
+
+        ConfirmLarge = Compact,
+        RefuseTooLarge = Extended
     }
 }

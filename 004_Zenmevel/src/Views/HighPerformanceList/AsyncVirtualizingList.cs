@@ -596,7 +596,17 @@ namespace Zenmevel.Views.HighPerformanceList
 
         public IEnumerator<T> GetEnumerator()
         {
-            yield break;
+            // Like CopyTo: stored items, the placeholder where a row is not loaded; nothing is fetched.
+            for (var i = 0; i < Count; i++)
+            {
+                T item;
+                lock (_stateLock)
+                {
+                    item = i < Count ? GetStoredItem(i) : Placeholder;
+                }
+
+                yield return item;
+            }
         }
 
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();

@@ -158,7 +158,7 @@ namespace Zenmevel.Views.HighPerformanceList
             for (var index = 0; index < _itemPeers.Count; index++)
             {
                 var target = index < realizedRows.Count
-                    ? RowState.FromRow(realizedRows[index], itemCount, _dataGrid.GetItemName(realizedRows[index].Item))
+                    ? RowState.FromRow(realizedRows[index], itemCount, _dataGrid.GetAutomationName(realizedRows[index].Item))
                     : RowState.Unrealized(itemCount);
                 structureChanged |= _itemPeers[index].UpdateState(target);
             }
@@ -514,12 +514,12 @@ namespace Zenmevel.Views.HighPerformanceList
                 _owner.SelectItem(this, false);
             }
 
-            protected int GetPositionInSetCore()
+            protected override int GetPositionInSetCore()
             {
                 return !_state.IsRealized ? 0 : _state.Index + 1;
             }
 
-            protected int GetSizeOfSetCore()
+            protected override int GetSizeOfSetCore()
             {
                 return _state.ItemCount;
             }

@@ -379,6 +379,19 @@ namespace Zenmevel.Views.HighPerformanceList
 			scrollViewer = null;
 		}
 
+		private void OnScrollViewerScrollChanged(object sender, ScrollChangedEventArgs e)
+		{
+			// A scroll applied by SetScrollVerticalOffset has scheduled its own prefetch, and a
+			// thumb drag waiting for its target leaves the prefetch to that request.
+			if (isLoadingScrollValue || (isThumbTracking && pendingScrollVerticalOffset != null))
+				return;
+
+			if (e.VerticalChange == 0 && e.ViewportHeightChange == 0 && e.ExtentHeightChange == 0)
+				return;
+
+			ScheduleVisibleRangePrefetch();
+		}
+
 		private void UpdateDeferredThumbScrollState()
 		{
 			if (scrollViewer != null)

@@ -8,7 +8,7 @@ namespace Zenmevel.Views.HighPerformanceList
 
         bool TryGetLoadedItem(int index, out T item);
 
-        IEnumerable<(int, T)> EnumerateLoadedItems();
+        IEnumerable<(int Index, T Item)> EnumerateLoadedItems();
 
         bool TryReplaceLoadedItem(int index, T newItem);
     }
