@@ -198,4 +198,22 @@ namespace Zenmevel.Tests
             Assert.Equal(-1, SelectionOperations.MoveSelection(model, 3, 0, 1, extend: false));
         }
     }
+
+    public class FileSearchWindowSettingsTests
+    {
+        [Fact]
+        public void ColumnsStartWithTheFourDefaults_AndAChangedWidthIsSavedAndLoaded()
+        {
+            var settings = new FileSearchWindowSettings();
+            Assert.Equal(new[] { "FileName", "Path", "Size", "DateModified" }, settings.Columns.Select(c => c.Id));
+            settings.Columns[2].Width = 120;
+            settings.WindowWidth = 900;
+
+            var loaded = new FileSearchWindowSettings();
+            loaded.LoadSetting(settings.SaveSetting());
+            Assert.Equal(120, loaded.Columns.Single(c => c.Id == FileSearchWindowSettings.Column.Size).Width);
+            Assert.Null(loaded.Columns[0].Width);
+            Assert.Equal(900, loaded.WindowWidth);
+        }
+    }
 }

@@ -32,7 +32,7 @@ public class FileSearchWindowSettings : SettingSection<FileSearchWindowSettings>
     private int _sideBarWidth;
 
     [JsonProperty("Columns")]
-    public DefaultItemsList<ColumnSettings, string> ColumnsStorage;
+    public DefaultItemsList<ColumnSettings, string> ColumnsStorage = new(GetDefaultColumns, c => c.Id, null, false);
 
     [JsonProperty(nameof(WindowWidth))]
     public int WindowWidth
