@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 using Zenmevel.FileAppPlugin;
-using Zenmevel.Interop.Shell;
-using Zenmevel.Interop.Win32;
+using static Zenmevel.Interop.Shell;
+using static Zenmevel.Interop.Win32;
 using Zenmevel.Localization;
 using Zenmevel.Views.ViewModels;
 using Zenmevel.Views.Icons;
@@ -78,7 +78,7 @@ namespace Zenmevel.Core.Menus.ViewModels
 
                 if (item != null)
                 {
-                    name = PidlHelpers.GetName(item.GetPidl(), SIGDN.NORMALDISPLAY);
+                    name = PidlHelpers.GetName(item.PIDL(), SIGDN.NORMALDISPLAY);
 
                     var attributes = SFGAO.FOLDER | SFGAO.FILESYSTEM;
                     if (PidlHelpers.GetAttributes(item, ref attributes))
