@@ -13,11 +13,11 @@ namespace Zenmevel.Main.Options
 			if (value is DiskSearchPriority priority)
 				switch (priority)
 				{
-					case DiskSearchPriority.Disabled:
+					case DiskSearchPriority.Ignored:
 						return Loc.Get(LocKey.options_options_options_component_diskSearchPriorityDisabled);
 					case DiskSearchPriority.Low:
 						return Loc.Get(LocKey.options_options_options_component_diskSearchPriorityLow);
-					case DiskSearchPriority.Medium:
+					case DiskSearchPriority.Normal:
 						return Loc.Get(LocKey.options_options_options_component_diskSearchPriorityMedium);
 					case DiskSearchPriority.High:
 						return Loc.Get(LocKey.options_options_options_component_diskSearchPriorityHigh);
