@@ -7,6 +7,7 @@ using Newtonsoft.Json.Linq;
 using Xunit;
 using Zenmevel.Core.Settings;
 using Zenmevel.Core.WebSearch;
+using Zenmevel.Core.Services;
 
 namespace Zenmevel.Tests
 {

@@ -8,6 +8,7 @@ using Zenmevel.Core.FileSearchWindow;
 using Zenmevel.Core.Settings;
 using Zenmevel.Core.WebSearch;
 using Zenmevel.Core.Interfaces;
+using Zenmevel.Core.Services;
 
 namespace Zenmevel.Main
 {

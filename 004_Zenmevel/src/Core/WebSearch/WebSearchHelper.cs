@@ -1,5 +1,6 @@
 using System.IO;
 using Zenmevel.Core.Settings;
+using Zenmevel.Core.Services;
 
 namespace Zenmevel.Core.WebSearch
 {

@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 
-namespace Zenmevel.Core.Settings
+namespace Zenmevel.Core.Services
 {
     public enum PathType
     {
