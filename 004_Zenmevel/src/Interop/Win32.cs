@@ -202,10 +202,10 @@ namespace Zenmevel.Interop
         public static extern bool DestroyIcon(IntPtr hIcon);
 
         [DllImport("kernel32.dll", CharSet = CharSet.Unicode, SetLastError = true)]
-        public static extern IntPtr CreateFileMapping(IntPtr hFile, IntPtr attributes, FileProtection protect, uint maximumSizeHigh, uint maximumSizeLow, string name);
+        public static extern IntPtr CreateFileMapping(IntPtr hFile, nint attributes, FileProtection protect, uint maximumSizeHigh, uint maximumSizeLow, string name);
 
         [DllImport("kernel32.dll", SetLastError = true)]
-        public static extern IntPtr MapViewOfFile(IntPtr hFileMappingObject, FileRights desiredAccess, uint fileOffsetHigh, uint fileOffsetLow, UIntPtr numberOfBytesToMap);
+        public static extern IntPtr MapViewOfFile(IntPtr hFileMappingObject, FileRights desiredAccess, uint fileOffsetHigh, uint fileOffsetLow, nuint numberOfBytesToMap);
 
         [DllImport("kernel32.dll")]
         public static extern bool UnmapViewOfFile(IntPtr baseAddress);
@@ -214,7 +214,7 @@ namespace Zenmevel.Interop
         public static extern bool CloseHandle(IntPtr handle);
 
         [DllImport("kernel32.dll", EntryPoint = "RtlZeroMemory")]
-        public static extern void ZeroMemory(IntPtr destination, UIntPtr length);
+        public static extern void ZeroMemory(IntPtr destination, IntPtr length);
 
         [DllImport("kernel32.dll", EntryPoint = "RtlMoveMemory")]
         public static extern void CopyMemory(IntPtr destination, IntPtr source, uint length);

@@ -278,11 +278,11 @@ internal partial class HookClient : IDisposable
     {
         lock (this.syncRoot)
         {
-            this.PointerToDataBase->Bounds.dragdrop_dataHandle = (int) (IntPtr) hDroppedData;
-            this.PointerToDataBase->Bounds.dragdrop_wndType = CombineWords((uint) mainType, (uint) subType);
-            this.PointerToDataBase->Bounds.dragdrop_processed = 0;
+            this.PointerToDataBase->Bounds.Left = (uint) (int) (IntPtr) hDroppedData;
+            this.PointerToDataBase->Bounds.Top = CombineWords((uint) mainType, (uint) subType);
+            this.PointerToDataBase->Bounds.Right = 0;
             Win32.SendMessage(toolbarWindowHwnd, HookConstants.WindowMessageId, (IntPtr) 33569, hwndFrom);
-            int dragDropProcessed = this.PointerToDataBase->Bounds.dragdrop_processed;
+            int dragDropProcessed = this.PointerToDataBase->Bounds.Right;
             return dragDropProcessed != 0;
         }
     }
@@ -300,7 +300,7 @@ internal partial class HookClient : IDisposable
         return lpdwResult != IntPtr.Zero ? buffer.ToString() : null;
     }
 
-    public unsafe IntPtr SendCopyData(IntPtr fromWindow, IntPtr targetWindow, IntPtr data_dwData, int data_cbData, byte[] data_lpData, uint userIL = 0)
+    public unsafe IntPtr SendCopyData(IntPtr targetWindow, IntPtr fromWindow, IntPtr data_dwData, int data_cbData, byte[] data_lpData, uint userIL = 0)
     {
         fixed (byte* lpData = data_lpData)
         {
@@ -443,11 +443,7 @@ internal partial class HookClient : IDisposable
                 Win32.CopyMemory(bytesField, copyData.Value.lpData, (uint) copyData.Value.cbData);
             }
 
-            IntPtr zenmevelHookHwnd = (IntPtr) (long) this.PointerToDataBase->EventCode;
-            if (sizeof (IntPtr) == 8)
-            {
-                zenmevelHookHwnd = (IntPtr) (long) this.PointerToDataBase->EventFlags;
-            }
+            IntPtr zenmevelHookHwnd = this.GetSharedSlot(targetWindow);
 
             Win32.COPYDATASTRUCT lParam = new Win32.COPYDATASTRUCT
             {

@@ -49,7 +49,7 @@ internal class SharedMemory : IDisposable
         if (ConvertStringSecurityDescriptorToSecurityDescriptor(StringResources.GetString(50564), 1,
                 out var descriptor, IntPtr.Zero))
         {
-            if (GetSecurityDescriptorDacl(descriptor, out var _, out var acl, out var _))
+            if (GetSecurityDescriptorSacl(descriptor, out var _, out var acl, out var _))
                 SetNamedSecurityInfo(name, SE_OBJECT_TYPE.SE_KERNEL_OBJECT,
                     SECURITY_INFORMATION.LABEL_SECURITY_INFORMATION, IntPtr.Zero,
                     IntPtr.Zero, IntPtr.Zero, acl);

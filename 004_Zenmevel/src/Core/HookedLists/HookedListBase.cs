@@ -20,7 +20,7 @@ internal abstract class HookedListBase : IDisposable
     
     public event EventHandler Moved;
     
-    public event EventHandler Resized;
+    public event EventHandler DoubleClicked;
     
     public event EventHandler Closed;
     
@@ -38,16 +38,16 @@ internal abstract class HookedListBase : IDisposable
         hook = client;
         client.TryRegisterWindow(windowHandle, 4, parentHandle);
         client.TryRegisterWindow(windowHandle, 3, parentHandle);
-        hook.MessageHook.qdr += new EventHandler<HookEventArgs>(OnHookEvent);
-        hook.MessageHook.qds += new EventHandler<HookMessageWrapper>(OnHookMessage);
+        hook.MessageHook.MessageReceived += new EventHandler<HookEventArgs>(OnHookEvent);
+        hook.MessageHook.CallCompleted += new EventHandler<HookMessageWrapper>(OnHookMessage);
     }
     
     public void Dispose()
     {
         hook.UnregisterWindow(windowHandle, 4);
         hook.UnregisterWindow(windowHandle, 3);
-        hook.MessageHook.qdr -= new EventHandler<HookEventArgs>(OnHookEvent);
-        hook.MessageHook.qds -= new EventHandler<HookMessageWrapper>(OnHookMessage);
+        hook.MessageHook.MessageReceived -= new EventHandler<HookEventArgs>(OnHookEvent);
+        hook.MessageHook.CallCompleted -= new EventHandler<HookMessageWrapper>(OnHookMessage);
     }
     
     public Rect GetBounds()
@@ -64,7 +64,7 @@ internal abstract class HookedListBase : IDisposable
         e.Handled = true;
         switch (e.Message) {
         case 32973:
-            Closed?.Invoke(this, null);
+            DoubleClicked?.Invoke(this, null);
             break;
         case 32969:
             FocusGained?.Invoke(this, null);
@@ -77,7 +77,7 @@ internal abstract class HookedListBase : IDisposable
             Moved?.Invoke(this, null);
             break;
         case 32971:
-            Resized?.Invoke(this, null);
+            Closed?.Invoke(this, null);
             break;
         }
     }

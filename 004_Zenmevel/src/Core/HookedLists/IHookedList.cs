@@ -7,8 +7,8 @@ namespace Zenmevel.Core.HookedLists
 {
     interface IHookedListSource
     {
-        List<HookedListBase> Entries { get; }
-        HookedListBase Root { get; }
+        List<HookedListBase> Items { get; }
+        HookedListBase ActiveItem { get; }
     }
 
     interface IHookedListItem

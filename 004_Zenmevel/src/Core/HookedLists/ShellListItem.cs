@@ -50,7 +50,7 @@ internal class ShellListItem : IHookedListItem
     {
         const SVSIF flags = SVSIF.SVSI_SELECT | SVSIF.SVSI_DESELECTOTHERS | SVSIF.SVSI_ENSUREVISIBLE |
                             SVSIF.SVSI_FOCUSED | SVSIF.SVSI_TRANSLATEPT | SVSIF.SVSI_NOTAKEFOCUS;
-        hook.izm(viewHandle, child.PIDL(), (uint)flags);
+        hook.SelectDialogItem(viewHandle, child.PIDL(), (uint)flags);
     }
     
     private void ActivateOwner()
@@ -58,7 +58,7 @@ internal class ShellListItem : IHookedListItem
         hook.ActivateWindow(windowHandle, viewHandle);
     }
     
-    public async Task __n1add800a5124b47273590edf()
+    public async Task DoubleClickAsync()
     {
         await OpenAsync();
         await Task.Run(ActivateOwner);
@@ -80,7 +80,7 @@ internal class ShellListItem : IHookedListItem
         return PidlHelpers.GetFileSystemPath(fullItem.Value.PIDL());
     }
     
-    public async Task<ImageSource> __neff8cf1c8c7be4f5905ec17b(int size)
+    public async Task<ImageSource> GetIconAsync(int size)
     {
         if (iconLoaded) {
             return icon;

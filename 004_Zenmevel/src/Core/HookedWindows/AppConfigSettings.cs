@@ -39,6 +39,8 @@ internal class AppConfigSettings : Zenmevel.Core.Settings.ISaveSetting
         set => typeConfigs = value;
     }
 
+    public event EventHandler Changed;
+
     public string SettingSectionName
     {
         get => settingSectionName;
@@ -67,9 +69,9 @@ internal class AppConfigSettings : Zenmevel.Core.Settings.ISaveSetting
     {
         return (JToken)new JObject
         {
-            [StringResources.GetString(51188)] =
+            [StringResources.GetString(50791)] =
                 TypeConfigs.ToJson(),
-            [StringResources.GetString(53445)] =
+            [StringResources.GetString(50764)] =
                 PathConfigs.ToJson()
         };
     }

@@ -72,12 +72,12 @@ internal abstract class HookedWindowBase : IHookedListSource, IDisposable
         {
             if (windowPlugin.AllowsWindows)
             {
-                Hook.AddHook(WindowHostBase.HookSlot.FileDrop);
+                Hook.AddHook(WindowHostBase.HookSlot.PrimarySlot);
             }
 
             if (windowPlugin.AllowsFileOpen)
             {
-                provider.AddHook(WindowHostBase.HookSlot.SaveFile);
+                provider.AddHook(WindowHostBase.HookSlot.SecondarySlot);
             }
         }
 
@@ -210,14 +210,14 @@ internal abstract class HookedWindowBase : IHookedListSource, IDisposable
            
         Items.Add(list);
         
-        list.Resized += AttachListProvider_FileDropped;
+        list.Closed += AttachListProvider_FileDropped;
         list.FocusGained += (_, __) =>
         {
             _logger.Trace(StringResources.GetString(52726), list.Handle);
             ActiveItem = list;
         };
         list.FocusLost += (_, __) => _logger.Trace(StringResources.GetString(52674), list.Handle);
-        list.Closed += ListProvider_MouseDoubleClicked;
+        list.DoubleClicked += ListProvider_MouseDoubleClicked;
 
         if (AppConfig.EnableInstantTypeSearch)
         {

@@ -1,5 +1,10 @@
 namespace Zenmevel.Core.HookedWindows
 {
+    /// <summary>
+    /// One kind of window the program attaches to. ProcessName is the id of the plug-in that wraps it;
+    /// WindowFileAppPlugin reads IsVisible .. IsPinned as IsOpenedFolderProvider, IsQuickSwitchTarget,
+    /// IsSharedAcrossApplications, AllowsTabs, AllowsWindows, AllowsFolderOpen and AllowsFileOpen.
+    /// </summary>
     internal interface IHookedWindowInfo
     {
         WindowHostBase ComputeLayout(LayoutRequest request);
@@ -18,6 +23,10 @@ namespace Zenmevel.Core.HookedWindows
     internal enum HookedWindowState
     {
         Active,
-        Inactive
+        Inactive,
+        Window,
+        Dialog,
+        OpenSaveDialog,
+        Other
     }
 }

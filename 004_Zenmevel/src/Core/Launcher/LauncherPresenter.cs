@@ -69,7 +69,7 @@ namespace Zenmevel.Core.Launcher
 			this.shellOpener = shellOpener;
 			this.trackingEventHub = trackingEventHub;
 
-			hookClient.MessageHook.qdr += OnHookMessage;
+			hookClient.MessageHook.MessageReceived += OnHookMessage;
 
 
 			RegisterHotkeys();

@@ -28,6 +28,16 @@ namespace Zenmevel.Core.HookedWindows.Implementations
 
         public bool IsExperimental => true;
 
+        string IHookedWindowInfo.ProcessName => ProviderName;
+        bool IHookedWindowInfo.IsVisible => Kind == HookedWindowState.Window;
+        bool IHookedWindowInfo.IsMinimized => Kind == HookedWindowState.Dialog;
+        bool IHookedWindowInfo.IsTopmost => Kind == HookedWindowState.Dialog;
+        bool IHookedWindowInfo.IsElevated => SupportsSelection;
+        bool IHookedWindowInfo.IsCloaked => IsVisibleInMenu;
+        bool IHookedWindowInfo.IsFullScreen => SupportsNavigation;
+        bool IHookedWindowInfo.IsPinned => RequiresForeground;
+        HookedWindowState IHookedWindowInfo.State => Kind;
+
         public HookedWindowState Kind => HookedWindowState.Dialog;
 
         public WindowHostBase ComputeLayout(LayoutRequest request)

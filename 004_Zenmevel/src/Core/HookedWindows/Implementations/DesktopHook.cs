@@ -10,7 +10,7 @@ using Screen = System.Windows.Forms.Screen;
 
 namespace Zenmevel.Core.HookedWindows.Implementations;
 
-internal class DesktopHook : HookedWindowBase
+internal class DesktopHook : ShellWindowHook
 {
     public DesktopHook()
         : base(WND_MAINTYPE.WND_DESKTOP)

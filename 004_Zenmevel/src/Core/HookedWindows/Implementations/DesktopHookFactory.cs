@@ -20,12 +20,22 @@ internal class DesktopHookFactory : IHookedWindowInfo
 
     public bool CanClose => true;
 
+    string IHookedWindowInfo.ProcessName => WindowClassName;
+    bool IHookedWindowInfo.IsVisible => CanClose;
+    bool IHookedWindowInfo.IsMinimized => Category == HookedWindowState.OpenSaveDialog;
+    bool IHookedWindowInfo.IsTopmost => Category == HookedWindowState.OpenSaveDialog;
+    bool IHookedWindowInfo.IsElevated => SupportsCopy;
+    bool IHookedWindowInfo.IsCloaked => CaptureMouse;
+    bool IHookedWindowInfo.IsFullScreen => SupportsPaste;
+    bool IHookedWindowInfo.IsPinned => ProcessesKeys;
+    HookedWindowState IHookedWindowInfo.State => Category;
+
     public HookedWindowState Category => HookedWindowState.Other;
 
 #pragma warning disable CS0618
     public WindowHostBase ComputeLayout(LayoutRequest request)
     {
-        if (request.pwu != "Progman" && request.pwu != "WorkerW")
+        if (request.ClassName != "Progman" && request.ClassName != "WorkerW")
             return null;
 
         return new DesktopHook();

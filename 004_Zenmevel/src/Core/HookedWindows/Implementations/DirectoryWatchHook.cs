@@ -15,9 +15,9 @@ internal class DirectoryWatchHook : ExplorerWindowHook, ITextChangeNotifier
     private string _currentDirectory;
     private Task _directoryTask;
 
-    public event Action<string> PathChanged2;
+    public event Action<string> TitleChanged;
 
-    public event Action<string> FileDetected;
+    public event Action<string> PathChanged;
 
     public DirectoryWatchHook(WND_MAINTYPE type)
         : base(type)
@@ -53,7 +53,7 @@ internal class DirectoryWatchHook : ExplorerWindowHook, ITextChangeNotifier
 
         path = path.TrimEnd('\\');
         _currentDirectory = path;
-        PathChanged2?.Invoke(path);
+        TitleChanged?.Invoke(path);
     }
 
     private async Task ScanFileAsync(string fileStringOrPath)
@@ -74,7 +74,7 @@ internal class DirectoryWatchHook : ExplorerWindowHook, ITextChangeNotifier
             if (File.Exists(filePath))
             {
                 _logger.Debug("OpenFileRequested. " + filePath);
-                FileDetected?.Invoke(filePath);
+                PathChanged?.Invoke(filePath);
             }
         }
         catch (Exception e)

@@ -16,18 +16,18 @@ internal class ExplorerAddressHook : CommonFileDialogWindow
             return false;
 
         var text = "\"" + fileName + "\"";
-        hookService.izb(window, text);
+        hookService.SendText(window, text);
 
         // Move the caret to the end of the text
-        hookService.iza(window, Win32.EM_SETSEL, (IntPtr)text.Length, (IntPtr)(-1));
+        hookService.SendMessage(window, Win32.EM_SETSEL, (IntPtr)text.Length, (IntPtr)(-1));
 
         // Simulate typing a space (WM_CHAR)
-        hookService.iza(window, 258u, (IntPtr)32, IntPtr.Zero);
+        hookService.SendMessage(window, 258u, (IntPtr)32, IntPtr.Zero);
 
         await Task.Delay(300);
 
         // Simulate pressing OK (WM_COMMAND, IDOK)
-        hookService.iyz(WindowHandle, 273u, (IntPtr)1, IntPtr.Zero);
+        hookService.TrySendMessage(WindowHandle, 273u, (IntPtr)1, IntPtr.Zero);
 
         return true;
     });
@@ -55,17 +55,17 @@ internal class ExplorerAddressHook : CommonFileDialogWindow
             if (pidlPtr == IntPtr.Zero)
                 return false;
 
-            if (!hookService.izi(WindowHandle, parentPidl))
+            if (!hookService.ChangeDialogFolder(WindowHandle, parentPidl))
                 return false;
 
             var flags = Shell.SVSIF.SVSI_SELECT | Shell.SVSIF.SVSI_DESELECTOTHERS | Shell.SVSIF.SVSI_ENSUREVISIBLE |
                         Shell.SVSIF.SVSI_FOCUSED | Shell.SVSIF.SVSI_TRANSLATEPT | Shell.SVSIF.SVSI_NOTAKEFOCUS;
-            if (!hookService.izm(WindowHandle, pidlPtr, (uint)flags))
+            if (!hookService.SelectDialogItem(WindowHandle, pidlPtr, (uint)flags))
                 return false;
 
             await Task.Delay(150);
 
-            hookService.iza(WindowHandle, HookConstants.WindowMessageId, (IntPtr)33180, IntPtr.Zero);
+            hookService.SendMessage(WindowHandle, HookConstants.WindowMessageId, (IntPtr)33180, IntPtr.Zero);
             return true;
         });
     }

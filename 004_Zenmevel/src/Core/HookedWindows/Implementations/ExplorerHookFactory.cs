@@ -25,14 +25,24 @@ internal class ExplorerHookFactory : IHookedWindowInfo
 
     public bool CanClose => true;
 
+    string IHookedWindowInfo.ProcessName => WindowClassName;
+    bool IHookedWindowInfo.IsVisible => CanClose;
+    bool IHookedWindowInfo.IsMinimized => Category == HookedWindowState.OpenSaveDialog;
+    bool IHookedWindowInfo.IsTopmost => Category == HookedWindowState.OpenSaveDialog;
+    bool IHookedWindowInfo.IsElevated => SupportsRename;
+    bool IHookedWindowInfo.IsCloaked => CaptureMouse;
+    bool IHookedWindowInfo.IsFullScreen => SupportsBrowse;
+    bool IHookedWindowInfo.IsPinned => ProcessesKeys;
+    HookedWindowState IHookedWindowInfo.State => Category;
+
     public HookedWindowState Category => HookedWindowState.OpenSaveDialog;
 
     public WindowHostBase ComputeLayout(LayoutRequest request)
     {
-        if (request.pwu != "#32770" || !request.epf("TBrowserJunctionHwnd"))
+        if (request.ClassName != "#32770" || !request.HasChildWindow("TBrowserJunctionHwnd"))
             return null;
 
-        var toolbar1WindowParent = WindowUtils.FindChildWindow(request.pwt, "Toolbar1WindowParent");
+        var toolbar1WindowParent = WindowUtils.FindChildWindow(request.Handle, "Toolbar1WindowParent");
         if (toolbar1WindowParent == IntPtr.Zero)
             return null;
 

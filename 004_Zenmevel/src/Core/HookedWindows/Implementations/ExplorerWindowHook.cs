@@ -8,7 +8,7 @@ using NLog;
 
 namespace Zenmevel.Core.HookedWindows.Implementations
 {
-    internal class ExplorerWindowHook : HookedWindowBase, DesktopWindowHook, ISelectable
+    internal class ExplorerWindowHook : ShellWindowHook, DesktopWindowHook, ISelectable
     {
         private static readonly ILogger Log = LogManager.GetCurrentClassLogger();
 

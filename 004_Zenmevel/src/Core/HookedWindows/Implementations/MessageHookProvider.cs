@@ -20,6 +20,16 @@ namespace Zenmevel.Core.HookedWindows.Implementations
 
         public bool IsVisibleInMenu => false;
 
+        string IHookedWindowInfo.ProcessName => ProviderId;
+        bool IHookedWindowInfo.IsVisible => Kind == HookedWindowState.Window;
+        bool IHookedWindowInfo.IsMinimized => Kind == HookedWindowState.Dialog;
+        bool IHookedWindowInfo.IsTopmost => Kind == HookedWindowState.Dialog;
+        bool IHookedWindowInfo.IsElevated => SupportsSelection;
+        bool IHookedWindowInfo.IsCloaked => IsVisibleInMenu;
+        bool IHookedWindowInfo.IsFullScreen => SupportsNavigation;
+        bool IHookedWindowInfo.IsPinned => RequiresForeground;
+        HookedWindowState IHookedWindowInfo.State => Kind;
+
         public HookedWindowState Kind => HookedWindowState.Window;
 
         public WindowHostBase ComputeLayout(LayoutRequest request)

@@ -26,7 +26,7 @@ namespace Zenmevel.Core.HookedWindows.Implementations
             return await base.NavigateToPathAsync(path);
         }
 
-        public override async Task<string> GetCurrentPathAsync()
+        public override async Task<string> GetPathAsync()
         {
             if (messageWindow == null)
             {
@@ -40,7 +40,7 @@ namespace Zenmevel.Core.HookedWindows.Implementations
             if (receivedPath != null)
                 return receivedPath;
 
-            return await base.GetCurrentPathAsync();
+            return await base.GetPathAsync();
         }
 
         protected override nint GetWindowHandle()

@@ -9,7 +9,7 @@ internal class PathEditHook : WindowHostBase, DesktopWindowHook
 {
     private static uint EM_SETSEL = 0xB1;
 
-    public Task<bool> SetPathAsync(string path) => Task.Run(() =>
+    public Task<bool> NavigateToPathAsync(string path) => Task.Run(() =>
     {
         var ptrPathComboBox = Win32.GetDlgItem(WindowHandle, 1021);
         if (WindowUtils.GetWindowClass(ptrPathComboBox) != "ComboBoxEx32")
@@ -20,11 +20,11 @@ internal class PathEditHook : WindowHostBase, DesktopWindowHook
             return false;
 
         path = path.TrimEnd('\\');
-        hookService.izb(ptrEditBox, path);
-        hookService.iza(ptrEditBox, EM_SETSEL, (IntPtr)path.Length, (IntPtr)path.Length);
+        hookService.SendText(ptrEditBox, path);
+        hookService.SendMessage(ptrEditBox, EM_SETSEL, (IntPtr)path.Length, (IntPtr)path.Length);
 
         // Simulate typing a backslash (WM_CHAR)
-        hookService.iza(ptrEditBox, 258u, new IntPtr('\\'), IntPtr.Zero);
+        hookService.SendMessage(ptrEditBox, 258u, new IntPtr('\\'), IntPtr.Zero);
 
         return true;
     });

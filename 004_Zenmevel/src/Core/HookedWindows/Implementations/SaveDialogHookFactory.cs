@@ -25,18 +25,28 @@ internal class SaveDialogHookFactory : IHookedWindowInfo
 
     public bool CanClose => false;
 
+    string IHookedWindowInfo.ProcessName => ParentClassName;
+    bool IHookedWindowInfo.IsVisible => CanClose;
+    bool IHookedWindowInfo.IsMinimized => Category == HookedWindowState.OpenSaveDialog;
+    bool IHookedWindowInfo.IsTopmost => Category == HookedWindowState.OpenSaveDialog;
+    bool IHookedWindowInfo.IsElevated => SupportsCopy;
+    bool IHookedWindowInfo.IsCloaked => CaptureMouse;
+    bool IHookedWindowInfo.IsFullScreen => SupportsBrowse;
+    bool IHookedWindowInfo.IsPinned => ProcessesKeys;
+    HookedWindowState IHookedWindowInfo.State => Category;
+
     public HookedWindowState Category => HookedWindowState.OpenSaveDialog;
 
     public WindowHostBase ComputeLayout(LayoutRequest request)
     {
-        if (request.pwu != "#32770" || !request.epf("TBrowserJunctionHwnd"))
+        if (request.ClassName != "#32770" || !request.HasChildWindow("TBrowserJunctionHwnd"))
             return null;
 
-        var hwndYouCanDragYourFoldersHere = GetDlgItem(request.pwt, 1021);
+        var hwndYouCanDragYourFoldersHere = GetDlgItem(request.Handle, 1021);
         if (WindowUtils.GetWindowClass(hwndYouCanDragYourFoldersHere) != "ComboBoxEx32")
             return null;
 
-        if (WindowUtils.FindChildWindow(request.pwt, "ZenmevelFindBox") == IntPtr.Zero)
+        if (WindowUtils.FindChildWindow(request.Handle, "ZenmevelFindBox") == IntPtr.Zero)
             return null;
 
         return new PathEditHook();

@@ -12,9 +12,9 @@ internal class SearchBoxHook : WindowHostBase, IHookedWindow, DesktopWindowHook,
 {
     private static readonly ILogger _logger = LogManager.GetCurrentClassLogger();
 
-    public event EventHandler Activated2;
+    public event EventHandler Activated;
 
-    public Task<bool> SendSearchTextAsync(string searchText) => Task.Run(() =>
+    public Task<bool> NavigateToPathAsync(string searchText) => Task.Run(() =>
     {
         var ptrTargetWindow = Win32.FindWindow(StringResources.GetString(56257), StringResources.GetString(56079));
         if (ptrTargetWindow == IntPtr.Zero)
@@ -23,12 +23,12 @@ internal class SearchBoxHook : WindowHostBase, IHookedWindow, DesktopWindowHook,
         var message = StringResources.GetString(56181) + searchText + StringResources.GetString(61034);
         var messageBytes = new UnicodeEncoding().GetBytes(message);
 
-        return hookService.izf(ptrTargetWindow, IntPtr.Zero, (IntPtr)20, messageBytes.Length, messageBytes, 0u) != IntPtr.Zero;
+        return hookService.SendCopyData(ptrTargetWindow, IntPtr.Zero, (IntPtr)20, messageBytes.Length, messageBytes, 0u) != IntPtr.Zero;
     });
 
-    public Task<string> GetCurrentPathAsync() => Task.Run(() =>
+    public Task<string> GetPathAsync() => Task.Run(() =>
     {
-        var hookedList = HookedItems.qjm;
+        var hookedList = HookedItems.ActiveItem;
         nint ptrList = hookedList == null ? IntPtr.Zero : hookedList.Handle;
         if (ptrList != IntPtr.Zero)
         {
@@ -36,13 +36,13 @@ internal class SearchBoxHook : WindowHostBase, IHookedWindow, DesktopWindowHook,
             if (ptrParent != IntPtr.Zero && WindowUtils.GetWindowClass(ptrParent) == StringResources.GetString(55429))
             {
                 var ptrChild = WindowUtils.FindChildWindow(ptrParent, StringResources.GetString(55354));
-                return hookService.ize(ptrChild == IntPtr.Zero ? ptrParent : ptrChild);
+                return hookService.GetWindowText(ptrChild == IntPtr.Zero ? ptrParent : ptrChild);
             }
         }
 
         var ptrSearchBox = GetSearchBoxHandle();
         if (ptrSearchBox != IntPtr.Zero)
-            return hookService.ize(ptrSearchBox);
+            return hookService.GetWindowText(ptrSearchBox);
 
         return null;
     });

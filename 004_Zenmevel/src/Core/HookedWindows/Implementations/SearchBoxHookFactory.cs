@@ -22,11 +22,21 @@ internal class SearchBoxHookFactory : IHookedWindowInfo
 
     public bool CanClose => false;
 
+    string IHookedWindowInfo.ProcessName => WindowClassName;
+    bool IHookedWindowInfo.IsVisible => CanClose;
+    bool IHookedWindowInfo.IsMinimized => Category == HookedWindowState.OpenSaveDialog;
+    bool IHookedWindowInfo.IsTopmost => Category == HookedWindowState.OpenSaveDialog;
+    bool IHookedWindowInfo.IsElevated => SupportsCopy;
+    bool IHookedWindowInfo.IsCloaked => CaptureMouse;
+    bool IHookedWindowInfo.IsFullScreen => SupportsPaste;
+    bool IHookedWindowInfo.IsPinned => ProcessesKeys;
+    HookedWindowState IHookedWindowInfo.State => Category;
+
     public HookedWindowState Category => HookedWindowState.Other;
 
     public WindowHostBase ComputeLayout(LayoutRequest request)
     {
-        if (request.pwu != "SunAwtDialog")
+        if (request.ClassName != "SunAwtDialog")
             return null;
 
         return new SearchBoxHook();

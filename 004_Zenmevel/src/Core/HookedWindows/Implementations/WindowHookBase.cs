@@ -7,11 +7,11 @@ namespace Zenmevel.Core.HookedWindows.Implementations;
 
 internal abstract class WindowHookBase : WindowHostBase, FolderWindowHook, DesktopWindowHook
 {
-    public virtual Task<string> GetCurrentPathAsync() => Task.Run(() =>
+    public virtual Task<string> GetPathAsync() => Task.Run(() =>
     {
         var ptrComboBoxEx = GetWindowHandle();
         if (ptrComboBoxEx != IntPtr.Zero)
-            return hookService.ize(ptrComboBoxEx);
+            return hookService.GetWindowText(ptrComboBoxEx);
 
         return null;
     });
@@ -22,7 +22,7 @@ internal abstract class WindowHookBase : WindowHostBase, FolderWindowHook, Deskt
         if (ptrComboBoxEx == IntPtr.Zero)
             return false;
 
-        return hookService.izn(WindowHandle, ptrComboBoxEx, path);
+        return hookService.SetControlText(WindowHandle, ptrComboBoxEx, path);
     });
 
     protected abstract nint GetWindowHandle();

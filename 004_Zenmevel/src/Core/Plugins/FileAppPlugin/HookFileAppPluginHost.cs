@@ -60,7 +60,7 @@ namespace Zenmevel.Core.Plugins.FileAppPlugin
             unsafe
             {
                 fixed (byte* pLParam = lParam)
-                    return hooks.SendRaw(true, hWnd, Msg, wParam, (IntPtr)pLParam, HookClient.MessageDataKind.ABORT_IF_HUNG, lParam.Length);
+                    return hooks.SendRaw(true, hWnd, Msg, wParam, (IntPtr)pLParam, HookClient.MessageDataKind.Text, lParam.Length);
             }
         }
     }

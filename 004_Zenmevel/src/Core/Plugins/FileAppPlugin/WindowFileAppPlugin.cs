@@ -16,7 +16,7 @@ namespace Zenmevel.Core.Plugins.FileAppPlugin
 
         public SearchBarType SearchBarType => provider.State switch
         {
-            QuickSwitchSearchType.SaveDialog => SearchBarType.Address,
+            HookedWindowState.OpenSaveDialog => SearchBarType.Address,
             _ => SearchBarType.Filter,
         };
 
@@ -47,7 +47,7 @@ namespace Zenmevel.Core.Plugins.FileAppPlugin
 
         public IFileWindow BindFileWindow(nint handle)
         {
-            var window = provider.ComputeLayout(new WindowInfo(handle));
+            var window = provider.ComputeLayout(new LayoutRequest(handle));
             if (window != null)
             {
                 if (!isCapabilitiesInfoTransfered)

@@ -7,16 +7,16 @@ using NLog;
 
 namespace Zenmevel.Core.HookedWindows.Implementations
 {
-    internal class HookedWindowBase : WindowHostBase, IHookedWindow, FolderWindowHook, IAsyncInitializer
+    internal class ShellWindowHook : WindowHostBase, IHookedWindow, FolderWindowHook, IAsyncInitializer
     {
         private static readonly ILogger Log = LogManager.GetCurrentClassLogger();
         private bool _cabProgressOpen;
 
-        public HookedWindowBase(WND_MAINTYPE wndMaintype) : base(wndMaintype)
+        public ShellWindowHook(WND_MAINTYPE wndMaintype) : base(wndMaintype)
         {
         }
 
-        public event EventHandler Refreshed;
+        public event EventHandler Activated;
 
         public override bool AttachToWindow(nint wnd, HookClient client)
         {
@@ -38,11 +38,11 @@ namespace Zenmevel.Core.HookedWindows.Implementations
 
                     break;
                 case 33175:
-                    Refreshed?.Invoke(this, null);
+                    Activated?.Invoke(this, null);
                     break;
                 case 33275:
                     RegisterForMessages();
-                    Refreshed?.Invoke(this, null);
+                    Activated?.Invoke(this, null);
                     break;
             }
 
