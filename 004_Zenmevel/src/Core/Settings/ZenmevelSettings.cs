@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using Newtonsoft.Json;
+using Zenmevel.Views.Utils;
 
 namespace Zenmevel.Core.Settings
 {
@@ -44,6 +46,9 @@ namespace Zenmevel.Core.Settings
         public bool DisableHotkeyForFullScreenApps { get; set; } = true;
 
         public bool HideWhenLosingFocus { get; set; } = true;
+
+        [JsonConverter(typeof(ThemeColorPresetJsonConverter))]
+        public ThemeColorPreset ThemeColorPreset { get; set; }
 
         public bool EnableAnalytics { get; set; } = true;
 
