@@ -8,7 +8,9 @@ using Zenmevel.Core.FileSearchWindow;
 using Zenmevel.Core.Settings;
 using Zenmevel.Core.WebSearch;
 using Zenmevel.Core.Interfaces;
+using Zenmevel.Core.OptionsWindow;
 using Zenmevel.Core.Services;
+using Zenmevel.Main.Options;
 
 namespace Zenmevel.Main
 {
@@ -26,6 +28,7 @@ namespace Zenmevel.Main
                 .WithParameter(new TypedParameter(typeof(string), PathService.Get(PathType.Preferences))).AsSelf()
                 .SingleInstance();
             builder.RegisterType<ShutdownApplication>().As<IShutdownApplication>().SingleInstance();
+            builder.RegisterType<OptionsWindowViewFactory>().As<IOptionsWindowViewFactory>().SingleInstance();
         }
     }
 }

@@ -68,6 +68,8 @@ namespace Zenmevel.Core.FileSearch
         {
         }
 
+        // Replace: the saved list is the whole list; loading must not append it to the defaults.
+        [JsonProperty(ObjectCreationHandling = ObjectCreationHandling.Replace)]
         public List<SearchFilter> AllSearchFilters { get; set; } = GetDefaultFilters();
 
         [JsonIgnore]

@@ -215,12 +215,4 @@ namespace Zenmevel.Core.Modules
                 .ExternallyOwned();
         }
     }
-
-    public class NonPublicConstructorFinder : DefaultConstructorFinder
-    {
-        public NonPublicConstructorFinder() : base(type =>
-            type.GetConstructors(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance))
-        {
-        }
-    }
 }
