@@ -263,7 +263,7 @@ static class ItemPathReplacer
 			if (item == null || item.IsDeleted)
 				continue;
 
-			var path = item.eum.Path;
+			var path = item.SearchItem.Path;
 			if (string.IsNullOrEmpty(path) || !targetPaths.Contains(path))
 				continue;
 			if (pathExists(item))
@@ -278,6 +278,6 @@ static class ItemPathReplacer
 
 	private static bool PathExists(PathSearchItemViewModel item)
 	{
-		return item.eum.pxx ? Directory.Exists(item.eum.Path) : File.Exists(item.eum.Path);
+		return item.SearchItem.IsFolder ? Directory.Exists(item.SearchItem.Path) : File.Exists(item.SearchItem.Path);
 	}
 }

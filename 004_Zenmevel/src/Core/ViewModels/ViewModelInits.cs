@@ -17,9 +17,4 @@ namespace Zenmevel.Core.ViewModels
     {
         SearchBarViewModel CreateSearchBar(HookedWindowBase window);
     }
-
-    interface ISearchItemViewModelFactory
-    {
-        ISearchItemViewModel CreateViewModel(Zenmevel.Core.Search.ISearchItem item);
-    }
 }
