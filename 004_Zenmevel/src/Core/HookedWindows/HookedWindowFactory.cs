@@ -98,7 +98,7 @@ internal class HookedWindowFactory
                 appPath,
                 plugin,
                 config,
-                new FileManagerSearchBarHost.SearchBarFactory(_searchViewModel.DockableSearchWindow),
+                new FileManagerSearchBarHost.SearchBarFactory(_searchViewModel.CreateSearchBar),
                 _fileManagerSearchWindowFactory,
                 _foregroundWindowMonitor,
                 _trackingEventHub

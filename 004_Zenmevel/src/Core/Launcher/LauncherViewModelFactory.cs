@@ -122,7 +122,7 @@ namespace Zenmevel.Core.Launcher
             }
 
             var settings = new SearchBarViewModelSettings();
-            _zenmevelSettings.SaveSearchBarViewModelSettings(settings);
+            _zenmevelSettings.InjectTo(settings);
 
             Func<CommandContext> commandRequestFactory = () => new CommandContext
             {

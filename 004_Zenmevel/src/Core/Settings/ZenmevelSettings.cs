@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Zenmevel.Core.ViewModels;
 
 namespace Zenmevel.Core.Settings
 {
@@ -74,5 +75,13 @@ namespace Zenmevel.Core.Settings
         public bool GetyInlineResultsEnabled { get; set; } = true;
 
         public bool GetyInlineNoticeShown { get; set; }
+
+        /// <summary>Copies the search bar's own hotkeys into a new bar's settings.</summary>
+        public void InjectTo(SearchBarViewModelSettings settings)
+        {
+            settings.OpenActionsHotkey = OpenActionsHotkey;
+            settings.NextItemHotkey = NextItemHotkey;
+            settings.PreviousItemHotkey = PreviousItemHotkey;
+        }
     }
 }

@@ -3,6 +3,7 @@ using Zenmevel.Core.HookedWindows;
 using Zenmevel.Core.Plugins.FileAppPlugin;
 using Zenmevel.Core.Search;
 using Zenmevel.Core.Settings;
+using System.Threading.Tasks;
 
 namespace Zenmevel.Core.ViewModels
 {
@@ -25,7 +26,7 @@ namespace Zenmevel.Core.ViewModels
             _providerFactory = providerFactory;
         }
 
-        public FixedSearchBarViewModel CreateInstance(HookedWindowBase window)
+        public FixedSearchBarViewModel CreateFixedSearchBar(HookedWindowBase window)
         {
             if (_settings.QuickSwitchHotkey != 0)
             {
@@ -38,6 +39,8 @@ namespace Zenmevel.Core.ViewModels
                         };
                         var command = _commandCatalog.CreateVMFromSearchResult(context)
                             .FindAndCreateCommand(BuiltinCommandType.QuickSwitch, null);
+                        if (command == null || !command.CanExecute())
+                            return Task.CompletedTask;
 
                         return command.Execute();
                     };

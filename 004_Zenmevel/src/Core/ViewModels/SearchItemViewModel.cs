@@ -25,7 +25,7 @@ internal class SearchItemViewModel : DynamicIconSizeSearchItemViewModelBase
     {
         try
         {
-            await _item.LauncherItem.Run();
+            await _item.LauncherItem.LaunchAsync();
         }
         catch (Exception e)
         {

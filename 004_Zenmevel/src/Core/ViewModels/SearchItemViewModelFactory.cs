@@ -40,7 +40,7 @@ namespace Zenmevel.Core.ViewModels
                     return new ListSearchItemViewModel(list, _dontPersistHistoryForHomeKeyInFileDialog);
 
                 case SearchItemModel mock:
-                    return new SearchItemViewModel(mock);
+                    return new Mocks.SearchItemViewModel(mock);
 
                 default:
                     throw new ArgumentException("Unknown search item");

@@ -80,9 +80,9 @@ namespace Zenmevel.Core.ViewModels
                     return searchMode;
                 });
 
-            searchBarVm.PersistenceProvider = _recentNameLoader;
+            searchBarVm.RecentNameLoader = _recentNameLoader;
 
-            searchBarVm.OnExecute += (searchItem, path, paramIndex) =>
+            searchBarVm.ItemExecuted += (searchItem, path, paramIndex) =>
             {
                 _resultReporter.ReportResult(searchItem, path, paramIndex.GetValueOrDefault(-1), "Create Search Bar");
                 _trackingEventHub.TrackSearchItemExecution(searchItem, path, paramIndex, window.FilePlugin.Manifest.Id);
@@ -167,7 +167,7 @@ namespace Zenmevel.Core.ViewModels
 
             if (showActions)
             {
-                searchMode.ActionMenuSearchItemProvider =
+                searchMode.ActionSearchProvider =
                     new ActionModeSearchProvider(
                         _actionRegistry,
                         context,

@@ -5,7 +5,12 @@ namespace Zenmevel.Core.ViewModels
 {
     interface ISearchBarFactory
     {
-        FixedSearchBarViewModel Create(HookedWindowBase window);
+        FixedSearchBarViewModel CreateFixedSearchBar(HookedWindowBase window);
+    }
+
+    interface ISearchViewModel
+    {
+        SearchBarViewModel CreateSearchBar(HookedWindowBase window);
     }
 
     interface ISearchModeResolver
