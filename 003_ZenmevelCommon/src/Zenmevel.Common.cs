@@ -660,6 +660,7 @@ namespace Zenmevel.Common.FolderIndex
         Interval,
         Daily,
         Weekly,
+        Idle,
     }
     public enum CustomIndexUpdateIntervalType
     {
