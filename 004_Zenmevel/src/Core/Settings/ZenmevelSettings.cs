@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
+using Zenmevel.Core.ViewModels;
 using Zenmevel.Views.Utils;
 
 namespace Zenmevel.Core.Settings
@@ -79,5 +80,13 @@ namespace Zenmevel.Core.Settings
         public bool GetyInlineResultsEnabled { get; set; } = true;
 
         public bool GetyInlineNoticeShown { get; set; }
+
+        /// <summary>Copies the search bar's own hotkeys into a new bar's settings.</summary>
+        public void InjectTo(SearchBarViewModelSettings settings)
+        {
+            settings.OpenActionsHotkey = OpenActionsHotkey;
+            settings.NextItemHotkey = NextItemHotkey;
+            settings.PreviousItemHotkey = PreviousItemHotkey;
+        }
     }
 }
