@@ -4,9 +4,12 @@
  */
 using System;
 using System.IO;
+using System.Linq;
 using System.Windows;
 using Autofac;
 using Zenmevel.Core.Settings;
+using Zenmevel.Views.Themes;
+using Zenmevel.Views.Utils;
 
 namespace Zenmevel.Main
 {
@@ -30,6 +33,21 @@ namespace Zenmevel.Main
                 Environment.GetEnvironmentVariable("SENTRY_DSN"));
             _container = BuildContainer();
             _container.Resolve<SettingsFileManager>().Load();
+            var general = _container.Resolve<ZenmevelSettings>();
+            ApplyColorPreset(general.ThemeColorPreset);
+            general.PropertyChanged += (sender, args) =>
+            {
+                if (args.PropertyName == nameof(ZenmevelSettings.ThemeColorPreset))
+                    ApplyColorPreset(general.ThemeColorPreset);
+            };
+        }
+
+        /// <summary>Regenerates the theme palette (merged through Controls.xaml) for the chosen colour preset.</summary>
+        private void ApplyColorPreset(ThemeColorPreset preset)
+        {
+            ThemePaletteResourceDictionary.CurrentColorPreset = preset;
+            foreach (var palette in Resources.MergedDictionaries.SelectMany(d => d.MergedDictionaries).OfType<ThemePaletteResourceDictionary>())
+                palette.ColorPreset = preset;
         }
 
         protected override void OnExit(ExitEventArgs e)
