@@ -190,7 +190,6 @@ namespace Zenmevel.Tests
         }
     }
 
-#if GETY_ROWS // needs the search-bar view models (issue 5)
     internal sealed class RecordingTrackingHub : ITrackingEventHub
     {
         public List<ITrackingEvent> Events { get; } = new List<ITrackingEvent>();
@@ -303,6 +302,7 @@ namespace Zenmevel.Tests
             Assert.Equal(GetyUrls.BuildSearchDeepLink("budget", GetyUrls.SourceKeyword), Assert.Single(_opened));
         }
 
+#if GETY_INSTALL // needs CommandSearchItem and the command view models (issue 10)
         [Fact]
         public async Task InstallProviderStartsGetyWithTheQuery()
         {
@@ -315,6 +315,6 @@ namespace Zenmevel.Tests
             await item.CommandViewModel.Execute();
             Assert.Equal("--mode \"\" --app \"plan \\\"q\\\"\"", started);
         }
-    }
 #endif
+    }
 }
