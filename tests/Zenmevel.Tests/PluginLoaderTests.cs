@@ -22,7 +22,7 @@ namespace Zenmevel.Tests
         }
 
         // A plug-in with IOpenFolder on the plug-in and IGetFolder on the tab; Initialize keeps the host.
-        private const string PluginSource = @"
+        internal const string PluginSource = @"
 using System; using System.Threading.Tasks; using Zenmevel.FileAppPlugin;
 namespace TestPlugin {
     public class Plugin : IFileAppPlugin, IOpenFolder {
@@ -44,18 +44,21 @@ namespace TestPlugin {
     }
 }";
 
-        private static string BuildPluginDirectory()
+        /// <summary>Compiles a plug-in (this file's one unless another source is given) into a new folder under parent (the temp folder by default).</summary>
+        internal static string BuildPluginDirectory(string parent = null, string source = PluginSource)
         {
-            string dir = Path.Combine(Path.GetTempPath(), "zenmevel-plugin-" + Guid.NewGuid().ToString("N"));
+            string dir = Path.Combine(parent ?? Path.GetTempPath(), "zenmevel-plugin-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
-            var options = new CompilerParameters { OutputAssembly = Path.Combine(dir, "TestPlugin.dll") };
+            // A new assembly name each time: the runtime hands back an assembly already loaded under the same name.
+            string entry = "TestPlugin" + Guid.NewGuid().ToString("N") + ".dll";
+            var options = new CompilerParameters { OutputAssembly = Path.Combine(dir, entry) };
             options.ReferencedAssemblies.Add("System.dll");
             options.ReferencedAssemblies.Add(typeof(IFileAppPlugin).Assembly.Location);
             options.ReferencedAssemblies.Add(typeof(Microsoft.Extensions.Logging.ILogger).Assembly.Location);
-            CompilerResults results = new CSharpCodeProvider().CompileAssemblyFromSource(options, PluginSource);
+            CompilerResults results = new CSharpCodeProvider().CompileAssemblyFromSource(options, source);
             Assert.False(results.Errors.HasErrors, string.Join("\n", results.Output.Cast<string>()));
             File.WriteAllText(Path.Combine(dir, "ZenmevelPluginManifest.json"),
-                @"{ ""Id"": ""test.plugin"", ""Authors"": [""A"", ""B""], ""Icon"": ""icon.png"", ""Api"": ""NetFramework"", ""Entry"": ""TestPlugin.dll"" }");
+                @"{ ""Id"": ""test.plugin"", ""Authors"": [""A"", ""B""], ""Icon"": ""icon.png"", ""Api"": ""NetFramework"", ""Entry"": """ + entry + @""" }");
             return dir;
         }
 

@@ -7,6 +7,10 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 using Autofac;
+using Zenmevel.Core;
+using Zenmevel.Core.Hook;
+using Zenmevel.Core.HookedWindows;
+using Zenmevel.Core.Plugins.FileAppPlugin;
 using Zenmevel.Core.Settings;
 using Zenmevel.Views.Themes;
 using Zenmevel.Views.Utils;
@@ -21,6 +25,7 @@ namespace Zenmevel.Main
         internal static IContainer BuildContainer()
         {
             var builder = new ContainerBuilder();
+            builder.RegisterModule<HookedWindowsModule>();
             builder.RegisterModule<MainModule>();
             return builder.Build();
         }
@@ -33,6 +38,10 @@ namespace Zenmevel.Main
                 Environment.GetEnvironmentVariable("SENTRY_DSN"));
             _container = BuildContainer();
             _container.Resolve<SettingsFileManager>().Load();
+            _container.Resolve<ZenmevelServiceClient>().Connect();
+            _container.Resolve<HookClient>().Initialize();
+            _ = _container.Resolve<PluginLoader>().LoadPluginsAsync();
+            _container.Resolve<ForegroundWindowMonitor>().Start();
             var general = _container.Resolve<ZenmevelSettings>();
             ApplyColorPreset(general.ThemeColorPreset);
             general.PropertyChanged += (sender, args) =>

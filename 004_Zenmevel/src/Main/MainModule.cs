@@ -3,6 +3,10 @@
  * Core services ask for.
  */
 using Autofac;
+using Zenmevel.Core;
+using Zenmevel.Core.Hook;
+using Zenmevel.Core.HookedWindows;
+using Zenmevel.Core.Plugins.FileAppPlugin;
 using Zenmevel.Core.FileSearch;
 using Zenmevel.Core.FileSearchWindow;
 using Zenmevel.Core.Settings;
@@ -27,6 +31,12 @@ namespace Zenmevel.Main
             builder.RegisterType<SettingsFileManager>()
                 .WithParameter(new TypedParameter(typeof(string), PathService.Get(PathType.Preferences))).AsSelf()
                 .SingleInstance();
+            // The hook service, as CoreServicesModule registers it.
+            builder.RegisterType<ZenmevelServiceClient>().SingleInstance();
+            builder.RegisterType<HookClient>().AsSelf().SingleInstance();
+            builder.RegisterType<PluginLoader>().SingleInstance();
+            builder.RegisterType<ForegroundWindowMonitor>().SingleInstance();
+            builder.RegisterType<AppConfigSettings>().SingleInstance().AsSelf().As<ISaveSetting>();
             builder.RegisterType<ShutdownApplication>().As<IShutdownApplication>().SingleInstance();
             builder.RegisterType<OptionsWindowViewFactory>().As<IOptionsWindowViewFactory>().SingleInstance();
         }

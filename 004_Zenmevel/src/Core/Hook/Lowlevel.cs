@@ -148,7 +148,9 @@ internal static class HookConstants
         return (wParamL & 0xffff) | ((wParamH & 0xffff) << 16);
     }
 
-    public static uint WindowMessageId = Win32.RegisterWindowMessage(StringResources.GetString(50332));
+    private static uint? windowMessageId;
+
+    public static uint WindowMessageId => windowMessageId ??= Win32.RegisterWindowMessage(StringResources.GetString(50332));
 }
 
 internal class HookHelperLauncher

@@ -17,12 +17,27 @@ internal class WindowHookRegistry
     }
 
     private List<HookEntry> entries = new List<HookEntry>();
+    private readonly Func<nint, uint> threadOf;
+    private readonly Func<nint, nint, nint, nint> sendToHost;
+
+    public WindowHookRegistry()
+        : this(window => GetWindowThreadProcessId(window, IntPtr.Zero),
+            (target, wParam, lParam) => SendMessage(target, HookConstants.WindowMessageId, wParam, lParam))
+    {
+    }
+
+    /// <summary>With the window's thread lookup and the send to the hook host given.</summary>
+    internal WindowHookRegistry(Func<nint, uint> threadOf, Func<nint, nint, nint, nint> sendToHost)
+    {
+        this.threadOf = threadOf;
+        this.sendToHost = sendToHost;
+    }
 
     public bool TryRegisterWindow(nint window, int itemKey, nint targetWindow)
     {
         var query = new ThreadWindowQuery();
         query.ItemKey = itemKey;
-        query.ThreadId = GetWindowThreadProcessId(window, IntPtr.Zero);
+        query.ThreadId = threadOf(window);
         try
         {
             var entry = entries.First(query.MatchesEntry);
@@ -38,7 +53,7 @@ internal class WindowHookRegistry
                 TargetWindow = targetWindow,
                 ThreadId = query.ThreadId
             };
-            entry.Result = SendMessage(targetWindow, HookConstants.WindowMessageId,
+            entry.Result = sendToHost(targetWindow,
                 (IntPtr)HookConstants.PackWords(33571, (uint)query.ItemKey),
                 (IntPtr)query.ThreadId);
             if (entry.Result == IntPtr.Zero) return false;
@@ -57,8 +72,7 @@ internal class WindowHookRegistry
         if (index < 0) return;
         query.Entry = entries[index];
         if (entries.Count(query.MatchesThreadAndKey) == 1)
-            SendMessage(query.Entry.TargetWindow, HookConstants.WindowMessageId,
-                new IntPtr(33572), query.Entry.Result);
+            sendToHost(query.Entry.TargetWindow, new IntPtr(33572), query.Entry.Result);
         entries.RemoveAt(index);
     }
 
