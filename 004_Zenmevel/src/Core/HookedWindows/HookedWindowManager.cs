@@ -35,7 +35,7 @@ internal class HookedWindowManager : IDisposable
         ForegroundWindowMonitor systemEventMonitor)
     {
         _hookClient = hookClient;
-        _hookClient.MessageHook.MessageReceived += OnHookMessage;
+        _hookClient.MessageHook.CallCompleted += OnHookMessage;
 
         _hookedWindowProviderFactory = hookedWindowProviderFactory;
         _appPreferences = appPreferences;
