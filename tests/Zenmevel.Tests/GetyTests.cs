@@ -18,6 +18,8 @@ namespace Zenmevel.Tests
     // The Gety program is reached through its command line; here that is the stand-in
     // stubs/GetyCli (copied beside the tests), "installed" through GetyIntegrationService's
     // delegates and pointed at a folder the test writes through GETY_STUB_ROOT.
+    // Both classes point the stand-in at their folder through process-wide variables: run them one at a time.
+    [Collection("GetyStub")]
     public class GetyCliTests : IDisposable
     {
         private readonly string _root = Path.Combine(Path.GetTempPath(), "gety-" + Guid.NewGuid().ToString("N"));
@@ -198,6 +200,7 @@ namespace Zenmevel.Tests
     }
 
     // The launcher's zero-results fallback and the "go" mode, joined to the stand-in as the program joins them.
+    [Collection("GetyStub")]
     public class GetyHandoffProviderTests : IDisposable
     {
         private readonly GetyCliTests _cli = new GetyCliTests();
