@@ -57,6 +57,7 @@ namespace Zenmevel.Core.History
                         if (source != null) {
                             ori.Source = source;
                         }
+                        Flush();
                         return;
                     }
                 }
@@ -148,7 +149,31 @@ namespace Zenmevel.Core.History
             }
         }
 
-        public List<HistoryPathDBItem> Query(int count)
+        public List<string> GetPaths(string likePath, int limit)
+        {
+            return HistoryUtils.GetPaths(Visible(), likePath, limit);
+        }
+
+        public List<HistoryPathDBItem> GetMostUsedFolders(int limit)
+        {
+            return HistoryUtils.GetMostUsedFolders(Visible(), limit);
+        }
+
+        List<HistoryPathDBItem> Visible()
+        {
+            _operationLock.EnterReadLock();
+            try
+            {
+                var rules = _pathRuleManager?.HistoryCache;
+                return Pathes.Where(h => !IsExcluded(rules, h)).ToList();
+            }
+            finally
+            {
+                _operationLock.ExitReadLock();
+            }
+        }
+
+        public List<HistoryPathDBItem> GetAllPaths(int count)
         {
             return Query(h => string.IsNullOrEmpty(h.Source), count);
         }
@@ -174,6 +199,7 @@ namespace Zenmevel.Core.History
                     if (PathStringHelpers.PathsEqual(Pathes[i].Path, path))
                     {
                         Pathes.RemoveAt(i);
+                        Flush();
                         return;
                     }
                 }

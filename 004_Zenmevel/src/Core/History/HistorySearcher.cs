@@ -201,7 +201,7 @@ namespace Zenmevel.Core.History
                 else
                 {
                     if (hit.inPriorFolder)
-                        hit.sortKey = 1L << 28;
+                        hit.sortKey = 1L << 40;
                     hit.sortKey |= new DateTimeOffset(item.AccessTime).ToUnixTimeSeconds();
                 }
 

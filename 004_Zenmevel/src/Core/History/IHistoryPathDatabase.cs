@@ -19,5 +19,8 @@ namespace Zenmevel.Core.History
 
         [NotNull]
         List<HistoryPathDBItem> GetDeletedItems(int limit);
+
+        [NotNull]
+        List<HistoryPathDBItem> GetAllPaths(int limit);
     }
 }

@@ -350,7 +350,7 @@ namespace Zenmevel.Core.History.Migration
                 yield return legacyPath;
             }
 
-            var migratedPath = Path.ChangeExtension(legacyPath, ".migrated");
+            var migratedPath = legacyPath + ".migrated";
             if (File.Exists(migratedPath))
             {
                 yield return migratedPath;
@@ -387,14 +387,15 @@ namespace Zenmevel.Core.History.Migration
                             if (reader.TokenType == JsonToken.EndArray) break;
 
                             T item;
+                            var row = Newtonsoft.Json.Linq.JToken.ReadFrom(reader);
                             try
                             {
-                                item = serializer.Deserialize<T>(reader);
+                                item = row.ToObject<T>(serializer);
                             }
                             catch (JsonException)
                             {
                                 stats.Invalid++;
-                                break;
+                                continue;
                             }
 
                             results.Add(item);
