@@ -2,10 +2,8 @@ using System;
 
 namespace Zenmevel.Core.History
 {
-    /// <summary>
-    /// When a search item was last opened, edited or created, as far as the history knows.
-    /// </summary>
-    class HistoryRecord
+    /// <summary>The stored times of one history item; rankers order opened, then edited (used), then created.</summary>
+    public class HistoryRecord
     {
         public DateTime? OpenedTime { get; set; }
 
