@@ -7,6 +7,6 @@ namespace Zenmevel.Core.Recommendations
 {
     internal interface IRecommendationRanker
     {
-        Task<IReadOnlyList<IndexedFile>> RankAsync(IReadOnlyList<string> paths, TimeSpan maxAge, string query, int limit, DateTime now, CancellationToken cancellationToken);
+        Task<IReadOnlyList<IndexedFile>> QueryRecentFilesAsync(IReadOnlyList<string> paths, TimeSpan maxAge, string query, int limit, DateTime now, CancellationToken cancellationToken);
     }
 }

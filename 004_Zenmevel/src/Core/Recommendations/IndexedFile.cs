@@ -14,6 +14,8 @@ namespace Zenmevel.Core.Recommendations
 
         public bool IsDeleted { get; set; }
 
+        public bool IsHidden { get; set; }
+
         public ulong? Size { get; set; }
 
         public DateTime DateModified { get; set; }

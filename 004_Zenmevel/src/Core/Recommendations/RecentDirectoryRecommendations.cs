@@ -21,7 +21,7 @@ internal static class RecentDirectoryRecommendations
             .Where((IndexedFile item) => HasContent(item))
             .Where((IndexedFile item) => IsRecent(item, candidate, now))
             .Where((IndexedFile item) => IsWithinDepth(item.Path, candidate))
-            .Where((IndexedFile item) => !PathRules2.IsIgnoredPath(item.Path))
+            .Where((IndexedFile item) => !PathRules2.IsExcluded(item.Path))
             .ToList())
             .OrderByDescending((IndexedFile item) => item.DateModified)
             .Select((IndexedFile item) => new RecommendationItem(item.Path, candidate.Key, RecommendationSourceKind.DirectoryRecent, candidate.Name, item.DateModified, candidate.Priority))
@@ -38,7 +38,7 @@ internal static class RecentDirectoryRecommendations
     {
         if (GetDepth(path, candidate) is { } result)
         {
-            return result <= candidate.MaxAgeDays;
+            return result <= RecommendationEngine.DefaultMaxDepth;
         }
 
         return false;
@@ -86,8 +86,8 @@ internal static class RecentDirectoryRecommendations
 
     private static IEnumerable<IndexedFile> ExcludeBursts(IReadOnlyList<IndexedFile> files)
     {
-        return files.GroupBy((IndexedFile item) => new PairTuple<string, long>(System.IO.Path.GetDirectoryName(item.Path)?.ToLowerInvariant(), item.DateModified.Ticks / BurstWindow.Ticks))
-            .Where((IGrouping<PairTuple<string, long>, IndexedFile> group) => group.Count() < 5)
-            .SelectMany((IGrouping<PairTuple<string, long>, IndexedFile> group) => group);
+        return files.GroupBy((IndexedFile item) => (System.IO.Path.GetDirectoryName(item.Path)?.ToLowerInvariant(), item.DateModified.Ticks / BurstWindow.Ticks))
+            .Where((IGrouping<(string, long), IndexedFile> group) => group.Count() < MaxFilesPerBurst)
+            .SelectMany((IGrouping<(string, long), IndexedFile> group) => group);
     }
 }

@@ -144,7 +144,7 @@ internal sealed class RecommendationEngine
 
     private string GetRecentFilesKey()
     {
-        IReadOnlyCollection<string> paths = _settings?.RecentFiles?.GetPaths();
+        IReadOnlyCollection<string> paths = _settings?.RecentFiles?.GetFileTypeFilters();
         if (paths == null || paths.Count <= 0)
         {
             return null;

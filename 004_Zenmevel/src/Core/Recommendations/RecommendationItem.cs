@@ -7,7 +7,7 @@ using Zenmevel.Core.Search;
 using Zenmevel.Views.Icons;
 
 namespace Zenmevel.Core.Recommendations {
-	internal sealed class RecommendationItem : PathSearchItem2, bva {
+	internal sealed class RecommendationItem : PathSearchItem2, ISearchProviderSource {
 		private RecommendationSettings settings;
 
 		private Action onChanged;
@@ -72,9 +72,9 @@ namespace Zenmevel.Core.Recommendations {
 			onChanged = changed;
 		}
 
-		public IEnumerable<ISearchProvider> GetProviders() {
+		public IEnumerable<ISearchProvider> GetDataSearchProviders() {
 			if (settings != null) {
-				yield return new axg(this, settings);
+				yield return new CommandSearchProvider(this, settings);
 			}
 		}
 
@@ -82,7 +82,7 @@ namespace Zenmevel.Core.Recommendations {
 			if (!IsActionable) {
 				return Task.CompletedTask;
 			}
-			settings.Exclusions.gta(Path);
+			settings.Exclusions.AddFile(Path);
 			onChanged?.Invoke();
 			return Task.CompletedTask;
 		}
@@ -91,7 +91,7 @@ namespace Zenmevel.Core.Recommendations {
 			if (settings == null || string.IsNullOrWhiteSpace(folder)) {
 				return Task.CompletedTask;
 			}
-			settings.Exclusions.gtb(folder);
+			settings.Exclusions.AddFolder(folder);
 			onChanged?.Invoke();
 			return Task.CompletedTask;
 		}

@@ -24,7 +24,7 @@ namespace Zenmevel.Core.Recommendations
             _pathDb = pathDb;
         }
 
-        public async Task<IReadOnlyList<IndexedFile>> GetDialogHistoryCandidatesAsync(
+        public async Task<IReadOnlyList<IndexedFile>> QueryRecentFilesAsync(
             IReadOnlyList<string> folders,
             TimeSpan maxAge,
             string fileExtensionFilter,

@@ -1,6 +1,5 @@
 using System.ComponentModel;
 using Zenmevel.Common;
-using Zenmevel.Core.Actions;
 using Zenmevel.Core.Search;
 using Zenmevel.Core.Settings;
 using Zenmevel.Views.Icons;
@@ -12,9 +11,9 @@ namespace Zenmevel.Core.Recommendations {
 
 		private uint hideFileHotkey = HotkeyUtils.MakeHotkey(System.Windows.Input.Key.H, System.Windows.Input.ModifierKeys.Control);
 
-		private axb exclusions = new axb();
+		private PathFilter exclusions = new PathFilter();
 
-		private awp recentFiles = new awp();
+		private RecommendationSettings2 recentFiles = new RecommendationSettings2();
 
 		[JsonProperty("Enabled")]
 		[DefaultValue(true)]
@@ -47,7 +46,7 @@ namespace Zenmevel.Core.Recommendations {
 		}
 
 		[JsonProperty("Exclusions", NullValueHandling = NullValueHandling.Ignore)]
-		public axb Exclusions {
+		public PathFilter Exclusions {
 			get {
 				return exclusions;
 			}
@@ -61,7 +60,7 @@ namespace Zenmevel.Core.Recommendations {
 		}
 
 		[JsonProperty("RecentFiles", NullValueHandling = NullValueHandling.Ignore)]
-		public awp RecentFiles {
+		public RecommendationSettings2 RecentFiles {
 			get {
 				return recentFiles;
 			}
@@ -86,11 +85,11 @@ namespace Zenmevel.Core.Recommendations {
 			if (!IsActive) {
 				return false;
 			}
-			return RecentFiles.gqs(a, b);
+			return RecentFiles.IsSourceEnabled(a, b);
 		}
 
 		public bool IsExcluded(string a) {
-			return Exclusions.gsz(a);
+			return Exclusions.IsExcluded(a);
 		}
 	}
 }

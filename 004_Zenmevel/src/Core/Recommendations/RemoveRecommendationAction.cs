@@ -9,7 +9,7 @@ namespace Zenmevel.Core.Recommendations {
 
 		private readonly RecommendationItem item;
 
-		public string Tooltip => axg.pzp;
+		public string Tooltip => CommandSearchProvider.HideCommandTitle;
 
 		public IIcon Icon => RemoveIcon;
 

@@ -29,6 +29,12 @@ namespace Zenmevel.Core.Recommendations.Sources
             return new HistoryRecommendationSource(historyDb, true);
         }
 
+        public string SourceKey => KindLabel;
+
+        public int Limit => Priority;
+
+        public bool IsAvailable => IsAvailable3;
+
         public string KindLabel => _startWithFileType ? StringResources.GetString(6957) : StringResources.GetString(7111);
 
         public string Name => _startWithFileType ? Loc.Get(LocKey.RecSource_TodayRecent) : Loc.Get(LocKey.RecSource_ZenmevelRecent);
@@ -43,7 +49,7 @@ namespace Zenmevel.Core.Recommendations.Sources
 
         public Task<IReadOnlyList<RecommendationItem>> FetchItemsAsync(int maxCount, DateTime history, CancellationToken cancellationToken)
         {
-            RecommendationSourceKind kind = _startWithFileType ? RecommendationSourceKind.ZenmevelRecent : RecommendationSourceKind.ZenmevelHistory;
+            RecommendationSourceKind kind = _startWithFileType ? RecommendationSourceKind.DialogHistory : RecommendationSourceKind.ZenmevelHistory;
             IEnumerable<HistoryPathDBItem> selectedPaths = _startWithFileType
                 ? _historyDb.GetDeletedItems(maxCount)
                 : _historyDb.GetAllPaths(maxCount);

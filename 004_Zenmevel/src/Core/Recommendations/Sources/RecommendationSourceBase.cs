@@ -31,6 +31,22 @@ namespace Zenmevel.Core.Recommendations.Sources
 
         public abstract System.TimeSpan CacheDuration { get; }
 
+        string IRecommendationCandidate.Key => SourceId;
+
+        int IRecommendationCandidate.Priority => DisplayOrder;
+
+        bool IRecommendationCandidate.IsPinned => HasPaths;
+
+        int IRecommendationCandidate.UseCount => MaxResults;
+
+        int IRecommendationCandidate.MaxAgeDays => (int)CacheDuration.TotalDays;
+
+        System.TimeSpan IRecommendationCandidate.Age => CacheDuration;
+
+        bool IRecommendationCandidate.IsEnabled => IsEnabled2;
+
+        IReadOnlyList<string> IRecommendationCandidate.Tags => Paths;
+
         public Task RefreshAsync(CancellationToken token = default)
         {
             Task task = _contentRootDetectionTask;

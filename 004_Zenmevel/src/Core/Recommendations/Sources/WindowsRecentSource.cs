@@ -30,6 +30,12 @@ namespace Zenmevel.Core.Recommendations.Sources
 
         public string SourceId => StringResources.GetString(9289);
 
+        public string SourceKey => SourceId;
+
+        public int Limit => Priority;
+
+        public bool IsAvailable => IsEnabled;
+
         public string Name => Loc.Get(LocKey.RecSource_WindowsRecent);
 
         public object Icon => null;
