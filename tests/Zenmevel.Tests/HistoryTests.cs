@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using Newtonsoft.Json;
 using Xunit;
+using Zenmevel.Common;
 using Zenmevel.Core.History;
 using Zenmevel.Core.History.Ledger;
 using Zenmevel.Core.History.Migration;
@@ -132,6 +133,83 @@ namespace Zenmevel.Tests
             Assert.Null(reloaded.GetEntryAsync(new HistoryKey { Type = "app", Id = "none" }).Result);
             Assert.Equal(new[] { "ca", "pa" }, reloaded.LoadNamesAsync(5).Result);
             Assert.Equal(2, reloaded.Data.Count);
+        }
+
+        HistoryManager NewManager()
+        {
+            var manager = new HistoryManager(_dir, Path.Combine(_dir, "SearchHistory.json"), Path.Combine(_dir, "PathHistory.json"), null);
+            manager.Initialize();
+            return manager;
+        }
+
+        [Fact]
+        public void RecordedPath_IsFoundByTheHistorySearch_WithItsPriorFolderBoost()
+        {
+            var manager = NewManager();
+            var recorder = new HistoryRecorder(null, manager.Ledger);
+            // In 2015 unix seconds have bit 28 set, so the boost must sit above them.
+            var now = new DateTime(2015, 6, 1);
+            recorder.Record(@"C:\docs\report.txt", false, now.AddHours(-3), null);
+            recorder.Record(@"C:\other\report.txt", false, now.AddHours(-1), null);
+            recorder.Record(@"C:\other", true, now.AddHours(-2), "explorer.exe");
+
+            var param = new PathDbSearchParam { MaxResults = 10, PriorFolders = new[] { @"C:\Docs" }.ToList() };
+            var results = manager.SearchPathDb(param);
+            Assert.Equal(new[] { @"C:\docs\report.txt", @"C:\other\report.txt", @"C:\other" }, results.Select(r => r.Path));
+            Assert.True(results[0].InPriorFolder);
+
+            // A second start reads the same history back from the ledger.
+            var reloaded = NewManager();
+            Assert.Equal(@"C:\docs\report.txt", reloaded.SearchPathDb(param)[0].Path);
+            Assert.Equal(new[] { @"C:\other\report.txt", @"C:\docs\report.txt" }, reloaded.GetAllPaths(5).Select(h => h.Path));
+            Assert.Equal(new[] { @"C:\other" }, reloaded.GetRecentNames(5));
+        }
+
+        [Fact]
+        public void HistoryManager_DeadPathStaysGone_AndKeywordsAndOpenTimesAreServed()
+        {
+            var manager = NewManager();
+            var recorder = new HistoryRecorder(null, manager.Ledger);
+            recorder.Record(@"C:\docs\gone.txt", false, DateTime.Now.AddMinutes(-5), "notepad.exe");
+            Assert.Single(manager.GetDeletedItems(5));
+            manager.ReportDeadPath(@"c:\DOCS\gone.txt");
+            var opened = new DateTime(2026, 1, 5, 8, 0, 0);
+            manager.SetLastAccess(new HistoryKey { Type = "app", Id = "calc", UsedKeyword = "ca" }, opened);
+
+            var reloaded = NewManager();
+            Assert.Empty(reloaded.GetDeletedItems(5));
+            Assert.Equal(opened, reloaded.GetEntryAsync(new HistoryKey { Type = "app", Id = "calc" }).Result.OpenedTime);
+            Assert.Equal(new[] { "ca" }, reloaded.LoadNamesAsync(5).Result);
+        }
+
+        [Fact]
+        public void HistoryManager_FoldsLegacyFilesIntoThePathHistory()
+        {
+            var searchHistory = WriteLegacyFiles(out var pathHistory);
+            var manager = new HistoryManager(_dir, searchHistory, pathHistory, null);
+            manager.Initialize();
+
+            var dialogPath = Assert.Single(manager.GetDeletedItems(5));
+            Assert.Equal(@"C:\docs\plan.txt", dialogPath.Path);
+            Assert.Equal("notepad.exe", dialogPath.Source);
+            Assert.Equal(new[] { "ca", "report" }, manager.LoadNamesAsync(5).Result);
+        }
+
+        [Fact]
+        public void PathDatabase_SavesUpdatesOfAKnownPath_AndDeadPaths()
+        {
+            var file = Path.Combine(_dir, "PathHistory.json");
+            var db = new HistoryPathDatabase(file);
+            db.AddPath(@"C:\docs\a.txt", false, new DateTime(2026, 1, 1));
+            db.AddPath(@"C:\docs\b.txt", false, new DateTime(2026, 1, 2));
+            db.AddPath(@"c:/docs/a.txt", false, new DateTime(2026, 1, 3), "notepad.exe");
+
+            var reloaded = new HistoryPathDatabase(file);
+            var a = Assert.Single(reloaded.GetDeletedItems(5));
+            Assert.Equal(new DateTime(2026, 1, 3), a.AccessTime);
+
+            reloaded.ReportDeadPath(@"C:\docs\b.txt");
+            Assert.Empty(new HistoryPathDatabase(file).GetAllPaths(5));
         }
     }
 }
