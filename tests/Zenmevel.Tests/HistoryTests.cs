@@ -211,5 +211,20 @@ namespace Zenmevel.Tests
             reloaded.ReportDeadPath(@"C:\docs\b.txt");
             Assert.Empty(new HistoryPathDatabase(file).GetAllPaths(5));
         }
+
+        [Fact]
+        public void ChosenResult_IsRecorded_AndTheRecordLookupSeesWhenItWasOpened()
+        {
+            var manager = NewManager();
+            var item = new Zenmevel.Core.Search.PathSearchItem2(@"C:\Docs\Plan.txt", false, "Plan.txt", "plan");
+            new SearchHistoryRecorder(manager, null, manager.Ledger).ReportResult(item, "pl", 0, "launcher");
+
+            var reloaded = NewManager();
+            Assert.Equal(@"C:\Docs\Plan.txt", Assert.Single(reloaded.GetAllPaths(5)).Path);
+            Assert.Equal(new[] { "plan" }, reloaded.LoadNamesAsync(5).Result);
+            var entries = new Zenmevel.Core.Search.HistorySearcher(reloaded).LoadHistoryAsync(new[] { item }).Result;
+            Assert.NotNull(entries[0].Record.OpenedTime);
+            Assert.Single(new Zenmevel.Core.Search.HistorySearcher(reloaded).GroupByLastTime(entries).OpenedGroup);
+        }
     }
 }
