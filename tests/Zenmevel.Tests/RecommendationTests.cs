@@ -92,9 +92,9 @@ namespace Zenmevel.Tests
         {
             public Task<IReadOnlyList<IndexedFile>> QueryRecentFilesAsync(IReadOnlyList<string> paths, TimeSpan maxAge, string query, int limit, DateTime now, CancellationToken token)
             {
-                IReadOnlyList<IndexedFile> files = paths.SelectMany(folder => Directory.GetFiles(folder).Select(f => new IndexedFile
+                IReadOnlyList<IndexedFile> files = paths.SelectMany(folder => Directory.GetFiles(folder, "*", SearchOption.AllDirectories).Select(f => new IndexedFile
                 {
-                    Path = folder + StringResources.GetString(6196) + Path.GetFileName(f),
+                    Path = folder + StringResources.GetString(6196) + f.Substring(folder.Length + 1).Replace('/', '\\'),
                     DateModified = File.GetLastWriteTime(f),
                     Size = 1
                 })).Take(limit).ToList();
@@ -125,6 +125,9 @@ namespace Zenmevel.Tests
                 var folder = Path.Combine(dir, StringResources.GetString(9381), "u1", StringResources.GetString(9452), StringResources.GetString(9248));
                 Directory.CreateDirectory(folder);
                 File.WriteAllText(Path.Combine(folder, "draft.txt"), "x");
+                // Three folders down is deeper than the sources look (RecommendationEngine.DefaultMaxDepth).
+                Directory.CreateDirectory(Path.Combine(folder, "a", "b", "c"));
+                File.WriteAllText(Path.Combine(folder, "a", "b", "c", "deep.txt"), "x");
                 var history = new HistoryManager(Path.Combine(dir, "History"), Path.Combine(dir, "s.json"), Path.Combine(dir, "p.json"), null);
                 history.Initialize();
                 var recorder = new HistoryRecorder(null, history.Ledger);
