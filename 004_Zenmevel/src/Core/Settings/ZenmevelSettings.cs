@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using Newtonsoft.Json;
 using Zenmevel.Core.ViewModels;
+using Zenmevel.Views.Utils;
 
 namespace Zenmevel.Core.Settings
 {
@@ -45,6 +47,9 @@ namespace Zenmevel.Core.Settings
         public bool DisableHotkeyForFullScreenApps { get; set; } = true;
 
         public bool HideWhenLosingFocus { get; set; } = true;
+
+        [JsonConverter(typeof(ThemeColorPresetJsonConverter))]
+        public ThemeColorPreset ThemeColorPreset { get; set; }
 
         public bool EnableAnalytics { get; set; } = true;
 
