@@ -69,7 +69,7 @@ namespace Zenmevel.Core.Commands
                         {
                             return new CommandItemOptionViewModel
                             {
-                                Title = handler.Title,
+                                Title = handler.DisplayName,
                                 Icon = new PackIcon(handler.Icon),
                                 Item = copy ? builtinCommand.Copy() : builtinCommand
                             };
@@ -102,7 +102,7 @@ namespace Zenmevel.Core.Commands
             throw new ArgumentException();
         }
 
-        public CommandViewModelDispatcher CreateViewModelDispatcher(CommandContext context)
+        public override CommandViewModelDispatcher CreateViewModelDispatcher(CommandContext context)
         {
             return new CommandViewModelDispatcher(
                 (type, keyword) => CreateViewModel(context, type, keyword),
@@ -183,7 +183,7 @@ namespace Zenmevel.Core.Commands
                 case CustomCommand customCommand:
                     historyKey.Type = "custom_command";
                     historyKey.Id = $"{customCommand.Path}-{customCommand.Parameter}";
-                    if (!string.IsNullOrEmpty(comparableKeyword) && customCommand.Parameter.Contains("{keyword}"))
+                    if (!string.IsNullOrEmpty(comparableKeyword) && customCommand.Parameter.Contains(PlaceholderTokens.Query))
                     {
                         comparableKeyword += "-";
                     }

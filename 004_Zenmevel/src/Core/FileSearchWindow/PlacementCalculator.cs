@@ -6,12 +6,12 @@ internal static class PlacementCalculator
 	{
 		if (count > largeThreshold)
 		{
-			return new IndexPlacement(SearchDisplayMode.Large, count);
+			return new IndexPlacement(SearchDisplayMode.Extended, count);
 		}
 		if (count > mediumThreshold)
 		{
-			return new IndexPlacement(SearchDisplayMode.Medium, count);
+			return new IndexPlacement(SearchDisplayMode.Compact, count);
 		}
-		return new IndexPlacement(SearchDisplayMode.Small, count);
+		return new IndexPlacement(SearchDisplayMode.Standard, count);
 	}
 }

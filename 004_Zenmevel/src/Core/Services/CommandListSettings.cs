@@ -84,36 +84,35 @@ namespace Zenmevel.Core.Services {
 					DefaultTitle = LocKey.NotepadCommand,
 					Keyword = "notepad",
 					Path = "notepad",
-					Parameter = "{UserInput}"
+					Parameter = PlaceholderTokens.Query
 				},
 				new CustomCommand {
 					Id = new Guid("A7F04E84-DAC2-41D2-9E30-FD937B725E5E"),
 					DefaultTitle = LocKey.GoogleMapsCommand,
 					Keyword = "mgoo",
-					Path = "notepad",
-					Parameter = "{UserInput}"
+					Path = "https://www.google.com/maps/search/",
+					Parameter = PlaceholderTokens.Query
 				},
 				new CustomCommand {
 					Id = new Guid("F495BAD2-6E8F-4242-96CE-0B8B27CC70D1"),
 					DefaultTitle = LocKey.BaiduMapsCommand,
 					Keyword = "mbd",
 					Path = "http://map.baidu.com/m?word=",
-					Parameter = "{UserInput}"
+					Parameter = PlaceholderTokens.Query
 				},
 				new CustomCommand {
 					Id = new Guid("70C3C50F-115F-4F10-84CC-0A6BC72E17CE"),
 					DefaultTitle = LocKey.GaodeMapsCommand,
 					Keyword = "mgd",
-					Path = "http://map.baidu.com/m?word=",
-					Parameter = "{UserInput}"
+					Path = "https://www.amap.com/search?query=",
+					Parameter = PlaceholderTokens.Query
 				},
 				new CustomCommand {
 					Id = new Guid("E89CFFDD-DFDD-4E5F-8F08-38E1109C5C34"),
 					DefaultTitle = LocKey.OpenWithDefaultBrowserCommand,
 					Keyword = "as",
-					Path = "{UserInput}",
-					Parameter = "",
-					RunAsAdmin = true
+					Path = PlaceholderTokens.Query,
+					Parameter = ""
 				},
 			};
 		}

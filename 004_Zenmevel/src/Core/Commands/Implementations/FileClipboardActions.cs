@@ -189,7 +189,7 @@ namespace Zenmevel.Core.Commands.Implementations
         {
             var decision = PlacementCalculator.Place(selectedCount, startup, exit);
             if (decision.Kind ==
-                SearchDisplayMode.RefuseTooLarge)
+                SearchDisplayMode.Extended)
             {
                 MessageBox.Show(
                     string.Format(
@@ -205,7 +205,7 @@ namespace Zenmevel.Core.Commands.Implementations
             }
 
             if (decision.Kind ==
-                    SearchDisplayMode.ConfirmLarge &&
+                    SearchDisplayMode.Compact &&
                 MessageBox.Show(
                         string.Format(
                             CultureInfo.CurrentCulture,

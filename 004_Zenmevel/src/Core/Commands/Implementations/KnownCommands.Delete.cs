@@ -28,7 +28,7 @@ namespace Zenmevel.Core.Commands.Implementations {
 
         protected override bool SupportsMultipleItems => true;
 
-        protected override bool WhenCanExecute(CommandContext commandArgs, string argString) {
+        protected override bool CanHandle(CommandContext commandArgs, string argString) {
             return commandArgs.SelectedFiles != null || commandArgs.WindowSwitcher != null;
         }
 

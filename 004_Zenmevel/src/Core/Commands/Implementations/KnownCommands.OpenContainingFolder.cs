@@ -11,7 +11,7 @@ namespace Zenmevel.Core.Commands.Implementations {
                 Loc.Get(LocKey.KnownCommand_OpenContainingFolderAction),
                 PackIconKind.Open) {}
 
-        protected override bool WhenCanExecute(CommandContext commandArgs, string argString) {
+        protected override bool CanHandle(CommandContext commandArgs, string argString) {
             return commandArgs.WindowSwitcher != null &&
                    (commandArgs.OpenFolderAndSelectFile != null || commandArgs.OpenFolder != null);
         }

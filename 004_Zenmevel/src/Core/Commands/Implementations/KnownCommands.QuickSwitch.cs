@@ -16,7 +16,7 @@ namespace Zenmevel.Core.Commands.Implementations {
             m_windowWatcher = windowWatcher;
         }
 
-        protected override bool WhenCanExecute(CommandContext commandArgs, string argString) {
+        protected override bool CanHandle(CommandContext commandArgs, string argString) {
             return commandArgs.OpenFolder != null;
         }
 

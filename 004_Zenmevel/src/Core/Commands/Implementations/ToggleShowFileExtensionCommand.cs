@@ -9,7 +9,7 @@ namespace Zenmevel.Core.Commands.Implementations;
 internal class ToggleFileExtensionCommand : IBuiltinCommandHandler
 {
     public BuiltinCommandType Type => BuiltinCommandType.ToggleShowFileExtension;
-    public string Label => Loc.Get(LocKey.ToggleShowFileExtensionCommand_BuiltinCommand);
+    public string DisplayName => Loc.Get(LocKey.ToggleShowFileExtensionCommand_BuiltinCommand);
     public PackIconKind Icon => PackIconKind.Zip;
 
     public ICommandViewModel CreateViewModel(CommandContext context,

@@ -13,7 +13,7 @@ internal class UpOneLevelCommand : ClipboardCommandBase
     {
     }
 
-    protected override bool OnCanExecuteCommand(CommandContext context, string? extraArgs)
+    protected override bool CanHandle(CommandContext context, string? extraArgs)
     {
         return context.Environment != null && context.OpenFolder != null &&
                extraArgs == null;
