@@ -5,7 +5,12 @@ namespace Zenmevel.Core.ViewModels
 {
     interface ISearchBarFactory
     {
-        FixedSearchBarViewModel Create(HookedWindowBase window);
+        FixedSearchBarViewModel CreateFixedSearchBar(HookedWindowBase window);
+    }
+
+    interface ISearchViewModel
+    {
+        SearchBarViewModel CreateSearchBar(HookedWindowBase window);
     }
 
     interface ISearchModeResolver
@@ -16,10 +21,5 @@ namespace Zenmevel.Core.ViewModels
     interface IFlexibleSearchBarFactory
     {
         SearchBarViewModel CreateSearchBar(HookedWindowBase window);
-    }
-
-    interface ISearchItemViewModelFactory
-    {
-        ISearchItemViewModel CreateViewModel(Zenmevel.Core.Search.ISearchItem item);
     }
 }
