@@ -32,10 +32,8 @@ namespace Zenmevel.Tests
             settings.Exclusions = new PathFilter();
             settings.RecentFiles = new RecommendationSettings2();
             // The sources' keys are hidden tokens; the user's source list names the same tokens.
-#if RECOMMENDATIONS_JOINED
             foreach (var id in new[] { HistoryRecommendationSource.Zenmevel(null).SourceKey, new DocumentFoldersSource(() => null).SourceId })
                 settings.RecentFiles.Sources.Items.Add(new RecommendationSourceSetting { Id = id });
-#endif
             return settings;
         }
 
@@ -85,7 +83,6 @@ namespace Zenmevel.Tests
             Assert.True(new PathRuleService(fileSearch, NewSettings()).Rules.Match(@"C:\work\a.tmp", false).IsIgnored);
         }
 
-#if RECOMMENDATIONS_JOINED // RecommendationItem needs the recommendation CommandSearchProvider, which needs ICommandViewModel (Commands area)
         // Stands in for the file index: lists the files of the asked folders, joined with the hidden
         // separator 6196 that RecentDirectoryRecommendations expects.
         sealed class FolderListingRanker : IRecommendationRanker
@@ -151,6 +148,5 @@ namespace Zenmevel.Tests
                 try { Directory.Delete(dir, true); } catch (IOException) { }
             }
         }
-#endif
     }
 }
