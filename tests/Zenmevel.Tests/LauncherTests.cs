@@ -5,9 +5,12 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
+using System.IO;
 using System.Linq;
 using Xunit;
+using Zenmevel.Core.Extension;
 using Zenmevel.Core.Search;
+using Zenmevel.Core.ViewModels;
 using Zenmevel.Core.WebSearch;
 
 namespace Zenmevel.Tests
@@ -119,6 +122,54 @@ namespace Zenmevel.Tests
             {
                 var suggester = new CustomWebsiteSuggester(server.Prefix + "complete?q={query}");
                 Assert.Empty(await suggester.GetSuggestionsAsync("fox", CancellationToken.None));
+            }
+        }
+    }
+
+    public class ExtensionTests
+    {
+        // An extension folder whose script answers a search with two rows and records a run.
+        // The host runs scripts with node; the test hands it sh, which reads the same request on stdin.
+        internal static ExtensionHost MakeHost(string root)
+        {
+            var dir = Path.Combine(root, "notes");
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(Path.Combine(dir, "package.json"), "{\"name\":\"Notes\",\"main\":\"index.sh\",\"showPreview\":true}");
+            File.WriteAllText(Path.Combine(dir, "index.sh"), @"req=$(cat)
+case ""$req"" in
+  *'""action"":""search""'*) q=${req#*'""query"":""'}; q=${q%%'""'*}; printf '[{""id"":""a"",""title"":""%s note""},{""id"":""b"",""title"":""%s memo"",""subtitle"":""s""}]' ""$q"" ""$q"" ;;
+  *'""action"":""run""'*) echo ""$req"" > ran.txt ;;
+esac
+");
+            Directory.CreateDirectory(Path.Combine(root, "not-an-extension"));
+            return new ExtensionHost(root, "sh");
+        }
+
+        [Fact]
+        public async Task ExtensionWithKeyword_GetsItsMode_AndRunsTheChosenRow()
+        {
+            var root = Path.Combine(Path.GetTempPath(), "zm-ext-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                var settings = new ExtensionSettings(MakeHost(root));
+                var (extension, setting) = Assert.Single(settings.GetAllExtensions());
+                Assert.Equal("Notes", extension.Name);
+                Assert.True(extension.ShowPreview);
+                // Enabled without a keyword, it searches in the launcher's default mode.
+                Assert.Single(settings.GetCustomSearchProviders());
+                setting.Keyword = "nt";
+                Assert.Empty(settings.GetCustomSearchProviders());
+
+                var items = await extension.CreateSearchProvider().Search(new SearchQuery("red"), CancellationToken.None, null);
+                Assert.Equal(new[] { "red note", "red memo" }, items.Cast<NodeExtensionSearchItem>().Select(i => i.Title));
+                var row = new NodeExtensionSearchItemViewModel(new ExtensionHost(root, "sh"), (NodeExtensionSearchItem)items[1]);
+                Assert.Equal("s", row.Subtitle);
+                await row.Execute();
+                Assert.Contains("\"id\":\"b\"", File.ReadAllText(Path.Combine(root, "notes", "ran.txt")));
+            }
+            finally
+            {
+                Directory.Delete(root, true);
             }
         }
     }

@@ -30,6 +30,18 @@ namespace Zenmevel.Core.Launcher
     internal class InstalledAppsProvider
     {
         DateTime? LastModifiedTime;
+        private readonly Func<List<InstalledApp>> enumerateApps;
+
+        public InstalledAppsProvider() : this(EnumAppsFolder)
+        {
+        }
+
+        /// <param name="enumerateApps">Lists the apps (on Windows, the shell's AppsFolder).</param>
+        internal InstalledAppsProvider(Func<List<InstalledApp>> enumerateApps)
+        {
+            this.enumerateApps = enumerateApps;
+        }
+
         /// <summary>
         /// 获取应用列表（异步）
         /// </summary>
@@ -66,7 +78,7 @@ namespace Zenmevel.Core.Launcher
         private static readonly NLog.ILogger Logger = NLog.LogManager.GetCurrentClassLogger();
         private void UpdateGetApps()
         {
-            apps = EnumAppsFolder();
+            apps = enumerateApps();
         }
         /// <summary>
         /// 使用 IShellItem + IPropertyStore 枚举 shell:AppsFolder 中的应用。

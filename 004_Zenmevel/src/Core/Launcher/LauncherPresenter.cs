@@ -12,7 +12,6 @@ using Zenmevel.Core.FileSearchWindow;
 using Zenmevel.Core.Hook;
 using Zenmevel.Core.HookedWindows;
 using Zenmevel.Core.HookedWindows.Implementations;
-using Zenmevel.Core.Update;
 using Zenmevel.Core.Menus;
 using Zenmevel.Core.Menus.ViewModels;
 using Zenmevel.Core.Analytics;
@@ -176,6 +175,7 @@ namespace Zenmevel.Core.Launcher
 				searchBar = viewModelFactory.CreateSearchBarViewModel(false);
 				Logger.Trace("Search window created, creating view...");
 				launcherSearchWindowFactory.CreateView(searchBar);
+				searchBar.CloseWindow += OnSearchBarClosed;
 			}
 
 			if (query != null)
@@ -183,7 +183,6 @@ namespace Zenmevel.Core.Launcher
 				searchBar.Query = query;
 			}
 
-			searchBar.CloseWindow += OnSearchBarClosed;
 			Logger.Trace("View created, showing...");
 			searchBar.Show(true, false);
 			searchBar?.NotifyPutCursorToEnd();

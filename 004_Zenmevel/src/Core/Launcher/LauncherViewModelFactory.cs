@@ -150,7 +150,7 @@ namespace Zenmevel.Core.Launcher
                     MaxCountPerSearchProvider, _fileSearchSettings));
                 subMode.AddSearchProvider(new Zenmevel.Core.Search.FileSearchProvider(_historyPathDatabase, noFilter,
                     MaxCountPerSearchProvider, _fileSearchSettings));
-                var dispatcher = _commandCatalog.CreateDispatcher(commandContext);
+                var dispatcher = _commandCatalog.CreateViewModelDispatcher(commandContext);
                 subMode.AddSearchProvider(new CommandSearchProvider(_commandListSettings, dispatcher));
                 subMode.AddSearchProvider(new HelpSearchProvider());
                 subMode.AddSearchProvider(new SearchFilterProvider(_fileSearchSettings));
@@ -338,13 +338,13 @@ namespace Zenmevel.Core.Launcher
         {
             if (!item.Enabled
                 || string.IsNullOrEmpty(item.Keyword)
-                || !item.Url.Contains("{0}")
+                || !item.Url.Contains("{query}")
                 || item.SuggestionProvider == WebSearchSuggestionProviderType.None)
                 return false;
 
             if (item.SuggestionProvider == WebSearchSuggestionProviderType.Custom)
             {
-                if (item.SuggestionUrl?.Contains("{0}") != true)
+                if (item.SuggestionUrl?.Contains("{query}") != true)
                     return false;
             }
 
