@@ -673,9 +673,8 @@ static void read_query(In *r, Query *q) {
     q->negated.items = calloc((size_t)(n > 0 ? n : 1), sizeof(char *));
     for (int i = 0; i < n && !r->bad; i++) {
         char *text = r_str(r);
-        int kind = r_i32(r) - 1;
+        r_i32(r); /* token kind: keyword (phrase) and filter (word) tokens are both matched as words */
         int neg = r_u8(r);
-        if (kind != 0) { free(text); continue; } /* filter tokens: accepted, not interpreted */
         if (neg) q->negated.items[q->negated.count++] = text;
         else q->words.items[q->words.count++] = text;
     }

@@ -10,11 +10,9 @@ using Newtonsoft.Json.Linq;
 using Xunit;
 using Zenmevel.Common;
 using Zenmevel.Core.ExternalApi;
-#if HTTP_API_JOINED // the joined tests below need ZenmevelSettings, FileSearchSettings, SearchSessionToken, ... (issues 3, 4)
 using Zenmevel.Core.FileSearch;
 using Zenmevel.Core.Search;
 using Zenmevel.Core.Settings;
-#endif
 
 namespace Zenmevel.Tests
 {
@@ -165,7 +163,6 @@ namespace Zenmevel.Tests
         }
     }
 
-#if HTTP_API_JOINED
     // Through the program's own chain: HttpApiServerHost -> RequestDispatcher -> SearchHttpHandler ->
     // SearchHandler over a results source. The route and the type names are hidden-string tokens,
     // so the requests use those tokens (consistent with SearchHttpHandler/SearchHandler).
@@ -318,5 +315,4 @@ namespace Zenmevel.Tests
             }
         }
     }
-#endif
 }

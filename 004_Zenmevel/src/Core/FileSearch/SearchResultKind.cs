@@ -2,8 +2,8 @@ namespace Zenmevel.Core.FileSearch
 {
     internal enum SearchResultKind
     {
-        Primary,
-        Secondary,
+        RawString,
+        QuotedRawString,
         KeyValue,
     }
 }

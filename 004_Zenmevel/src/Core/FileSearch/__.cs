@@ -112,7 +112,7 @@ internal class FileSearchProvider : ISearchProvider
     public async Task<List<ISearchItem>> Search(SearchQuery searchQuery, CancellationToken ct, ISearchSession context)
     {
         var search = searchQuery.Query;
-        var param = FileSearchPlanner.ParseSearch(search, _settings.EnabledSearchFilters, null, null);
+        var param = FileSearchPlanner.CreateSearchParam(search, _settings.EnabledSearchFilters, null, null);
         param.CancellationToken = ct;
         param.MaxResults = _maxResults;
 

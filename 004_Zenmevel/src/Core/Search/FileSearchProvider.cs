@@ -26,7 +26,7 @@ namespace Zenmevel.Core.Search
 
         public async Task<List<ISearchItem>> Search(SearchQuery query, CancellationToken cancellationToken, ISearchSession session)
         {
-            var searchParam = FileSearchPlanner.lhn(query.Query, file_search_settings.EnabledSearchFilters, null, null);
+            var searchParam = FileSearchPlanner.CreateSearchParam(query.Query, file_search_settings.EnabledSearchFilters, null, null);
             if (searchParam.MatchesNothing || searchParam.DateModifiedRange.HasValue || searchParam.SizeMin.HasValue || searchParam.SizeMax.HasValue)
             {
                 return new List<ISearchItem>();
