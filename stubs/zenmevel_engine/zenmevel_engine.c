@@ -151,7 +151,17 @@ static char *raw_str(RustBuffer b) {
     return s;
 }
 
+/* The program hands paths in Windows form ('\\' separators); this host's folders use '/'. */
+static char *slashes(char *s) {
+    for (char *p = s; p && *p; p++) if (*p == '\\') *p = '/';
+    return s;
+}
+
 typedef struct { char **items; int count; } StrList;
+static StrList path_list(StrList l) {
+    for (int i = 0; i < l.count; i++) slashes(l.items[i]);
+    return l;
+}
 static StrList r_str_list(In *r) {
     StrList l;
     l.count = r_i32(r);
@@ -314,7 +324,7 @@ static void read_weights(Engine *e, In *r) {
     e->folder_rules = calloc((size_t)(n > 0 ? n : 1), sizeof(Note));
     for (int i = 0; i < n && !r->bad; i++) {
         e->folder_rules[i].level = r_i32(r);
-        e->folder_rules[i].text = r_str(r);
+        e->folder_rules[i].text = slashes(r_str(r));
         e->folder_rule_count++;
     }
     n = r_i32(r);
@@ -396,7 +406,7 @@ void uniffi_zenmevel_engine_fn_free_zenmevelengine(void *ptr, RustCallStatus *st
 
 static RustBuffer add_with_weights(Engine *e, RustBuffer payload, int kind, RustCallStatus *st) {
     In r = in_of(payload);
-    char *path = r_str(&r);
+    char *path = slashes(r_str(&r));
     LOCK(e);
     read_weights(e, &r);
     StrList excludes = r_str_list(&r); /* registered extensions: accepted, not used */
@@ -426,7 +436,7 @@ RustBuffer uniffi_zenmevel_engine_fn_method_zenmevelengine_add_ntfs_source_with_
 }
 
 static RustBuffer rebuild(Engine *e, RustBuffer id_buf, RustCallStatus *st) {
-    char *id = raw_str(id_buf);
+    char *id = slashes(raw_str(id_buf));
     RustBuffer result = {0};
     LOCK(e);
     Source *s = find_source(e, id);
@@ -448,7 +458,7 @@ RustBuffer uniffi_zenmevel_engine_fn_method_zenmevelengine_rebuild_ntfs_source(v
 int8_t uniffi_zenmevel_engine_fn_method_zenmevelengine_remove_source(void *ptr, RustBuffer id_buf, RustCallStatus *st) {
     (void)st;
     Engine *e = ptr;
-    char *id = raw_str(id_buf);
+    char *id = slashes(raw_str(id_buf));
     int8_t removed = 0;
     LOCK(e);
     Source *s = find_source(e, id);
@@ -472,7 +482,7 @@ int8_t uniffi_zenmevel_engine_fn_method_zenmevelengine_remove_source(void *ptr, 
 int8_t uniffi_zenmevel_engine_fn_method_zenmevelengine_poll_source(void *ptr, RustBuffer id_buf, RustCallStatus *st) {
     (void)st;
     Engine *e = ptr;
-    char *id = raw_str(id_buf);
+    char *id = slashes(raw_str(id_buf));
     LOCK(e);
     Source *s = find_source(e, id);
     int8_t ready = s && s->state == STATE_READY;
@@ -496,7 +506,7 @@ RustBuffer uniffi_zenmevel_engine_fn_method_zenmevelengine_get_indexer_diagnosti
     (void)st;
     Engine *e = ptr;
     In r = in_of(which_buf);
-    char *which = r_opt_str(&r);
+    char *which = slashes(r_opt_str(&r));
     free(which_buf.data);
     Out o = {0};
     char line[4096];
@@ -527,7 +537,7 @@ void uniffi_zenmevel_engine_fn_method_zenmevelengine_update_priority_rules(void 
     LOCK(e);
     read_weights(e, &r);
     free_str_list(&e->excluded);
-    e->excluded = r_str_list(&x);
+    e->excluded = path_list(r_str_list(&x));
     drop_sessions(e);
     UNLOCK(e);
     free(weights.data);
@@ -680,7 +690,7 @@ static void read_query(In *r, Query *q) {
     }
     q->fuzzy = r_i32(r) - 1 == 1;
     q->has_max = r_opt_u64(r, &q->max);
-    q->prior = r_str_list(r);
+    q->prior = path_list(r_str_list(r));
     q->folder_group_count = r_i32(r);
     if (q->folder_group_count < 0 || r->bad) q->folder_group_count = 0;
     q->folder_groups = calloc((size_t)q->folder_group_count + 1, sizeof(StrList));

@@ -191,3 +191,175 @@ namespace Zenmevel.Tests
         }
     }
 }
+
+namespace Zenmevel.Tests.Engine
+{
+    using System;
+    using System.Collections.Generic;
+    using System.ComponentModel;
+    using System.IO;
+    using System.Linq;
+    using System.Threading;
+    using System.Threading.Tasks;
+    using Xunit;
+    using Zenmevel.Common;
+    using Zenmevel.Common.FolderIndex;
+    using Zenmevel.Core.FileSearch;
+    using Zenmevel.Core.Search;
+
+    /// <summary>
+    /// FileSearchEngine over the binding and the native stand-in: a custom folder index added
+    /// through ApplyIndexChanges, queries planned by FileSearchPlanner, sessions per token. (Its
+    /// StartAsync ends by opening a WPF device-notification window, which Mono lacks, so the
+    /// engine is handed in through the internal constructor.)
+    /// </summary>
+    public class FileSearchEngineTests : IDisposable
+    {
+        private readonly string dataDir;
+        private readonly string root;
+        private readonly FileSearchSettings settings = new FileSearchSettings();
+        private readonly uniffi.zenmevel_engine.ZenmevelEngine raw;
+        private readonly FileSearchEngine search;
+
+        public FileSearchEngineTests()
+        {
+            dataDir = Path.Combine(Path.GetTempPath(), "zenmevel-fse-" + Guid.NewGuid().ToString("N"));
+            root = Path.Combine(dataDir, "files");
+            Directory.CreateDirectory(Path.Combine(root, "reports"));
+            File.WriteAllText(Path.Combine(root, "report1.txt"), "a");
+            File.WriteAllText(Path.Combine(root, "report2.txt"), "bb");
+            File.WriteAllText(Path.Combine(root, "report3.md"), "ccc");
+            File.WriteAllText(Path.Combine(root, "other.txt"), "dddd");
+            File.WriteAllText(Path.Combine(root, "reports", "report4.txt"), "eeeee");
+            raw = new uniffi.zenmevel_engine.ZenmevelEngine("test-user", Path.Combine(dataDir, "engine.log"), dataDir);
+            search = new FileSearchEngine(settings, null, dataDir, () => new List<ListNtfsVolumes.Volume>(), raw);
+            var custom = new CustomFolderIndex { Path = root, UpdateType = CustomIndexUpdateType.Never };
+            settings.CustomFolderIndexes.Add(custom);
+            search.ApplyIndexChanges(new[] { custom }, null, null, null, null, false).Wait();
+        }
+
+        public void Dispose()
+        {
+            // FileSearchEngine.Shutdown first drops the device monitor (WPF), so the engine is shut here.
+            raw.Shutdown();
+            raw.Dispose();
+            Directory.Delete(dataDir, true);
+        }
+
+        private PathDbSearchParam Param(string query)
+        {
+            var param = FileSearchPlanner.CreateSearchParam(query, settings.EnabledSearchFilters, null, null);
+            param.MaxResults = -1;
+            return param;
+        }
+
+        private async Task<string[]> Names(PathDbSearchParam param)
+        {
+            var hits = await search.SearchPathDb(param, new SearchSessionToken());
+            return hits.Select(h => h.FileName).OrderBy(n => n, StringComparer.Ordinal).ToArray();
+        }
+
+        [Fact]
+        public async Task CustomFolderIndexed_KeywordHitsPagedThroughTheTokensSession()
+        {
+            var info = await search.GetAllIndexerInfo();
+            Assert.Equal(IndexerType.Other, info.Indexers.Single().Type);
+            Assert.Equal(6u, info.IndexedItemCount);
+            Assert.True(info.AreAllSourcesSettled);
+            Assert.Contains(root, await search.GetIndexerDiagnostics(root));
+
+            var token = new SearchSessionToken();
+            var summary = await search.SearchByScore(Param("report"), token);
+            Assert.Equal(5, summary.TotalCount);
+            var seen = new List<PathDbSearchResult>();
+            for (int offset = 0; offset < 5; offset += 2)
+                seen.AddRange(await search.GetSearchResults(token, offset, 2));
+            Assert.Equal(new[] { "report1.txt", "report2.txt", "report3.md", "report4.txt", "reports" },
+                seen.Select(h => h.FileName).OrderBy(n => n, StringComparer.Ordinal));
+            var report4 = seen.Single(h => h.FileName == "report4.txt");
+            Assert.Equal(Path.Combine(root, "reports", "report4.txt"), report4.Path);
+            Assert.Equal(5ul, report4.Size);
+            Assert.True(seen.Single(h => h.FileName == "reports").IsFolder);
+        }
+
+        [Fact]
+        public async Task ExtensionAndFoldersOnlyFilters_AndSortByName()
+        {
+            var txt = Param("report");
+            txt.FileExtensions = "txt";
+            Assert.Equal(new[] { "report1.txt", "report2.txt", "report4.txt" }, await Names(txt));
+
+            var folders = Param("report");
+            folders.SearchFiles = false;
+            Assert.Equal(new[] { "reports" }, await Names(folders));
+
+            var token = new SearchSessionToken();
+            await search.SearchSorted(Param("report"), token, SortBy.FileName, ListSortDirection.Descending);
+            Assert.Equal(new[] { "reports", "report4.txt", "report3.md", "report2.txt", "report1.txt" },
+                (await search.GetSearchResults(token, 0, 10)).Select(h => h.FileName));
+        }
+
+        [Fact]
+        public async Task PlannedQueries_FilterKeywordNegationPhraseAndFolderPart()
+        {
+            // "doc " applies the built-in Documents filter: files only, document extensions.
+            Assert.Equal(new[] { "report1.txt", "report2.txt", "report3.md", "report4.txt" }, await Names(Param("doc report")));
+            Assert.Equal(new[] { "report1.txt", "report2.txt", "report4.txt", "reports" }, await Names(Param("report -md")));
+            Assert.Equal(new[] { "report3.md" }, await Names(Param("\"report3\"")));
+            Assert.Equal(new[] { "report4.txt" }, await Names(Param("reports/report")));
+
+            settings.AllSearchFilters.Add(new SearchFilter { Keyword = "none", SearchForFiles = false, SearchForFolders = false });
+            var nothing = Param("none report");
+            Assert.True(nothing.MatchesNothing);
+            var summary = await search.SearchByScore(nothing, new SearchSessionToken());
+            Assert.Equal(0, summary.TotalCount);
+            Assert.Null(summary.SessionId);
+        }
+
+        [Fact]
+        public async Task FacetSummaryCountsTheSessionsHitsPerExtension()
+        {
+            var token = new SearchSessionToken();
+            await search.SearchByScore(Param("report"), token);
+
+            var all = await search.GetFacetSummary(token, null, null, CancellationToken.None);
+            Assert.Equal(4ul, all.FileCount);
+            Assert.Equal(3ul, all.ExtensionCounts["txt"]);
+            Assert.Equal(1ul, all.ExtensionCounts["md"]);
+
+            var md = await search.GetFacetSummary(token, null,
+                new FacetSearchFilters { IncludeFolders = false, Extensions = new List<string> { "md" } }, CancellationToken.None);
+            Assert.Equal(1ul, md.FileCount);
+            Assert.Null(await search.GetFacetSummary(new SearchSessionToken(), null, null, CancellationToken.None));
+        }
+
+        [Fact]
+        public async Task DisposedTokenReleasesTheEngineSession()
+        {
+            var token = new SearchSessionToken();
+            var summary = await search.SearchByScore(Param("report"), token);
+            token.NotifySessionDisposed();
+
+            Assert.Empty(await search.GetSearchResults(token, 0, 10));
+            // Queued behind the release on the engine's exclusive scheduler.
+            await search.SearchByScore(Param("other"), new SearchSessionToken());
+            Assert.Throws<uniffi.zenmevel_engine.EngineError.UnitFailure>(() => raw.RemoveEntry(summary.SessionId));
+        }
+
+        [Fact]
+        public async Task SearchOnASessionTheEngineReleased_AnswersEmpty_ThenStartsAFreshSession()
+        {
+            var token = new SearchSessionToken();
+            var first = await search.SearchByScore(Param("report"), token);
+            raw.RemoveEntry(first.SessionId);
+
+            var lost = await search.SearchByScore(Param("report"), token);
+            Assert.Equal(0, lost.TotalCount);
+            Assert.Null(lost.SessionId);
+
+            var again = await search.SearchByScore(Param("report"), token);
+            Assert.Equal(5, again.TotalCount);
+            Assert.NotEqual(first.SessionId, again.SessionId);
+        }
+    }
+}
