@@ -207,6 +207,41 @@ namespace Zenmevel.Tests.Engine
     using Zenmevel.Core.FileSearch;
     using Zenmevel.Core.Search;
 
+    /// <summary>A folder the test writes, indexed as a custom folder by a FileSearchEngine over the stand-in.</summary>
+    internal sealed class IndexedFolder : IDisposable
+    {
+        private readonly string dataDir;
+        internal readonly string Root;
+        internal readonly FileSearchSettings Settings = new FileSearchSettings();
+        internal readonly uniffi.zenmevel_engine.ZenmevelEngine Raw;
+        internal readonly FileSearchEngine Search;
+
+        internal IndexedFolder()
+        {
+            dataDir = Path.Combine(Path.GetTempPath(), "zenmevel-fse-" + Guid.NewGuid().ToString("N"));
+            Root = Path.Combine(dataDir, "files");
+            Directory.CreateDirectory(Path.Combine(Root, "reports"));
+            File.WriteAllText(Path.Combine(Root, "report1.txt"), "a");
+            File.WriteAllText(Path.Combine(Root, "report2.txt"), "bb");
+            File.WriteAllText(Path.Combine(Root, "report3.md"), "ccc");
+            File.WriteAllText(Path.Combine(Root, "other.txt"), "dddd");
+            File.WriteAllText(Path.Combine(Root, "reports", "report4.txt"), "eeeee");
+            Raw = new uniffi.zenmevel_engine.ZenmevelEngine("test-user", Path.Combine(dataDir, "engine.log"), dataDir);
+            Search = new FileSearchEngine(Settings, null, dataDir, () => new List<ListNtfsVolumes.Volume>(), Raw);
+            var custom = new CustomFolderIndex { Path = Root, UpdateType = CustomIndexUpdateType.Never };
+            Settings.CustomFolderIndexes.Add(custom);
+            Search.ApplyIndexChanges(new[] { custom }, null, null, null, null, false).Wait();
+        }
+
+        public void Dispose()
+        {
+            // FileSearchEngine.Shutdown first drops the device monitor (WPF), so the engine is shut here.
+            Raw.Shutdown();
+            Raw.Dispose();
+            Directory.Delete(dataDir, true);
+        }
+    }
+
     /// <summary>
     /// FileSearchEngine over the binding and the native stand-in: a custom folder index added
     /// through ApplyIndexChanges, queries planned by FileSearchPlanner, sessions per token. (Its
@@ -215,36 +250,13 @@ namespace Zenmevel.Tests.Engine
     /// </summary>
     public class FileSearchEngineTests : IDisposable
     {
-        private readonly string dataDir;
-        private readonly string root;
-        private readonly FileSearchSettings settings = new FileSearchSettings();
-        private readonly uniffi.zenmevel_engine.ZenmevelEngine raw;
-        private readonly FileSearchEngine search;
+        private readonly IndexedFolder folder = new IndexedFolder();
+        private string root => folder.Root;
+        private FileSearchSettings settings => folder.Settings;
+        private uniffi.zenmevel_engine.ZenmevelEngine raw => folder.Raw;
+        private FileSearchEngine search => folder.Search;
 
-        public FileSearchEngineTests()
-        {
-            dataDir = Path.Combine(Path.GetTempPath(), "zenmevel-fse-" + Guid.NewGuid().ToString("N"));
-            root = Path.Combine(dataDir, "files");
-            Directory.CreateDirectory(Path.Combine(root, "reports"));
-            File.WriteAllText(Path.Combine(root, "report1.txt"), "a");
-            File.WriteAllText(Path.Combine(root, "report2.txt"), "bb");
-            File.WriteAllText(Path.Combine(root, "report3.md"), "ccc");
-            File.WriteAllText(Path.Combine(root, "other.txt"), "dddd");
-            File.WriteAllText(Path.Combine(root, "reports", "report4.txt"), "eeeee");
-            raw = new uniffi.zenmevel_engine.ZenmevelEngine("test-user", Path.Combine(dataDir, "engine.log"), dataDir);
-            search = new FileSearchEngine(settings, null, dataDir, () => new List<ListNtfsVolumes.Volume>(), raw);
-            var custom = new CustomFolderIndex { Path = root, UpdateType = CustomIndexUpdateType.Never };
-            settings.CustomFolderIndexes.Add(custom);
-            search.ApplyIndexChanges(new[] { custom }, null, null, null, null, false).Wait();
-        }
-
-        public void Dispose()
-        {
-            // FileSearchEngine.Shutdown first drops the device monitor (WPF), so the engine is shut here.
-            raw.Shutdown();
-            raw.Dispose();
-            Directory.Delete(dataDir, true);
-        }
+        public void Dispose() => folder.Dispose();
 
         private PathDbSearchParam Param(string query)
         {

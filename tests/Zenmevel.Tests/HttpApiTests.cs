@@ -6,6 +6,7 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xunit;
 using Zenmevel.Common;
@@ -246,6 +247,37 @@ namespace Zenmevel.Tests
             finally
             {
                 await host.StopAsync();
+            }
+        }
+
+        [Fact]
+        public async Task SearchOverTokenRoute_AnswersFilesOfAFolderIndexedByFileSearchEngine_ThroughSearchApiAdapter()
+        {
+            using (var folder = new Engine.IndexedFolder())
+            {
+                var host = new HttpApiServerHost(new SearchHandler(new SearchApiAdapter(folder.Search), folder.Settings));
+                int port = RequestDispatcherTests.FreePort();
+                await host.StartAsync(port);
+                try
+                {
+                    string body = "{\"query\":\"report\",\"limit\":2,\"offset\":1,\"search_in\":[" + JsonConvert.ToString(folder.Root) +
+                                  "],\"types\":[\"" + StringResources.GetString(40344) + "\"],\"extensions\":[\"TXT\"]}";
+                    JObject json = RequestDispatcherTests.Json(await RequestDispatcherTests.SendAsync(port, Request(Method, Route, body)));
+
+                    Assert.True((bool)json["ok"]);
+                    Assert.Equal(3, (int)json["data"]["total"]);
+                    Assert.Equal(2, (int)json["data"]["count"]);
+                    foreach (JToken hit in json["data"]["results"])
+                    {
+                        Assert.StartsWith(folder.Root, (string)hit["path"]);
+                        Assert.Matches("^report[124]\\.txt$", (string)hit["name"]);
+                        Assert.Equal(StringResources.GetString(39386), (string)hit["type"]);
+                    }
+                }
+                finally
+                {
+                    await host.StopAsync();
+                }
             }
         }
 
