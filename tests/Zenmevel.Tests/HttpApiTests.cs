@@ -6,6 +6,7 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
+using Autofac;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -277,6 +278,32 @@ namespace Zenmevel.Tests
                 finally
                 {
                     await host.StopAsync();
+                }
+            }
+        }
+
+        [Fact]
+        public async Task StartModule_ServesTheApiFromSettings_OverTheRegisteredEngine()
+        {
+            var builder = new ContainerBuilder();
+            builder.RegisterModule<Zenmevel.Main.MainModule>();
+            using (var container = builder.Build())
+            {
+                Assert.Same(container.Resolve<FileSearchEngine>(), container.Resolve<IEngineTestService>());
+                var settings = container.Resolve<ZenmevelSettings>();
+                settings.HttpApiEnabled = true;
+                settings.HttpApiPort = RequestDispatcherTests.FreePort();
+                var service = container.Resolve<ExternalHttpApiService>();
+                await service.ApplySettingsAsync();
+                try
+                {
+                    JObject json = RequestDispatcherTests.Json(await RequestDispatcherTests.SendAsync(settings.HttpApiPort, Request(Method, Route, "{\"query\":\"report\"}")));
+                    Assert.True((bool)json["ok"]);
+                    Assert.Equal(0, (int)json["data"]["total"]); // the engine is not started here
+                }
+                finally
+                {
+                    await service.DisableServerAsync();
                 }
             }
         }

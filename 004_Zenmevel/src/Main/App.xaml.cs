@@ -5,9 +5,12 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Windows;
 using Autofac;
 using Zenmevel.Core;
+using Zenmevel.Core.ExternalApi;
+using Zenmevel.Core.FileSearch;
 using Zenmevel.Core.Hook;
 using Zenmevel.Core.HookedWindows;
 using Zenmevel.Core.Plugins.FileAppPlugin;
@@ -39,6 +42,9 @@ namespace Zenmevel.Main
             _container = BuildContainer();
             _container.Resolve<SettingsFileManager>().Load();
             _container.Resolve<ZenmevelServiceClient>().Connect();
+            // Indexes the drives (volume handles through the service client) and the custom folders of FileSearchSettings; the HTTP API follows its settings.
+            _ = _container.Resolve<FileSearchEngine>().StartAsync();
+            _ = _container.Resolve<ExternalHttpApiService>().ApplySettingsAsync();
             _container.Resolve<HookClient>().Initialize();
             _ = _container.Resolve<PluginLoader>().LoadPluginsAsync();
             _container.Resolve<ForegroundWindowMonitor>().Start();
@@ -62,6 +68,13 @@ namespace Zenmevel.Main
         protected override void OnExit(ExitEventArgs e)
         {
             _container?.Resolve<SettingsFileManager>().Save();
+            if (_container != null)
+            {
+                // Off the UI thread, so their continuations need no dispatcher while it waits.
+                var httpApi = _container.Resolve<ExternalHttpApiService>();
+                var engine = _container.Resolve<FileSearchEngine>();
+                Task.Run(async () => { await httpApi.DisableServerAsync(); await engine.Shutdown(); }).Wait();
+            }
             _container?.Dispose();
             _logging?.Dispose();
             base.OnExit(e);

@@ -3,7 +3,9 @@
  * Core services ask for.
  */
 using Autofac;
+using Zenmevel.Common;
 using Zenmevel.Core;
+using Zenmevel.Core.ExternalApi;
 using Zenmevel.Core.Hook;
 using Zenmevel.Core.HookedWindows;
 using Zenmevel.Core.Plugins.FileAppPlugin;
@@ -37,6 +39,18 @@ namespace Zenmevel.Main
             builder.RegisterType<PluginLoader>().SingleInstance();
             builder.RegisterType<ForegroundWindowMonitor>().SingleInstance();
             builder.RegisterType<AppConfigSettings>().SingleInstance().AsSelf().As<ISaveSetting>();
+            builder.Register<CreateRemoteFileDelegate>(c => c.Resolve<ZenmevelServiceClient>().OpenFileInProcess)
+                .SingleInstance();
+            // File search and the local HTTP search API, as CoreServicesModule registers them.
+            builder.RegisterType<FileSearchEngine>()
+                .WithParameter(new TypedParameter(typeof(string), PathService.Get(PathType.DiskIndexFile)))
+                .As<IEngineTestService>()
+                .AsSelf()
+                .SingleInstance();
+            builder.RegisterType<SearchApiAdapter>().As<ISearchResultsSource>().SingleInstance();
+            builder.RegisterType<SearchHandler>().SingleInstance();
+            builder.RegisterType<HttpApiServerHost>().As<IExternalHttpApi>().SingleInstance();
+            builder.RegisterType<ExternalHttpApiService>().SingleInstance();
             builder.RegisterType<ShutdownApplication>().As<IShutdownApplication>().SingleInstance();
             builder.RegisterType<OptionsWindowViewFactory>().As<IOptionsWindowViewFactory>().SingleInstance();
         }
