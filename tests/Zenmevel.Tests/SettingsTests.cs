@@ -64,7 +64,7 @@ namespace Zenmevel.Tests
             }
 
             var saved = JObject.Parse(File.ReadAllText(PathService.Get(PathType.Preferences)));
-            Assert.Equal(new[] { "FileSearch", "FileSearchWindowSettings", "General", "WebSearch", "s50794" },
+            Assert.Equal(new[] { "Extensions", "FileSearch", "FileSearchWindowSettings", "General", "WebSearch", "s50794" },
                 saved.Properties().Select(p => p.Name).OrderBy(n => n, StringComparer.Ordinal));
         }
 

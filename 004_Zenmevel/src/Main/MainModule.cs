@@ -6,7 +6,9 @@ using Autofac;
 using Zenmevel.Common;
 using Zenmevel.Core;
 using Zenmevel.Core.ExternalApi;
+using Zenmevel.Core.Extension;
 using Zenmevel.Core.Hook;
+using Zenmevel.Core.Launcher;
 using Zenmevel.Core.HookedWindows;
 using Zenmevel.Core.Plugins.FileAppPlugin;
 using Zenmevel.Core.FileSearch;
@@ -51,6 +53,11 @@ namespace Zenmevel.Main
             builder.RegisterType<SearchHandler>().SingleInstance();
             builder.RegisterType<HttpApiServerHost>().As<IExternalHttpApi>().SingleInstance();
             builder.RegisterType<ExternalHttpApiService>().SingleInstance();
+            // Launcher sources and extensions, as CoreServicesModule registers them.
+            builder.RegisterType<InstalledAppsProvider>().SingleInstance();
+            builder.RegisterType<ExtensionHost>().SingleInstance();
+            builder.RegisterType<ExtensionSettings>().AsSelf().As<ISaveSetting>().SingleInstance();
+            builder.RegisterType<ShellOpener>();
             builder.RegisterType<ShutdownApplication>().As<IShutdownApplication>().SingleInstance();
             builder.RegisterType<OptionsWindowViewFactory>().As<IOptionsWindowViewFactory>().SingleInstance();
         }

@@ -13,11 +13,11 @@ internal class ExtensionSettings : SettingSection<ExtensionSettings>
 {
     private readonly ExtensionHost host;
 
-    public ExtensionSettings()
+    public ExtensionSettings() : base("Extensions")
     {
     }
 
-    public ExtensionSettings(ExtensionHost host)
+    public ExtensionSettings(ExtensionHost host) : base("Extensions")
     {
         this.host = host;
     }
