@@ -59,8 +59,10 @@ namespace Zenmevel.Tests
         internal static CommandListSettings Commands(params ICommandItem[] items)
         {
             var settings = (CommandListSettings)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(CommandListSettings));
-            typeof(Core.Settings.ItemListSetting<ICommandItem>).GetField("<Items>k__BackingField", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-                .SetValue(settings, new Core.Settings.DefaultItemsList<ICommandItem, Guid>(items.ToList, i => i.Id, new[] { typeof(BuiltinCommand), typeof(CustomCommand) }, false));
+            var type = typeof(Core.Settings.ItemListSetting<ICommandItem>);
+            const System.Reflection.BindingFlags Instance = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+            type.GetField("<SettingSectionName>k__BackingField", Instance).SetValue(settings, "Commands");
+            type.GetField("<Items>k__BackingField", Instance).SetValue(settings, new Core.Settings.DefaultItemsList<ICommandItem, Guid>(items.ToList, i => i.Id, new[] { typeof(BuiltinCommand), typeof(CustomCommand) }, false));
             return settings;
         }
 

@@ -58,13 +58,15 @@ namespace Zenmevel.Tests
             PathService.DataFolder = folder;
             var builder = new ContainerBuilder();
             builder.RegisterModule<Zenmevel.Main.MainModule>();
+            // The command list's defaults need WPF's KeyInterop, which Mono leaves unimplemented.
+            builder.RegisterInstance(CommandTests.Commands()).As<Zenmevel.Core.Services.CommandListSettings>();
             using (var container = builder.Build())
             {
                 container.Resolve<SettingsFileManager>().Save();
             }
 
             var saved = JObject.Parse(File.ReadAllText(PathService.Get(PathType.Preferences)));
-            Assert.Equal(new[] { "FileSearch", "FileSearchWindowSettings", "General", "WebSearch" },
+            Assert.Equal(new[] { "Actions", "Commands", "FileSearch", "FileSearchWindowSettings", "General", "Menu", "WebSearch" },
                 saved.Properties().Select(p => p.Name).OrderBy(n => n, StringComparer.Ordinal));
         }
 

@@ -8,6 +8,7 @@ using System.Linq;
 using System.Windows;
 using Autofac;
 using Zenmevel.Core.Settings;
+using Zenmevel.Core.Settings.Zenmevel5;
 using Zenmevel.Views.Themes;
 using Zenmevel.Views.Utils;
 
@@ -33,6 +34,7 @@ namespace Zenmevel.Main
                 Environment.GetEnvironmentVariable("SENTRY_DSN"));
             _container = BuildContainer();
             _container.Resolve<SettingsFileManager>().Load();
+            _container.Resolve<Zenmevel5Settings>().Import();
             var general = _container.Resolve<ZenmevelSettings>();
             ApplyColorPreset(general.ThemeColorPreset);
             general.PropertyChanged += (sender, args) =>

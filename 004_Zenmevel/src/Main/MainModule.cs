@@ -3,6 +3,11 @@
  * Core services ask for.
  */
 using Autofac;
+using Zenmevel.Core.Actions;
+using Zenmevel.Core.Commands;
+using Zenmevel.Core.Menus;
+using Zenmevel.Core.Services;
+using Zenmevel.Core.Settings.Zenmevel5;
 using Zenmevel.Core.FileSearch;
 using Zenmevel.Core.FileSearchWindow;
 using Zenmevel.Core.Settings;
@@ -24,9 +29,15 @@ namespace Zenmevel.Main
             builder.RegisterType<FileSearchWindowSettings>().AsSelf().As<ISaveSetting>().SingleInstance();
             builder.RegisterType<WebSearchSettings>().AsSelf().As<ISaveSetting>().SingleInstance();
             builder.RegisterType<ZenmevelSettings>().AsSelf().As<ISaveSetting>().SingleInstance();
+            builder.RegisterType<MenuSettings>().AsSelf().As<ISaveSetting>().SingleInstance();
+            builder.RegisterType<CommandListSettings>().AsSelf().SingleInstance();
+            builder.Register<ISaveSetting>(c => c.Resolve<CommandListSettings>());
+            builder.RegisterType<ActionRegistry>().AsSelf().As<ISaveSetting>().SingleInstance();
+            builder.RegisterType<Zenmevel5Settings>();
             builder.RegisterType<SettingsFileManager>()
                 .WithParameter(new TypedParameter(typeof(string), PathService.Get(PathType.Preferences))).AsSelf()
                 .SingleInstance();
+            builder.RegisterType<TrayNotification>().As<IShowNotification>().SingleInstance();
             builder.RegisterType<ShutdownApplication>().As<IShutdownApplication>().SingleInstance();
             builder.RegisterType<OptionsWindowViewFactory>().As<IOptionsWindowViewFactory>().SingleInstance();
         }

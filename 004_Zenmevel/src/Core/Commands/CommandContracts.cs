@@ -160,6 +160,23 @@ namespace Zenmevel.Core.Commands
     }
 
     /// <summary>
+    /// Shows a short message from the notification area.
+    /// </summary>
+    internal interface IShowNotification
+    {
+        void ShowNotification(string title, string message, NotificationIconType icon);
+    }
+
+    /// <summary>The icon beside a notification; the values are those of WinForms' ToolTipIcon.</summary>
+    internal enum NotificationIconType
+    {
+        None,
+        Info,
+        Warning,
+        Error
+    }
+
+    /// <summary>
     /// A command item as the options pages list it.
     /// </summary>
     internal class CommandItemOptionViewModel : INotifyPropertyChanged

@@ -115,7 +115,7 @@ internal class PopupMenuBuilder : IMenuItemFactory
                 case SeparatorMenuItem:
                     popupMenuList.Children.Add(new PopupMenuSeparator());
                     break;
-                case SpecialMenuItem {Type: SpecialMenuItemType.OpenedFolders}:
+                case SpecialMenuItem {Type: SpecialMenuItemType.CurrentlyOpenedFolders}:
                     var openedFolders = new PopupMenuItemViewModel
                     {
                         Title = Loc.Get(LocKey.OpenedFolders),
