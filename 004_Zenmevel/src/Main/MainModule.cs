@@ -8,6 +8,10 @@ using Zenmevel.Core.Commands;
 using Zenmevel.Core.Menus;
 using Zenmevel.Core.Services;
 using Zenmevel.Core.Settings.Zenmevel5;
+using Zenmevel.Core;
+using Zenmevel.Core.Hook;
+using Zenmevel.Core.HookedWindows;
+using Zenmevel.Core.Plugins.FileAppPlugin;
 using Zenmevel.Core.FileSearch;
 using Zenmevel.Core.FileSearchWindow;
 using Zenmevel.Core.Settings;
@@ -38,6 +42,12 @@ namespace Zenmevel.Main
                 .WithParameter(new TypedParameter(typeof(string), PathService.Get(PathType.Preferences))).AsSelf()
                 .SingleInstance();
             builder.RegisterType<TrayNotification>().As<IShowNotification>().SingleInstance();
+            // The hook service, as CoreServicesModule registers it.
+            builder.RegisterType<ZenmevelServiceClient>().SingleInstance();
+            builder.RegisterType<HookClient>().AsSelf().SingleInstance();
+            builder.RegisterType<PluginLoader>().SingleInstance();
+            builder.RegisterType<ForegroundWindowMonitor>().SingleInstance();
+            builder.RegisterType<AppConfigSettings>().SingleInstance().AsSelf().As<ISaveSetting>();
             builder.RegisterType<ShutdownApplication>().As<IShutdownApplication>().SingleInstance();
             builder.RegisterType<OptionsWindowViewFactory>().As<IOptionsWindowViewFactory>().SingleInstance();
         }

@@ -148,7 +148,9 @@ internal static class HookConstants
         return (wParamL & 0xffff) | ((wParamH & 0xffff) << 16);
     }
 
-    public static uint WindowMessageId = Win32.RegisterWindowMessage(StringResources.GetString(50332));
+    private static uint? windowMessageId;
+
+    public static uint WindowMessageId => windowMessageId ??= Win32.RegisterWindowMessage(StringResources.GetString(50332));
 }
 
 internal class HookHelperLauncher
@@ -278,11 +280,11 @@ internal partial class HookClient : IDisposable
     {
         lock (this.syncRoot)
         {
-            this.PointerToDataBase->Bounds.dragdrop_dataHandle = (int) (IntPtr) hDroppedData;
-            this.PointerToDataBase->Bounds.dragdrop_wndType = CombineWords((uint) mainType, (uint) subType);
-            this.PointerToDataBase->Bounds.dragdrop_processed = 0;
+            this.PointerToDataBase->Bounds.Left = (uint) (int) (IntPtr) hDroppedData;
+            this.PointerToDataBase->Bounds.Top = CombineWords((uint) mainType, (uint) subType);
+            this.PointerToDataBase->Bounds.Right = 0;
             Win32.SendMessage(toolbarWindowHwnd, HookConstants.WindowMessageId, (IntPtr) 33569, hwndFrom);
-            int dragDropProcessed = this.PointerToDataBase->Bounds.dragdrop_processed;
+            int dragDropProcessed = this.PointerToDataBase->Bounds.Right;
             return dragDropProcessed != 0;
         }
     }
@@ -300,7 +302,7 @@ internal partial class HookClient : IDisposable
         return lpdwResult != IntPtr.Zero ? buffer.ToString() : null;
     }
 
-    public unsafe IntPtr SendCopyData(IntPtr fromWindow, IntPtr targetWindow, IntPtr data_dwData, int data_cbData, byte[] data_lpData, uint userIL = 0)
+    public unsafe IntPtr SendCopyData(IntPtr targetWindow, IntPtr fromWindow, IntPtr data_dwData, int data_cbData, byte[] data_lpData, uint userIL = 0)
     {
         fixed (byte* lpData = data_lpData)
         {
@@ -443,11 +445,7 @@ internal partial class HookClient : IDisposable
                 Win32.CopyMemory(bytesField, copyData.Value.lpData, (uint) copyData.Value.cbData);
             }
 
-            IntPtr zenmevelHookHwnd = (IntPtr) (long) this.PointerToDataBase->EventCode;
-            if (sizeof (IntPtr) == 8)
-            {
-                zenmevelHookHwnd = (IntPtr) (long) this.PointerToDataBase->EventFlags;
-            }
+            IntPtr zenmevelHookHwnd = this.GetSharedSlot(targetWindow);
 
             Win32.COPYDATASTRUCT lParam = new Win32.COPYDATASTRUCT
             {
