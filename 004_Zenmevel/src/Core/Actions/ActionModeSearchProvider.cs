@@ -71,7 +71,7 @@ namespace Zenmevel.Core.Actions
                 WindowSwitcher = new WindowTitleProvider(() => Task.FromResult(itemFileName))
             };
 
-            var dispatcher = _commandCatalog.CreateDispatcher(commandContext);
+            var dispatcher = _commandCatalog.CreateViewModelDispatcher(commandContext);
             mode.AddSearchProvider(new ActionSearchProvider(_actionRegistry, dispatcher));
 
             if (item is ISearchProviderSource dataProvider) {

@@ -96,7 +96,7 @@ internal class HotkeyManager
                         OpenFolder              = shellOpener,
                         OpenFolderAndSelectFile = shellOpener
                     };
-                    ICommandViewModel commandViewModel = this.commandCatalog.SelectContextItem(commandContext).Select(commandItem, null);
+                    ICommandViewModel commandViewModel = this.commandCatalog.CreateViewModelDispatcher(commandContext).Create(commandItem, null);
                     if (commandViewModel != null && commandViewModel.CanExecute())
                     {
                         await commandViewModel.Execute();
@@ -135,7 +135,7 @@ internal class HotkeyManager
                 })
             };
 
-            ICommandViewModel commandViewModel = this.commandCatalog.SelectContextItem(commandContext).Select(commandItem, null);
+            ICommandViewModel commandViewModel = this.commandCatalog.CreateViewModelDispatcher(commandContext).Create(commandItem, null);
             
             if (commandViewModel != null && commandViewModel.CanExecute())
             {

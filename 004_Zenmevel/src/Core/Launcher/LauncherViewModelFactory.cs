@@ -150,7 +150,7 @@ namespace Zenmevel.Core.Launcher
                     MaxCountPerSearchProvider, _fileSearchSettings));
                 subMode.AddSearchProvider(new Zenmevel.Core.Search.FileSearchProvider(_historyPathDatabase, noFilter,
                     MaxCountPerSearchProvider, _fileSearchSettings));
-                var dispatcher = _commandCatalog.CreateDispatcher(commandContext);
+                var dispatcher = _commandCatalog.CreateViewModelDispatcher(commandContext);
                 subMode.AddSearchProvider(new CommandSearchProvider(_commandListSettings, dispatcher));
                 subMode.AddSearchProvider(new HelpSearchProvider());
                 subMode.AddSearchProvider(new SearchFilterProvider(_fileSearchSettings));

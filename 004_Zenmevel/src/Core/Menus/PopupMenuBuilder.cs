@@ -38,7 +38,7 @@ internal class PopupMenuBuilder : IMenuItemFactory
         menuSettings = favorites;
         this.addFavoriteDialogFactory = addFavoriteDialogFactory;
         hookedWindowManager = openedWindows;
-        commandDispatcher = commandFactory.__nb01615ce050f8d0b16b51d05(popupBrowser);
+        commandDispatcher = commandFactory.CreateViewModelDispatcher(popupBrowser);
         historyDatabase = history;
         commandContext = popupBrowser;
 
