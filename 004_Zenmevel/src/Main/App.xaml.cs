@@ -15,6 +15,7 @@ using Zenmevel.Core.Hook;
 using Zenmevel.Core.HookedWindows;
 using Zenmevel.Core.Plugins.FileAppPlugin;
 using Zenmevel.Core.Settings;
+using Zenmevel.Core.Settings.Zenmevel5;
 using Zenmevel.Views.Themes;
 using Zenmevel.Views.Utils;
 
@@ -41,6 +42,7 @@ namespace Zenmevel.Main
                 Environment.GetEnvironmentVariable("SENTRY_DSN"));
             _container = BuildContainer();
             _container.Resolve<SettingsFileManager>().Load();
+            _container.Resolve<Zenmevel5Settings>().Import();
             _container.Resolve<ZenmevelServiceClient>().Connect();
             // Indexes the drives (volume handles through the service client) and the custom folders of FileSearchSettings; the HTTP API follows its settings.
             _ = _container.Resolve<FileSearchEngine>().StartAsync();
