@@ -7,7 +7,6 @@ using Zenmevel.Common;
 using Zenmevel.Core.Actions;
 using Zenmevel.Core.Commands;
 using Zenmevel.Core.Menus;
-using Zenmevel.Core.Services;
 using Zenmevel.Core.Settings.Zenmevel5;
 using Zenmevel.Core;
 using Zenmevel.Core.ExternalApi;
