@@ -4,6 +4,10 @@
  */
 using Autofac;
 using Zenmevel.Common;
+using Zenmevel.Core.Actions;
+using Zenmevel.Core.Commands;
+using Zenmevel.Core.Menus;
+using Zenmevel.Core.Settings.Zenmevel5;
 using Zenmevel.Core;
 using Zenmevel.Core.ExternalApi;
 using Zenmevel.Core.Extension;
@@ -32,9 +36,15 @@ namespace Zenmevel.Main
             builder.RegisterType<FileSearchWindowSettings>().AsSelf().As<ISaveSetting>().SingleInstance();
             builder.RegisterType<WebSearchSettings>().AsSelf().As<ISaveSetting>().SingleInstance();
             builder.RegisterType<ZenmevelSettings>().AsSelf().As<ISaveSetting>().SingleInstance();
+            builder.RegisterType<MenuSettings>().AsSelf().As<ISaveSetting>().SingleInstance();
+            builder.RegisterType<CommandListSettings>().AsSelf().SingleInstance();
+            builder.Register<ISaveSetting>(c => c.Resolve<CommandListSettings>());
+            builder.RegisterType<ActionRegistry>().AsSelf().As<ISaveSetting>().SingleInstance();
+            builder.RegisterType<Zenmevel5Settings>();
             builder.RegisterType<SettingsFileManager>()
                 .WithParameter(new TypedParameter(typeof(string), PathService.Get(PathType.Preferences))).AsSelf()
                 .SingleInstance();
+            builder.RegisterType<TrayNotification>().As<IShowNotification>().SingleInstance();
             // The hook service, as CoreServicesModule registers it.
             builder.RegisterType<ZenmevelServiceClient>().SingleInstance();
             builder.RegisterType<HookClient>().AsSelf().SingleInstance();

@@ -38,7 +38,7 @@ internal class PopupMenuBuilder : IMenuItemFactory
         menuSettings = favorites;
         this.addFavoriteDialogFactory = addFavoriteDialogFactory;
         hookedWindowManager = openedWindows;
-        commandDispatcher = commandFactory.__nb01615ce050f8d0b16b51d05(popupBrowser);
+        commandDispatcher = commandFactory.CreateViewModelDispatcher(popupBrowser);
         historyDatabase = history;
         commandContext = popupBrowser;
 
@@ -115,7 +115,7 @@ internal class PopupMenuBuilder : IMenuItemFactory
                 case SeparatorMenuItem:
                     popupMenuList.Children.Add(new PopupMenuSeparator());
                     break;
-                case SpecialMenuItem {Type: SpecialMenuItemType.OpenedFolders}:
+                case SpecialMenuItem {Type: SpecialMenuItemType.CurrentlyOpenedFolders}:
                     var openedFolders = new PopupMenuItemViewModel
                     {
                         Title = Loc.Get(LocKey.OpenedFolders),

@@ -1,30 +1,30 @@
 using System;
+using System.IO;
 using System.Runtime.InteropServices;
 using Zenmevel.Interop;
 
-namespace Zenmevel.Core.Utils
+namespace Zenmevel.Core.Utils;
+
+/// <summary>
+/// Opens the folder that holds a file or folder in the shell's file manager, with the item selected
+/// (and its name in edit mode when asked).
+/// </summary>
+internal static class OpenFolderAndSelect
 {
-    /// <summary>Opens the folder of a file or folder in Explorer with the item selected (or its name in edit).</summary>
-    internal static class OpenFolderAndSelect
+    private const uint OFASI_EDIT = 0x0001;
+
+    public static void FileOrFolder(string path, bool edit)
     {
-        private const uint OFASI_EDIT = 0x1;
-
-        [DllImport("shell32.dll")]
-        private static extern int SHOpenFolderAndSelectItems(IntPtr pidlFolder, uint count, IntPtr[] children, uint flags);
-
-        public static void FileOrFolder(string path, bool edit)
+        Marshal.ThrowExceptionForHR(Win32.SHParseDisplayName(path, IntPtr.Zero, out var pidl, 0u, out _));
+        if (pidl == IntPtr.Zero)
+            throw new FileNotFoundException(path);
+        try
         {
-            Win32.SHParseDisplayName(path, IntPtr.Zero, out var pidl, 0u, out _);
-            if (pidl == IntPtr.Zero)
-                throw new ArgumentException("No shell item for " + path, nameof(path));
-            try
-            {
-                Marshal.ThrowExceptionForHR(SHOpenFolderAndSelectItems(pidl, 0, null, edit ? OFASI_EDIT : 0));
-            }
-            finally
-            {
-                Marshal.FreeCoTaskMem(pidl);
-            }
+            Marshal.ThrowExceptionForHR(Win32.SHOpenFolderAndSelectItems(pidl, 0, null, edit ? OFASI_EDIT : 0));
+        }
+        finally
+        {
+            Marshal.FreeCoTaskMem(pidl);
         }
     }
 }
