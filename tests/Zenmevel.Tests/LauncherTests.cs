@@ -8,9 +8,13 @@ using System.Threading.Tasks;
 using System.IO;
 using System.Linq;
 using Xunit;
+using Zenmevel.Core.Actions;
+using Zenmevel.Core.Commands;
+using Zenmevel.Core.Commands.Implementations;
 using Zenmevel.Core.Extension;
 using Zenmevel.Core.Search;
 using Zenmevel.Core.ViewModels;
+using Zenmevel.FileAppPlugin;
 using Zenmevel.Core.WebSearch;
 
 namespace Zenmevel.Tests
@@ -171,6 +175,52 @@ esac
             {
                 Directory.Delete(root, true);
             }
+        }
+    }
+
+    public class ActionModeTests
+    {
+        private sealed class Opener : IOpenFolder, IOpenFolderAndSelectFile
+        {
+            public readonly List<string> Selected = new List<string>();
+            public Task<bool> OpenFolder(string path) => Task.FromResult(true);
+            public Task<bool> OpenFolderAndSelectFile(string path)
+            {
+                Selected.Add(path);
+                return Task.FromResult(true);
+            }
+        }
+
+        [Fact]
+        public async Task ActionMode_OnAPath_ListsTheEnabledActions_AndRunsThemOnThatPath()
+        {
+            var opener = new Opener();
+            var registry = new ActionRegistry();
+            registry.Actions.Add(new BuiltinCommand { Type = BuiltinCommandType.OpenContainingFolderAction });
+            registry.Actions.Add(new BuiltinCommand { Type = BuiltinCommandType.CopyFileNameAction });
+            registry.Actions.Add(new BuiltinCommand { Type = BuiltinCommandType.CopyPathAction, Enabled = false });
+            var catalog = new CommandViewModelFactory(new IBuiltinCommandHandler[]
+                { new OpenContainingFolderCommand(), new CopyFileNameCommand(), new CopyPathCommand() });
+            var context = new CommandContext { OpenFolder = opener, OpenFolderAndSelectFile = opener };
+            // As the launcher's modes are given their action mode.
+            var mode = new SearchMode(new PassThroughFilter(), new SearchModeResults())
+            {
+                ActionSearchProvider = new ActionModeSearchProvider(registry, context, catalog)
+            };
+            var path = Path.Combine(Path.GetTempPath(), "report.txt");
+
+            Assert.Null(await mode.CreateActionModeAsync(new TitledSearchItem("no path")));
+            var actions = await mode.CreateActionModeAsync(new PathSearchItem2(path, false, path, "rep"));
+            Assert.Equal(SearchModeKind.Action, actions.Kind);
+            await actions.SearchAsync("");
+
+            // The shell context menu gives nothing off Windows; the two enabled actions remain.
+            var titles = catalog.CreateViewModelDispatcher(new CommandContext { OpenFolder = opener, WindowSwitcher = () => Task.FromResult(path) });
+            var open = titles.CreateBuiltin(BuiltinCommandType.OpenContainingFolderAction, null).Title;
+            var name = titles.CreateBuiltin(BuiltinCommandType.CopyFileNameAction, null).Title;
+            Assert.Equal(new[] { open, name }, actions.Results.Select(r => r.Title));
+            await actions.Results[0].Execute();
+            Assert.Equal(new[] { path }, opener.Selected);
         }
     }
 }
