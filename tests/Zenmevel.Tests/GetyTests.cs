@@ -12,6 +12,7 @@ using Zenmevel.Core.Search;
 using Zenmevel.Core.Settings;
 using Zenmevel.Core.ViewModels;
 using Zenmevel.Localization;
+using SearchItemViewModelFactory = Zenmevel.Core.Gety.SearchItemViewModelFactory;
 
 namespace Zenmevel.Tests
 {

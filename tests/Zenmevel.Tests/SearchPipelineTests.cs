@@ -9,6 +9,7 @@ using Zenmevel.Core.History;
 using Zenmevel.Core.Search;
 using Zenmevel.Core.ViewModels;
 using Zenmevel.FileAppPlugin;
+using Zenmevel.Views.ViewModels;
 
 namespace Zenmevel.Tests
 {
@@ -227,6 +228,54 @@ namespace Zenmevel.Tests
             Assert.Equal(1, ran);
             Assert.Same(defaultMode, bar.ActiveMode);
             Assert.Equal("", bar.Query);
+        }
+
+        private sealed class FolderOpener : IOpenFolder
+        {
+            public readonly List<string> Opened = new List<string>();
+
+            public Task<bool> OpenFolder(string path)
+            {
+                Opened.Add(path);
+                return Task.FromResult(true);
+            }
+        }
+
+        private sealed class NotPro : IProBadgeViewModel
+        {
+            public readonly List<string> UpgradeOffers = new List<string>();
+            public bool IsPro => false;
+            public void ShowUpgradeDialog(string source, bool force) => UpgradeOffers.Add(source);
+        }
+
+        [Fact]
+        public async Task FactoryRows_OpenFoldersAndFilesThroughTheWindowsOpeners()
+        {
+            var folders = new FolderOpener();
+            var files = new Opener { Result = true };
+            var factory = new SearchItemViewModelFactory(folders, files, new PathSearchItemFactory(new NotPro()), new Recorder(), true);
+
+            await factory.CreateViewModel(new PathSearchItem2("/d/docs", true, "docs", "do")).Execute();
+            await factory.CreateViewModel(new PathSearchItem2("/d/docs/a.txt", false, "a.txt", "a")).Execute();
+
+            Assert.Equal(new[] { "/d/docs" }, folders.Opened);
+            Assert.Equal(new[] { "/d/docs/a.txt" }, files.Opened);
+        }
+
+        [Fact]
+        public async Task AProOnlyHit_ForAUserWithoutPro_OffersTheUpgradeInsteadOfOpening()
+        {
+            var pro = new NotPro();
+            var files = new Opener { Result = true };
+            var factory = new SearchItemViewModelFactory(new FolderOpener(), files, new PathSearchItemFactory(pro), new Recorder(), true);
+
+            var row = (PathSearchItemViewModel)factory.CreateViewModel(
+                new PathSearchItem2("/d/a.txt", false, "a.txt", "a") { IndexerType = Zenmevel.Common.IndexerType.Other });
+            await row.Execute();
+
+            Assert.True(row.IsProResult);
+            Assert.Empty(files.Opened);
+            Assert.Single(pro.UpgradeOffers);
         }
     }
 }

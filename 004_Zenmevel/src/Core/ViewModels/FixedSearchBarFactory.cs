@@ -37,8 +37,8 @@ namespace Zenmevel.Core.ViewModels
                         {
                             OpenFolder = FileAppExtensions.GetOpenFolderProvider(window)
                         };
-                        var command = _commandCatalog.CreateVMFromSearchResult(context)
-                            .FindAndCreateCommand(BuiltinCommandType.QuickSwitch, null);
+                        var command = _commandCatalog.CreateViewModelDispatcher(context)
+                            .CreateBuiltin(BuiltinCommandType.QuickSwitch, null);
                         if (command == null || !command.CanExecute())
                             return Task.CompletedTask;
 

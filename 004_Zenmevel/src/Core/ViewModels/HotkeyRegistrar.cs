@@ -22,7 +22,7 @@ namespace Zenmevel.Core.ViewModels
                             return SearchBarHotkeyExecutionResult.DoNothing;
                         }
 
-                        var commandVM = commandCatalog.CreateVMFromSearchResult(context).FindAndCreateCommand(command, null);
+                        var commandVM = commandCatalog.CreateViewModelDispatcher(context).Create(command, null);
                         if (commandVM == null || !commandVM.CanExecute())
                         {
                             return SearchBarHotkeyExecutionResult.DoNothing;

@@ -140,7 +140,7 @@ namespace Zenmevel.Core.ViewModels
                 searchMode.AddSearchProvider(listingSearchProvider);
             }
 
-            var dispatcher = _commandCatalog.CreateDispatcher(context);
+            var dispatcher = _commandCatalog.CreateViewModelDispatcher(context);
 
             searchMode.AddSearchProvider(
                 new CommandSearchProvider(

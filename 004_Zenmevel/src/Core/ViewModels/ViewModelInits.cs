@@ -1,5 +1,6 @@
 using System.Threading.Tasks;
 using Zenmevel.Core.HookedWindows;
+using Zenmevel.Core.Search;
 
 namespace Zenmevel.Core.ViewModels
 {
@@ -21,5 +22,11 @@ namespace Zenmevel.Core.ViewModels
     interface IFlexibleSearchBarFactory
     {
         SearchBarViewModel CreateSearchBar(HookedWindowBase window);
+    }
+
+    /// <summary>Gives the file-dialog bar the provider of its default rows; without one the bar offers the current folder.</summary>
+    interface IFileDialogDefaultItemsProviderFactory
+    {
+        ISearchProvider CreateDefaultItemsSearchProvider();
     }
 }
