@@ -6,15 +6,15 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
+using Autofac;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xunit;
 using Zenmevel.Common;
 using Zenmevel.Core.ExternalApi;
-#if HTTP_API_JOINED // the joined tests below need ZenmevelSettings, FileSearchSettings, SearchSessionToken, ... (issues 3, 4)
 using Zenmevel.Core.FileSearch;
 using Zenmevel.Core.Search;
 using Zenmevel.Core.Settings;
-#endif
 
 namespace Zenmevel.Tests
 {
@@ -165,7 +165,6 @@ namespace Zenmevel.Tests
         }
     }
 
-#if HTTP_API_JOINED
     // Through the program's own chain: HttpApiServerHost -> RequestDispatcher -> SearchHttpHandler ->
     // SearchHandler over a results source. The route and the type names are hidden-string tokens,
     // so the requests use those tokens (consistent with SearchHttpHandler/SearchHandler).
@@ -253,6 +252,63 @@ namespace Zenmevel.Tests
         }
 
         [Fact]
+        public async Task SearchOverTokenRoute_AnswersFilesOfAFolderIndexedByFileSearchEngine_ThroughSearchApiAdapter()
+        {
+            using (var folder = new Engine.IndexedFolder())
+            {
+                var host = new HttpApiServerHost(new SearchHandler(new SearchApiAdapter(folder.Search), folder.Settings));
+                int port = RequestDispatcherTests.FreePort();
+                await host.StartAsync(port);
+                try
+                {
+                    string body = "{\"query\":\"report\",\"limit\":2,\"offset\":1,\"search_in\":[" + JsonConvert.ToString(folder.Root) +
+                                  "],\"types\":[\"" + StringResources.GetString(40344) + "\"],\"extensions\":[\"TXT\"]}";
+                    JObject json = RequestDispatcherTests.Json(await RequestDispatcherTests.SendAsync(port, Request(Method, Route, body)));
+
+                    Assert.True((bool)json["ok"]);
+                    Assert.Equal(3, (int)json["data"]["total"]);
+                    Assert.Equal(2, (int)json["data"]["count"]);
+                    foreach (JToken hit in json["data"]["results"])
+                    {
+                        Assert.StartsWith(folder.Root, (string)hit["path"]);
+                        Assert.Matches("^report[124]\\.txt$", (string)hit["name"]);
+                        Assert.Equal(StringResources.GetString(39386), (string)hit["type"]);
+                    }
+                }
+                finally
+                {
+                    await host.StopAsync();
+                }
+            }
+        }
+
+        [Fact]
+        public async Task StartModule_ServesTheApiFromSettings_OverTheRegisteredEngine()
+        {
+            var builder = new ContainerBuilder();
+            builder.RegisterModule<Zenmevel.Main.MainModule>();
+            using (var container = builder.Build())
+            {
+                Assert.Same(container.Resolve<FileSearchEngine>(), container.Resolve<IEngineTestService>());
+                var settings = container.Resolve<ZenmevelSettings>();
+                settings.HttpApiEnabled = true;
+                settings.HttpApiPort = RequestDispatcherTests.FreePort();
+                var service = container.Resolve<ExternalHttpApiService>();
+                await service.ApplySettingsAsync();
+                try
+                {
+                    JObject json = RequestDispatcherTests.Json(await RequestDispatcherTests.SendAsync(settings.HttpApiPort, Request(Method, Route, "{\"query\":\"report\"}")));
+                    Assert.True((bool)json["ok"]);
+                    Assert.Equal(0, (int)json["data"]["total"]); // the engine is not started here
+                }
+                finally
+                {
+                    await service.DisableServerAsync();
+                }
+            }
+        }
+
+        [Fact]
         public async Task RefusedWrongRouteMethodMediaBodyAndFailingSource_AnswerTheirErrorCodes_OverTokenRoute()
         {
             var source = new FakeResults();
@@ -318,5 +374,4 @@ namespace Zenmevel.Tests
             }
         }
     }
-#endif
 }
