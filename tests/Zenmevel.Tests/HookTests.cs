@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using Xunit;
+using Zenmevel.Core;
 using Zenmevel.Core.Hook;
 using Zenmevel.Core.HookedWindows;
 using Zenmevel.Core.HookedWindows.Implementations;
@@ -63,24 +64,30 @@ namespace NoTabPlugin {
             return dir;
         }
 
-        [Fact]
-        public async Task PluginLoader_LoadsExternalPlugin_AndRoutesOpenAndGetFolderToIt()
+        /// <summary>A file-manager window session over window 42 of the routing plug-in, loaded through PluginLoader.</summary>
+        internal static async Task<HookedWindowBase> RoutingPluginWindow()
         {
             string plugins = NewFolder();
             PluginLoaderTests.BuildPluginDirectory(plugins, RoutingPlugin);
             var loader = new PluginLoader(null, new IHookedWindowInfo[0], plugins);
-
             await loader.LoadPluginsAsync();
-
             var host = Assert.Single(loader.Plugins);
             Assert.Equal("test.plugin", host.Manifest.Id);
             Assert.Null(host.Plugin.BindFileWindow((IntPtr)7));
-            IFileWindow window = host.Plugin.BindFileWindow((IntPtr)42);
-            // As FileAppExtensions routes them: open-folder to the plug-in, get-folder to the window's tab.
-            Assert.True(host.Features.CanOpenFolder);
-            Assert.True(host.Features.CanTabGetFolder);
-            Assert.True(await ((IOpenFolder)host.Plugin).OpenFolder(@"C:\Routed"));
-            Assert.Equal(@"C:\Routed", await new FileWindowAdapter(window).GetCurrentFolder());
+            return new FileManagerSearchBarHost(new WindowHostBase(), host.Plugin.BindFileWindow((IntPtr)42), "files.exe", host,
+                new AppConfig(), owner => null, null, new ForegroundWindowMonitor(), null);
+        }
+
+        [Fact]
+        public async Task PluginLoader_LoadsExternalPlugin_AndFileAppExtensionsRouteOpenAndGetFolderToIt()
+        {
+            var window = await RoutingPluginWindow();
+
+            // Open-folder goes to the plug-in itself, get-folder to the window's current tab; it has no open-file.
+            Assert.True(await FileAppExtensions.GetOpenFolderProvider(window).OpenFolder(@"C:\Routed"));
+            Assert.Equal(@"C:\Routed", await FileAppExtensions.GetFolderProvider(window).GetCurrentFolder());
+            Assert.Null(FileAppExtensions.GetOpenFileProvider(window));
+            Assert.Null(FileAppExtensions.GetOpenFolderAndSelectProvider(window));
         }
 
         [Fact]

@@ -20,6 +20,7 @@ using Zenmevel.Core.WebSearch;
 using Zenmevel.Core.Interfaces;
 using Zenmevel.Core.OptionsWindow;
 using Zenmevel.Core.Services;
+using Zenmevel.Core.ViewModels;
 using Zenmevel.Main.Options;
 
 namespace Zenmevel.Main
@@ -61,6 +62,10 @@ namespace Zenmevel.Main
             builder.RegisterType<SearchHandler>().SingleInstance();
             builder.RegisterType<HttpApiServerHost>().As<IExternalHttpApi>().SingleInstance();
             builder.RegisterType<ExternalHttpApiService>().SingleInstance();
+            // Hooked windows and their search bars, as CoreServicesModule registers them.
+            builder.RegisterType<WindowState2>().SingleInstance();
+            builder.RegisterType<PathSearchItemFactory>().SingleInstance();
+            builder.RegisterType<ShellOpener>();
             builder.RegisterType<ShutdownApplication>().As<IShutdownApplication>().SingleInstance();
             builder.RegisterType<OptionsWindowViewFactory>().As<IOptionsWindowViewFactory>().SingleInstance();
         }

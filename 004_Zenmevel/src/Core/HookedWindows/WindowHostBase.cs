@@ -31,7 +31,7 @@ internal class WindowHostBase : IDisposable
     protected WND_MAINTYPE windowMainType;
     protected nint windowHandle;
     protected HookClient hookService;
-    private HwndSource messageSource;
+    private IDisposable messageSource; // the HwndSource message window, once attached
     private bool isWindowStateSet;
 
     private readonly List<HookSlot> hookSlots =
@@ -82,13 +82,14 @@ internal class WindowHostBase : IDisposable
         if (windowHandle == IntPtr.Zero) return false;
 
         hookService = client;
-        messageSource = new HwndSource(0, 0, 0, 0, 0, 0, 0, null, Win32.HWND_MESSAGE);
-        messageSource.AddHook(WndProc);
+        var source = new HwndSource(0, 0, 0, 0, 0, 0, 0, null, Win32.HWND_MESSAGE);
+        messageSource = source;
+        source.AddHook(WndProc);
 
-        Win32.ChangeWindowMessageFilterEx(messageSource.Handle, HookConstants.WindowMessageId, MessageFilterAllow, IntPtr.Zero);
-        Win32.ChangeWindowMessageFilterEx(messageSource.Handle, (uint)WmCopyData, MessageFilterAllow, IntPtr.Zero);
+        Win32.ChangeWindowMessageFilterEx(source.Handle, HookConstants.WindowMessageId, MessageFilterAllow, IntPtr.Zero);
+        Win32.ChangeWindowMessageFilterEx(source.Handle, (uint)WmCopyData, MessageFilterAllow, IntPtr.Zero);
 
-        isWindowStateSet = client.SetWindowState(windowHandle, window, messageSource.Handle, windowMainType, WND_SUBTYPE.WNDST_NONE);
+        isWindowStateSet = client.SetWindowState(windowHandle, window, source.Handle, windowMainType, WND_SUBTYPE.WNDST_NONE);
         return isWindowStateSet;
     }
 
