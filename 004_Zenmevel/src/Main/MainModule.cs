@@ -22,6 +22,7 @@ using Zenmevel.Core.WebSearch;
 using Zenmevel.Core.Interfaces;
 using Zenmevel.Core.OptionsWindow;
 using Zenmevel.Core.Services;
+using Zenmevel.Core.ViewModels;
 using Zenmevel.Main.Options;
 
 namespace Zenmevel.Main
@@ -67,6 +68,9 @@ namespace Zenmevel.Main
             builder.RegisterType<InstalledAppsProvider>().SingleInstance();
             builder.RegisterType<ExtensionHost>().SingleInstance();
             builder.RegisterType<ExtensionSettings>().AsSelf().As<ISaveSetting>().SingleInstance();
+            // Hooked windows and their search bars, as CoreServicesModule registers them.
+            builder.RegisterType<WindowState2>().SingleInstance();
+            builder.RegisterType<PathSearchItemFactory>().SingleInstance();
             builder.RegisterType<ShellOpener>();
             builder.RegisterType<ShutdownApplication>().As<IShutdownApplication>().SingleInstance();
             builder.RegisterType<OptionsWindowViewFactory>().As<IOptionsWindowViewFactory>().SingleInstance();
