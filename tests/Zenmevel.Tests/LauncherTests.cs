@@ -12,6 +12,11 @@ using Zenmevel.Core.Actions;
 using Zenmevel.Core.Commands;
 using Zenmevel.Core.Commands.Implementations;
 using Zenmevel.Core.Extension;
+using Zenmevel.Core.Gety;
+using Zenmevel.Core.History;
+using Zenmevel.Core.Launcher;
+using Zenmevel.Core.Recommendations;
+using Zenmevel.Core.Settings;
 using Zenmevel.Core.Search;
 using Zenmevel.Core.ViewModels;
 using Zenmevel.FileAppPlugin;
@@ -221,6 +226,81 @@ esac
             Assert.Equal(new[] { open, name }, actions.Results.Select(r => r.Title));
             await actions.Results[0].Execute();
             Assert.Equal(new[] { path }, opener.Selected);
+        }
+    }
+
+    public class LauncherTests : IDisposable
+    {
+        private readonly Engine.IndexedFolder files = new Engine.IndexedFolder();
+        private readonly string root = Path.Combine(Path.GetTempPath(), "zm-launcher-" + Guid.NewGuid().ToString("N"));
+
+        public LauncherTests() => Directory.CreateDirectory(root);
+
+        public void Dispose()
+        {
+            files.Dispose();
+            Directory.Delete(root, true);
+        }
+
+        // The launcher factory as the start builds it; the Windows sources (the apps folder, the
+        // registry probes of Gety, the recent-files sources) are fakes, files come from an indexed folder.
+        private (LauncherViewModelFactory, ExtensionSettings, WebSearchSettings) Factory()
+        {
+            var history = new HistoryPathDatabase(Path.Combine(root, "PathHistory.json"));
+            var searchHistory = new SearchHistoryStore(Path.Combine(root, "SearchHistory.json"));
+            var extensions = new ExtensionSettings(ExtensionTests.MakeHost(Path.Combine(root, "extensions")));
+            var web = new WebSearchSettings();
+            var commands = CommandTests.Commands(new CustomCommand { Keyword = "reportgen", Title = "Report generator", Path = "gen.exe", Parameter = "--new" });
+            var apps = new InstalledAppsProvider(() => new List<InstalledApp>
+            {
+                new InstalledApp { Name = "Report Designer", AppUserModelId = "Fake.ReportDesigner" },
+                new InstalledApp { Name = "Calculator", AppUserModelId = "Fake.Calculator" },
+            });
+            var gety = new GetyIntegrationService(() => null, File.Exists, _ => null, () => false, () => DateTime.UtcNow);
+            var recommendations = new RecommendationEngine(null, null, null, RecommendationTests.NewSettings(), _ => true, () => DateTime.Now);
+            var factory = new LauncherViewModelFactory(searchHistory, files.Search, commands, history, history,
+                new ExtensionHost(Path.Combine(root, "extensions"), "sh"), new SearchBarViewModelFactory(searchHistory, null),
+                new ActionRegistry(), new CommandViewModelFactory(new IBuiltinCommandHandler[0]),
+                new Zenmevel.Core.ShellOpener(new ZenmevelSettings()), new PathSearchItemFactory(null), extensions,
+                new ZenmevelSettings(), web, searchHistory, null, files.Settings, apps, null,
+                new ISearchProviderSupplier[0], null, null, recommendations, RecommendationTests.NewSettings(), null,
+                gety, null, null, null);
+            return (factory, extensions, web);
+        }
+
+        [Fact]
+        public async Task DefaultMode_ReturnsApps_Commands_Files_AndExtensionRows()
+        {
+            var (factory, _, _) = Factory();
+            var bar = factory.CreateSearchBarViewModel();
+            bar.Query = "rep";
+            await bar.ActiveMode.SearchAsync(bar.Query);
+
+            var items = bar.ActiveMode.Results.Select(r => r.SearchItem).ToList();
+            Assert.Equal("Report Designer", Assert.Single(items.OfType<LauncherSearchItem>()).LauncherItem.Name);
+            Assert.Equal("reportgen", Assert.Single(items.OfType<Zenmevel.Core.Commands.CommandSearchItem>()).AutoCompletionKeyword);
+            Assert.Contains(items.OfType<PathSearchItem2>(), i => i.Path == Path.Combine(files.Root, "report1.txt"));
+            // The extension without a keyword answers in the default mode.
+            Assert.Equal(new[] { "rep memo", "rep note" }, items.OfType<NodeExtensionSearchItem>().Select(i => i.Title).OrderBy(t => t));
+        }
+
+        [Fact]
+        public async Task Keywords_EnterTheExtensionMode_AndAWebsitesSuggestionMode()
+        {
+            var (factory, extensions, web) = Factory();
+            extensions.GetAllExtensions().Single().Item2.Keyword = "nt";
+            web.Websites.Add(new WebsiteItem { Keyword = "f", Title = "Foxes", Url = "http://127.0.0.1/s?q={query}",
+                SuggestionProvider = WebSearchSuggestionProviderType.Custom, SuggestionUrl = "http://127.0.0.1:9/c?q={query}" });
+            var bar = factory.CreateSearchBarViewModel();
+
+            bar.Query = "nt red";
+            Assert.Equal("Notes", bar.ActiveMode.Title);
+            await bar.ActiveMode.SearchAsync(bar.Query);
+            Assert.Equal(new[] { "red note", "red memo" }, bar.ActiveMode.Results.Select(r => r.Title));
+
+            bar.Reset("f fox");
+            Assert.Equal(SearchModeKind.WebSearch, bar.ActiveMode.Kind);
+            Assert.Equal("Foxes", bar.ActiveMode.Title);
         }
     }
 }

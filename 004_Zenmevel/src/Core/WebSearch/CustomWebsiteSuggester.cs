@@ -26,8 +26,15 @@ namespace Zenmevel.Core.WebSearch
             _suggestionUrl = suggestionUrl;
         }
 
+        /// <summary>A provider type without a suggestion URL of its own (the launcher's non-custom types) suggests nothing.</summary>
+        public CustomWebsiteSuggester(WebSearchSuggestionProviderType type) : this((string)null)
+        {
+        }
+
         public async Task<List<string>> GetSuggestionsAsync(string keywords, CancellationToken cancellationToken)
         {
+            if (_suggestionUrl == null)
+                return new List<string>();
             var url = _suggestionUrl.Replace(SearchPlaceholders.QueryPlaceholder, Uri.EscapeDataString(keywords));
             try
             {
