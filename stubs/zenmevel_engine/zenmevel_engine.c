@@ -733,11 +733,15 @@ static void free_query(Query *q) {
 
 static int facet_accepts(const Query *q, const Entry *en, time_t now) {
     if (!q->has_facet) return 1;
-    if (en->is_folder ? !q->facet_folders : !q->facet_files) return 0;
-    if (!en->is_folder && (q->facet_exts.count || q->facet_other.count)) {
+    /* a file is taken by the extension lists when there are any (a type facet), else by the files flag */
+    if (en->is_folder) {
+        if (!q->facet_folders) return 0;
+    } else if (q->facet_exts.count || q->facet_other.count) {
         const char *ext = ext_of(en);
         int ok = ext_in(ext, &q->facet_exts) || (q->facet_other.count && !ext_in(ext, &q->facet_other));
         if (!ok) return 0;
+    } else if (!q->facet_files) {
+        return 0;
     }
     if (q->has_bucket) {
         static const uint64_t limits[] = { 86400, 7 * 86400, 30 * 86400, 365 * 86400 };

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
+using Zenmevel.Common;
 using Zenmevel.Core.FileSearchWindow;
 using Xunit;
 
@@ -214,6 +215,187 @@ namespace Zenmevel.Tests
             Assert.Equal(120, loaded.Columns.Single(c => c.Id == FileSearchWindowSettings.Column.Size).Width);
             Assert.Null(loaded.Columns[0].Width);
             Assert.Equal(900, loaded.WindowWidth);
+        }
+    }
+
+    /// <summary>
+    /// FileSearchWindowVM searching the engine stand-in over a folder each test writes: paging,
+    /// facets, sorting, navigation and the commands run on the selection.
+    /// </summary>
+    public class FileSearchWindowVMTests : IDisposable
+    {
+        private readonly string root;
+        private readonly uniffi.zenmevel_engine.ZenmevelEngine engine;
+        private readonly Zenmevel.Core.FileSearch.FileSearchEngine searchEngine;
+        private readonly FileSearchWindowVM vm;
+        private Zenmevel.Core.Commands.CommandContext lastContext;
+
+        private sealed class RecordingHandler : Zenmevel.Core.Commands.IBuiltinCommandHandler, Zenmevel.Core.Commands.ICommandViewModel
+        {
+            private readonly FileSearchWindowVMTests owner;
+            public RecordingHandler(FileSearchWindowVMTests owner) => this.owner = owner;
+            public Zenmevel.Core.Commands.BuiltinCommandType Type => Zenmevel.Core.Commands.BuiltinCommandType.CopyPathAction;
+            public string DisplayName => "copy path";
+            public Zenmevel.Views.Icons.PackIconKind Icon => default;
+            public string Title => DisplayName;
+
+            public Zenmevel.Core.Commands.ICommandViewModel CreateViewModel(Zenmevel.Core.Commands.CommandContext context, string arg)
+            {
+                owner.lastContext = context;
+                return this;
+            }
+
+            public System.Threading.Tasks.Task<Zenmevel.Views.Icons.IIcon> LoadIcon(int size) => System.Threading.Tasks.Task.FromResult<Zenmevel.Views.Icons.IIcon>(null);
+            public System.Threading.Tasks.Task Execute() => System.Threading.Tasks.Task.CompletedTask;
+            public bool CanExecute() => true;
+        }
+
+        public FileSearchWindowVMTests()
+        {
+            root = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "zenmevel-window-" + Guid.NewGuid().ToString("N"));
+            System.IO.Directory.CreateDirectory(System.IO.Path.Combine(root, "reports"));
+            System.IO.File.WriteAllText(System.IO.Path.Combine(root, "report1.txt"), "a");
+            System.IO.File.WriteAllText(System.IO.Path.Combine(root, "report2.md"), "bb");
+            System.IO.File.WriteAllText(System.IO.Path.Combine(root, "report3.png"), "cccccc");
+            System.IO.File.WriteAllText(System.IO.Path.Combine(root, "other.txt"), "dddd");
+            System.IO.File.WriteAllText(System.IO.Path.Combine(root, "reports", "report4.txt"), "eee");
+            engine = new uniffi.zenmevel_engine.ZenmevelEngine("test-user", System.IO.Path.Combine(root, "engine.log"), root);
+            engine.GetRecordByQuery(new uniffi.zenmevel_engine.CustomFolderSpec(root,
+                new uniffi.zenmevel_engine.ScoringWeights(new List<uniffi.zenmevel_engine.PriorityNote>(), new List<uniffi.zenmevel_engine.PriorityRank>(),
+                    new List<uniffi.zenmevel_engine.PriorityEntry>(), new List<uniffi.zenmevel_engine.PriorityLabel>()),
+                new List<string>(), uniffi.zenmevel_engine.CustomIndexUpdateType.Never, 0, 0, 0, false));
+            var fileSearchSettings = new Zenmevel.Core.FileSearch.FileSearchSettings();
+            searchEngine = new Zenmevel.Core.FileSearch.FileSearchEngine(fileSearchSettings, null, root,
+                () => new List<Zenmevel.Core.FileSearch.ListNtfsVolumes.Volume>(), engine);
+            vm = new FileSearchWindowVM(searchEngine, fileSearchSettings, new Zenmevel.Core.ViewModels.PathSearchItemFactory(null),
+                new Zenmevel.Core.ShellOpener(new Zenmevel.Core.Settings.ZenmevelSettings()), null,
+                new Zenmevel.Core.Commands.CommandViewModelFactory(new[] { new RecordingHandler(this) }), new Zenmevel.Core.Actions.ActionRegistry());
+        }
+
+        public void Dispose()
+        {
+            vm.Dispose();
+            engine.Shutdown();
+            engine.Dispose();
+            System.IO.Directory.Delete(root, true);
+        }
+
+        private void Search(string query)
+        {
+            vm.Query = query;
+            vm.SearchTask.Wait();
+        }
+
+        private List<Zenmevel.Core.ViewModels.PathSearchItemViewModel> Rows(int offset, int count) =>
+            vm.ResultsProvider.FetchRangeAsync(offset, count, default).Result.Cast<Zenmevel.Core.ViewModels.PathSearchItemViewModel>().ToList();
+
+        private long Count(string facet) => long.Parse(vm.Facets.Single(f => f.Key == facet).CountText);
+
+        [Fact]
+        public void QueryIsSearchedInTheEngineAndPagedIntoRows()
+        {
+            Search("report");
+            Assert.Equal(5, vm.TotalCount);
+            Assert.Equal(5, vm.ResultsProvider.Count);
+            Assert.Equal(5, vm.Selection.TotalCount);
+            var rows = Rows(0, 2).Concat(Rows(2, 3)).ToList();
+            Assert.Equal(new[] { "report1.txt", "report2.md", "report3.png", "report4.txt", "reports" }, rows.Select(r => r.Title).OrderBy(t => t, StringComparer.Ordinal));
+            Assert.Equal(System.IO.Path.Combine(root, "reports", "report4.txt"), rows.Single(r => r.Title == "report4.txt").Path);
+
+            Search("   ");
+            Assert.Equal(0, vm.TotalCount);
+        }
+
+        [Fact]
+        public void FacetsAreCountedOverTheQuery_AndASelectedFacetNarrowsTheResults()
+        {
+            Search("report");
+            Assert.Equal(1, Count("folder"));
+            Assert.Equal(3, Count("document"));
+            Assert.Equal(1, Count("picture"));
+            Assert.Equal(0, Count("other"));
+            Assert.False(vm.Facets.Single(f => f.Key == "video").IsEnabled);
+
+            vm.Facets.Single(f => f.Key == "document").IsSelected = true;
+            vm.SearchTask.Wait();
+            Assert.Equal(3, vm.TotalCount);
+            Assert.Equal(new[] { "report1.txt", "report2.md", "report4.txt" }, Rows(0, 10).Select(r => r.Title).OrderBy(t => t, StringComparer.Ordinal));
+            Assert.Equal(1, Count("picture"));
+
+            vm.Facets.Single(f => f.Key == "folder").IsSelected = true;
+            vm.SearchTask.Wait();
+            Assert.Equal(4, vm.TotalCount);
+
+            vm.TimeBucket = FacetTimeBucket.Older;
+            vm.SearchTask.Wait();
+            Assert.Equal(0, vm.TotalCount);
+
+            // A new query is counted anew, still narrowed by the facets.
+            vm.TimeBucket = null;
+            Search("other");
+            Assert.Equal(1, vm.TotalCount);
+            Assert.Equal(1, Count("document"));
+            Assert.Equal(0, Count("folder"));
+        }
+
+        [Fact]
+        public void ColumnSortOrdersTheEngineResults()
+        {
+            Search("report");
+            vm.SortDescription = new System.ComponentModel.SortDescription(FileSearchWindowVM.ColumnSize, System.ComponentModel.ListSortDirection.Descending);
+            vm.SearchTask.Wait();
+            Assert.Equal("report3.png", Rows(0, 1).Single().Title);
+            vm.SortDescription = new System.ComponentModel.SortDescription(FileSearchWindowVM.ColumnFileName, System.ComponentModel.ListSortDirection.Ascending);
+            vm.SearchTask.Wait();
+            Assert.Equal("report1.txt", Rows(0, 1).Single().Title);
+        }
+
+        [Fact]
+        public void NavigationGesturesMoveAndExtendTheSelection()
+        {
+            Search("report");
+            vm.HandleSelectionNavigationGesture(FileSearchWindowSelectionNavigation.Next, false, 2);
+            Assert.Equal(1, vm.Selection.CurrentIndex);
+            vm.HandleSelectionNavigationGesture(FileSearchWindowSelectionNavigation.PageDown, false, 2);
+            Assert.Equal(3, vm.Selection.CurrentIndex);
+            vm.HandleSelectionNavigationGesture(FileSearchWindowSelectionNavigation.Last, true, 2);
+            Assert.Equal(2, vm.Selection.Count);
+            Assert.True(vm.Selection.IsSelected(4));
+            vm.HandleSelectionNavigationGesture(FileSearchWindowSelectionNavigation.First, false, 2);
+            Assert.Equal(1, vm.Selection.Count);
+            Assert.True(vm.Selection.IsSelected(0));
+
+            vm.EnsureRowInSelectionForContextMenu(3);
+            Assert.Equal(new[] { 3 }, vm.Selection.EnumerateIndices());
+            vm.SelectAll();
+            Assert.Equal(5, vm.Selection.Count);
+            vm.ClearSelectionAndFocus();
+            Assert.Equal(0, vm.Selection.Count);
+        }
+
+        [Fact]
+        public void CommandsRunOnTheSelectedRowsPathsFromTheEnginePages()
+        {
+            Search("report");
+            var command = new Zenmevel.Core.Commands.BuiltinCommand { Type = Zenmevel.Core.Commands.BuiltinCommandType.CopyPathAction };
+            Assert.False(vm.ExecuteCommand(command).Result);
+
+            vm.HandleRowSelectionGesture(1, ModifierKeys.None);
+            vm.HandleRowSelectionGesture(3, ModifierKeys.Control);
+            Assert.True(vm.ExecuteCommand(command).Result);
+            var expected = Rows(0, 5).Select(r => r.Path).ToList();
+            var selected = lastContext.SelectedFiles.MaterializeAsync(10, default).Result.Select(e => e.Path);
+            Assert.Equal(new[] { expected[1], expected[3] }, selected);
+            Assert.Equal(expected[1], lastContext.WindowSwitcher().Result);
+
+            vm.SelectAll();
+            Assert.Equal(5, lastContextAfter(command).SelectedFiles.Count);
+        }
+
+        private Zenmevel.Core.Commands.CommandContext lastContextAfter(Zenmevel.Core.Commands.ICommandItem command)
+        {
+            Assert.True(vm.ExecuteCommand(command).Result);
+            return lastContext;
         }
     }
 }

@@ -261,6 +261,9 @@ namespace Zenmevel.Interop
         [DllImport("shell32.dll", CharSet = CharSet.Unicode)]
         public static extern int SHParseDisplayName(string name, IntPtr bindContext, out IntPtr pidl, uint attributesIn, out uint attributesOut);
 
+        [DllImport("shell32.dll")]
+        public static extern int SHOpenFolderAndSelectItems(IntPtr folderPidl, uint count, IntPtr[] childPidls, uint flags);
+
         [DllImport("shell32.dll", CharSet = CharSet.Unicode, SetLastError = true)]
         public static extern bool ShellExecuteEx(ref SHELLEXECUTEINFO info);
         [StructLayout(LayoutKind.Sequential)]

@@ -61,6 +61,15 @@ namespace Zenmevel.Main
             builder.RegisterType<SearchHandler>().SingleInstance();
             builder.RegisterType<HttpApiServerHost>().As<IExternalHttpApi>().SingleInstance();
             builder.RegisterType<ExternalHttpApiService>().SingleInstance();
+            // The file search window, its view model (one per window) and the row openers.
+            builder.RegisterType<ShellOpener>();
+            builder.RegisterType<Zenmevel.Core.ViewModels.PathSearchItemFactory>().SingleInstance();
+            builder.RegisterType<FileSearchWindowVM>()
+                .FindConstructorsWith(new Zenmevel.Core.Modules.NonPublicConstructorFinder())
+                .ExternallyOwned();
+            // Made by a lambda so that registering does not load the window types (a test builds this module without WPF).
+            builder.Register<IFileSearchWindowFactory>(c => new Zenmevel.Main.FileSearchWindow.FileSearchWindowFactory(
+                c.Resolve<System.Func<FileSearchWindowVM>>(), c.Resolve<FileSearchWindowSettings>(), c.Resolve<Zenmevel.Core.Analytics.ITrackingEventHub>())).SingleInstance();
             builder.RegisterType<ShutdownApplication>().As<IShutdownApplication>().SingleInstance();
             builder.RegisterType<OptionsWindowViewFactory>().As<IOptionsWindowViewFactory>().SingleInstance();
         }

@@ -197,6 +197,7 @@ public partial class FileSearchWindow
     {
         DataContext = vm;
         vm.ShowPreview = _settings.ShowPreview;
+        vm.Selection.SelectionChanged += OnSelectionModelChanged;
 
         SetupHotkeys();
     }
@@ -404,6 +405,25 @@ public partial class FileSearchWindow
         await vm.ShowMenuForSelectedSearchItem();
     }
 
+    // The view model's selection is the one that counts: a row the grid selects by itself becomes
+    // the selection, and the selection's current row is shown as the grid's selected row.
+    private void DataGrid_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
+    {
+        if (DataContext is FileSearchWindowVM vm && DataGrid.SelectedIndex >= 0 && !vm.Selection.IsSelected(DataGrid.SelectedIndex))
+        {
+            vm.HandleRowSelectionGesture(DataGrid.SelectedIndex, ModifierKeys.None);
+        }
+    }
+
+    private void OnSelectionModelChanged(object sender, global::Zenmevel.Core.FileSearchWindow.SelectionChangedEventArgs e)
+    {
+        if (DataContext is FileSearchWindowVM vm && vm.Selection.CurrentIndex >= 0 && vm.Selection.CurrentIndex < DataGrid.Items.Count)
+        {
+            DataGrid.SelectedIndex = vm.Selection.CurrentIndex;
+            DataGrid.ScrollIntoView(DataGrid.Items[vm.Selection.CurrentIndex]);
+        }
+    }
+
     private void DataGrid_Sorting(object sender, DataGridSortingEventArgs e)
     {
         if (DataContext is not FileSearchWindowVM vm)
@@ -494,13 +514,14 @@ public partial class FileSearchWindow
         }
 
         int horizontalDelta = ((MouseHorizontalWheelEventArgs) e).HorizontalDelta;
+        // WM_MOUSEHWHEEL: a negative delta is a tilt to the left.
         if (horizontalDelta < 0)
         {
-            scrollViewer.LineRight();
+            scrollViewer.LineLeft();
         }
         else
         {
-            scrollViewer.LineLeft();
+            scrollViewer.LineRight();
         }
 
         e.Handled = true;

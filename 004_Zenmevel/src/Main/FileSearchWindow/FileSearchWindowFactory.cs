@@ -37,6 +37,16 @@ namespace Zenmevel.Main.FileSearchWindow
                 window.DataGrid.UnselectAllCells();
             };
             vm.OnPutQueryCursorToEnd += () => window.PutSearchBoxCursorToEnd();
+            vm.OnShowMenu += commands =>
+            {
+                var menu = new System.Windows.Controls.ContextMenu { PlacementTarget = window.DataGrid };
+                foreach (var command in commands)
+                {
+                    menu.Items.Add(new System.Windows.Controls.MenuItem { Header = command.Title, Command = new Zenmevel.Core.RelayCommand(async () => await command.Execute()) });
+                }
+
+                menu.IsOpen = true;
+            };
             window.SetViewModel(vm);
             window.Activated += (_, __) =>
             {
