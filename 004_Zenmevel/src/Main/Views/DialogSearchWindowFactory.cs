@@ -10,6 +10,7 @@ namespace Zenmevel.Main.Views
         public void CreateWindow(SearchBarViewModel viewModel)
         {
             DialogSearchWindow window = new DialogSearchWindow(viewModel);
+            window.Show();
         }
     }
 }
