@@ -262,7 +262,7 @@ namespace Zenmevel.Interop
         public static extern int SHParseDisplayName(string name, IntPtr bindContext, out IntPtr pidl, uint attributesIn, out uint attributesOut);
 
         [DllImport("shell32.dll")]
-        public static extern int SHOpenFolderAndSelectItems(IntPtr folderPidl, uint count, IntPtr[] childPidls, uint flags);
+        public static extern int SHOpenFolderAndSelectItems(IntPtr folder, uint count, IntPtr[] items, uint flags);
 
         [DllImport("shell32.dll", CharSet = CharSet.Unicode, SetLastError = true)]
         public static extern bool ShellExecuteEx(ref SHELLEXECUTEINFO info);

@@ -20,6 +20,7 @@ using Zenmevel.Core.WebSearch;
 using Zenmevel.Core.Interfaces;
 using Zenmevel.Core.OptionsWindow;
 using Zenmevel.Core.Services;
+using Zenmevel.Core.ViewModels;
 using Zenmevel.Main.Options;
 
 namespace Zenmevel.Main
@@ -61,9 +62,11 @@ namespace Zenmevel.Main
             builder.RegisterType<SearchHandler>().SingleInstance();
             builder.RegisterType<HttpApiServerHost>().As<IExternalHttpApi>().SingleInstance();
             builder.RegisterType<ExternalHttpApiService>().SingleInstance();
-            // The file search window, its view model (one per window) and the row openers.
+            // Hooked windows and their search bars, as CoreServicesModule registers them.
+            builder.RegisterType<WindowState2>().SingleInstance();
+            builder.RegisterType<PathSearchItemFactory>().SingleInstance();
             builder.RegisterType<ShellOpener>();
-            builder.RegisterType<Zenmevel.Core.ViewModels.PathSearchItemFactory>().SingleInstance();
+            // The file search window, its view model (one per window) and the row openers.
             builder.RegisterType<FileSearchWindowVM>()
                 .FindConstructorsWith(new Zenmevel.Core.Modules.NonPublicConstructorFinder())
                 .ExternallyOwned();
