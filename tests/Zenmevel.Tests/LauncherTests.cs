@@ -5,9 +5,16 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
+using System.IO;
 using System.Linq;
 using Xunit;
+using Zenmevel.Core.Actions;
+using Zenmevel.Core.Commands;
+using Zenmevel.Core.Commands.Implementations;
+using Zenmevel.Core.Extension;
 using Zenmevel.Core.Search;
+using Zenmevel.Core.ViewModels;
+using Zenmevel.FileAppPlugin;
 using Zenmevel.Core.WebSearch;
 
 namespace Zenmevel.Tests
@@ -120,6 +127,100 @@ namespace Zenmevel.Tests
                 var suggester = new CustomWebsiteSuggester(server.Prefix + "complete?q={query}");
                 Assert.Empty(await suggester.GetSuggestionsAsync("fox", CancellationToken.None));
             }
+        }
+    }
+
+    public class ExtensionTests
+    {
+        // An extension folder whose script answers a search with two rows and records a run.
+        // The host runs scripts with node; the test hands it sh, which reads the same request on stdin.
+        internal static ExtensionHost MakeHost(string root)
+        {
+            var dir = Path.Combine(root, "notes");
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(Path.Combine(dir, "package.json"), "{\"name\":\"Notes\",\"main\":\"index.sh\",\"showPreview\":true}");
+            File.WriteAllText(Path.Combine(dir, "index.sh"), @"req=$(cat)
+case ""$req"" in
+  *'""action"":""search""'*) q=${req#*'""query"":""'}; q=${q%%'""'*}; printf '[{""id"":""a"",""title"":""%s note""},{""id"":""b"",""title"":""%s memo"",""subtitle"":""s""}]' ""$q"" ""$q"" ;;
+  *'""action"":""run""'*) echo ""$req"" > ran.txt ;;
+esac
+");
+            Directory.CreateDirectory(Path.Combine(root, "not-an-extension"));
+            return new ExtensionHost(root, "sh");
+        }
+
+        [Fact]
+        public async Task ExtensionWithKeyword_GetsItsMode_AndRunsTheChosenRow()
+        {
+            var root = Path.Combine(Path.GetTempPath(), "zm-ext-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                var settings = new ExtensionSettings(MakeHost(root));
+                var (extension, setting) = Assert.Single(settings.GetAllExtensions());
+                Assert.Equal("Notes", extension.Name);
+                Assert.True(extension.ShowPreview);
+                // Enabled without a keyword, it searches in the launcher's default mode.
+                Assert.Single(settings.GetCustomSearchProviders());
+                setting.Keyword = "nt";
+                Assert.Empty(settings.GetCustomSearchProviders());
+
+                var items = await extension.CreateSearchProvider().Search(new SearchQuery("red"), CancellationToken.None, null);
+                Assert.Equal(new[] { "red note", "red memo" }, items.Cast<NodeExtensionSearchItem>().Select(i => i.Title));
+                var row = new NodeExtensionSearchItemViewModel(new ExtensionHost(root, "sh"), (NodeExtensionSearchItem)items[1]);
+                Assert.Equal("s", row.Subtitle);
+                await row.Execute();
+                Assert.Contains("\"id\":\"b\"", File.ReadAllText(Path.Combine(root, "notes", "ran.txt")));
+            }
+            finally
+            {
+                Directory.Delete(root, true);
+            }
+        }
+    }
+
+    public class ActionModeTests
+    {
+        private sealed class Opener : IOpenFolder, IOpenFolderAndSelectFile
+        {
+            public readonly List<string> Selected = new List<string>();
+            public Task<bool> OpenFolder(string path) => Task.FromResult(true);
+            public Task<bool> OpenFolderAndSelectFile(string path)
+            {
+                Selected.Add(path);
+                return Task.FromResult(true);
+            }
+        }
+
+        [Fact]
+        public async Task ActionMode_OnAPath_ListsTheEnabledActions_AndRunsThemOnThatPath()
+        {
+            var opener = new Opener();
+            var registry = new ActionRegistry();
+            registry.Actions.Add(new BuiltinCommand { Type = BuiltinCommandType.OpenContainingFolderAction });
+            registry.Actions.Add(new BuiltinCommand { Type = BuiltinCommandType.CopyFileNameAction });
+            registry.Actions.Add(new BuiltinCommand { Type = BuiltinCommandType.CopyPathAction, Enabled = false });
+            var catalog = new CommandViewModelFactory(new IBuiltinCommandHandler[]
+                { new OpenContainingFolderCommand(), new CopyFileNameCommand(), new CopyPathCommand() });
+            var context = new CommandContext { OpenFolder = opener, OpenFolderAndSelectFile = opener };
+            // As the launcher's modes are given their action mode.
+            var mode = new SearchMode(new PassThroughFilter(), new SearchModeResults())
+            {
+                ActionSearchProvider = new ActionModeSearchProvider(registry, context, catalog)
+            };
+            var path = Path.Combine(Path.GetTempPath(), "report.txt");
+
+            Assert.Null(await mode.CreateActionModeAsync(new TitledSearchItem("no path")));
+            var actions = await mode.CreateActionModeAsync(new PathSearchItem2(path, false, path, "rep"));
+            Assert.Equal(SearchModeKind.Action, actions.Kind);
+            await actions.SearchAsync("");
+
+            // The shell context menu gives nothing off Windows; the two enabled actions remain.
+            var titles = catalog.CreateViewModelDispatcher(new CommandContext { OpenFolder = opener, WindowSwitcher = () => Task.FromResult(path) });
+            var open = titles.CreateBuiltin(BuiltinCommandType.OpenContainingFolderAction, null).Title;
+            var name = titles.CreateBuiltin(BuiltinCommandType.CopyFileNameAction, null).Title;
+            Assert.Equal(new[] { open, name }, actions.Results.Select(r => r.Title));
+            await actions.Results[0].Execute();
+            Assert.Equal(new[] { path }, opener.Selected);
         }
     }
 }

@@ -66,7 +66,7 @@ namespace Zenmevel.Tests
             }
 
             var saved = JObject.Parse(File.ReadAllText(PathService.Get(PathType.Preferences)));
-            Assert.Equal(new[] { "Actions", "Commands", "FileSearch", "FileSearchWindowSettings", "General", "Menu", "WebSearch", "s50794" },
+            Assert.Equal(new[] { "Actions", "Commands", "Extensions", "FileSearch", "FileSearchWindowSettings", "General", "Menu", "WebSearch", "s50794" },
                 saved.Properties().Select(p => p.Name).OrderBy(n => n, StringComparer.Ordinal));
         }
 

@@ -338,13 +338,13 @@ namespace Zenmevel.Core.Launcher
         {
             if (!item.Enabled
                 || string.IsNullOrEmpty(item.Keyword)
-                || !item.Url.Contains("{0}")
+                || !item.Url.Contains("{query}")
                 || item.SuggestionProvider == WebSearchSuggestionProviderType.None)
                 return false;
 
             if (item.SuggestionProvider == WebSearchSuggestionProviderType.Custom)
             {
-                if (item.SuggestionUrl?.Contains("{0}") != true)
+                if (item.SuggestionUrl?.Contains("{query}") != true)
                     return false;
             }
 
