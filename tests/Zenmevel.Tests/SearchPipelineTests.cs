@@ -285,5 +285,49 @@ namespace Zenmevel.Tests
             Assert.Empty(files.Opened);
             Assert.Single(pro.UpgradeOffers);
         }
+
+        private sealed class NoRecentNames : IRecentNameLoader
+        {
+            public Task<IList<string>> LoadNamesAsync(int limit) => Task.FromResult<IList<string>>(new List<string>());
+        }
+
+        [Fact]
+        public async Task ExplorerBar_FromTheSearchModeFactory_MergesIndexAndHistoryHits_AndOpensThroughThePlugin()
+        {
+            using (var folder = new IndexedFolder())
+            {
+                var window = await HookTests.RoutingPluginWindow();
+                var tab = FileAppExtensions.GetFolderProvider(window);
+                await FileAppExtensions.GetOpenFolderProvider(window).OpenFolder(folder.Root);
+                var historyOnly = Path.Combine(Path.GetTempPath(), "report-" + Guid.NewGuid().ToString("N") + ".txt");
+                File.WriteAllText(historyOnly, "h");
+                var history = new HistoryPathDatabase(Path.Combine(Path.GetTempPath(), "zenmevel-paths-" + Guid.NewGuid().ToString("N") + ".json"));
+                history.AddPath(historyOnly, false, DateTime.Now);
+                history.AddPath(Path.Combine(folder.Root, "report1.txt"), false, DateTime.Now);
+                var recorder = new Recorder();
+                var factory = new SearchModeFactory(new NoHistory(), folder.Search, CommandTests.Commands(), history, recorder,
+                    new CommandViewModelFactory(new IBuiltinCommandHandler[0]), new ActionRegistry(), new ShellOpener(new ZenmevelSettings()),
+                    new PathSearchItemFactory(null), new ZenmevelSettings(), new NoRecentNames(), recorder, folder.Settings,
+                    new TrackingEventHub(new ITrackingEventListener[] { recorder }));
+
+                var bar = new SearchBarFactory(factory).CreateSearchBar(window);
+                bar.Query = "report";
+                await bar.ActiveMode.SearchAsync("report");
+
+                var paths = bar.ActiveMode.Results.OfType<PathSearchItemViewModel>().Select(r => r.Path).ToList();
+                Assert.Equal(paths.Distinct(), paths);
+                Assert.Contains(historyOnly, paths);
+                Assert.Contains(Path.Combine(folder.Root, "report1.txt"), paths);
+                Assert.Contains(Path.Combine(folder.Root, "reports"), paths);
+
+                var reports = bar.ActiveMode.Results.OfType<PathSearchItemViewModel>().Single(r => r.Path == Path.Combine(folder.Root, "reports"));
+                await bar.ExecuteItem(reports);
+
+                Assert.Equal(Path.Combine(folder.Root, "reports"), await tab.GetCurrentFolder());
+                Assert.Same(reports.SearchItem, Assert.Single(recorder.Reported).Item);
+                Assert.IsType<ExecuteSearchItemTrackingEvent>(Assert.Single(recorder.Events));
+                File.Delete(historyOnly);
+            }
+        }
     }
 }
