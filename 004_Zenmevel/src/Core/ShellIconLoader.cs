@@ -2,7 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Threading.Tasks;
-using System.Threading.Tasks.Schedulers;
+using Zenmevel.Core.Utils;
 using System.Windows.Interop;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
@@ -14,7 +14,7 @@ internal sealed class ShellIconLoader
 {
 	private static readonly ShellIconLoader instance = new ShellIconLoader();
 
-	private readonly TaskScheduler scheduler = new bvu(1);
+	private readonly TaskScheduler scheduler = TaskSchedulers.ShellScheduler;
 
 	public static ShellIconLoader Instance => instance;
 
