@@ -74,6 +74,9 @@ namespace Zenmevel.Main
             builder.Register<IFileSearchWindowFactory>(c => new Zenmevel.Main.FileSearchWindow.FileSearchWindowFactory(
                 c.Resolve<System.Func<FileSearchWindowVM>>(), c.Resolve<FileSearchWindowSettings>(), c.Resolve<Zenmevel.Core.Analytics.ITrackingEventHub>())).SingleInstance();
             builder.Register<Zenmevel.Core.ViewModels.IDialogSearchWindowFactory>(c => new Zenmevel.Main.Views.DialogSearchWindowFactory()).SingleInstance();
+            // The file-manager bar shows the same search bar window as the dialog bar.
+            builder.Register<Zenmevel.Core.ViewModels.IFileManagerSearchWindowFactory>(c => new Zenmevel.Main.Views.DialogSearchWindowFactory()).SingleInstance();
+            builder.Register<Zenmevel.Core.Launcher.ILauncherSearchWindowFactory>(c => new Zenmevel.Main.Views.LauncherSearchWindowFactory()).SingleInstance();
             builder.Register<Zenmevel.Core.Menus.ViewModels.IAddFavoriteDialogFactory>(c => new Zenmevel.Main.Views.AddFavoriteDialogFactory()).SingleInstance();
             builder.RegisterType<ShutdownApplication>().As<IShutdownApplication>().SingleInstance();
             builder.RegisterType<OptionsWindowViewFactory>().As<IOptionsWindowViewFactory>().SingleInstance();

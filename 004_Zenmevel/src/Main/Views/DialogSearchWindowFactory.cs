@@ -5,7 +5,7 @@ using Zenmevel.Core.ViewModels;
 
 namespace Zenmevel.Main.Views
 {
-    public class DialogSearchWindowFactory : IDialogSearchWindowFactory, ISearchBarWindowFactory
+    public class DialogSearchWindowFactory : IDialogSearchWindowFactory, ISearchBarWindowFactory, IFileManagerSearchWindowFactory
     {
         public void CreateWindow(SearchBarViewModel viewModel)
         {
