@@ -10,7 +10,9 @@ using Zenmevel.Core.Menus;
 using Zenmevel.Core.Settings.Zenmevel5;
 using Zenmevel.Core;
 using Zenmevel.Core.ExternalApi;
+using Zenmevel.Core.Extension;
 using Zenmevel.Core.Hook;
+using Zenmevel.Core.Launcher;
 using Zenmevel.Core.HookedWindows;
 using Zenmevel.Core.Plugins.FileAppPlugin;
 using Zenmevel.Core.FileSearch;
@@ -62,6 +64,10 @@ namespace Zenmevel.Main
             builder.RegisterType<SearchHandler>().SingleInstance();
             builder.RegisterType<HttpApiServerHost>().As<IExternalHttpApi>().SingleInstance();
             builder.RegisterType<ExternalHttpApiService>().SingleInstance();
+            // Launcher sources and extensions, as CoreServicesModule registers them.
+            builder.RegisterType<InstalledAppsProvider>().SingleInstance();
+            builder.RegisterType<ExtensionHost>().SingleInstance();
+            builder.RegisterType<ExtensionSettings>().AsSelf().As<ISaveSetting>().SingleInstance();
             // Hooked windows and their search bars, as CoreServicesModule registers them.
             builder.RegisterType<WindowState2>().SingleInstance();
             builder.RegisterType<PathSearchItemFactory>().SingleInstance();
