@@ -5,11 +5,12 @@ using Zenmevel.Core.ViewModels;
 
 namespace Zenmevel.Main.Views
 {
-    public class DialogSearchWindowFactory : IDialogSearchWindowFactory, ISearchBarWindowFactory
+    public class DialogSearchWindowFactory : IDialogSearchWindowFactory, ISearchBarWindowFactory, IFileManagerSearchWindowFactory
     {
         public void CreateWindow(SearchBarViewModel viewModel)
         {
             DialogSearchWindow window = new DialogSearchWindow(viewModel);
+            window.Show();
         }
     }
 }
