@@ -68,6 +68,8 @@ namespace Zenmevel.Main
             builder.RegisterType<InstalledAppsProvider>().SingleInstance();
             builder.RegisterType<ExtensionHost>().SingleInstance();
             builder.RegisterType<ExtensionSettings>().AsSelf().As<ISaveSetting>().SingleInstance();
+            builder.RegisterType<SearchBarViewModelFactory>().SingleInstance();
+            builder.RegisterType<LauncherViewModelFactory>().SingleInstance();
             // Hooked windows and their search bars, as CoreServicesModule registers them.
             builder.RegisterType<WindowState2>().SingleInstance();
             builder.RegisterType<PathSearchItemFactory>().SingleInstance();
