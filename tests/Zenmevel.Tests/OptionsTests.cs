@@ -4,9 +4,21 @@ using System.IO;
 using System.Linq;
 using Autofac;
 using Xunit;
+using Zenmevel.Common;
+using Zenmevel.Common.FolderIndex;
+using Zenmevel.Core.Actions;
+using Zenmevel.Core.Commands;
+using Zenmevel.Core.Commands.Implementations;
 using Zenmevel.Core.FileSearch;
+using Zenmevel.Core.HookedWindows;
+using Zenmevel.Core.HookedWindows.Implementations;
+using Zenmevel.Core.Menus;
+using Zenmevel.Core.Menus.Models;
 using Zenmevel.Core.Modules;
 using Zenmevel.Core.OptionsWindow;
+using Zenmevel.Core.Plugins.FileAppPlugin;
+using Zenmevel.Core.Recommendations;
+using Zenmevel.Core.Services;
 using Zenmevel.Core.Settings;
 using Zenmevel.Core.WebSearch;
 
@@ -126,6 +138,143 @@ namespace Zenmevel.Tests
             var webSearch2 = new WebSearchSettings();
             Manager(webSearch2).Load();
             Assert.DoesNotContain(webSearch2.Websites, w => w.Id == removed.Id);
+        }
+
+        [Fact]
+        public void Apply_WritesTheCommandMenuIntegrationRecommendationAndIndexSections_AndTheyReadBack()
+        {
+            Guid notepadId = Guid.NewGuid(), mkdirId = Guid.NewGuid();
+            CommandListSettings Commands() => CommandTests.Commands(
+                new CustomCommand { Id = notepadId, Keyword = "np", Path = "notepad" },
+                new BuiltinCommand { Id = mkdirId, Type = BuiltinCommandType.CreateFolder, Keyword = "mkdir" });
+            var commands = Commands();
+            var actions = new ActionRegistry();
+            var menu = new MenuSettings();
+            var apps = new AppConfigSettings();
+            var recommendation = RecommendationTests.NewSettings();
+            var catalog = new CommandViewModelFactory(new IBuiltinCommandHandler[] { new CreateFolderCommand(), new CopyPathCommand() });
+            var loader = new PluginLoader(null, new IHookedWindowInfo[] { new TempFolderProvider() }, folder);
+            var commandPage = new CommandOptionsViewModel(commands, catalog);
+            var actionPage = new ActionsOptionsViewModel(actions, catalog);
+            var favoritePage = new FavoritesOptionsViewModel(menu);
+            var integrationPage = new IntegrationOptionsViewModel(apps, loader);
+            var recommendationPage = new RecommendationOptionsViewModel(recommendation);
+            var filePage = new FileSearchOptionsViewModel(fileSearch);
+            var window = new OptionsWindowViewModel(
+                new TopLevelOptionsPageViewModel[] { commandPage, actionPage, favoritePage, integrationPage, recommendationPage, filePage },
+                Manager(commands, actions, menu, apps, fileSearch));
+
+            commandPage.Commands.Single(c => c.Item.Id == notepadId).Item.Keyword = "pad";
+            commandPage.SelectedCommand = commandPage.Commands.Single(c => c.Item.Id == mkdirId);
+            commandPage.RemoveSelectedItem();
+            commandPage.AddCommandCommand.Execute(null);
+            ((CustomCommand)commandPage.SelectedCommand.Item).Path = "calc";
+            Assert.Equal("np", commands.Commands[0].Keyword);
+            actionPage.AddCommandCommand.Execute(null);
+            actionPage.SelectedCommand.Item.Keyword = "run";
+            favoritePage.AddFolderCommand.Execute(null);
+            ((FavoriteFolderMenuItem)favoritePage.SelectedItem).Path = @"C:\Work";
+            var tempApp = integrationPage.Apps.Single(a => a.TypeInternalName == loader.Plugins.Single().Manifest.Id);
+            tempApp.Config.EnableMouseMiddleClick = false;
+            recommendationPage.Enabled = false;
+            recommendationPage.Sources[0].Enabled = false;
+            recommendationPage.ExcludedFolders = "C:\\Private\r\n\r\nD:\\Old";
+            filePage.CustomFolderIndexes.Add(new CustomFolderIndex { Path = @"E:\Data" });
+            filePage.AddFolderIndexCommand.Execute(null);
+            filePage.ExcludedDrives = "D:; F:";
+            filePage.FolderPriorities.Add(new FolderPriority { Folder = @"C:\Temp", Priority = DiskSearchPriority.Ignored });
+            filePage.AddFileNamePriorityCommand.Execute(null);
+            filePage.FileNamePriorities[0].Regex = @"\.bak$";
+            filePage.FileNamePriorities[0].Priority = DiskSearchPriority.Low;
+            window.ApplyCommand.Execute(null);
+
+            var commands2 = Commands();
+            var actions2 = new ActionRegistry();
+            var menu2 = new MenuSettings();
+            var apps2 = new AppConfigSettings();
+            var fileSearch2 = new FileSearchSettings();
+            Manager(commands2, actions2, menu2, apps2, fileSearch2).Load();
+            Assert.Equal(new[] { "pad", null }, commands2.Commands.Select(c => c.Keyword));
+            Assert.Equal("calc", ((CustomCommand)commands2.Commands[1]).Path);
+            Assert.Equal("run", actions2.Actions.Single().Keyword);
+            Assert.Equal(@"C:\Work", ((FavoriteFolderMenuItem)menu2.FavoriteItems.Items.Last()).Path);
+            Assert.Equal(menu.FavoriteItems.Items.Count, menu2.FavoriteItems.Items.Count);
+            Assert.False(apps2.GetConfig(tempApp.TypeInternalName, null).EnableMouseMiddleClick);
+            var recommendation2 = RecommendationTests.Reload(recommendation);
+            Assert.False(recommendation2.Enabled);
+            Assert.False(recommendation.RecentFiles.SourceItems[0].Enabled);
+            Assert.True(recommendation.RecentFiles.SourceItems[1].Enabled);
+            Assert.Equal(new[] { @"C:\Private", @"D:\Old" }, recommendation2.Exclusions.Folders);
+            Assert.Equal(@"E:\Data", fileSearch2.CustomFolderIndexes.Single().Path);
+            Assert.Equal(new[] { "D:", "F:" }, fileSearch2.DisabledNtfsVolumes);
+            Assert.Equal(DiskSearchPriority.Ignored, fileSearch2.FolderPriorities.Single().Priority);
+            Assert.Equal(DiskSearchPriority.Low, fileSearch2.FileNamePriorities.Single().Priority);
+        }
+
+        [Fact]
+        public void IntegrationNavigate_ToAProgramPath_StartsFromItsPluginsConfig_AndSavesUnderTheLowerCasePath()
+        {
+            var apps = new AppConfigSettings();
+            var loader = new PluginLoader(null, new IHookedWindowInfo[] { new TempFolderProvider(), new AddressBarProvider() }, folder);
+            var type = loader.Plugins.Last().Manifest.Id;
+            apps.TypeConfigs.Data[type] = new AppConfig { EnableInstantTypeSearch = false };
+            var page = new IntegrationOptionsViewModel(apps, loader);
+            var window = new OptionsWindowViewModel(new TopLevelOptionsPageViewModel[] { new AboutOptionsViewModel(), page }, Manager(apps));
+
+            window.Navigate(typeof(IntegrationOptionsViewModel),
+                new IntegrationOptionsViewModel.NavigationTarget { Path = @"C:\Tools\Commander.EXE", TypeInternalName = type });
+            Assert.Same(page, window.SelectedPage);
+            Assert.Equal(@"c:\tools\commander.exe", page.SelectedApp.Path);
+            Assert.False(page.SelectedApp.Config.EnableInstantTypeSearch);
+            page.SelectedApp.Config.Enabled = false;
+            window.Navigate(typeof(IntegrationOptionsViewModel), new IntegrationOptionsViewModel.NavigationTarget { TypeInternalName = type });
+            Assert.Null(page.SelectedApp.Path);
+            Assert.Equal(type, page.SelectedApp.TypeInternalName);
+            window.Apply(false);
+
+            var apps2 = new AppConfigSettings();
+            Manager(apps2).Load();
+            Assert.False(apps2.GetConfig(type, @"C:\Tools\Commander.exe").Enabled);
+            Assert.True(apps2.GetConfig(type, null).Enabled);
+            Assert.False(apps2.GetConfig(type, null).EnableInstantTypeSearch);
+        }
+
+        [Fact]
+        public void StartModules_ResolveThePresenterAndThePages()
+        {
+            PathService.DataFolder = folder;
+            var builder = new ContainerBuilder();
+            // The modules App.BuildContainer registers.
+            builder.RegisterModule<OptionsPagesModule>();
+            builder.RegisterModule<HookedWindowsModule>();
+            builder.RegisterModule<Zenmevel.Main.MainModule>();
+            // Sections whose hotkey defaults need WPF's KeyInterop, which Mono leaves unimplemented, and
+            // a plug-in list without the hook client and hook providers (their message window is WPF's).
+            builder.RegisterInstance(CommandTests.Commands()).As<CommandListSettings>();
+            builder.RegisterInstance(RecommendationTests.NewSettings()).As<RecommendationSettings>();
+            builder.RegisterInstance(new PluginLoader(null, new IHookedWindowInfo[] { new TempFolderProvider() }, folder)).ExternallyOwned();
+            // The analytics tracker reads the screen size, which needs an X display here.
+            builder.RegisterInstance(new Zenmevel.Core.Analytics.TrackingEventHub(new Zenmevel.Core.Analytics.ITrackingEventListener[0]))
+                .As<Zenmevel.Core.Analytics.ITrackingEventHub>();
+            using (var container = builder.Build())
+            using (var scope = container.BeginLifetimeScope())
+            {
+                Assert.IsType<OptionsWindowPresenter>(container.Resolve<IOptionsWindowPresenter>());
+                var pages = scope.Resolve<IEnumerable<Lazy<TopLevelOptionsPageViewModel>>>().ToList();
+
+                // The appearance page (second) holds WPF brushes, which Mono can't load; every other page is made.
+                Assert.Equal(12, pages.Count);
+                Assert.Equal(
+                    new[]
+                    {
+                        typeof(GeneralOptionsViewModel), typeof(HotkeyOptionsViewModel),
+                        typeof(FileSearchOptionsViewModel), typeof(RecommendationOptionsViewModel), typeof(ActionsOptionsViewModel),
+                        typeof(CommandOptionsViewModel), typeof(WebSearchOptionsViewModel), typeof(FavoritesOptionsViewModel),
+                        typeof(IntegrationOptionsViewModel), typeof(FullTextSearchOptionsViewModel), typeof(AboutOptionsViewModel),
+                    },
+                    pages.Where((p, i) => i != 1).Select(p => p.Value.GetType()));
+                Assert.NotNull(scope.Resolve<SettingsFileManager>());
+            }
         }
 
         private class FakeViewFactory : IOptionsWindowViewFactory

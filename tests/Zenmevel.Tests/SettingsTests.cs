@@ -58,11 +58,17 @@ namespace Zenmevel.Tests
             PathService.DataFolder = folder;
             var builder = new ContainerBuilder();
             builder.RegisterModule<Zenmevel.Main.MainModule>();
-            // The command list's defaults need WPF's KeyInterop, which Mono leaves unimplemented.
+            // The command list's and the recommendations' defaults need WPF's KeyInterop, which Mono
+            // leaves unimplemented; the recommendations can't even be diffed against their defaults
+            // here, so the file is written from the other registered sections.
             builder.RegisterInstance(CommandTests.Commands()).As<Zenmevel.Core.Services.CommandListSettings>();
+            var recommendations = RecommendationTests.NewSettings();
+            builder.RegisterInstance(recommendations).As<Zenmevel.Core.Recommendations.RecommendationSettings>();
             using (var container = builder.Build())
             {
-                container.Resolve<SettingsFileManager>().Save();
+                var sections = container.Resolve<IEnumerable<ISaveSetting>>().ToList();
+                Assert.Contains(recommendations, sections);
+                new SettingsFileManager(PathService.Get(PathType.Preferences), sections.Where(s => s != recommendations).ToArray()).Save();
             }
 
             var saved = JObject.Parse(File.ReadAllText(PathService.Get(PathType.Preferences)));

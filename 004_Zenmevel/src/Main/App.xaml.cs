@@ -13,6 +13,7 @@ using Zenmevel.Core.ExternalApi;
 using Zenmevel.Core.FileSearch;
 using Zenmevel.Core.Hook;
 using Zenmevel.Core.HookedWindows;
+using Zenmevel.Core.Modules;
 using Zenmevel.Core.Plugins.FileAppPlugin;
 using Zenmevel.Core.Settings;
 using Zenmevel.Core.Settings.Zenmevel5;
@@ -29,6 +30,7 @@ namespace Zenmevel.Main
         internal static IContainer BuildContainer()
         {
             var builder = new ContainerBuilder();
+            builder.RegisterModule<OptionsPagesModule>();
             builder.RegisterModule<HookedWindowsModule>();
             builder.RegisterModule<MainModule>();
             return builder.Build();

@@ -5,6 +5,7 @@
 using Autofac;
 using Zenmevel.Common;
 using Zenmevel.Core.Actions;
+using Zenmevel.Core.Analytics;
 using Zenmevel.Core.Commands;
 using Zenmevel.Core.Menus;
 using Zenmevel.Core.Settings.Zenmevel5;
@@ -15,10 +16,12 @@ using Zenmevel.Core.HookedWindows;
 using Zenmevel.Core.Plugins.FileAppPlugin;
 using Zenmevel.Core.FileSearch;
 using Zenmevel.Core.FileSearchWindow;
+using Zenmevel.Core.Gety;
 using Zenmevel.Core.Settings;
 using Zenmevel.Core.WebSearch;
 using Zenmevel.Core.Interfaces;
 using Zenmevel.Core.OptionsWindow;
+using Zenmevel.Core.Recommendations;
 using Zenmevel.Core.Services;
 using Zenmevel.Main.Options;
 
@@ -38,6 +41,9 @@ namespace Zenmevel.Main
             builder.RegisterType<CommandListSettings>().AsSelf().SingleInstance();
             builder.Register<ISaveSetting>(c => c.Resolve<CommandListSettings>());
             builder.RegisterType<ActionRegistry>().AsSelf().As<ISaveSetting>().SingleInstance();
+            builder.RegisterType<RecommendationSettings>().AsSelf().SingleInstance();
+            builder.Register<ISaveSetting>(c => c.Resolve<RecommendationSettings>());
+            builder.RegisterType<CommandViewModelFactory>().As<CommandCatalog>();
             builder.RegisterType<Zenmevel5Settings>();
             builder.RegisterType<SettingsFileManager>()
                 .WithParameter(new TypedParameter(typeof(string), PathService.Get(PathType.Preferences))).AsSelf()
@@ -63,6 +69,14 @@ namespace Zenmevel.Main
             builder.RegisterType<ExternalHttpApiService>().SingleInstance();
             builder.RegisterType<ShutdownApplication>().As<IShutdownApplication>().SingleInstance();
             builder.RegisterType<OptionsWindowViewFactory>().As<IOptionsWindowViewFactory>().SingleInstance();
+            // Analytics and the content-search hand-off the options pages use, as CoreServicesModule registers them.
+            builder.RegisterType<RudderAnalyticsClient>().SingleInstance().As<IAnalyticsClient>();
+            builder.RegisterType<AnalyticsTracker>().AsSelf().SingleInstance();
+            builder.RegisterType<TrackingEventForwarder>().SingleInstance().As<ITrackingEventListener>();
+            builder.RegisterType<TrackingEventHub>().SingleInstance().As<ITrackingEventHub>();
+            builder.RegisterType<GetyIntegrationService>().SingleInstance();
+            builder.Register(c => new GetyHandoffGate(c.Resolve<ZenmevelSettings>(), c.Resolve<SettingsFileManager>()))
+                .SingleInstance();
         }
     }
 }

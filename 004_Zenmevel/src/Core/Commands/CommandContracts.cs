@@ -72,6 +72,9 @@ namespace Zenmevel.Core.Commands
     internal abstract class CommandCatalog
     {
         public abstract CommandViewModelDispatcher CreateViewModelDispatcher(CommandContext context);
+
+        /// <summary>The title and icon of a command item for the options pages; <paramref name="copy"/> wraps a copy of the item.</summary>
+        public abstract CommandItemOptionViewModel CreateOptionViewModel(ICommandItem item, bool copy);
     }
 
     /// <summary>
@@ -179,7 +182,7 @@ namespace Zenmevel.Core.Commands
     /// <summary>
     /// A command item as the options pages list it.
     /// </summary>
-    internal class CommandItemOptionViewModel : INotifyPropertyChanged
+    public class CommandItemOptionViewModel : INotifyPropertyChanged
     {
         public event PropertyChangedEventHandler PropertyChanged;
 

@@ -59,7 +59,7 @@ namespace Zenmevel.Core.Commands
             return handler.CreateViewModel(context, parameters);
         }
 
-        public CommandItemOptionViewModel CreateOptionViewModel(ICommandItem item, bool copy)
+        public override CommandItemOptionViewModel CreateOptionViewModel(ICommandItem item, bool copy)
         {
             switch (item)
             {
