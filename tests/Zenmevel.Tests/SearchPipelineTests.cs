@@ -1,14 +1,23 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Xunit;
+using Zenmevel.Core;
+using Zenmevel.Core.Actions;
 using Zenmevel.Core.Analytics;
+using Zenmevel.Core.Commands;
 using Zenmevel.Core.History;
+using Zenmevel.Core.HookedWindows;
+using Zenmevel.Core.Plugins.FileAppPlugin;
 using Zenmevel.Core.Search;
+using Zenmevel.Core.Settings;
+using Zenmevel.Tests.Engine;
 using Zenmevel.Core.ViewModels;
 using Zenmevel.FileAppPlugin;
+using Zenmevel.Views.ViewModels;
 
 namespace Zenmevel.Tests
 {
@@ -227,6 +236,98 @@ namespace Zenmevel.Tests
             Assert.Equal(1, ran);
             Assert.Same(defaultMode, bar.ActiveMode);
             Assert.Equal("", bar.Query);
+        }
+
+        private sealed class FolderOpener : IOpenFolder
+        {
+            public readonly List<string> Opened = new List<string>();
+
+            public Task<bool> OpenFolder(string path)
+            {
+                Opened.Add(path);
+                return Task.FromResult(true);
+            }
+        }
+
+        private sealed class NotPro : IProBadgeViewModel
+        {
+            public readonly List<string> UpgradeOffers = new List<string>();
+            public bool IsPro => false;
+            public void ShowUpgradeDialog(string source, bool force) => UpgradeOffers.Add(source);
+        }
+
+        [Fact]
+        public async Task FactoryRows_OpenFoldersAndFilesThroughTheWindowsOpeners()
+        {
+            var folders = new FolderOpener();
+            var files = new Opener { Result = true };
+            var factory = new SearchItemViewModelFactory(folders, files, new PathSearchItemFactory(new NotPro()), new Recorder(), true);
+
+            await factory.CreateViewModel(new PathSearchItem2("/d/docs", true, "docs", "do")).Execute();
+            await factory.CreateViewModel(new PathSearchItem2("/d/docs/a.txt", false, "a.txt", "a")).Execute();
+
+            Assert.Equal(new[] { "/d/docs" }, folders.Opened);
+            Assert.Equal(new[] { "/d/docs/a.txt" }, files.Opened);
+        }
+
+        [Fact]
+        public async Task AProOnlyHit_ForAUserWithoutPro_OffersTheUpgradeInsteadOfOpening()
+        {
+            var pro = new NotPro();
+            var files = new Opener { Result = true };
+            var factory = new SearchItemViewModelFactory(new FolderOpener(), files, new PathSearchItemFactory(pro), new Recorder(), true);
+
+            var row = (PathSearchItemViewModel)factory.CreateViewModel(
+                new PathSearchItem2("/d/a.txt", false, "a.txt", "a") { IndexerType = Zenmevel.Common.IndexerType.Other });
+            await row.Execute();
+
+            Assert.True(row.IsProResult);
+            Assert.Empty(files.Opened);
+            Assert.Single(pro.UpgradeOffers);
+        }
+
+        private sealed class NoRecentNames : IRecentNameLoader
+        {
+            public Task<IList<string>> LoadNamesAsync(int limit) => Task.FromResult<IList<string>>(new List<string>());
+        }
+
+        [Fact]
+        public async Task ExplorerBar_FromTheSearchModeFactory_MergesIndexAndHistoryHits_AndOpensThroughThePlugin()
+        {
+            using (var folder = new IndexedFolder())
+            {
+                var window = await HookTests.RoutingPluginWindow();
+                var tab = FileAppExtensions.GetFolderProvider(window);
+                await FileAppExtensions.GetOpenFolderProvider(window).OpenFolder(folder.Root);
+                var historyOnly = Path.Combine(Path.GetTempPath(), "report-" + Guid.NewGuid().ToString("N") + ".txt");
+                File.WriteAllText(historyOnly, "h");
+                var history = new HistoryPathDatabase(Path.Combine(Path.GetTempPath(), "zenmevel-paths-" + Guid.NewGuid().ToString("N") + ".json"));
+                history.AddPath(historyOnly, false, DateTime.Now);
+                history.AddPath(Path.Combine(folder.Root, "report1.txt"), false, DateTime.Now);
+                var recorder = new Recorder();
+                var factory = new SearchModeFactory(new NoHistory(), folder.Search, CommandTests.Commands(), history, recorder,
+                    new CommandViewModelFactory(new IBuiltinCommandHandler[0]), new ActionRegistry(), new ShellOpener(new ZenmevelSettings()),
+                    new PathSearchItemFactory(null), new ZenmevelSettings(), new NoRecentNames(), recorder, folder.Settings,
+                    new TrackingEventHub(new ITrackingEventListener[] { recorder }));
+
+                var bar = new SearchBarFactory(factory).CreateSearchBar(window);
+                bar.Query = "report";
+                await bar.ActiveMode.SearchAsync("report");
+
+                var paths = bar.ActiveMode.Results.OfType<PathSearchItemViewModel>().Select(r => r.Path).ToList();
+                Assert.Equal(paths.Distinct(), paths);
+                Assert.Contains(historyOnly, paths);
+                Assert.Contains(Path.Combine(folder.Root, "report1.txt"), paths);
+                Assert.Contains(Path.Combine(folder.Root, "reports"), paths);
+
+                var reports = bar.ActiveMode.Results.OfType<PathSearchItemViewModel>().Single(r => r.Path == Path.Combine(folder.Root, "reports"));
+                await bar.ExecuteItem(reports);
+
+                Assert.Equal(Path.Combine(folder.Root, "reports"), await tab.GetCurrentFolder());
+                Assert.Same(reports.SearchItem, Assert.Single(recorder.Reported).Item);
+                Assert.IsType<ExecuteSearchItemTrackingEvent>(Assert.Single(recorder.Events));
+                File.Delete(historyOnly);
+            }
         }
     }
 }

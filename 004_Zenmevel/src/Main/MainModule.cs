@@ -11,7 +11,9 @@ using Zenmevel.Core.Menus;
 using Zenmevel.Core.Settings.Zenmevel5;
 using Zenmevel.Core;
 using Zenmevel.Core.ExternalApi;
+using Zenmevel.Core.Extension;
 using Zenmevel.Core.Hook;
+using Zenmevel.Core.Launcher;
 using Zenmevel.Core.HookedWindows;
 using Zenmevel.Core.Plugins.FileAppPlugin;
 using Zenmevel.Core.FileSearch;
@@ -23,6 +25,7 @@ using Zenmevel.Core.Interfaces;
 using Zenmevel.Core.OptionsWindow;
 using Zenmevel.Core.Recommendations;
 using Zenmevel.Core.Services;
+using Zenmevel.Core.ViewModels;
 using Zenmevel.Main.Options;
 
 namespace Zenmevel.Main
@@ -67,6 +70,26 @@ namespace Zenmevel.Main
             builder.RegisterType<SearchHandler>().SingleInstance();
             builder.RegisterType<HttpApiServerHost>().As<IExternalHttpApi>().SingleInstance();
             builder.RegisterType<ExternalHttpApiService>().SingleInstance();
+            // Launcher sources and extensions, as CoreServicesModule registers them.
+            builder.RegisterType<InstalledAppsProvider>().SingleInstance();
+            builder.RegisterType<ExtensionHost>().SingleInstance();
+            builder.RegisterType<ExtensionSettings>().AsSelf().As<ISaveSetting>().SingleInstance();
+            // Hooked windows and their search bars, as CoreServicesModule registers them.
+            builder.RegisterType<WindowState2>().SingleInstance();
+            builder.RegisterType<PathSearchItemFactory>().SingleInstance();
+            builder.RegisterType<ShellOpener>();
+            // The file search window, its view model (one per window) and the row openers.
+            builder.RegisterType<FileSearchWindowVM>()
+                .FindConstructorsWith(new Zenmevel.Core.Modules.NonPublicConstructorFinder())
+                .ExternallyOwned();
+            // Made by a lambda so that registering does not load the window types (a test builds this module without WPF).
+            builder.Register<IFileSearchWindowFactory>(c => new Zenmevel.Main.FileSearchWindow.FileSearchWindowFactory(
+                c.Resolve<System.Func<FileSearchWindowVM>>(), c.Resolve<FileSearchWindowSettings>(), c.Resolve<Zenmevel.Core.Analytics.ITrackingEventHub>())).SingleInstance();
+            builder.Register<Zenmevel.Core.ViewModels.IDialogSearchWindowFactory>(c => new Zenmevel.Main.Views.DialogSearchWindowFactory()).SingleInstance();
+            // The file-manager bar shows the same search bar window as the dialog bar.
+            builder.Register<Zenmevel.Core.ViewModels.IFileManagerSearchWindowFactory>(c => new Zenmevel.Main.Views.DialogSearchWindowFactory()).SingleInstance();
+            builder.Register<Zenmevel.Core.Launcher.ILauncherSearchWindowFactory>(c => new Zenmevel.Main.Views.LauncherSearchWindowFactory()).SingleInstance();
+            builder.Register<Zenmevel.Core.Menus.ViewModels.IAddFavoriteDialogFactory>(c => new Zenmevel.Main.Views.AddFavoriteDialogFactory()).SingleInstance();
             builder.RegisterType<ShutdownApplication>().As<IShutdownApplication>().SingleInstance();
             builder.RegisterType<OptionsWindowViewFactory>().As<IOptionsWindowViewFactory>().SingleInstance();
             // Analytics and the content-search hand-off the options pages use, as CoreServicesModule registers them.
