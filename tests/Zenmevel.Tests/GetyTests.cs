@@ -306,7 +306,6 @@ namespace Zenmevel.Tests
             Assert.Equal(GetyUrls.BuildSearchDeepLink("budget", GetyUrls.SourceKeyword), Assert.Single(_opened));
         }
 
-#if GETY_INSTALL // needs CommandSearchItem and the command view models (issue 10)
         [Fact]
         public async Task InstallProviderStartsGetyWithTheQuery()
         {
@@ -319,6 +318,5 @@ namespace Zenmevel.Tests
             await item.CommandViewModel.Execute();
             Assert.Equal("--mode \"\" --app \"plan \\\"q\\\"\"", started);
         }
-#endif
     }
 }
