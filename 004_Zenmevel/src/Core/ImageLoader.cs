@@ -17,6 +17,7 @@ internal class ImageLoader
     public enum ImageKind
     {
         Icon,
+        pwu,
         FilesystemImage,
         Executable
     }
@@ -30,13 +31,30 @@ internal class ImageLoader
             var flags = Win32.SHGFI.Pidl | Win32.SHGFI.Icon | (width <= 16 ? Win32.SHGFI.SmallIcon : 0);
             var info = default(Win32.SHFILEINFO);
             Win32.SHGetFileInfo(item.PIDL(), 0u, ref info, (uint)Marshal.SizeOf(info), (uint)flags);
-            if (info.hIcon == IntPtr.Zero)
-                return null;
-            var image = Imaging.CreateBitmapSourceFromHIcon(info.hIcon, Int32Rect.Empty,
-                BitmapSizeOptions.FromWidthAndHeight(width, height));
-            Win32.DestroyIcon(info.hIcon);
-            image.Freeze();
-            return image;
+            return ToImage(info, width, height);
         }, CancellationToken.None, TaskCreationOptions.None, TaskSchedulers.ShellScheduler);
+    }
+
+    /// <summary>The shell's icon of a file or folder given by its path.</summary>
+    public Task<ImageSource> GetIconByPath(string path, int width, int height, ImageKind kind)
+    {
+        return Task.Factory.StartNew<ImageSource>(() =>
+        {
+            var flags = Win32.SHGFI.Icon | (width <= 16 ? Win32.SHGFI.SmallIcon : 0);
+            var info = default(Win32.SHFILEINFO);
+            Win32.SHGetFileInfo(path, 0u, ref info, (uint)Marshal.SizeOf(info), (uint)flags);
+            return ToImage(info, width, height);
+        }, CancellationToken.None, TaskCreationOptions.None, TaskSchedulers.ShellScheduler);
+    }
+
+    private static ImageSource ToImage(Win32.SHFILEINFO info, int width, int height)
+    {
+        if (info.hIcon == IntPtr.Zero)
+            return null;
+        var image = Imaging.CreateBitmapSourceFromHIcon(info.hIcon, Int32Rect.Empty,
+            BitmapSizeOptions.FromWidthAndHeight(width, height));
+        Win32.DestroyIcon(info.hIcon);
+        image.Freeze();
+        return image;
     }
 }

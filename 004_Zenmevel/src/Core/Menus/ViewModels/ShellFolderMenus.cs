@@ -9,6 +9,7 @@ using Zenmevel.Localization;
 using Zenmevel.Views.ViewModels;
 using Zenmevel.Views.Icons;
 using Zenmevel.Views.Utils;
+using Zenmevel.Core.Commands;
 using Zenmevel.Core.Menus.Models;
 using Zenmevel.Core.Utils;
 
@@ -78,7 +79,7 @@ namespace Zenmevel.Core.Menus.ViewModels
 
                 if (item != null)
                 {
-                    name = PidlHelpers.GetName(item.PIDL(), SIGDN.NORMALDISPLAY);
+                    name = PidlHelpers.GetName(item.PIDL(), Zenmevel.Interop.Win32.SIGDN.NORMALDISPLAY);
 
                     var attributes = SFGAO.FOLDER | SFGAO.FILESYSTEM;
                     if (PidlHelpers.GetAttributes(item, ref attributes))
