@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using Xunit;
+using Zenmevel.Common;
 using Zenmevel.Core.Actions;
 using Zenmevel.Core.Commands;
 using Zenmevel.Core.FileSearch;
@@ -10,6 +13,10 @@ using Zenmevel.Core.Settings.Zenmevel5;
 using Zenmevel.Core.WebSearch;
 using Zenmevel.Core.Menus;
 using Zenmevel.Core.Menus.Models;
+using Zenmevel.Core.History;
+using Zenmevel.Core.Menus.ViewModels;
+using Zenmevel.FileAppPlugin;
+using Zenmevel.Views.ViewModels;
 
 namespace Zenmevel.Tests
 {
@@ -85,6 +92,49 @@ namespace Zenmevel.Tests
             {
                 Directory.Delete(folder, true);
             }
+        }
+
+        [Fact]
+        public async Task RecentSubmenu_ListsTheHistorysFolders_InPlaceOfItsLoadingItem_AndOpensOne()
+        {
+            var recent = new PopupMenuItemViewModel { Title = "Recent" };
+            var opener = new RecordingOpener();
+            var loader = new LoadPopupHistoryMenuItemViewModel(recent, new RecentFolders(@"C:\Work\my_site", @"D:\"), opener);
+            recent.Children.Add(loader);
+
+            recent.IsSubmenuOpen = true;
+            await loader.Load();
+
+            var folders = recent.Children.Cast<ExpandableFolderMenuItemViewModel>().ToList();
+            Assert.Equal(new[] { "my__site", @"D:\" }, folders.Select(f => f.Title));
+            await folders[0].Execute();
+            Assert.Equal(@"C:\Work\my_site", opener.Opened.Single());
+        }
+
+        private sealed class RecordingOpener : IOpenFolder
+        {
+            public List<string> Opened { get; } = new();
+
+            public Task<bool> OpenFolder(string path)
+            {
+                Opened.Add(path);
+                return Task.FromResult(true);
+            }
+        }
+
+        private sealed class RecentFolders : IHistoryPathDatabase
+        {
+            private readonly string[] folders;
+
+            public RecentFolders(params string[] folders) => this.folders = folders;
+
+            public List<string> GetRecentNames(int limit) => folders.Take(limit).ToList();
+
+            public List<PathDbSearchResult> SearchPathDb(PathDbSearchParam p) => throw new NotSupportedException();
+            public List<string> GetPaths(string likePath, int limit) => throw new NotSupportedException();
+            public List<HistoryPathDBItem> GetMostUsedFolders(int limit) => throw new NotSupportedException();
+            public List<HistoryPathDBItem> GetDeletedItems(int limit) => throw new NotSupportedException();
+            public List<HistoryPathDBItem> GetAllPaths(int limit) => throw new NotSupportedException();
         }
     }
 }

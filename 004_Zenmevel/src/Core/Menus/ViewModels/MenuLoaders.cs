@@ -108,8 +108,9 @@ namespace Zenmevel.Core.Menus.ViewModels
 
         private static string FolderName(string path)
         {
-            var name = System.IO.Path.GetFileName(path.TrimEnd('\\'));
-            return string.IsNullOrEmpty(name) ? path : name;
+            var trimmed = path.TrimEnd('\\');
+            var slash = trimmed.LastIndexOf('\\');
+            return slash < 0 ? path : trimmed.Substring(slash + 1);
         }
     }
 }
