@@ -78,8 +78,6 @@ namespace Zenmevel.Main
             builder.RegisterType<WindowState2>().SingleInstance();
             builder.RegisterType<PathSearchItemFactory>().SingleInstance();
             builder.RegisterType<ShellOpener>();
-            // The command dispatcher, as ServiceModule registers it; its built-in handlers come with CommandModule.
-            builder.RegisterType<CommandViewModelFactory>().As<CommandCatalog>();
             // The file search window, its view model (one per window) and the row openers.
             builder.RegisterType<FileSearchWindowVM>()
                 .FindConstructorsWith(new Zenmevel.Core.Modules.NonPublicConstructorFinder())
