@@ -277,7 +277,7 @@ namespace Zenmevel.Tests.Engine
             var info = await search.GetAllIndexerInfo();
             Assert.Equal(IndexerType.Other, info.Indexers.Single().Type);
             Assert.Equal(6u, info.IndexedItemCount);
-            Assert.True(info.AreAllSourcesSettled);
+            Assert.True(info.IsAllIndexFinished);
             Assert.Contains(root, await search.GetIndexerDiagnostics(root));
 
             var token = new SearchSessionToken();

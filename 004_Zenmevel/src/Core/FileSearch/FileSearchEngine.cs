@@ -924,7 +924,7 @@ internal class FileSearchEngine : IEngineTestService
         return false;
       }
 
-      if (info.AreAllSourcesSettled)
+      if (info.IsAllIndexFinished)
       {
         return true;
       }

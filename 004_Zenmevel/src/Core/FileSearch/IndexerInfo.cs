@@ -24,7 +24,7 @@ namespace Zenmevel.Core.FileSearch
         public List<IndexerInfo> Indexers { get; set; } = new List<IndexerInfo>();
 
         /// <summary>True when no source is still waiting or indexing.</summary>
-        public bool AreAllSourcesSettled => Indexers.All(i =>
+        public bool IsAllIndexFinished => Indexers.All(i =>
             i.Snapshot.State != uniffi.zenmevel_engine.SourceState.Pending
             && i.Snapshot.State != uniffi.zenmevel_engine.SourceState.Indexing);
 
