@@ -286,6 +286,7 @@ namespace Zenmevel.Tests
         public async Task StartModule_ServesTheApiFromSettings_OverTheRegisteredEngine()
         {
             var builder = new ContainerBuilder();
+            builder.RegisterModule<Zenmevel.Core.Modules.CoreServicesModule>();
             builder.RegisterModule<Zenmevel.Main.MainModule>();
             using (var container = builder.Build())
             {

@@ -245,6 +245,8 @@ namespace Zenmevel.Tests
             PathService.DataFolder = folder;
             var builder = new ContainerBuilder();
             // The modules App.BuildContainer registers.
+            builder.RegisterModule<Zenmevel.Core.Modules.CoreServicesModule>();
+            builder.RegisterModule<Zenmevel.Core.Commands.CommandModule>();
             builder.RegisterModule<OptionsPagesModule>();
             builder.RegisterModule<HookedWindowsModule>();
             builder.RegisterModule<Zenmevel.Main.MainModule>();
@@ -252,6 +254,8 @@ namespace Zenmevel.Tests
             // a plug-in list without the hook client and hook providers (their message window is WPF's).
             builder.RegisterInstance(CommandTests.Commands()).As<CommandListSettings>();
             builder.RegisterInstance(RecommendationTests.NewSettings()).As<RecommendationSettings>();
+            // The settings file over the sections Mono can make (the start's own list holds the two above).
+            builder.RegisterInstance(new SettingsFileManager(PathService.Get(PathType.Preferences), new ISaveSetting[] { new ZenmevelSettings() }));
             builder.RegisterInstance(new PluginLoader(null, new IHookedWindowInfo[] { new TempFolderProvider() }, folder)).ExternallyOwned();
             // The analytics tracker reads the screen size, which needs an X display here.
             builder.RegisterInstance(new Zenmevel.Core.Analytics.TrackingEventHub(new Zenmevel.Core.Analytics.ITrackingEventListener[0]))

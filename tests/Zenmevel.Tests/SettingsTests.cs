@@ -57,22 +57,24 @@ namespace Zenmevel.Tests
         {
             PathService.DataFolder = folder;
             var builder = new ContainerBuilder();
+            builder.RegisterModule<Zenmevel.Core.Modules.CoreServicesModule>();
             builder.RegisterModule<Zenmevel.Main.MainModule>();
-            // The command list's and the recommendations' defaults need WPF's KeyInterop, which Mono
-            // leaves unimplemented; the recommendations can't even be diffed against their defaults
-            // here, so the file is written from the other registered sections.
-            builder.RegisterInstance(CommandTests.Commands()).As<Zenmevel.Core.Services.CommandListSettings>();
-            var recommendations = RecommendationTests.NewSettings();
-            builder.RegisterInstance(recommendations).As<Zenmevel.Core.Recommendations.RecommendationSettings>();
             using (var container = builder.Build())
             {
-                var sections = container.Resolve<IEnumerable<ISaveSetting>>().ToList();
-                Assert.Contains(recommendations, sections);
-                new SettingsFileManager(PathService.Get(PathType.Preferences), sections.Where(s => s != recommendations).ToArray()).Save();
+                var types = container.ComponentRegistry.RegistrationsFor(new Autofac.Core.TypedService(typeof(ISaveSetting)))
+                    .Select(r => r.Activator.LimitType).ToList();
+                // The command list's and the recommendations' defaults need WPF's KeyInterop, which Mono
+                // leaves unimplemented: the file is written from the other registered sections and a
+                // command list made without its defaults.
+                Assert.Contains(typeof(Zenmevel.Core.Recommendations.RecommendationSettings), types);
+                Assert.Contains(typeof(Zenmevel.Core.Services.CommandListSettings), types);
+                var sections = types.Where(t => t != typeof(Zenmevel.Core.Recommendations.RecommendationSettings) && t != typeof(Zenmevel.Core.Services.CommandListSettings))
+                    .Select(t => (ISaveSetting)container.Resolve(t)).Concat(new ISaveSetting[] { CommandTests.Commands() });
+                new SettingsFileManager(PathService.Get(PathType.Preferences), sections.ToArray()).Save();
             }
 
             var saved = JObject.Parse(File.ReadAllText(PathService.Get(PathType.Preferences)));
-            Assert.Equal(new[] { "Actions", "Commands", "Extensions", "FileSearch", "FileSearchWindowSettings", "General", "Menu", "WebSearch", "s50794" },
+            Assert.Equal(new[] { "Actions", "AutoUpdate", "Commands", "Extensions", "FileSearch", "FileSearchWindowSettings", "General", "Menu", "WebSearch", "s50794" },
                 saved.Properties().Select(p => p.Name).OrderBy(n => n, StringComparer.Ordinal));
         }
 

@@ -9,11 +9,15 @@ using System.Threading.Tasks;
 using System.Windows;
 using Autofac;
 using Zenmevel.Core;
+using Zenmevel.Core.Commands;
+using Zenmevel.Core.HookedWindows.Implementations;
+using Zenmevel.Core.Hotkey;
+using Zenmevel.Core.Launcher;
+using Zenmevel.Core.Modules;
 using Zenmevel.Core.ExternalApi;
 using Zenmevel.Core.FileSearch;
 using Zenmevel.Core.Hook;
 using Zenmevel.Core.HookedWindows;
-using Zenmevel.Core.Modules;
 using Zenmevel.Core.Plugins.FileAppPlugin;
 using Zenmevel.Core.Settings;
 using Zenmevel.Core.Settings.Zenmevel5;
@@ -30,6 +34,8 @@ namespace Zenmevel.Main
         internal static IContainer BuildContainer()
         {
             var builder = new ContainerBuilder();
+            builder.RegisterModule<CoreServicesModule>();
+            builder.RegisterModule<CommandModule>();
             builder.RegisterModule<OptionsPagesModule>();
             builder.RegisterModule<HookedWindowsModule>();
             builder.RegisterModule<MainModule>();
@@ -51,7 +57,13 @@ namespace Zenmevel.Main
             _ = _container.Resolve<ExternalHttpApiService>().ApplySettingsAsync();
             _container.Resolve<HookClient>().Initialize();
             _ = _container.Resolve<PluginLoader>().LoadPluginsAsync();
+            // The window sessions follow the foreground window from the first event on.
+            _container.Resolve<HookedWindowManager>();
+            _container.Resolve<TotalCommanderBridge>();
             _container.Resolve<ForegroundWindowMonitor>().Start();
+            // Their constructors register the global hotkeys and the launcher's hooks.
+            _container.Resolve<HotkeyManager>();
+            _container.Resolve<LauncherPresenter>();
             var general = _container.Resolve<ZenmevelSettings>();
             ApplyColorPreset(general.ThemeColorPreset);
             general.PropertyChanged += (sender, args) =>

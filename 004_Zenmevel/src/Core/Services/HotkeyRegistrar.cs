@@ -8,7 +8,9 @@ namespace Zenmevel.Core.Services {
 	internal class HotkeyRegistrar : IDisposable {
 		private const int WM_HOTKEY = 0x0312;
 
-		private readonly HwndSource hwndSource;
+		// Typed IDisposable so that the type loads where PresentationCore is missing (the tests under Mono).
+		private readonly IDisposable hwndSource;
+		private readonly IntPtr hwnd;
 
 		[DllImport("User32.dll", EntryPoint = "RegisterHotKey")]
 		private static extern bool RegisterHotKey([In] IntPtr hWnd, [In] Int32 id, [In] UInt32 modifiers, [In] UInt32 virtualKey);
@@ -19,15 +21,17 @@ namespace Zenmevel.Core.Services {
 		private Dictionary<uint, (Action<uint> Callback, Type Scope)> hotkeys = new Dictionary<uint, (Action<uint> Callback, Type Scope)> ();
 
 		public HotkeyRegistrar() {
-			hwndSource = new HwndSource (0, 0, 0, 0, 0, 0, 0, null, Win32.HWND_MESSAGE);
-			hwndSource.AddHook (WndProc);
+			var source = new HwndSource (0, 0, 0, 0, 0, 0, 0, null, Win32.HWND_MESSAGE);
+			source.AddHook (WndProc);
+			hwndSource = source;
+			hwnd = source.Handle;
 		}
 
 		public bool AddHotkey(uint scanCode, Action<uint> callback, Type scope) {
 			if (scanCode == 0)
 				return false;
 
-			if (! RegisterHotKey (hwndSource.Handle, (int) scanCode, scanCode >> 8, scanCode & 0xff))
+			if (! RegisterHotKey (hwnd, (int) scanCode, scanCode >> 8, scanCode & 0xff))
 				return false;
 			
 			hotkeys[scanCode] = (callback, scope);
@@ -36,7 +40,7 @@ namespace Zenmevel.Core.Services {
 
 		public void RemoveHotkey(uint hotkey, Type scope) {
 			if (hotkeys.TryGetValue (hotkey, out var value) && (value.Scope == scope)) {
-				UnregisterHotKey (hwndSource.Handle, (int) hotkey);
+				UnregisterHotKey (hwnd, (int) hotkey);
 				hotkeys.Remove (hotkey);
 			}
 		}
