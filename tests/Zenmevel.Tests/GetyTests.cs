@@ -19,7 +19,13 @@ namespace Zenmevel.Tests
     // The Gety program is reached through its command line; here that is the stand-in
     // stubs/GetyCli (copied beside the tests), "installed" through GetyIntegrationService's
     // delegates and pointed at a folder the test writes through GETY_STUB_ROOT.
-    // Both classes point the stand-in at their folder through process-wide variables: run them one at a time.
+    // Both classes point the stand-in at their folder through process-wide variables: run them one
+    // at a time, and apart from the other tests, whose child processes read the same environment.
+    [CollectionDefinition("GetyStub", DisableParallelization = true)]
+    public class GetyStubCollection
+    {
+    }
+
     [Collection("GetyStub")]
     public class GetyCliTests : IDisposable
     {

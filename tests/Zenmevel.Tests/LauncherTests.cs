@@ -151,7 +151,7 @@ case ""$req"" in
 esac
 ");
             Directory.CreateDirectory(Path.Combine(root, "not-an-extension"));
-            return new ExtensionHost(root, "sh");
+            return new ExtensionHost(root, "/bin/sh");
         }
 
         [Fact]
@@ -171,7 +171,7 @@ esac
 
                 var items = await extension.CreateSearchProvider().Search(new SearchQuery("red"), CancellationToken.None, null);
                 Assert.Equal(new[] { "red note", "red memo" }, items.Cast<NodeExtensionSearchItem>().Select(i => i.Title));
-                var row = new NodeExtensionSearchItemViewModel(new ExtensionHost(root, "sh"), (NodeExtensionSearchItem)items[1]);
+                var row = new NodeExtensionSearchItemViewModel(new ExtensionHost(root, "/bin/sh"), (NodeExtensionSearchItem)items[1]);
                 Assert.Equal("s", row.Subtitle);
                 await row.Execute();
                 Assert.Contains("\"id\":\"b\"", File.ReadAllText(Path.Combine(root, "notes", "ran.txt")));
@@ -259,7 +259,7 @@ esac
             var gety = new GetyIntegrationService(() => null, File.Exists, _ => null, () => false, () => DateTime.UtcNow);
             var recommendations = new RecommendationEngine(null, null, null, RecommendationTests.NewSettings(), _ => true, () => DateTime.Now);
             var factory = new LauncherViewModelFactory(searchHistory, files.Search, commands, history, history,
-                new ExtensionHost(Path.Combine(root, "extensions"), "sh"), new SearchBarViewModelFactory(searchHistory, null),
+                new ExtensionHost(Path.Combine(root, "extensions"), "/bin/sh"), new SearchBarViewModelFactory(searchHistory, null),
                 new ActionRegistry(), new CommandViewModelFactory(new IBuiltinCommandHandler[0]),
                 new Zenmevel.Core.ShellOpener(new ZenmevelSettings()), new PathSearchItemFactory(null), extensions,
                 new ZenmevelSettings(), web, searchHistory, null, files.Settings, apps, null,
