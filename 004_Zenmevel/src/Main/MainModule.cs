@@ -24,6 +24,7 @@ namespace Zenmevel.Main
             builder.Register<Zenmevel.Core.ViewModels.IFileManagerSearchWindowFactory>(c => new Zenmevel.Main.Views.DialogSearchWindowFactory()).SingleInstance();
             builder.Register<Zenmevel.Core.Launcher.ILauncherSearchWindowFactory>(c => new Zenmevel.Main.Views.LauncherSearchWindowFactory()).SingleInstance();
             builder.Register<Zenmevel.Core.Menus.ViewModels.IAddFavoriteDialogFactory>(c => new Zenmevel.Main.Views.AddFavoriteDialogFactory()).SingleInstance();
+            builder.Register<Zenmevel.Core.Menus.IPopupMenuPresenter>(c => new PopupMenuPresenter()).SingleInstance();
             builder.RegisterType<ShutdownApplication>().As<IShutdownApplication>().SingleInstance();
             builder.RegisterType<OptionsWindowViewFactory>().As<IOptionsWindowViewFactory>().SingleInstance();
         }
