@@ -111,6 +111,22 @@ namespace Zenmevel.Tests
             Assert.Equal(@"C:\Work\my_site", opener.Opened.Single());
         }
 
+        [Fact]
+        public async Task PopupMenuBuilder_PutsTheFavouritesOfMenuSettings_UnderTheirHeaderInTheToolbarMenu()
+        {
+            var settings = new MenuSettings();
+            settings.FavoriteItems.Items.Add(new FavoriteFolderMenuItem { Name = "Work", Path = @"C:\Work" });
+            var opener = new RecordingOpener();
+            var builder = new PopupMenuBuilder(settings, CommandTests.Commands(), null, null,
+                new CommandViewModelFactory(new IBuiltinCommandHandler[0]), null, new CommandContext { OpenFolder = opener }, null);
+            var favorites = Assert.IsType<PopupMenuItemViewModel>(builder.CreateItem(MenuType.Toolbar).Children[0]);
+            Assert.IsType<FavoritesGroupHeaderViewModel>(favorites.Children[0]);
+            var folders = favorites.Children.Skip(1).Cast<ExpandableFolderMenuItemViewModel>().ToList();
+            Assert.Equal(settings.FavoriteItems.Items.Count, folders.Count);
+            await folders.Last().Execute();
+            Assert.Equal(("Work", @"C:\Work"), (folders.Last().Title, opener.Opened.Single()));
+        }
+
         private sealed class RecordingOpener : IOpenFolder
         {
             public List<string> Opened { get; } = new();
