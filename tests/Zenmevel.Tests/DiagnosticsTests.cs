@@ -1,4 +1,7 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Resources;
 using Zenmevel.Common.Service;
 using Zenmevel.Diagnostics;
 using Xunit;
@@ -26,6 +29,17 @@ namespace Zenmevel.Tests
             Assert.False(status.VersionMatches);
             Assert.NotNull(status.Error);
             Assert.NotNull(status.ServiceState);
+        }
+
+        [Fact]
+        public void MainWindowPage_LiesWhereAppStartupUriPoints()
+        {
+            // App.xaml's StartupUri "MainWindow.xaml" resolves to this resource of the application's root.
+            var names = new List<string>();
+            using (var reader = new ResourceReader(typeof(HelperServiceStatus).Assembly.GetManifestResourceStream("Zenmevel.Diagnostics.g.resources")))
+                for (var entry = reader.GetEnumerator(); entry.MoveNext();)
+                    names.Add((string)entry.Key);
+            Assert.Contains("mainwindow.baml", names);
         }
 
         [Fact]

@@ -278,6 +278,19 @@ namespace Zenmevel.Tests
                     },
                     pages.Where((p, i) => i != 1).Select(p => p.Value.GetType()));
                 Assert.NotNull(scope.Resolve<SettingsFileManager>());
+
+                // What App.OnStartup resolves.
+                foreach (var type in new[] { typeof(Zenmevel.Core.Settings.Zenmevel5.Zenmevel5Settings), typeof(Zenmevel.Core.ZenmevelServiceClient), typeof(FileSearchEngine),
+                             typeof(Zenmevel.Core.ExternalApi.ExternalHttpApiService), typeof(Zenmevel.Core.Hook.HookClient), typeof(PluginLoader),
+                             typeof(HookedWindowManager), typeof(TotalCommanderBridge), typeof(Zenmevel.Core.ForegroundWindowMonitor),
+                             typeof(Zenmevel.Core.Hotkey.HotkeyManager), typeof(ZenmevelSettings) })
+                    Assert.True(container.IsRegistered(type), type.Name);
+                // The launcher's presenter and its view-model factory: every dependency is registered, and the
+                // extension search bars are made over the program's search services (the window factories need WPF).
+                foreach (var type in new[] { typeof(Zenmevel.Core.Launcher.LauncherPresenter), typeof(Zenmevel.Core.Launcher.LauncherViewModelFactory) })
+                    foreach (var parameter in type.GetConstructors().Single().GetParameters())
+                        Assert.True(container.IsRegistered(parameter.ParameterType), parameter.ParameterType.Name);
+                Assert.NotNull(scope.Resolve<Zenmevel.Core.Extension.SearchBarViewModelFactory>());
             }
         }
 

@@ -8,6 +8,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using Autofac;
+using NLog;
 using Zenmevel.Core;
 using Zenmevel.Core.Commands;
 using Zenmevel.Core.HookedWindows.Implementations;
@@ -28,6 +29,7 @@ namespace Zenmevel.Main
 {
     public partial class App : Application
     {
+        private static readonly ILogger Logger = LogManager.GetCurrentClassLogger();
         private IContainer _container;
         private IDisposable _logging;
 
@@ -51,11 +53,12 @@ namespace Zenmevel.Main
             _container = BuildContainer();
             _container.Resolve<SettingsFileManager>().Load();
             _container.Resolve<Zenmevel5Settings>().Import();
-            _container.Resolve<ZenmevelServiceClient>().Connect();
+            // The helper program and its service are a host that is not part of this source: without them the start goes on.
+            TryStart(() => _container.Resolve<ZenmevelServiceClient>().Connect(), "helper service");
             // Indexes the drives (volume handles through the service client) and the custom folders of FileSearchSettings; the HTTP API follows its settings.
             _ = _container.Resolve<FileSearchEngine>().StartAsync();
             _ = _container.Resolve<ExternalHttpApiService>().ApplySettingsAsync();
-            _container.Resolve<HookClient>().Initialize();
+            TryStart(() => _container.Resolve<HookClient>().Initialize(), "hook client");
             _ = _container.Resolve<PluginLoader>().LoadPluginsAsync();
             // The window sessions follow the foreground window from the first event on.
             _container.Resolve<HookedWindowManager>();
@@ -71,6 +74,18 @@ namespace Zenmevel.Main
                 if (args.PropertyName == nameof(ZenmevelSettings.ThemeColorPreset))
                     ApplyColorPreset(general.ThemeColorPreset);
             };
+        }
+
+        private static void TryStart(Action start, string part)
+        {
+            try
+            {
+                start();
+            }
+            catch (Exception ex)
+            {
+                Logger.Error(ex, "The {0} did not start; going on without it", part);
+            }
         }
 
         /// <summary>Regenerates the theme palette (merged through Controls.xaml) for the chosen colour preset.</summary>

@@ -55,7 +55,7 @@ namespace Zenmevel.Core.Modules
             // search area
             builder.RegisterType<SearchBarFactory>().As<ISearchViewModel>();
             builder.RegisterType<FixedSearchBarFactory>().As<ISearchBarFactory>();
-            builder.RegisterType<SearchModeFactory>();
+            builder.RegisterType<SearchModeFactory>().AsSelf().As<ISearchServices>();
 
             // hotkey
             builder.RegisterType<HotkeyManager>().SingleInstance();

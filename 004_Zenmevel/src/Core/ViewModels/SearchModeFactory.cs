@@ -1,6 +1,7 @@
 using Zenmevel.Core.Actions;
 using Zenmevel.Core.Analytics;
 using Zenmevel.Core.Commands;
+using Zenmevel.Core.Extension;
 using Zenmevel.Core.FileSearch;
 using Zenmevel.Core.History;
 using Zenmevel.Core.HookedWindows;
@@ -13,7 +14,7 @@ using System.Threading.Tasks;
 
 namespace Zenmevel.Core.ViewModels
 {
-    class SearchModeFactory
+    class SearchModeFactory : ISearchServices
     {
         private const int MaxResults = 50;
 
