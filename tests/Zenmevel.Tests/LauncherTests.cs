@@ -285,6 +285,23 @@ esac
         }
 
         [Fact]
+        public async Task WebsiteKeywordAndTypedUrl_GiveWebRows_AlongsideTheOthers()
+        {
+            var (factory, _, web) = Factory();
+            web.Websites.Add(new WebsiteItem { Keyword = "s", Title = "Search", Url = "https://search.test/?q={query}" });
+            var bar = factory.CreateSearchBarViewModel();
+
+            foreach (var (query, url) in new[] { ("s red fox", "https://search.test/?q={query}"), ("www.example.com/a?b=1", "https://www.example.com/a?b=1") })
+            {
+                bar.Query = query;
+                await bar.ActiveMode.SearchAsync(query);
+                var items = bar.ActiveMode.Results.Select(r => r.SearchItem).ToList();
+                Assert.Contains(items.OfType<WebSearchItem>(), i => i.Url == url);
+                Assert.Equal(2, items.OfType<NodeExtensionSearchItem>().Count());
+            }
+        }
+
+        [Fact]
         public async Task Keywords_EnterTheExtensionMode_AndAWebsitesSuggestionMode()
         {
             var (factory, extensions, web) = Factory();
@@ -301,6 +318,8 @@ esac
             bar.Reset("f fox");
             Assert.Equal(SearchModeKind.WebSearch, bar.ActiveMode.Kind);
             Assert.Equal("Foxes", bar.ActiveMode.Title);
+            await bar.ActiveMode.SearchAsync(bar.Query);
+            Assert.Contains(bar.ActiveMode.Results, r => r.SearchItem is WebSearchItem);
         }
     }
 }

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Windows.Input;
 using Xunit;
 using Zenmevel.Core;
 using Zenmevel.Core.Actions;
@@ -197,6 +198,24 @@ namespace Zenmevel.Tests
             Assert.Equal(new[] { "/d/report.txt" }, opener.Opened);
             Assert.Empty(recorder.DeadPaths);
             Assert.Equal(1, closed);
+        }
+
+        [Fact]
+        public async Task BarKeys_EnterRunsTheSelectedRow_EscClosesTheBar()
+        {
+            var opener = new Opener { Result = true };
+            var mode = RankedMode(new Rows { OpenFile = opener }, new Provider(("/d/report.txt", 20), ("/d/repo.md", 90)));
+            var bar = new SearchBarViewModel(new SearchBarViewModelSettings(), () => mode, "test", null);
+            var closed = 0;
+            bar.CloseWindow += () => closed++;
+            bar.Query = "rep";
+            await mode.SearchAsync("rep");
+            mode.SelectedItem = mode.Results[1];
+
+            Assert.True(SearchBarKeyRouting.TryHandleKeyDown(Key.Return, ModifierKeys.None, bar));
+            Assert.Equal(new[] { "/d/report.txt" }, opener.Opened);
+            Assert.True(SearchBarKeyRouting.TryHandleKeyDown(Key.Escape, ModifierKeys.None, bar));
+            Assert.Equal(2, closed);
         }
 
         [Fact]

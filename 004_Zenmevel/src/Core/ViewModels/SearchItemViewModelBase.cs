@@ -41,12 +41,15 @@ namespace Zenmevel.Core.ViewModels
         protected static readonly IReadOnlyList<ISearchItemInlineAction> EmptyInlineActions = Array.Empty<ISearchItemInlineAction>();
 
         private readonly ISearchItem searchItem;
+        private readonly bool loadIconNow;
+        private LazyNotifyTask<IIcon> icon;
 
-        /// <param name="loadIconNow">true starts loading the icon at once; otherwise it loads when a view first reads it.</param>
+        /// <param name="loadIconNow">true starts loading the icon as soon as Icon is read; otherwise it loads when a view first reads its Result.
+        /// Either way the derived row is constructed before LoadIcon runs.</param>
         protected SearchItemViewModelBase(ISearchItem searchItem, bool loadIconNow)
         {
             this.searchItem = searchItem;
-            Icon = loadIconNow ? new LazyNotifyTask<IIcon>(LoadIcon()) : new LazyNotifyTask<IIcon>(LoadIcon);
+            this.loadIconNow = loadIconNow;
         }
 
         public event PropertyChangedEventHandler PropertyChanged;
@@ -61,7 +64,7 @@ namespace Zenmevel.Core.ViewModels
 
         public virtual IReadOnlyList<ISearchItemInlineAction> InlineActions => EmptyInlineActions;
 
-        public LazyNotifyTask<IIcon> Icon { get; }
+        public LazyNotifyTask<IIcon> Icon => icon ??= loadIconNow ? new LazyNotifyTask<IIcon>(LoadIcon()) : new LazyNotifyTask<IIcon>(LoadIcon);
 
         public uint PreferredHotkey => searchItem?.PreferredHotkey ?? 0;
 

@@ -1,12 +1,13 @@
 using System;
 using System.Windows;
+using System.Windows.Input;
 using Zenmevel.Core.ViewModels;
 
 namespace Zenmevel.Main.Views
 {
     /// <summary>
     /// A search bar's window (launcher, file manager and file dialog): its query box and results, closed when the view
-    /// model asks. It tells the view model while it has the focus.
+    /// model asks. It tells the view model while it has the focus; keys and a double-click on a row go to the view model.
     /// </summary>
     public partial class DialogSearchWindow : Window
     {
@@ -52,6 +53,19 @@ namespace Zenmevel.Main.Views
         private void PutCursorToEnd()
         {
             SearchBox.CaretIndex = SearchBox.Text.Length;
+        }
+
+        protected override void OnPreviewKeyDown(KeyEventArgs e)
+        {
+            base.OnPreviewKeyDown(e);
+            if (viewModel != null && !e.Handled)
+                e.Handled = SearchBarKeyRouting.TryHandleKeyDown(e.Key == Key.System ? e.SystemKey : e.Key, Keyboard.Modifiers, viewModel);
+        }
+
+        private void Row_OnMouseDoubleClick(object sender, MouseButtonEventArgs e)
+        {
+            if (viewModel != null && ((FrameworkElement)sender).DataContext is ISearchItemViewModel row)
+                _ = viewModel.ExecuteItem(row);
         }
 
         protected override void OnActivated(EventArgs e)
