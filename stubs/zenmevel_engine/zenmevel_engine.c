@@ -1022,11 +1022,14 @@ RustBuffer uniffi_zenmevel_engine_fn_method_zenmevelengine_get_facet_summary(voi
     return result;
 }
 
-/* Writes the source roots, one a line, to <dataDir>/sources.txt. */
+/* Writes the source roots, one a line, to <dataDir>/sources.txt, creating the folders of dataDir that are missing. */
 void uniffi_zenmevel_engine_fn_method_zenmevelengine_save_sources(void *ptr, RustCallStatus *st) {
     Engine *e = ptr;
     LOCK(e);
     if (e->data_dir && *e->data_dir) {
+        for (char *p = e->data_dir + 1; *p; p++)
+            if (*p == '/') { *p = 0; mkdir(e->data_dir, 0755); *p = '/'; }
+        mkdir(e->data_dir, 0755);
         size_t n = strlen(e->data_dir) + 16;
         char *path = malloc(n);
         snprintf(path, n, "%s/sources.txt", e->data_dir);

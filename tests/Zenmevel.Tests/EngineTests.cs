@@ -226,8 +226,10 @@ namespace Zenmevel.Tests.Engine
             File.WriteAllText(Path.Combine(Root, "report3.md"), "ccc");
             File.WriteAllText(Path.Combine(Root, "other.txt"), "dddd");
             File.WriteAllText(Path.Combine(Root, "reports", "report4.txt"), "eeeee");
-            Raw = new uniffi.zenmevel_engine.ZenmevelEngine("test-user", Path.Combine(dataDir, "engine.log"), dataDir);
-            Search = new FileSearchEngine(Settings, null, dataDir, () => new List<ListNtfsVolumes.Volume>(), Raw);
+            // The data path as the program hands it (PathService's DiskIndexFile): a folder nothing creates.
+            var indexPath = Path.Combine(dataDir, "DiskIndex.db");
+            Raw = new uniffi.zenmevel_engine.ZenmevelEngine("test-user", Path.Combine(dataDir, "engine.log"), indexPath);
+            Search = new FileSearchEngine(Settings, null, indexPath, () => new List<ListNtfsVolumes.Volume>(), Raw);
             var custom = new CustomFolderIndex { Path = Root, UpdateType = CustomIndexUpdateType.Never };
             Settings.CustomFolderIndexes.Add(custom);
             Search.ApplyIndexChanges(new[] { custom }, null, null, null, null, false).Wait();
@@ -292,6 +294,7 @@ namespace Zenmevel.Tests.Engine
             Assert.Equal(Path.Combine(root, "reports", "report4.txt"), report4.Path);
             Assert.Equal(5ul, report4.Size);
             Assert.True(seen.Single(h => h.FileName == "reports").IsFolder);
+            raw.ClearAll(); // as ApplyIndexChanges ends, without an engine error
         }
 
         [Fact]

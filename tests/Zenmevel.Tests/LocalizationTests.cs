@@ -29,6 +29,8 @@ namespace Zenmevel.Tests
         {
             var missing = Enum.GetValues(typeof(LocKey)).Cast<LocKey>().Where(k => string.IsNullOrEmpty(Loc.Get(k))).ToList();
             Assert.Empty(missing);
+            Assert.All(new[] { "Disabled", "Starting", "Running", "Stopping", "FailedPrefix" },
+                k => Assert.False(string.IsNullOrEmpty(Zenmevel.Core.I18n.Get("ExternalApi.StatusText." + k))));
         }
 
         [Fact]

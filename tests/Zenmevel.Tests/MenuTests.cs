@@ -82,6 +82,9 @@ namespace Zenmevel.Tests
                 var editor = commands.FindCustomCommand(Assert.IsType<CustomCommandMenuItem>(favorites[2]).CustomCommandId);
                 Assert.Equal(("Editor", "-n"), (editor.Title, editor.Parameter));
                 Assert.Equal(3, favorites.Count);
+                var reloaded = new MenuSettings();
+                new SettingsFileManager(Path.Combine(folder, "Settings.json"), new ISaveSetting[] { reloaded }).Load();
+                Assert.Equal(menu.FavoriteItems.Items.Select(i => i.GetType()), reloaded.FavoriteItems.Items.Select(i => i.GetType()));
                 var grep = Assert.Single(commands.Commands, c => c.Keyword == "gr");
                 Assert.Equal("{expandedPath}", ((CustomCommand)grep).Parameter);
                 var zip = (CustomCommand)Assert.Single(actions.Actions);

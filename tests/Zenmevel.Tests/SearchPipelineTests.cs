@@ -195,16 +195,15 @@ namespace Zenmevel.Tests
             var tracked = Assert.IsType<ExecuteSearchItemTrackingEvent>(Assert.Single(recorder.Events));
             Assert.Equal((1, 3), (tracked.Index.Value, tracked.QueryLen));
             Assert.Equal(new[] { "/d/report.txt" }, opener.Opened);
-            Assert.Empty(recorder.DeadPaths);
             Assert.Equal(1, closed);
         }
 
         [Fact]
-        public async Task ARowThatFailsToOpenAMissingFile_ReportsTheDeadPath()
+        public async Task ARowOfAMissingFile_ReportsTheDeadPath_ThoughTheOpenerAnswersTrueAsTheShellDoes()
         {
             var recorder = new Recorder();
             var missing = "/nonexistent-" + Guid.NewGuid().ToString("N");
-            var mode = RankedMode(new Rows { OpenFile = new Opener { Result = false }, DeadPaths = recorder },
+            var mode = RankedMode(new Rows { OpenFile = new Opener { Result = true }, DeadPaths = recorder },
                 new Provider((missing, 20)));
 
             await mode.SearchAsync("x");

@@ -46,10 +46,10 @@ namespace Zenmevel.Core.ViewModels
         public override async Task Execute()
         {
             var path = Path;
-            var opened = SearchItem.IsFolder
+            _ = SearchItem.IsFolder
                 ? openFolder != null && await openFolder.OpenFolder(path)
                 : openFile != null && await openFile.OpenFile(path);
-            if (!opened && !(SearchItem.IsFolder ? Directory.Exists(path) : File.Exists(path)))
+            if (!(SearchItem.IsFolder ? Directory.Exists(path) : File.Exists(path)))
                 deadPathReporter?.ReportDeadPath(path);
         }
 
