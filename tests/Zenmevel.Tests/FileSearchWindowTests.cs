@@ -307,6 +307,15 @@ namespace Zenmevel.Tests
         }
 
         [Fact]
+        public void RowsCarryTheHitsSizeAndDateOfChange()
+        {
+            Search("report2");
+            var row = Rows(0, 1).Single();
+            Assert.Equal(2UL, row.Size);
+            Assert.InRange((row.DateModified - System.IO.File.GetLastWriteTimeUtc(row.Path)).TotalMilliseconds, -1, 1);
+        }
+
+        [Fact]
         public void FacetsAreCountedOverTheQuery_AndASelectedFacetNarrowsTheResults()
         {
             Search("report");

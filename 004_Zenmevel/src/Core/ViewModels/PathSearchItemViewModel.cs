@@ -32,6 +32,11 @@ namespace Zenmevel.Core.ViewModels
 
         public bool IsDeleted => SearchItem.IsDeleted;
 
+        /// <summary>The hit's size in bytes and date of change, as the engine returned them.</summary>
+        public ulong? Size => SearchItem.Size;
+
+        public System.DateTime DateModified => SearchItem.DateModified;
+
         /// <summary>Whether the row is selected in the file search window's selection.</summary>
         public bool IsSelected { get; private set; }
 
