@@ -209,7 +209,9 @@ namespace Zenmevel.Tests
             bar.CloseWindow += () => closed++;
             bar.Query = "rep";
             await mode.SearchAsync("rep");
-            mode.SelectedItem = mode.Results[1];
+            mode.SelectedItem = mode.Results[0];
+            Assert.True(SearchBarKeyRouting.TryHandleKeyDown(Key.Down, ModifierKeys.None, bar));
+            Assert.Same(mode.Results[1], mode.SelectedItem);
 
             Assert.True(SearchBarKeyRouting.TryHandleKeyDown(Key.Return, ModifierKeys.None, bar));
             Assert.Equal(new[] { "/d/report.txt" }, opener.Opened);

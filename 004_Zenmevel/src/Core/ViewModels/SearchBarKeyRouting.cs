@@ -6,7 +6,7 @@ namespace Zenmevel.Core.ViewModels
     /// <summary>Routes a key pressed in a search bar's window to its view model (as FileSearchWindowKeyRouting does for the file search window).</summary>
     public static class SearchBarKeyRouting
     {
-        /// <summary>Enter runs the selected row, Esc closes the bar, other keys go to the bar's hotkeys; true when the key was used.</summary>
+        /// <summary>Enter runs the selected row, Esc closes the bar, the arrow keys move the selection, other keys go to the bar's hotkeys; true when the key was used.</summary>
         public static bool TryHandleKeyDown(Key key, ModifierKeys modifiers, SearchBarViewModel viewModel)
         {
             if (modifiers == ModifierKeys.None && key == Key.Return)
@@ -18,6 +18,12 @@ namespace Zenmevel.Core.ViewModels
             if (modifiers == ModifierKeys.None && key == Key.Escape)
             {
                 viewModel.Close();
+                return true;
+            }
+
+            if (modifiers == ModifierKeys.None && (key == Key.Down || key == Key.Up))
+            {
+                viewModel.MoveSelection(key == Key.Down ? 1 : -1);
                 return true;
             }
 

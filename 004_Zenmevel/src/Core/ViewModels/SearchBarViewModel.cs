@@ -324,7 +324,7 @@ namespace Zenmevel.Core.ViewModels
             ActiveMode = BaseMode;
         }
 
-        private void MoveSelection(int step)
+        internal void MoveSelection(int step)
         {
             var rows = ActiveMode.Results;
             if (rows.Count == 0)
