@@ -20,7 +20,6 @@ namespace Zenmevel.Core.Settings
 
         private readonly Func<List<T>> defaultsFactory;
         private readonly Func<T, K> keyOf;
-        private readonly string keyName;
         private readonly bool ignoreOrder;
         private readonly JsonSerializer serializer;
 
@@ -28,7 +27,6 @@ namespace Zenmevel.Core.Settings
         {
             this.defaultsFactory = defaultsFactory;
             this.keyOf = key.Compile();
-            this.keyName = (key.Body as MemberExpression)?.Member.Name;
             this.ignoreOrder = ignoreOrder;
             var converters = knownTypes == null
                 ? new List<JsonConverter>()
@@ -78,9 +76,6 @@ namespace Zenmevel.Core.Settings
 
         public JToken SaveDiff()
         {
-            // An item without an id (Guid.Empty) gets its own, so it is not saved under another's key.
-            foreach (var item in Items.Where(i => Equals(keyOf(i), Guid.Empty)))
-                item.GetType().GetProperty(keyName).SetValue(item, Guid.NewGuid());
             var defaults = defaultsFactory();
             var defaultKeys = defaults.Select(KeyString).ToList();
             var keys = Items.Select(KeyString).ToList();

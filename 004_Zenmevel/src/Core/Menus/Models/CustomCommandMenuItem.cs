@@ -7,7 +7,7 @@ namespace Zenmevel.Core.Menus.Models
     [ExtraJsonInfo(TypeName = "CustomCommand")]
     public class CustomCommandMenuItem : IMenuItem
     {
-        public Guid Id { get; set; }
+        public Guid Id { get; set; } = Guid.NewGuid();
         public Guid CustomCommandId { get; set; }
 
         public IMenuItem DeepCopy()

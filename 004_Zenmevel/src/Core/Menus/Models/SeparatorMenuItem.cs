@@ -7,7 +7,7 @@ namespace Zenmevel.Core.Menus.Models
     [ExtraJsonInfo(TypeName = "Separator")]
     public class SeparatorMenuItem : IMenuItem
     {
-        public Guid Id { get; set; }
+        public Guid Id { get; set; } = Guid.NewGuid();
 
         public IMenuItem DeepCopy()
         {
