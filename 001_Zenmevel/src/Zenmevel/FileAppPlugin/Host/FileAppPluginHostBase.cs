@@ -34,7 +34,7 @@ namespace Zenmevel.FileAppPlugin.Host {
                 return default(T);
             }
 
-            if (manifest.Api == "NetFramework") {
+            if (manifest?.Api == "NetFramework") {
                 var assembly = Assembly.LoadFrom(Path.Combine(directory, manifest.Entry));
                 Type pluginType = null;
                 Type windowType = null;
@@ -72,8 +72,15 @@ namespace Zenmevel.FileAppPlugin.Host {
                 var host = hostFactory();
                 var plugin = (IFileAppPlugin) assembly.CreateInstance(pluginType.FullName);
 
-                if (!await host.Initialize(manifest, features, plugin)) {
-                    return default(T);
+                try {
+                    if (!await host.Initialize(manifest, features, plugin)) {
+                        host.Dispose();
+                        return default(T);
+                    }
+                }
+                catch {
+                    host.Dispose();
+                    throw;
                 }
 
                 return host;
