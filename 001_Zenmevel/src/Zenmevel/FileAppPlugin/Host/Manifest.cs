@@ -47,7 +47,7 @@ namespace Zenmevel.FileAppPlugin.Host {
                 return null;
             }
 
-            manifest.IconAbsolutePath = Path.IsPathRooted(manifest.Icon)
+            manifest.IconAbsolutePath = manifest.Icon == null || Path.IsPathRooted(manifest.Icon)
                 ? manifest.Icon
                 : Path.Combine(Path.GetFullPath(pluginDirectory), manifest.Icon);
 
