@@ -24,7 +24,7 @@ namespace Zenmevel.Core.Actions
         protected override IDictionary<string, object> GetDefaultAnalyticsInfo()
         {
             return new Dictionary<string, object> {
-                { "item_type", "file" },
+                { "item_type", "command" },
                 { "command_key", CommandViewModel.Title }
             };
         }
