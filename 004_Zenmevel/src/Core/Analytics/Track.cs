@@ -31,7 +31,10 @@ internal class AnalyticsTracker
 
         userId = GetUserId();
 
-        Identify();
+        if (settings.EnableAnalytics && userId != null)
+        {
+            Identify();
+        }
     }
 
     public void Track(string eventType)
@@ -236,8 +239,9 @@ public class DeviceIdHelper
         try
         {
             StringBuilder sb = new StringBuilder();
-            ManagementObjectSearcher searcher = new ManagementObjectSearcher("SELECT * FROM Win32_Processor");
-            foreach (ManagementObject item in searcher.Get())
+            using ManagementObjectSearcher searcher = new ManagementObjectSearcher("SELECT * FROM Win32_Processor");
+            using var processors = searcher.Get();
+            foreach (ManagementObject item in processors)
             {
                 string str1 = "";
                 if (item != null && item["ProcessorId"] != null)
@@ -284,7 +288,7 @@ public class DeviceIdHelper
                 }
             }
 
-            ManagementObject disk =
+            using ManagementObject disk =
                 new ManagementObject("win32_logicaldisk.deviceid=\"" + diskLetter + "\"");
             disk.Get();
             string hardDiskInfo = "";
@@ -307,7 +311,7 @@ public class DeviceIdHelper
         string? SerialNumber = null;
         try
         {
-            ManagementObject share = new ManagementObject("Win32_OperatingSystem.Name='WMI Object'");
+            using ManagementObject share = new ManagementObject("Win32_OperatingSystem.Name='WMI Object'");
 
             if (share["SerialNumber"] != null)
             {
