@@ -94,9 +94,18 @@ namespace Zenmevel.Core.Commands.Implementations {
 
                         commandArgs.FileSelectionCallback?.Invoke(filesToRemoveFromList);
                     }
-                } else if (pathClassification.Invalid.Count > 0) {
-                    s_logger.Debug(StringResources.GetString(96576));
-                    commandArgs.FileSelectionCallback?.Invoke(pathClassification.Invalid);
+                } else {
+                    var filesToRemoveFromList = new List<string>(pathClassification.Invalid);
+                    foreach (string validPath in pathClassification.Valid) {
+                        if (!CanDeletePath(validPath)) {
+                            filesToRemoveFromList.Add(validPath);
+                        }
+                    }
+
+                    if (filesToRemoveFromList.Count > 0) {
+                        s_logger.Debug(StringResources.GetString(96576));
+                        commandArgs.FileSelectionCallback?.Invoke(filesToRemoveFromList);
+                    }
                 }
             } catch (Exception ex) {
                 s_logger.Info(ex, StringResources.GetString(97020));
@@ -107,7 +116,7 @@ namespace Zenmevel.Core.Commands.Implementations {
         }
 
         private async Task<List<string>> GetSelectedFilesAsync(CommandContext commandArgs) {
-            if (commandArgs.SelectedFiles != null && commandArgs.SelectedFiles.Count > 1) {
+            if (commandArgs.SelectedFiles != null && (commandArgs.SelectedFiles.Count > 1 || commandArgs.WindowSwitcher == null)) {
                 ISelectedFileSet selectedFiles = commandArgs.SelectedFiles;
                 if (selectedFiles.Count > MaxSelectedFiles) {
                     s_logger.Debug(string.Format(StringResources.GetString(72153), selectedFiles.Count));
