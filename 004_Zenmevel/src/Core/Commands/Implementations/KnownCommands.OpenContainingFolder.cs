@@ -29,7 +29,10 @@ namespace Zenmevel.Core.Commands.Implementations {
                     folderName = Path.GetDirectoryName(selected);
                 } catch (System.Exception) {
                     // Invalid path, do nothing.
+                    return;
                 }
+                if (string.IsNullOrEmpty(folderName))
+                    return;
                 await commandArgs.OpenFolder.OpenFolder(folderName);
             }
         }
