@@ -110,11 +110,14 @@ class DeviceNotificationWatcher : IDisposable
             if (Marshal.PtrToStructure<BroadcastHeader>(lParam).DeviceType == VolumeDeviceType)
             {
                 var vol = Marshal.PtrToStructure<BroadcastVolume>(lParam);
-                var drive = ToLogicalDriveString(vol.UnitMask);
-                if (drive.HasValue)
+                for (var i = 0; i < 26; i++)
                 {
-                    logger.Debug(string.Format(StringResources.GetString(59546), drive));
-                    VolumeArrived?.Invoke(drive.Value);
+                    var drive = ToLogicalDriveString(vol.UnitMask & (1u << i));
+                    if (drive.HasValue)
+                    {
+                        logger.Debug(string.Format(StringResources.GetString(59546), drive));
+                        VolumeArrived?.Invoke(drive.Value);
+                    }
                 }
             }
         }
