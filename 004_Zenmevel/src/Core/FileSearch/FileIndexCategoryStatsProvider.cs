@@ -39,13 +39,15 @@ namespace Zenmevel.Core.FileSearch
         public bool ContainsExtension(Zenmevel.Common.IStringPiece fileName)
         {
             long hash = 0;
-            int extStart = 0;
+            int extStart = -1;
             for (int i = fileName.Length - 1; i >= 0; i--)
             {
                 var c = fileName[i];
                 if (c == '.') { extStart = i + 1; break; }
                 hash = hash * 131 + char.ToLowerInvariant(c);
             }
+            if (extStart < 0)
+                return false;
 
             if (!_hashToExts.TryGetValue(hash, out var candidates))
                 return false;
