@@ -47,7 +47,7 @@ public class FacetItemViewModel : INotifyPropertyChanged
     {
         if (_isSelected == value) return;
         _isSelected = value;
-        OnPropertyChanged(nameof(CountText));
+        OnPropertyChanged(nameof(IsSelected));
         OnPropertyChanged(nameof(IsEnabled));
     }
 
