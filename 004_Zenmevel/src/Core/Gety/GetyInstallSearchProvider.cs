@@ -68,7 +68,7 @@ namespace Zenmevel.Core.Gety
                 Arguments = args,
                 UseShellExecute = false,
                 CreateNoWindow = true
-            });
+            })?.Dispose();
         }
 
         private static bool ShouldOfferLaunchCommand(string title, string query)
