@@ -26,7 +26,7 @@ internal class TotalCommanderBridge
         if (window == IntPtr.Zero || string.IsNullOrEmpty(sourcePath) && string.IsNullOrEmpty(targetPath))
             num = false;
         else {
-            var numArray = new byte[1040];
+            var numArray = new byte[Math.Max(1040, Encoding.UTF8.GetByteCount(sourcePath ?? string.Empty) + Encoding.UTF8.GetByteCount(targetPath ?? string.Empty) + 16)];
             var startIndex = 0;
             AppendPath(sourcePath, numArray, ref startIndex);
             numArray[startIndex++] = 13;
