@@ -58,7 +58,18 @@ namespace Zenmevel.Core.Launcher
                         Logger.Trace("App file updated.");
                         LastModifiedTime = modified;
 
-                        var thread = new Thread(() => UpdateGetApps())
+                        var thread = new Thread(() =>
+                        {
+                            try
+                            {
+                                UpdateGetApps();
+                            }
+                            catch (Exception ex)
+                            {
+                                Logger.Trace(ex);
+                                LastModifiedTime = null;
+                            }
+                        })
                         {
                             IsBackground = true
                         };
