@@ -72,7 +72,7 @@ namespace Zenmevel.Core.Menus.ViewModels
         {
             var info = await Task.Factory.StartNew(() =>
             {
-                var item = PidlHelpers.GetPidlFromPath(KnownFolderPrefix + guid.ToString("N"));
+                var item = PidlHelpers.GetPidlFromPath(KnownFolderPrefix + guid.ToString("B"));
                 string name = null;
                 IShellFolder folder = null;
                 bool isFileSystem = false;
