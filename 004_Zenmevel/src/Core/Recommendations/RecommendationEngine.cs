@@ -58,7 +58,7 @@ internal sealed class RecommendationEngine
             return new List<RecommendationItem>();
         }
 
-        RefreshAll();
+        await RefreshAllAsync(token).ConfigureAwait(continueOnCapturedContext: false);
         DateTime now = _clock();
         DateTime since = now - RecentWindow;
         IReadOnlyList<string> sourceKeys = GetAvailableSourceKeys();
@@ -126,6 +126,32 @@ internal sealed class RecommendationEngine
         }
 
         return results;
+    }
+
+    private async Task RefreshAllAsync(CancellationToken token)
+    {
+        List<Task> tasks = new List<Task>();
+        foreach (IRecommendationCandidate item in _candidates)
+        {
+            tasks.Add(item.RefreshAsync(token));
+        }
+
+        foreach (IRecommendationProvider item2 in _providers)
+        {
+            tasks.Add(item2.LoadAsync(token));
+        }
+
+        try
+        {
+            await Task.WhenAll(tasks).ConfigureAwait(continueOnCapturedContext: false);
+        }
+        catch (OperationCanceledException)
+        {
+            throw;
+        }
+        catch (Exception)
+        {
+        }
     }
 
     private bool IsExcludedByRules(string path)
