@@ -45,6 +45,11 @@ internal sealed class RecommendationSearchProvider : ISearchProvider
             _cachedTask = null;
             return new List<ISearchItem>();
         }
+        catch (Exception)
+        {
+            _cachedTask = null;
+            throw;
+        }
 
         if (token.IsCancellationRequested)
         {
