@@ -59,7 +59,7 @@ namespace Zenmevel.Core.Recommendations.Sources
                 Task processToBeStartedLater = _contentRootDetectionTask;
                 if (processToBeStartedLater == null)
                 {
-                    _contentRootDetectionTask = processToBeStartedLater = Task.Run(DetectContentRoots, token);
+                    _contentRootDetectionTask = processToBeStartedLater = Task.Run(DetectContentRoots);
                 }
                 return processToBeStartedLater;
             }
