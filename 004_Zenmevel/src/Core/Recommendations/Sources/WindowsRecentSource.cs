@@ -67,7 +67,7 @@ namespace Zenmevel.Core.Recommendations.Sources
                         {
                             // Keep this source disabled on registry or filesystem detection issues.
                         }
-                    }, token);
+                    });
                 }
                 return t;
             }
