@@ -10,7 +10,7 @@ namespace Zenmevel.Core.Search
 {
     class PathSearchItem2 : SearchItemBase, IPathItem, IMatcherHolder, IRankedSearchItem
     {
-        private readonly bool _hasCustomDisplayName;
+        private bool _hasCustomDisplayName;
         private string _displayName;
         private readonly string _path;
         private readonly bool _isFolder;
@@ -67,6 +67,7 @@ namespace Zenmevel.Core.Search
         {
             return new PathSearchItem2(Path, IsFolder, DisplayName, UsedKeyword)
             {
+                _hasCustomDisplayName = _hasCustomDisplayName,
                 StringMatcher = StringMatcher,
                 SecondaryText = SecondaryText,
                 Size = Size,
