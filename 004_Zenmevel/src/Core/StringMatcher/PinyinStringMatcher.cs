@@ -100,6 +100,7 @@ namespace Zenmevel.Core.StringMatcher
             // Dark horse
             foreach (var result in _darkHorseMatch.MatchText(piece, new ArraySegment<PinyinMatch>(matches)))
             {
+                tempMatched?.SetAll(false);
                 var currentScore = Memoization(piece, tempMatched, result);
                 if (currentScore > bestScore)
                 {
