@@ -29,7 +29,8 @@ internal class SearchItemViewModel : DynamicIconSizeSearchItemViewModelBase
         }
         catch (Exception e)
         {
-            Logger.Info($"Failed to execute: {e}");
+            Logger.Error(e, "Failed to execute");
+            throw;
         }
     }
 
