@@ -85,6 +85,11 @@ namespace Zenmevel.Main.FileSearchWindow
 
             WindowUtils.ForceForegroundWindow(new WindowInteropHelper(window).Handle, MouseFlag.None);
             window.Activate();
+            if (!string.IsNullOrEmpty(query) && window.DataContext is FileSearchWindowVM existingVm)
+            {
+                existingVm.Query = query;
+            }
+
             window.SelectAllInSearchBox();
             _eventHub.Track(new FileSearchWindowOpenTrackingEvent
             {
