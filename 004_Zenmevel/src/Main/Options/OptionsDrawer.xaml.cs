@@ -393,6 +393,7 @@ namespace Zenmevel.Main.Options
 
             if (!animate || !IsLoaded)
             {
+                drawerTransform.BeginAnimation(TranslateTransform.XProperty, null);
                 drawerTransform.X = targetX;
                 DrawerBorder.BeginAnimation(OpacityProperty, null);
                 DrawerBorder.Opacity = 1;
