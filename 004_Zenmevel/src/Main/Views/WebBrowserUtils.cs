@@ -69,8 +69,8 @@ namespace Zenmevel.Main.Views
             try
             {
                 string appName = Process.GetCurrentProcess().ProcessName + ".exe";
-                using (RegistryKey Key = Registry.CurrentUser.OpenSubKey(
-                    @"SOFTWARE\Microsoft\Internet Explorer\Main\FeatureControl\FEATURE_BROWSER_EMULATION", true))
+                using (RegistryKey Key = Registry.CurrentUser.CreateSubKey(
+                    @"SOFTWARE\Microsoft\Internet Explorer\Main\FeatureControl\FEATURE_BROWSER_EMULATION", RegistryKeyPermissionCheck.ReadWriteSubTree))
                 {
                     Key.SetValue(appName, 99999, RegistryValueKind.DWord);
                 }
