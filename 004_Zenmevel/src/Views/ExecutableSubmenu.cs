@@ -47,6 +47,8 @@ namespace Zenmevel.Views
             if (!(d is MenuItem descriptor))
                 return;
 
+            descriptor.PreviewMouseLeftButtonDown -= Submenu_MouseClick;
+            descriptor.PreviewKeyDown -= Submenu_KeyDown;
             if ((bool)e.NewValue)
             {
                 descriptor.PreviewMouseLeftButtonDown += Submenu_MouseClick;
@@ -103,7 +105,7 @@ namespace Zenmevel.Views
             var parent = VisualUpwardSearch<MenuBase>(descriptor);
             if (parent != null)
             {
-                var propertyInfo = typeof(MenuBase).GetProperty("KeyboardLastFocusedItem",
+                var propertyInfo = typeof(MenuBase).GetProperty("IsMenuMode",
                                                                 BindingFlags.Instance | BindingFlags.NonPublic);
 
                 propertyInfo?.SetValue(parent, false);
@@ -114,7 +116,9 @@ namespace Zenmevel.Views
             descriptor.Dispatcher.BeginInvoke(DispatcherPriority.Render,
                 new System.Action(() =>
                 {
-                    descriptor.Command?.Execute(null);
+                    var parameter = descriptor.CommandParameter;
+                    if (descriptor.Command?.CanExecute(parameter) == true)
+                        descriptor.Command.Execute(parameter);
                 }));
         }
 
