@@ -13,7 +13,7 @@ namespace Microsoft.WindowsAPICodePack.Dialogs
         Cancel
     }
 
-    public class CommonOpenFileDialog
+    public class CommonOpenFileDialog : IDisposable
     {
         private readonly List<string> _fileNames = new();
 
@@ -38,6 +38,10 @@ namespace Microsoft.WindowsAPICodePack.Dialogs
 
             _fileNames.Add(dialog.SelectedPath);
             return CommonFileDialogResult.Ok;
+        }
+
+        public void Dispose()
+        {
         }
 
         private sealed class OwnerWindow : IWin32Window

@@ -31,11 +31,10 @@ namespace Zenmevel.Views
             base.OnClick();
 
             var owner = new WindowInteropHelper(Window.GetWindow(this)).Handle;
-            var dialog = new CommonOpenFileDialog
+            using (var dialog = new CommonOpenFileDialog
             {
                 IsFolderPicker = true
-            };
-
+            })
             if (dialog.ShowDialog(owner) == CommonFileDialogResult.Ok)
             {
                 var path = dialog.FileNames.FirstOrDefault();
