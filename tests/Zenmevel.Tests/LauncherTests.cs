@@ -285,6 +285,18 @@ esac
         }
 
         [Fact]
+        public async Task InstalledApps_AFailedListing_EndsNothing_AndIsTriedAgain()
+        {
+            var calls = 0;
+            var apps = new InstalledAppsProvider(() => ++calls == 1
+                ? throw new System.Runtime.InteropServices.COMException()
+                : new List<InstalledApp> { new InstalledApp { Name = "Calculator" } });
+
+            Assert.Empty(await apps.GetInstalledAppsAsync());
+            Assert.Equal("Calculator", Assert.Single(await apps.GetInstalledAppsAsync()).Name);
+        }
+
+        [Fact]
         public async Task WebsiteKeywordAndTypedUrl_GiveWebRows_AlongsideTheOthers()
         {
             var (factory, _, web) = Factory();

@@ -94,6 +94,22 @@ namespace TestPlugin {
             Assert.False(FileAppPluginHostBase.IsPluginDirectory(dir));
             Assert.Null(await FileAppPluginHostBase.LoadPluginFrom(dir, () => new TestHost()));
             Assert.Contains(log.Logs, l => l.Contains(nameof(FileNotFoundException)));
+
+            // A manifest holding JSON null is refused the same way.
+            File.WriteAllText(Path.Combine(dir, "ZenmevelPluginManifest.json"), "null");
+            Assert.Null(await FileAppPluginHostBase.LoadPluginFrom(dir, () => new TestHost()));
+        }
+
+        [Fact]
+        public async Task LoadPluginFrom_ManifestWithoutIcon_LoadsThePlugin()
+        {
+            string dir = BuildPluginDirectory();
+            string manifest = Path.Combine(dir, "ZenmevelPluginManifest.json");
+            File.WriteAllText(manifest, File.ReadAllText(manifest).Replace(@"""Icon"": ""icon.png"", ", ""));
+
+            TestHost host = await FileAppPluginHostBase.LoadPluginFrom(dir, () => new TestHost());
+
+            Assert.Null(host.Manifest.IconAbsolutePath);
         }
     }
 }

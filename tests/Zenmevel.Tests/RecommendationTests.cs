@@ -102,7 +102,8 @@ namespace Zenmevel.Tests
         static List<RecommendationItem> List(HistoryManager history, string profile, RecommendationSettings settings)
         {
             IRecommendationCandidate folders = new DocumentFoldersSource(() => profile);
-            folders.RefreshAsync().Wait();
+            // A refresh cancelled before it starts leaves the folders to the engine's own refresh, which the query awaits.
+            folders.RefreshAsync(new CancellationToken(true));
             var engine = new RecommendationEngine(
                 new[] { folders },
                 new IRecommendationProvider[] { HistoryRecommendationSource.Zenmevel(history) },

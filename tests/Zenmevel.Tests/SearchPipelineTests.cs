@@ -167,6 +167,26 @@ namespace Zenmevel.Tests
             Assert.Equal(new[] { ("zzz", false), ("zzz", true) }, fallback.Completed);
         }
 
+        private sealed class AnalyticsClient : IAnalyticsClient
+        {
+            public readonly List<string> Calls = new List<string>();
+            public void Identify(string userId, IDictionary<string, object> properties) => Calls.Add("identify");
+            public void Group(string userId, string groupId, string groupType, IDictionary<string, object> properties) => Calls.Add("group");
+            public void Track(string userId, string eventName, IDictionary<string, object> properties) => Calls.Add(eventName);
+            public Task FlushAsync() => Task.CompletedTask;
+        }
+
+        [Fact]
+        public void AnalyticsTurnedOff_NothingReachesTheAnalyticsClient()
+        {
+            var client = new AnalyticsClient();
+            var tracker = new AnalyticsTracker(client, new ZenmevelSettings { EnableAnalytics = false });
+
+            new TrackingEventForwarder(tracker).OnTrackingEvent(new ShowPopupMenuTrackingEvent());
+
+            Assert.Empty(client.Calls);
+        }
+
         [Fact]
         public async Task ExecutingARow_ReportsItToTheReporterAndTheTrackingHub()
         {
