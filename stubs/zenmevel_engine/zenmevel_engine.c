@@ -1,6 +1,6 @@
 /*
  * Stand-in for the native file index engine (libzenmevel_engine) that the uniffi binding in
- * 004_Zenmevel/src/uniffi/zenmevel_engine calls. Plain C, no dependencies beyond libc/pthread.
+ * Zenmevel/src/uniffi/zenmevel_engine calls. Plain C, no dependencies beyond libc/pthread.
  * It answers the contract version and checksums the binding checks at load, allocates and frees
  * buffers, encodes errors as the binding reads them, and does the calls the program reaches on
  * real folders: a source is walked from its root into an in-memory table (NTFS volumes are walked
