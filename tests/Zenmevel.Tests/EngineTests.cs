@@ -44,9 +44,9 @@ namespace Zenmevel.Tests
             return new ScoringWeights(new List<PriorityNote>(), new List<PriorityRank>(), new List<PriorityEntry>(), new List<PriorityLabel>());
         }
 
-        private static SearchQuery2 Query(string keyword, bool files = true, bool folders = true, List<string> extensions = null, SortBy sortBy = SortBy.CombinedScore, bool descending = false)
+        private static SearchQuery Query(string keyword, bool files = true, bool folders = true, List<string> extensions = null, SortBy sortBy = SortBy.CombinedScore, bool descending = false)
         {
-            return new SearchQuery2(
+            return new SearchQuery(
                 pattern: "request-1",
                 queryTokens: new List<PathFilter> { new PathFilter(keyword, QueryTokenKind.Keyword, false) },
                 matcherType: StringMatcherType.Keyword,

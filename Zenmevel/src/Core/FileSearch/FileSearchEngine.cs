@@ -1406,7 +1406,7 @@ internal class FileSearchEngine : IEngineTestService
       onlyUpdateWhenIdle);
   }
 
-  internal uniffi.zenmevel_engine.SearchQuery2 BuildSearchRequest(PathDbSearchParam param, string searchId, SortBy sortBy, ListSortDirection direction)
+  internal uniffi.zenmevel_engine.SearchQuery BuildSearchRequest(PathDbSearchParam param, string searchId, SortBy sortBy, ListSortDirection direction)
   {
     var priorFolders = new List<string>();
     // Only DriveRoot gives just that drive root. PriorFolders are normalized and, when DriveRoot
@@ -1460,7 +1460,7 @@ internal class FileSearchEngine : IEngineTestService
     // A missing range or range end is sent as null.
     var timeMin = UnixSecondsFromDateTimeOffset(param.DateModifiedRange?.Item1);
     var timeMax = UnixSecondsFromDateTimeOffset(param.DateModifiedRange?.Item2);
-    return new uniffi.zenmevel_engine.SearchQuery2(
+    return new uniffi.zenmevel_engine.SearchQuery(
       pattern: q,
       queryTokens: tokens,
       matcherType: matcherType,

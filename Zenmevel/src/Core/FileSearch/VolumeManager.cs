@@ -40,7 +40,7 @@ class SearchTerm
     }
 }
 
-class SearchQuery2
+class ParsedQuery
 {
     public List<SearchTerm> Terms { get; } = new ();
     public List<List<string>> Groups { get; } = new ();
@@ -50,12 +50,12 @@ class SearchQuery2
 
 static class QueryParser
 {
-    public static SearchQuery2 Parse(string s)
+    public static ParsedQuery Parse(string s)
     {
         var state = new ParserState
         {
             input = s,
-            query = new SearchQuery2(),
+            query = new ParsedQuery(),
             group = new List<string>(),
             position = 0,
             length = s.Length,
@@ -244,7 +244,7 @@ static class QueryParser
     struct ParserState
     {
         public List<string> group;
-        public SearchQuery2 query;
+        public ParsedQuery query;
         public int position;
         public int length;
         public string input;

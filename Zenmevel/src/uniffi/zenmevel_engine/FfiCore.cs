@@ -24,7 +24,7 @@ namespace uniffi.zenmevel_engine {
         bool HasAnyTag(List<string> sourceIds, ulong timeoutMs);
         void DeletePage(string sessionId);
         void RemoveEntry(string sessionId);
-        FileRecord SetEntryValue(string sessionId, SearchQuery2 query);
+        FileRecord SetEntryValue(string sessionId, SearchQuery query);
         SearchRequest GetSearchResults(string sessionId, PageRequest range);
         FileIndexEntry UpdateRecord(string sessionId, SearchQuery3 query);
         void RemovePath(string requestId);

@@ -2,14 +2,14 @@ using System.Runtime.CompilerServices;
 #pragma warning disable 219, 1591
 
 namespace uniffi.zenmevel_engine {
-    internal class SearchQueryConverter : FfiConverterRustBuffer<SearchQuery2> {
+    internal class SearchQueryConverter : FfiConverterRustBuffer<SearchQuery> {
         public static SearchQueryConverter Instance = new SearchQueryConverter();
 
         public SearchQueryConverter() {
         }
 
-        public override SearchQuery2 Read(FfiBuffer stream) {
-            return new SearchQuery2(
+        public override SearchQuery Read(FfiBuffer stream) {
+            return new SearchQuery(
             NullableStringConverter.Instance.Read(stream),
             ListConverters.PathFilters.Read(stream),
             StringMatcherTypeConverter.Instance.Read(stream),
@@ -32,7 +32,7 @@ namespace uniffi.zenmevel_engine {
             );
         }
 
-        public override int SizeOf(SearchQuery2 value) {
+        public override int SizeOf(SearchQuery value) {
             return
                 NullableStringConverter.Instance.SizeOf(value.Pattern) +
                 ListConverters.PathFilters.SizeOf(value.QueryTokens) +
@@ -55,7 +55,7 @@ namespace uniffi.zenmevel_engine {
                 NullableObjectConverter.Instance.SizeOf(value.FacetFilter);
         }
 
-        public override void Write(SearchQuery2 value, FfiBuffer stream) {
+        public override void Write(SearchQuery value, FfiBuffer stream) {
             NullableStringConverter.Instance.Write(value.Pattern, stream);
             ListConverters.PathFilters.Write(value.QueryTokens, stream);
             StringMatcherTypeConverter.Instance.Write(value.MatcherType, stream);

@@ -194,7 +194,7 @@ namespace uniffi.zenmevel_engine {
                 (ref RustCallStatus status) => ZenmevelEngineNative.SaveSources(pointer, ref status)));
         }
 
-        public FileRecord SetEntryValue(string sessionId, SearchQuery2 query) {
+        public FileRecord SetEntryValue(string sessionId, SearchQuery query) {
             return InvokeWithHandleResult(pointer => FileRecordConverter.Instance.Lift(
                 RustCallHelper.CallRust<RustBuffer, EngineError>(EngineErrorConverter.Instance,
                     (ref RustCallStatus status) => ZenmevelEngineNative.Search(pointer, StringConverter.Instance.Lower(sessionId), SearchQueryConverter.Instance.Lower(query), ref status))));

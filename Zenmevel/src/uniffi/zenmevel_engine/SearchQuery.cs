@@ -13,7 +13,7 @@ namespace uniffi.zenmevel_engine;
 /// field points to. Anyone holding a list can still add or remove items, and that change is visible
 /// through every instance sharing the list.
 /// </summary>
-internal class SearchQuery2 : System.IEquatable<uniffi.zenmevel_engine.SearchQuery2> {
+internal class SearchQuery : System.IEquatable<uniffi.zenmevel_engine.SearchQuery> {
     readonly string _pattern;
     /// <summary>
     /// The five List fields (path, name, attribute, extension and exclude-extension filters) are
@@ -53,7 +53,7 @@ internal class SearchQuery2 : System.IEquatable<uniffi.zenmevel_engine.SearchQue
     /// so the caller's later edits show through. When omitted, fullPathSearch is false and facetFilter is
     /// null.
     /// </summary>
-    public SearchQuery2(string pattern, System.Collections.Generic.List<uniffi.zenmevel_engine.PathFilter> queryTokens, uniffi.zenmevel_engine.StringMatcherType matcherType, ulong? maxResults, System.Collections.Generic.List<string> priorFolders, System.Collections.Generic.List<uniffi.zenmevel_engine.AttributeFilter> folderMatchers, bool includeFiles, bool includeFolders, ulong? minSize, ulong? maxSize, System.Collections.Generic.List<string> fileExtensions, System.Collections.Generic.List<string> excludeExtensions, ulong? modifiedAfter, ulong? modifiedBefore, bool onlyMatchBaseName, uniffi.zenmevel_engine.SortBy sortBy, bool sortDescending, bool fullPathSearch = false, uniffi.zenmevel_engine.FiveFieldRecord facetFilter = null) {
+    public SearchQuery(string pattern, System.Collections.Generic.List<uniffi.zenmevel_engine.PathFilter> queryTokens, uniffi.zenmevel_engine.StringMatcherType matcherType, ulong? maxResults, System.Collections.Generic.List<string> priorFolders, System.Collections.Generic.List<uniffi.zenmevel_engine.AttributeFilter> folderMatchers, bool includeFiles, bool includeFolders, ulong? minSize, ulong? maxSize, System.Collections.Generic.List<string> fileExtensions, System.Collections.Generic.List<string> excludeExtensions, ulong? modifiedAfter, ulong? modifiedBefore, bool onlyMatchBaseName, uniffi.zenmevel_engine.SortBy sortBy, bool sortDescending, bool fullPathSearch = false, uniffi.zenmevel_engine.FiveFieldRecord facetFilter = null) {
         this._pattern = pattern;
         this._queryTokens = queryTokens;
         this._matcherType = matcherType;
@@ -81,12 +81,12 @@ internal class SearchQuery2 : System.IEquatable<uniffi.zenmevel_engine.SearchQue
     /// </summary>
     protected virtual System.Type EqualityContract {
         get {
-            return typeof(uniffi.zenmevel_engine.SearchQuery2);
+            return typeof(uniffi.zenmevel_engine.SearchQuery);
         }
     }
     /// <summary>
     /// Each init accessor writes its readonly backing field and can only run during construction or
-    /// in an object initializer, so every property can be set in `new SearchQuery2(...) { Pattern =
+    /// in an object initializer, so every property can be set in `new SearchQuery(...) { Pattern =
     /// p }` without the object becoming mutable afterwards.
     /// </summary>
     public string Pattern {
@@ -243,7 +243,7 @@ internal class SearchQuery2 : System.IEquatable<uniffi.zenmevel_engine.SearchQue
     /// Defined as the negation of ==, so both operators always agree, including when one or both
     /// operands are null.
     /// </summary>
-    public static bool operator !=(SearchQuery2 left, SearchQuery2 right) {
+    public static bool operator !=(SearchQuery left, SearchQuery right) {
         return !(left == right);
     }
 
@@ -252,7 +252,7 @@ internal class SearchQuery2 : System.IEquatable<uniffi.zenmevel_engine.SearchQue
     /// same instance. The `left is object` test keeps a null left side from calling Equals, so null
     /// == nonNull gives false without throwing.
     /// </summary>
-    public static bool operator ==(SearchQuery2 left, SearchQuery2 right) {
+    public static bool operator ==(SearchQuery left, SearchQuery right) {
         return object.ReferenceEquals(left, right) || (left is object && left.Equals(right));
     }
     /// <summary>
@@ -267,11 +267,11 @@ internal class SearchQuery2 : System.IEquatable<uniffi.zenmevel_engine.SearchQue
     }
 
     /// <summary>
-    /// The `as` cast turns any object that is not a SearchQuery2 (or a subclass) into null, and the
+    /// The `as` cast turns any object that is not a SearchQuery (or a subclass) into null, and the
     /// typed overload then returns false for it.
     /// </summary>
     public override bool Equals(object obj) {
-        return this.Equals(obj as uniffi.zenmevel_engine.SearchQuery2);
+        return this.Equals(obj as uniffi.zenmevel_engine.SearchQuery);
     }
 
     /// <summary>
@@ -280,7 +280,7 @@ internal class SearchQuery2 : System.IEquatable<uniffi.zenmevel_engine.SearchQue
     /// at the first mismatch. Enum fields compare by value, nullable limits match when both are
     /// null, and lists match only when they are the same instance.
     /// </summary>
-    public virtual bool Equals(uniffi.zenmevel_engine.SearchQuery2 other) {
+    public virtual bool Equals(uniffi.zenmevel_engine.SearchQuery other) {
         return object.ReferenceEquals(this, other) || (other is object && this.EqualityContract == other.EqualityContract && System.Collections.Generic.EqualityComparer<string>.Default.Equals(this._pattern, other._pattern) && System.Collections.Generic.EqualityComparer<System.Collections.Generic.List<uniffi.zenmevel_engine.PathFilter>>.Default.Equals(this._queryTokens, other._queryTokens) && System.Collections.Generic.EqualityComparer<uniffi.zenmevel_engine.StringMatcherType>.Default.Equals(this._matcherType, other._matcherType) && System.Collections.Generic.EqualityComparer<ulong?>.Default.Equals(this._maxResults, other._maxResults) && System.Collections.Generic.EqualityComparer<System.Collections.Generic.List<string>>.Default.Equals(this._priorFolders, other._priorFolders) && System.Collections.Generic.EqualityComparer<System.Collections.Generic.List<uniffi.zenmevel_engine.AttributeFilter>>.Default.Equals(this._folderMatchers, other._folderMatchers) && System.Collections.Generic.EqualityComparer<bool>.Default.Equals(this._includeFiles, other._includeFiles) && System.Collections.Generic.EqualityComparer<bool>.Default.Equals(this._includeFolders, other._includeFolders) && System.Collections.Generic.EqualityComparer<ulong?>.Default.Equals(this._minSize, other._minSize) && System.Collections.Generic.EqualityComparer<ulong?>.Default.Equals(this._maxSize, other._maxSize) && System.Collections.Generic.EqualityComparer<System.Collections.Generic.List<string>>.Default.Equals(this._fileExtensions, other._fileExtensions) && System.Collections.Generic.EqualityComparer<System.Collections.Generic.List<string>>.Default.Equals(this._excludeExtensions, other._excludeExtensions) && System.Collections.Generic.EqualityComparer<ulong?>.Default.Equals(this._modifiedAfter, other._modifiedAfter) && System.Collections.Generic.EqualityComparer<ulong?>.Default.Equals(this._modifiedBefore, other._modifiedBefore) && System.Collections.Generic.EqualityComparer<bool>.Default.Equals(this._onlyMatchBaseName, other._onlyMatchBaseName) && System.Collections.Generic.EqualityComparer<uniffi.zenmevel_engine.SortBy>.Default.Equals(this._sortBy, other._sortBy) && System.Collections.Generic.EqualityComparer<bool>.Default.Equals(this._sortDescending, other._sortDescending) && System.Collections.Generic.EqualityComparer<bool>.Default.Equals(this._fullPathSearch, other._fullPathSearch) && System.Collections.Generic.EqualityComparer<uniffi.zenmevel_engine.FiveFieldRecord>.Default.Equals(this._facetFilter, other._facetFilter));
     }
 
@@ -288,8 +288,8 @@ internal class SearchQuery2 : System.IEquatable<uniffi.zenmevel_engine.SearchQue
     /// Virtual, so a subclass can return a copy of its own type. The copy constructor makes a
     /// shallow copy: the clone equals the original and shares its lists and FacetFilter object.
     /// </summary>
-    public virtual SearchQuery2 Clone() {
-        return new SearchQuery2(this);
+    public virtual SearchQuery Clone() {
+        return new SearchQuery(this);
     }
 
     /// <summary>
@@ -298,7 +298,7 @@ internal class SearchQuery2 : System.IEquatable<uniffi.zenmevel_engine.SearchQue
     /// sizes and flags are independent. It assumes original is non-null and throws
     /// NullReferenceException otherwise.
     /// </summary>
-    protected SearchQuery2(SearchQuery2 original) {
+    protected SearchQuery(SearchQuery original) {
         this._pattern = original._pattern;
         // Only the reference is copied here, so both instances point to the same QueryTokens list.
         this._queryTokens = original._queryTokens;
