@@ -128,7 +128,7 @@ namespace Zenmevel.Tests
         public void FacetSummaryCountsResultsPerExtension()
         {
             var summary = engine.SetEntryValue("s1", Query("report"));
-            var facets = engine.UpdateRecord("s1", new SearchQuery3(summary.Size, "facet-1", new List<NamedPair>(), null, false));
+            var facets = engine.UpdateRecord("s1", new FacetSummaryRequest(summary.Size, "facet-1", new List<FacetGroup>(), null, false));
             Assert.True(facets.IsReady);
             Assert.Equal(4ul, facets.fileCount);
             Assert.Equal(1ul + 2 + 3 + 5, facets.IndexedSize);
@@ -136,9 +136,9 @@ namespace Zenmevel.Tests
             Assert.Equal(3ul, perExtension["txt"]);
             Assert.Equal(1ul, perExtension["md"]);
 
-            var grouped = engine.UpdateRecord("s1", new SearchQuery3(summary.Size, "facet-2",
-                new List<NamedPair> { new NamedPair("documents", new List<string> { "md" }) },
-                new FiveFieldRecord(includeFiles: true, includeFolders: false, includedPaths: new List<string> { "md" }, excludedPaths: new List<string>()), false));
+            var grouped = engine.UpdateRecord("s1", new FacetSummaryRequest(summary.Size, "facet-2",
+                new List<FacetGroup> { new FacetGroup("documents", new List<string> { "md" }) },
+                new FacetFilter(includeFiles: true, includeFolders: false, includedPaths: new List<string> { "md" }, excludedPaths: new List<string>()), false));
             Assert.Equal(1ul, grouped.Added.Single(p => p.Path == "documents").Size);
             Assert.Equal(1ul, grouped.fileCount);
         }

@@ -1132,14 +1132,14 @@ internal class FileSearchEngine : IEngineTestService
 
       // Null facetGroups and null value lists are sent as empty lists.
       var engineFacetGroups = (facetGroups ?? new List<KeyValuePair<string, List<string>>>())
-        .Select(group => new uniffi.zenmevel_engine.NamedPair(group.Key, group.Value ?? new List<string>()))
+        .Select(group => new uniffi.zenmevel_engine.FacetGroup(group.Key, group.Value ?? new List<string>()))
         .ToList();
 
       // Captures the facet groups and converted filters so the retry below can rebuild the request
       // with a new cursor.
-      uniffi.zenmevel_engine.SearchQuery3 BuildFacetRequest(ulong cursor, string requestId)
+      uniffi.zenmevel_engine.FacetSummaryRequest BuildFacetRequest(ulong cursor, string requestId)
       {
-        return new uniffi.zenmevel_engine.SearchQuery3(cursor, requestId, engineFacetGroups, ConvertFacetFilters(filters), false);
+        return new uniffi.zenmevel_engine.FacetSummaryRequest(cursor, requestId, engineFacetGroups, ConvertFacetFilters(filters), false);
       }
 
       try
@@ -1165,7 +1165,7 @@ internal class FileSearchEngine : IEngineTestService
             }
           }))
         {
-          uniffi.zenmevel_engine.FileIndexEntry entry;
+          uniffi.zenmevel_engine.FacetSummary entry;
           try
           {
             // NumberFailure carries a replacement cursor in Value; it is stored on the session and
@@ -1482,7 +1482,7 @@ internal class FileSearchEngine : IEngineTestService
       facetFilter: ConvertFacetFilters(param.FacetFilters));
   }
 
-  private static uniffi.zenmevel_engine.FiveFieldRecord ConvertFacetFilters(FacetSearchFilters filters)
+  private static uniffi.zenmevel_engine.FacetFilter ConvertFacetFilters(FacetSearchFilters filters)
   {
     // Null or no-op filters are sent as null; null extension lists become empty lists.
     if (filters == null || filters.IsNoop)
@@ -1490,7 +1490,7 @@ internal class FileSearchEngine : IEngineTestService
       return null;
     }
 
-    return new uniffi.zenmevel_engine.FiveFieldRecord(
+    return new uniffi.zenmevel_engine.FacetFilter(
       includeFiles: filters.IncludeFiles,
       includeFolders: filters.IncludeFolders,
       includedPaths: filters.Extensions ?? new List<string>(),

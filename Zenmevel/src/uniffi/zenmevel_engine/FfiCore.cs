@@ -26,7 +26,7 @@ namespace uniffi.zenmevel_engine {
         void RemoveEntry(string sessionId);
         FileRecord SetEntryValue(string sessionId, SearchQuery query);
         SearchRequest GetSearchResults(string sessionId, PageRequest range);
-        FileIndexEntry UpdateRecord(string sessionId, SearchQuery3 query);
+        FacetSummary UpdateRecord(string sessionId, FacetSummaryRequest query);
         void RemovePath(string requestId);
         void ClearAll();
         void Shutdown();
@@ -236,7 +236,7 @@ namespace uniffi.zenmevel_engine {
         public static readonly ListConverter<PathFilter, RustBuffer> PathFilters = new ListConverter<PathFilter, RustBuffer>(PathFilterConverter.Instance);
         public static readonly ListConverter<AttributeFilter, RustBuffer> AttributeFilters = new ListConverter<AttributeFilter, RustBuffer>(AttributeFilterConverter.Instance);
         public static readonly ListConverter<SourceConfig, RustBuffer> SourceConfigs = new ListConverter<SourceConfig, RustBuffer>(SourceConfigConverter.Instance);
-        public static readonly ListConverter<NamedPair, RustBuffer> NamedPairs = new ListConverter<NamedPair, RustBuffer>(NamedPairConverter.Instance);
+        public static readonly ListConverter<FacetGroup, RustBuffer> FacetGroups = new ListConverter<FacetGroup, RustBuffer>(FacetGroupConverter.Instance);
         public static readonly ListConverter<ValuePair, RustBuffer> ValuePairs = new ListConverter<ValuePair, RustBuffer>(ValuePairConverter.Instance);
         public static readonly ListConverter<ConfigItem, RustBuffer> ConfigItems = new ListConverter<ConfigItem, RustBuffer>(ConfigItemConverter.Instance);
     }

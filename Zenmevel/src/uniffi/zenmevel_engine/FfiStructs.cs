@@ -1,32 +1,32 @@
 using System;
 
 namespace uniffi.zenmevel_engine {
-    internal class SearchQuery3Converter : FfiConverterRustBuffer<SearchQuery3> {
-        public override SearchQuery3 Read(FfiBuffer stream) {
-            return new SearchQuery3(
+    internal class FacetSummaryRequestConverter : FfiConverterRustBuffer<FacetSummaryRequest> {
+        public override FacetSummaryRequest Read(FfiBuffer stream) {
+            return new FacetSummaryRequest(
                 UInt64Converter.Instance.Read(stream),
                 NullableStringConverter.Instance.Read(stream),
-                ListConverters.NamedPairs.Read(stream),
-                NullableObjectConverter.Instance.Read(stream),
+                ListConverters.FacetGroups.Read(stream),
+                NullableFacetFilterConverter.Instance.Read(stream),
                 BooleanConverter.Instance.Read(stream)
             );
         }
-        public override int SizeOf(SearchQuery3 value) {
+        public override int SizeOf(FacetSummaryRequest value) {
             return UInt64Converter.Instance.SizeOf(value.Id) +
                 NullableStringConverter.Instance.SizeOf(value.Name) +
-                ListConverters.NamedPairs.SizeOf(value.Items) +
-                NullableObjectConverter.Instance.SizeOf(value.Filter) +
+                ListConverters.FacetGroups.SizeOf(value.Items) +
+                NullableFacetFilterConverter.Instance.SizeOf(value.Filter) +
                 BooleanConverter.Instance.SizeOf(value.Enabled);
         }
-        public override void Write(SearchQuery3 value, FfiBuffer stream) {
+        public override void Write(FacetSummaryRequest value, FfiBuffer stream) {
             UInt64Converter.Instance.Write(value.Id, stream);
             NullableStringConverter.Instance.Write(value.Name, stream);
-            ListConverters.NamedPairs.Write(value.Items, stream);
-            NullableObjectConverter.Instance.Write(value.Filter, stream);
+            ListConverters.FacetGroups.Write(value.Items, stream);
+            NullableFacetFilterConverter.Instance.Write(value.Filter, stream);
             BooleanConverter.Instance.Write(value.Enabled, stream);
         }
 
-        public static SearchQuery3Converter Instance = new SearchQuery3Converter();
+        public static FacetSummaryRequestConverter Instance = new FacetSummaryRequestConverter();
     }
 
     internal class PriorityRankConverter : FfiConverterRustBuffer<PriorityRank> {

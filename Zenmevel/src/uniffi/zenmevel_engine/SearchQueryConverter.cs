@@ -28,7 +28,7 @@ namespace uniffi.zenmevel_engine {
             SortByConverter.Instance.Read(stream),
             BooleanConverter.Instance.Read(stream),
             BooleanConverter.Instance.Read(stream),
-            NullableObjectConverter.Instance.Read(stream)
+            NullableFacetFilterConverter.Instance.Read(stream)
             );
         }
 
@@ -52,7 +52,7 @@ namespace uniffi.zenmevel_engine {
                 SortByConverter.Instance.SizeOf(value.SortBy) +
                 BooleanConverter.Instance.SizeOf(value.SortDescending) +
                 BooleanConverter.Instance.SizeOf(value.FullPathSearch) +
-                NullableObjectConverter.Instance.SizeOf(value.FacetFilter);
+                NullableFacetFilterConverter.Instance.SizeOf(value.FacetFilter);
         }
 
         public override void Write(SearchQuery value, FfiBuffer stream) {
@@ -74,7 +74,7 @@ namespace uniffi.zenmevel_engine {
             SortByConverter.Instance.Write(value.SortBy, stream);
             BooleanConverter.Instance.Write(value.SortDescending, stream);
             BooleanConverter.Instance.Write(value.FullPathSearch, stream);
-            NullableObjectConverter.Instance.Write(value.FacetFilter, stream);
+            NullableFacetFilterConverter.Instance.Write(value.FacetFilter, stream);
         }
     }
 }

@@ -19,31 +19,31 @@ internal class ValuePairConverter : FfiConverterRustBuffer<ValuePair> {
             UInt64Converter.Instance.Write(value.Size, stream);
         }
     }
-    internal class NamedPairConverter : FfiConverterRustBuffer<NamedPair> {
-        public static NamedPairConverter Instance = new NamedPairConverter();
+    internal class FacetGroupConverter : FfiConverterRustBuffer<FacetGroup> {
+        public static FacetGroupConverter Instance = new FacetGroupConverter();
 
-        public override NamedPair Read(FfiBuffer stream) {
-            return new NamedPair(
+        public override FacetGroup Read(FfiBuffer stream) {
+            return new FacetGroup(
                 StringConverter.Instance.Read(stream),
                 ListConverters.Strings.Read(stream)
             );
         }
 
-        public override int SizeOf(NamedPair value) {
+        public override int SizeOf(FacetGroup value) {
             return StringConverter.Instance.SizeOf(value.Name) +
                 ListConverters.Strings.SizeOf(value.Items);
         }
 
-        public override void Write(NamedPair value, FfiBuffer stream) {
+        public override void Write(FacetGroup value, FfiBuffer stream) {
             StringConverter.Instance.Write(value.Name, stream);
             ListConverters.Strings.Write(value.Items, stream);
         }
     }
-    internal class FiveFieldConverter : FfiConverterRustBuffer<FiveFieldRecord> {
-        public static FiveFieldConverter Instance = new FiveFieldConverter();
+    internal class FacetFilterConverter : FfiConverterRustBuffer<FacetFilter> {
+        public static FacetFilterConverter Instance = new FacetFilterConverter();
 
-        public override FiveFieldRecord Read(FfiBuffer stream) {
-            return new FiveFieldRecord(
+        public override FacetFilter Read(FfiBuffer stream) {
+            return new FacetFilter(
                 BooleanConverter.Instance.Read(stream),
                 BooleanConverter.Instance.Read(stream),
                 ListConverters.Strings.Read(stream),
@@ -52,7 +52,7 @@ internal class ValuePairConverter : FfiConverterRustBuffer<ValuePair> {
             );
         }
 
-        public override int SizeOf(FiveFieldRecord value) {
+        public override int SizeOf(FacetFilter value) {
             return BooleanConverter.Instance.SizeOf(value.IncludeFiles) +
                 BooleanConverter.Instance.SizeOf(value.IncludeFolders) +
                 ListConverters.Strings.SizeOf(value.IncludedPaths) +
@@ -60,7 +60,7 @@ internal class ValuePairConverter : FfiConverterRustBuffer<ValuePair> {
                 NullableTimeBucketConverter.Instance.SizeOf(value.TimeFilter);
         }
 
-        public override void Write(FiveFieldRecord value, FfiBuffer stream) {
+        public override void Write(FacetFilter value, FfiBuffer stream) {
             BooleanConverter.Instance.Write(value.IncludeFiles, stream);
             BooleanConverter.Instance.Write(value.IncludeFolders, stream);
             ListConverters.Strings.Write(value.IncludedPaths, stream);
@@ -68,11 +68,11 @@ internal class ValuePairConverter : FfiConverterRustBuffer<ValuePair> {
             NullableTimeBucketConverter.Instance.Write(value.TimeFilter, stream);
         }
     }
-    internal class FileIndexEntryConverter : FfiConverterRustBuffer<FileIndexEntry> {
-        public static FileIndexEntryConverter Instance = new FileIndexEntryConverter();
+    internal class FacetSummaryConverter : FfiConverterRustBuffer<FacetSummary> {
+        public static FacetSummaryConverter Instance = new FacetSummaryConverter();
 
-        public override FileIndexEntry Read(FfiBuffer stream) {
-            return new FileIndexEntry(
+        public override FacetSummary Read(FfiBuffer stream) {
+            return new FacetSummary(
                 BooleanConverter.Instance.Read(stream),
                 UInt64Converter.Instance.Read(stream),
                 UInt64Converter.Instance.Read(stream),
@@ -83,7 +83,7 @@ internal class ValuePairConverter : FfiConverterRustBuffer<ValuePair> {
             );
         }
 
-        public override int SizeOf(FileIndexEntry value) {
+        public override int SizeOf(FacetSummary value) {
             return BooleanConverter.Instance.SizeOf(value.IsReady) +
                 UInt64Converter.Instance.SizeOf(value.TotalSize) +
                 UInt64Converter.Instance.SizeOf(value.IndexedSize) +
@@ -93,7 +93,7 @@ internal class ValuePairConverter : FfiConverterRustBuffer<ValuePair> {
                 ListConverters.ValuePairs.SizeOf(value.Changed);
         }
 
-        public override void Write(FileIndexEntry value, FfiBuffer stream) {
+        public override void Write(FacetSummary value, FfiBuffer stream) {
             BooleanConverter.Instance.Write(value.IsReady, stream);
             UInt64Converter.Instance.Write(value.TotalSize, stream);
             UInt64Converter.Instance.Write(value.IndexedSize, stream);

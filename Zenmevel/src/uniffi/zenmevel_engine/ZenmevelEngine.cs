@@ -583,41 +583,41 @@ namespace uniffi.zenmevel_engine {
         public static NullableStringConverter Instance = new NullableStringConverter();
     }
 
-    internal class NullableObjectConverter : FfiConverterRustBuffer<FiveFieldRecord> {
-        public override FiveFieldRecord Read(FfiBuffer buffer)
+    internal class NullableFacetFilterConverter : FfiConverterRustBuffer<FacetFilter> {
+        public override FacetFilter Read(FfiBuffer buffer)
         {
             if (buffer.ReadByte() == 0) {
                 return null;
             }
-            return FiveFieldConverter.Instance.Read(buffer);
+            return FacetFilterConverter.Instance.Read(buffer);
         }
 
-        public override int SizeOf(FiveFieldRecord value)
+        public override int SizeOf(FacetFilter value)
         {
             if (value == null) {
                 return 1;
             }
-            return 1 + FiveFieldConverter.Instance.SizeOf((FiveFieldRecord)value);
+            return 1 + FacetFilterConverter.Instance.SizeOf((FacetFilter)value);
         }
 
-        public override void Write(FiveFieldRecord value, FfiBuffer buffer)
+        public override void Write(FacetFilter value, FfiBuffer buffer)
         {
             if (value == null) {
                 buffer.WriteByte(0);
                 return;
             }
             buffer.WriteByte(1);
-            FiveFieldConverter.Instance.Write((FiveFieldRecord)value, buffer);
+            FacetFilterConverter.Instance.Write((FacetFilter)value, buffer);
         }
 
 
-        public NullableObjectConverter() {
+        public NullableFacetFilterConverter() {
         }
 
-        public static NullableObjectConverter Instance = new NullableObjectConverter();
+        public static NullableFacetFilterConverter Instance = new NullableFacetFilterConverter();
     }
 
-    internal class NullableHandleConverter : FfiConverterRustBuffer<IndexStatus> {
+    internal class NullableIndexStatusConverter : FfiConverterRustBuffer<IndexStatus> {
         public override IndexStatus Read(FfiBuffer buffer)
         {
             if (buffer.ReadByte() == 0) {
@@ -645,9 +645,9 @@ namespace uniffi.zenmevel_engine {
         }
 
 
-        public NullableHandleConverter() {
+        public NullableIndexStatusConverter() {
         }
 
-        public static NullableHandleConverter Instance = new NullableHandleConverter();
+        public static NullableIndexStatusConverter Instance = new NullableIndexStatusConverter();
     }
 }

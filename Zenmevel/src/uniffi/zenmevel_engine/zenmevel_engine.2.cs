@@ -15,7 +15,7 @@ using System.Runtime.CompilerServices;
 
 namespace uniffi.zenmevel_engine {
     /// <summary>
-    /// Pairs a path string with an unsigned 64-bit size, and FileIndexEntry keeps lists of these.
+    /// Pairs a path string with an unsigned 64-bit size, and FacetSummary keeps lists of these.
     /// Neither value is checked. A null path is stored as given and still hashes and compares,
     /// because EqualityComparer&lt;string&gt;.Default treats two nulls as equal.
     /// </summary>
@@ -169,17 +169,17 @@ namespace uniffi.zenmevel_engine {
     /// made to it by whoever passed it in, or through Items, is seen by this record and by all its
     /// clones.
     /// </summary>
-    internal class NamedPair : System.IEquatable<NamedPair> {
+    internal class FacetGroup : System.IEquatable<FacetGroup> {
         private readonly string name;
         private readonly System.Collections.Generic.List<string> items;
 
-        public NamedPair(string name, System.Collections.Generic.List<string> items) {
+        public FacetGroup(string name, System.Collections.Generic.List<string> items) {
             this.name = name;
             this.items = items;
         }
 
         virtual protected System.Type EqualityType {
-            get { return typeof(NamedPair); }
+            get { return typeof(FacetGroup); }
         }
         public string Name {
             get {
@@ -231,10 +231,10 @@ namespace uniffi.zenmevel_engine {
 
             return true;
         }
-        public static bool operator ==(NamedPair left, NamedPair right) {
+        public static bool operator ==(FacetGroup left, FacetGroup right) {
             return ReferenceEquals(left, right) || left?.Equals(right) == true;
         }
-        public static bool operator !=(NamedPair left, NamedPair right) {
+        public static bool operator !=(FacetGroup left, FacetGroup right) {
             return !(left == right);
         }
 
@@ -242,7 +242,7 @@ namespace uniffi.zenmevel_engine {
         // See https://github.com/dotnet/csharplang/blob/main/proposals/records.md#sample-implementation-translation
         public override int GetHashCode() {
             // List<string> does not override GetHashCode, so the items field contributes an
-            // identity hash. Two NamedPair objects with the same name and separately built lists
+            // identity hash. Two FacetGroup objects with the same name and separately built lists
             // holding the same strings will usually hash differently.
             return
                 (EqualityComparer<System.Type>.Default.GetHashCode(this.EqualityType) * -1521134295 +
@@ -251,14 +251,14 @@ namespace uniffi.zenmevel_engine {
         }
 
         public override bool Equals(object obj) {
-            return this.Equals(obj as NamedPair);
+            return this.Equals(obj as FacetGroup);
         }
 
         /// <summary>
         /// The lists match only when both sides hold the very same List object or both are null. A
         /// null list and an empty list are therefore unequal.
         /// </summary>
-        virtual public bool Equals(NamedPair other) {
+        virtual public bool Equals(FacetGroup other) {
             return ReferenceEquals(this, other) ||
                 other != null &&
                 this.EqualityType == other.EqualityType && EqualityComparer<string>.Default.Equals(this.name, other.name) && EqualityComparer<System.Collections.Generic.List<string>>.Default.Equals(this.items, other.items);
@@ -268,11 +268,11 @@ namespace uniffi.zenmevel_engine {
         /// The clone shares the Items list with the original. The two stay equal, and any change to
         /// the list shows up in both.
         /// </summary>
-        virtual public NamedPair Clone() {
-            return new NamedPair(this);
+        virtual public FacetGroup Clone() {
+            return new FacetGroup(this);
         }
 
-        protected NamedPair(NamedPair original) {
+        protected FacetGroup(FacetGroup original) {
             this.name = original.name;
             this.items = original.items;
         }
@@ -286,7 +286,7 @@ namespace uniffi.zenmevel_engine {
     /// Holds two inclusion flags, two path lists and an optional TimeBucket. The class only stores,
     /// prints and compares these values and applies none of them.
     /// </summary>
-    internal class FiveFieldRecord : System.IEquatable<FiveFieldRecord> {
+    internal class FacetFilter : System.IEquatable<FacetFilter> {
         private readonly bool includeFiles;
         private readonly bool includeFolders;
         private readonly System.Collections.Generic.List<string> includedPaths;
@@ -298,11 +298,11 @@ namespace uniffi.zenmevel_engine {
         private readonly TimeBucket? timeFilter;
 
         /// <summary>
-        /// Every parameter is optional. new FiveFieldRecord() gives IncludeFiles = true,
+        /// Every parameter is optional. new FacetFilter() gives IncludeFiles = true,
         /// IncludeFolders = true, both path lists null and TimeFilter null. Passing empty lists
         /// instead gives a record that is not Equal to that default one.
         /// </summary>
-        public FiveFieldRecord(bool includeFiles = true, bool includeFolders = true, System.Collections.Generic.List<string> includedPaths = null, System.Collections.Generic.List<string> excludedPaths = null, TimeBucket? timeFilter = default) {
+        public FacetFilter(bool includeFiles = true, bool includeFolders = true, System.Collections.Generic.List<string> includedPaths = null, System.Collections.Generic.List<string> excludedPaths = null, TimeBucket? timeFilter = default) {
             this.includeFiles = includeFiles;
             this.includeFolders = includeFolders;
             this.includedPaths = includedPaths;
@@ -311,7 +311,7 @@ namespace uniffi.zenmevel_engine {
         }
 
         virtual protected System.Type EqualityType {
-            get { return typeof(FiveFieldRecord); }
+            get { return typeof(FacetFilter); }
         }
         public bool IncludeFiles {
             get {
@@ -393,10 +393,10 @@ namespace uniffi.zenmevel_engine {
 
             return true;
         }
-        public static bool operator ==(FiveFieldRecord left, FiveFieldRecord right) {
+        public static bool operator ==(FacetFilter left, FacetFilter right) {
             return ReferenceEquals(left, right) || left?.Equals(right) == true;
         }
-        public static bool operator !=(FiveFieldRecord left, FiveFieldRecord right) {
+        public static bool operator !=(FacetFilter left, FacetFilter right) {
             return !(left == right);
         }
 
@@ -416,10 +416,10 @@ namespace uniffi.zenmevel_engine {
         }
 
         public override bool Equals(object obj) {
-            return this.Equals(obj as FiveFieldRecord);
+            return this.Equals(obj as FacetFilter);
         }
 
-        virtual public bool Equals(FiveFieldRecord other) {
+        virtual public bool Equals(FacetFilter other) {
             // Checks the type first, then the two flags, then the two lists by reference, and
             // finally the TimeFilter, stopping at the first mismatch.
             return ReferenceEquals(this, other) ||
@@ -431,11 +431,11 @@ namespace uniffi.zenmevel_engine {
         /// The clone shares both path lists with the original, so a later change to either list
         /// affects both records.
         /// </summary>
-        virtual public FiveFieldRecord Clone() {
-            return new FiveFieldRecord(this);
+        virtual public FacetFilter Clone() {
+            return new FacetFilter(this);
         }
 
-        protected FiveFieldRecord(FiveFieldRecord original) {
+        protected FacetFilter(FacetFilter original) {
             this.includeFiles = original.includeFiles;
             this.includeFolders = original.includeFolders;
             this.includedPaths = original.includedPaths;
@@ -460,7 +460,7 @@ namespace uniffi.zenmevel_engine {
     /// stored exactly as given, and no relation between them, or between fileCount and the list
     /// lengths, is enforced here.
     /// </summary>
-    internal class FileIndexEntry : System.IEquatable<FileIndexEntry> {
+    internal class FacetSummary : System.IEquatable<FacetSummary> {
         private readonly bool isReady;
         private readonly ulong totalSize;
         private readonly ulong indexedSize;
@@ -477,7 +477,7 @@ namespace uniffi.zenmevel_engine {
         /// None of the arguments is checked, and any of the three lists may be null. Each list is
         /// kept by reference.
         /// </summary>
-        public FileIndexEntry(bool isReady, ulong totalSize, ulong indexedSize, ulong fileCount, System.Collections.Generic.List<ValuePair> added, System.Collections.Generic.List<ValuePair> removed, System.Collections.Generic.List<ValuePair> changed) {
+        public FacetSummary(bool isReady, ulong totalSize, ulong indexedSize, ulong fileCount, System.Collections.Generic.List<ValuePair> added, System.Collections.Generic.List<ValuePair> removed, System.Collections.Generic.List<ValuePair> changed) {
             this.isReady = isReady;
             this.totalSize = totalSize;
             this.indexedSize = indexedSize;
@@ -488,7 +488,7 @@ namespace uniffi.zenmevel_engine {
         }
 
         virtual protected System.Type EqualityType {
-            get { return typeof(FileIndexEntry); }
+            get { return typeof(FacetSummary); }
         }
         public bool IsReady {
             get {
@@ -596,10 +596,10 @@ namespace uniffi.zenmevel_engine {
 
             return true;
         }
-        public static bool operator ==(FileIndexEntry left, FileIndexEntry right) {
+        public static bool operator ==(FacetSummary left, FacetSummary right) {
             return ReferenceEquals(left, right) || left?.Equals(right) == true;
         }
-        public static bool operator !=(FileIndexEntry left, FileIndexEntry right) {
+        public static bool operator !=(FacetSummary left, FacetSummary right) {
             return !(left == right);
         }
 
@@ -621,10 +621,10 @@ namespace uniffi.zenmevel_engine {
         }
 
         public override bool Equals(object obj) {
-            return this.Equals(obj as FileIndexEntry);
+            return this.Equals(obj as FacetSummary);
         }
 
-        virtual public bool Equals(FileIndexEntry other) {
+        virtual public bool Equals(FacetSummary other) {
             // All seven fields must match. The three lists match only as the same object or both
             // null. An entry rebuilt from fresh lists is not equal to the original, even though
             // the ValuePair elements inside would compare equal by value.
@@ -637,11 +637,11 @@ namespace uniffi.zenmevel_engine {
         /// The clone shares the added, removed and changed lists with the original. Modifying one
         /// of them changes what both entries report.
         /// </summary>
-        virtual public FileIndexEntry Clone() {
-            return new FileIndexEntry(this);
+        virtual public FacetSummary Clone() {
+            return new FacetSummary(this);
         }
 
-        protected FileIndexEntry(FileIndexEntry original) {
+        protected FacetSummary(FacetSummary original) {
             this.isReady = original.isReady;
             this.totalSize = original.totalSize;
             this.indexedSize = original.indexedSize;

@@ -8,7 +8,7 @@ internal class SourceInfoConverter: FfiConverterRustBuffer<SourceInfo> {
             isEnabled: BooleanConverter.Instance.Read(buffer),
             description: NullableStringConverter.Instance.Read(buffer),
             itemCount: UInt32Converter.Instance.Read(buffer),
-            details: NullableHandleConverter.Instance.Read(buffer)
+            details: NullableIndexStatusConverter.Instance.Read(buffer)
             );
     }
 
@@ -20,7 +20,7 @@ internal class SourceInfoConverter: FfiConverterRustBuffer<SourceInfo> {
             BooleanConverter.Instance.SizeOf(value.IsEnabled) +
             NullableStringConverter.Instance.SizeOf(value.Description) +
             UInt32Converter.Instance.SizeOf(value.itemCount) +
-            NullableHandleConverter.Instance.SizeOf(value.Details);
+            NullableIndexStatusConverter.Instance.SizeOf(value.Details);
     }
 
     public override void Write(SourceInfo value, FfiBuffer buffer) {
@@ -30,7 +30,7 @@ internal class SourceInfoConverter: FfiConverterRustBuffer<SourceInfo> {
         BooleanConverter.Instance.Write(value.IsEnabled, buffer);
         NullableStringConverter.Instance.Write(value.Description, buffer);
         UInt32Converter.Instance.Write(value.itemCount, buffer);
-        NullableHandleConverter.Instance.Write(value.Details, buffer);
+        NullableIndexStatusConverter.Instance.Write(value.Details, buffer);
     }
 
 

@@ -119,10 +119,10 @@ namespace uniffi.zenmevel_engine {
                 (ref RustCallStatus status) => ZenmevelEngineNative.DumpSourcesRaw(pointer, StringConverter.Instance.Lower(path), ref status)));
         }
 
-        public FileIndexEntry UpdateRecord(string query, SearchQuery3 options) {
-            return InvokeWithHandleResult(pointer => FileIndexEntryConverter.Instance.Lift(
+        public FacetSummary UpdateRecord(string query, FacetSummaryRequest options) {
+            return InvokeWithHandleResult(pointer => FacetSummaryConverter.Instance.Lift(
                 RustCallHelper.CallRust<RustBuffer, EngineError>(EngineErrorConverter.Instance,
-                    (ref RustCallStatus status) => ZenmevelEngineNative.GetFacetSummary(pointer, StringConverter.Instance.Lower(query), SearchQuery3Converter.Instance.Lower(options), ref status))));
+                    (ref RustCallStatus status) => ZenmevelEngineNative.GetFacetSummary(pointer, StringConverter.Instance.Lower(query), FacetSummaryRequestConverter.Instance.Lower(options), ref status))));
         }
 
         public string GetDisplayText(string sourceId) {

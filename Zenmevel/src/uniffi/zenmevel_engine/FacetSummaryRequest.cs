@@ -14,18 +14,18 @@ using System.Runtime.CompilerServices;
 using System.Linq;
 #pragma warning restore 105
 namespace uniffi.zenmevel_engine {
-    internal class SearchQuery3 : System.IEquatable<SearchQuery3> {
+    internal class FacetSummaryRequest : System.IEquatable<FacetSummaryRequest> {
         private readonly ulong id;
         private readonly string? name;
-        private readonly List<NamedPair>? items;
-        private readonly FiveFieldRecord? filter;
+        private readonly List<FacetGroup>? items;
+        private readonly FacetFilter? filter;
         private readonly bool enabled;
 
         /// <summary>
         /// Only id is required; any omitted argument leaves name, items and filter null and enabled
         /// false.
         /// </summary>
-        public SearchQuery3(ulong id, string? name = default, List<NamedPair>? items = default, FiveFieldRecord? filter = default, bool enabled = default) {
+        public FacetSummaryRequest(ulong id, string? name = default, List<FacetGroup>? items = default, FacetFilter? filter = default, bool enabled = default) {
             this.id = id;
             this.name = name;
             this.items = items;
@@ -37,14 +37,14 @@ namespace uniffi.zenmevel_engine {
 
         /// <summary>
         /// Equals and GetHashCode both fold this value in, so an instance of a subclass that
-        /// overrides it never equals a plain SearchQuery3, even when every field matches.
+        /// overrides it never equals a plain FacetSummaryRequest, even when every field matches.
         /// </summary>
-        protected virtual Type EqualityType => typeof(SearchQuery3);
+        protected virtual Type EqualityType => typeof(FacetSummaryRequest);
 
         public ulong Id { get => id; init => id = value; }
         public string? Name { get => name; init => name = value; }
-        public List<NamedPair>? Items { get => items; init => items = value; }
-        public FiveFieldRecord? Filter { get => filter; init => filter = value; }
+        public List<FacetGroup>? Items { get => items; init => items = value; }
+        public FacetFilter? Filter { get => filter; init => filter = value; }
         public bool Enabled { get => enabled; init => enabled = value; }
         /// <summary>
         /// The text is a type label followed by the members from PrintMembers inside braces, with a
@@ -85,11 +85,11 @@ namespace uniffi.zenmevel_engine {
         /// The reference check covers the case where both sides are null; if only left is null,
         /// left?.Equals yields null, and comparing that to true gives false.
         /// </summary>
-        public static bool operator ==(SearchQuery3? left, SearchQuery3? right) {
+        public static bool operator ==(FacetSummaryRequest? left, FacetSummaryRequest? right) {
             return ((object?) left == right) || (left?.Equals(right) == true);
         }
 
-        public static bool operator !=(SearchQuery3? left, SearchQuery3? right) {
+        public static bool operator !=(FacetSummaryRequest? left, FacetSummaryRequest? right) {
             return !(left == right);
         }
 
@@ -99,38 +99,38 @@ namespace uniffi.zenmevel_engine {
             // hash, so the field order matters; a null Name or Items contributes 0.
             hashCode = (hashCode*-1521134295) + EqualityComparer<ulong>.Default.GetHashCode(Id);
             hashCode = (hashCode*-1521134295) + EqualityComparer<string?>.Default.GetHashCode(Name);
-            hashCode = (hashCode*-1521134295) + EqualityComparer<List<NamedPair>?>.Default.GetHashCode(Items);
-            hashCode = (hashCode*-1521134295) + EqualityComparer<FiveFieldRecord?>.Default.GetHashCode(Filter);
+            hashCode = (hashCode*-1521134295) + EqualityComparer<List<FacetGroup>?>.Default.GetHashCode(Items);
+            hashCode = (hashCode*-1521134295) + EqualityComparer<FacetFilter?>.Default.GetHashCode(Filter);
             hashCode = (hashCode*-1521134295) + EqualityComparer<bool>.Default.GetHashCode(Enabled);
             return hashCode;
         }
 
         public override bool Equals(object? obj) {
-            return Equals(obj as SearchQuery3);
+            return Equals(obj as FacetSummaryRequest);
         }
 
         /// <summary>
         /// Items is compared by reference, because List&lt;T&gt; keeps Object.Equals, so two
         /// queries are equal only when they hold the very same list instance; how Filter compares
-        /// depends on FiveFieldRecord's own Equals.
+        /// depends on FacetFilter's own Equals.
         /// </summary>
-        public virtual bool Equals(SearchQuery3? other) {
+        public virtual bool Equals(FacetSummaryRequest? other) {
             return ((object?) this == other) || (other is not null &&
                 EqualityType == other.EqualityType &&
                 EqualityComparer<ulong>.Default.Equals(Id, other.Id) &&
                 EqualityComparer<string?>.Default.Equals(Name, other.Name) &&
-                EqualityComparer<List<NamedPair>?>.Default.Equals(Items, other.Items) &&
-                EqualityComparer<FiveFieldRecord?>.Default.Equals(Filter, other.Filter) &&
+                EqualityComparer<List<FacetGroup>?>.Default.Equals(Items, other.Items) &&
+                EqualityComparer<FacetFilter?>.Default.Equals(Filter, other.Filter) &&
                 EqualityComparer<bool>.Default.Equals(Enabled, other.Enabled));
         }
         /// <summary>
         /// The copy is shallow: it shares the Items list and the Filter object with the original,
         /// so adding to the list through one query shows in the other.
         /// </summary>
-        public virtual SearchQuery3 Clone() {
-            return new SearchQuery3(this);
+        public virtual FacetSummaryRequest Clone() {
+            return new FacetSummaryRequest(this);
         }
-        protected SearchQuery3(SearchQuery3 original) {
+        protected FacetSummaryRequest(FacetSummaryRequest original) {
             id = original.id;
             name = original.name;
             items = original.items;
@@ -141,7 +141,7 @@ namespace uniffi.zenmevel_engine {
         /// Lets callers write var (id, name, items, filter, enabled) = query; the outputs come in
         /// constructor order.
         /// </summary>
-        public void Deconstruct(out ulong id, out string? name, out List<NamedPair>? items, out FiveFieldRecord? filter, out bool enabled) {
+        public void Deconstruct(out ulong id, out string? name, out List<FacetGroup>? items, out FacetFilter? filter, out bool enabled) {
             id = this.Id;
             name = this.Name;
             items = this.Items;
