@@ -563,7 +563,7 @@ namespace uniffi.zenmevel_engine {
             if (value == null) {
                 return 1;
             }
-            return 1 + StringConverter.Instance.SizeOf((string)value);
+            return 1 + StringConverter.Instance.SizeOf(value);
         }
 
         public override void Write(string value, FfiBuffer buffer)
@@ -573,7 +573,7 @@ namespace uniffi.zenmevel_engine {
                 return;
             }
             buffer.WriteByte(1);
-            StringConverter.Instance.Write((string)value, buffer);
+            StringConverter.Instance.Write(value, buffer);
         }
 
 
@@ -597,7 +597,7 @@ namespace uniffi.zenmevel_engine {
             if (value == null) {
                 return 1;
             }
-            return 1 + FacetFilterConverter.Instance.SizeOf((FacetFilter)value);
+            return 1 + FacetFilterConverter.Instance.SizeOf(value);
         }
 
         public override void Write(FacetFilter value, FfiBuffer buffer)
@@ -607,7 +607,7 @@ namespace uniffi.zenmevel_engine {
                 return;
             }
             buffer.WriteByte(1);
-            FacetFilterConverter.Instance.Write((FacetFilter)value, buffer);
+            FacetFilterConverter.Instance.Write(value, buffer);
         }
 
 
@@ -631,7 +631,7 @@ namespace uniffi.zenmevel_engine {
             if (value == null) {
                 return 1;
             }
-            return 1 + IndexStatusConverter.Instance.SizeOf((IndexStatus)value);
+            return 1 + IndexStatusConverter.Instance.SizeOf(value);
         }
 
         public override void Write(IndexStatus value, FfiBuffer buffer)
@@ -641,7 +641,7 @@ namespace uniffi.zenmevel_engine {
                 return;
             }
             buffer.WriteByte(1);
-            IndexStatusConverter.Instance.Write((IndexStatus)value, buffer);
+            IndexStatusConverter.Instance.Write(value, buffer);
         }
 
 
