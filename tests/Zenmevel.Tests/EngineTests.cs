@@ -66,7 +66,7 @@ namespace Zenmevel.Tests
                 sortDescending: descending);
         }
 
-        private List<SourceConfig> All(FileRecord summary)
+        private List<SearchHit> All(SearchSummary summary)
         {
             return engine.GetSearchResults(summary.Name, new PageRequest(summary.Size, 0, 100)).Hits;
         }

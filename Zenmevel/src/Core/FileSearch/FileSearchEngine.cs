@@ -1243,7 +1243,7 @@ internal class FileSearchEngine : IEngineTestService
 
       try
       {
-        uniffi.zenmevel_engine.SearchRequest page;
+        uniffi.zenmevel_engine.SearchResultsPage page;
         try
         {
           // Same cursor recovery as GetFacetSummary: a NumberFailure supplies a new cursor and the
@@ -1591,7 +1591,7 @@ internal class FileSearchEngine : IEngineTestService
     return ToEngineSort(sortBy);
   }
 
-  internal PathDbSearchResult ToSearchResult(uniffi.zenmevel_engine.SourceConfig r, bool inPriorFolder)
+  internal PathDbSearchResult ToSearchResult(uniffi.zenmevel_engine.SearchHit r, bool inPriorFolder)
   {
     // DateModified comes from Unix milliseconds in Offset; .DateTime keeps the UTC clock value
     // with Unspecified kind. Other fields map as written: Recursive to IsFolder, Label to

@@ -78,20 +78,20 @@ internal class PageConverter : FfiConverterRustBuffer<PageRecord>
 }
 
 
-internal class SearchRequestConverter : FfiConverterRustBuffer<SearchRequest>
+internal class SearchResultsPageConverter : FfiConverterRustBuffer<SearchResultsPage>
 {
-    public override SearchRequest Read(FfiBuffer buf)
+    public override SearchResultsPage Read(FfiBuffer buf)
     {
         var ptb = StringConverter.Instance.Read(buf);
         ulong ptc = UInt64Converter.Instance.Read(buf);
         ulong ptd = UInt64Converter.Instance.Read(buf);
         bool pte = BooleanConverter.Instance.Read(buf);
         string ptf = NullableStringConverter.Instance.Read(buf);
-        var ptg = ListConverters.SourceConfigs.Read(buf);
-        return new SearchRequest(ptb, ptc, ptd, pte, ptf, ptg);
+        var ptg = ListConverters.SearchHits.Read(buf);
+        return new SearchResultsPage(ptb, ptc, ptd, pte, ptf, ptg);
     }
 
-    public override int SizeOf(SearchRequest value)
+    public override int SizeOf(SearchResultsPage value)
     {
         return
               StringConverter.Instance.SizeOf(value.Query)
@@ -99,17 +99,17 @@ internal class SearchRequestConverter : FfiConverterRustBuffer<SearchRequest>
             + UInt64Converter.Instance.SizeOf(value.Limit)
             + BooleanConverter.Instance.SizeOf(value.CaseSensitive)
             + NullableStringConverter.Instance.SizeOf(value.Scope)
-            + ListConverters.SourceConfigs.SizeOf(value.Hits);
+            + ListConverters.SearchHits.SizeOf(value.Hits);
     }
 
-    public override void Write(SearchRequest value, FfiBuffer buf)
+    public override void Write(SearchResultsPage value, FfiBuffer buf)
     {
         StringConverter.Instance.Write(value.Query, buf);
         UInt64Converter.Instance.Write(value.Offset, buf);
         UInt64Converter.Instance.Write(value.Limit, buf);
         BooleanConverter.Instance.Write(value.CaseSensitive, buf);
         NullableStringConverter.Instance.Write(value.Scope, buf);
-        ListConverters.SourceConfigs.Write(value.Hits, buf);
+        ListConverters.SearchHits.Write(value.Hits, buf);
     }
-    public static SearchRequestConverter Instance = new SearchRequestConverter();
+    public static SearchResultsPageConverter Instance = new SearchResultsPageConverter();
 }

@@ -24,8 +24,8 @@ namespace uniffi.zenmevel_engine {
         bool HasAnyTag(List<string> sourceIds, ulong timeoutMs);
         void DeletePage(string sessionId);
         void RemoveEntry(string sessionId);
-        FileRecord SetEntryValue(string sessionId, SearchQuery query);
-        SearchRequest GetSearchResults(string sessionId, PageRequest range);
+        SearchSummary SetEntryValue(string sessionId, SearchQuery query);
+        SearchResultsPage GetSearchResults(string sessionId, PageRequest range);
         FacetSummary UpdateRecord(string sessionId, FacetSummaryRequest query);
         void RemovePath(string requestId);
         void ClearAll();
@@ -235,7 +235,7 @@ namespace uniffi.zenmevel_engine {
         public static readonly ListConverter<TreeNodeRecord, RustBuffer> TreeNodes = new ListConverter<TreeNodeRecord, RustBuffer>(TreeNodeRecordConverter.Instance);
         public static readonly ListConverter<PathFilter, RustBuffer> PathFilters = new ListConverter<PathFilter, RustBuffer>(PathFilterConverter.Instance);
         public static readonly ListConverter<AttributeFilter, RustBuffer> AttributeFilters = new ListConverter<AttributeFilter, RustBuffer>(AttributeFilterConverter.Instance);
-        public static readonly ListConverter<SourceConfig, RustBuffer> SourceConfigs = new ListConverter<SourceConfig, RustBuffer>(SourceConfigConverter.Instance);
+        public static readonly ListConverter<SearchHit, RustBuffer> SearchHits = new ListConverter<SearchHit, RustBuffer>(SearchHitConverter.Instance);
         public static readonly ListConverter<FacetGroup, RustBuffer> FacetGroups = new ListConverter<FacetGroup, RustBuffer>(FacetGroupConverter.Instance);
         public static readonly ListConverter<ValuePair, RustBuffer> ValuePairs = new ListConverter<ValuePair, RustBuffer>(ValuePairConverter.Instance);
         public static readonly ListConverter<ConfigItem, RustBuffer> ConfigItems = new ListConverter<ConfigItem, RustBuffer>(ConfigItemConverter.Instance);

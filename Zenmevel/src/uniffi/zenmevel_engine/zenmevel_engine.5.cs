@@ -1,6 +1,6 @@
 /*
- * Defines three value records exchanged with the native search engine: a source's setup
- * (SourceConfig), one indexed file (FileRecord) and a source's live status (SourceInfo). Each
+ * Defines three value records exchanged with the native search engine: a search hit
+ * (SearchHit), a search's summary (SearchSummary) and a source's live status (SourceInfo). Each
  * class sets its readonly fields once, through the constructor, the init accessors or the
  * protected copy constructor, and never changes them afterwards. Equals, GetHashCode and the ==
  * and != operators all compare the same field list in the same order, so instances that are equal
@@ -20,11 +20,11 @@ using System.IO;
 
 namespace uniffi.zenmevel_engine {
 /// <summary>
-/// Describes how one search source is set up. Compare instances with Equals or ==, not by
+/// One hit of a search, as get_search_results pages it. Compare instances with Equals or ==, not by
 /// reference. Items is a List, and its equality is decided by list instance.
 /// </summary>
-class SourceConfig:
-    System.IEquatable<SourceConfig>
+class SearchHit:
+    System.IEquatable<SearchHit>
 {
     
     
@@ -68,7 +68,7 @@ class SourceConfig:
     /// Stores each argument exactly as given, with no checks on null, range or sign. For example,
     /// depth and limit may be negative and items may be null.
     /// </summary>
-    public SourceConfig(string @path, string @label, bool @recursive, bool @followLinks, ulong? @maxBytes, ulong @offset, byte @priority, int @depth, int @limit, ulong @seed, SourceKind @kind, List<ConfigItem> @items) {
+    public SearchHit(string @path, string @label, bool @recursive, bool @followLinks, ulong? @maxBytes, ulong @offset, byte @priority, int @depth, int @limit, ulong @seed, SourceKind @kind, List<ConfigItem> @items) {
         this.@path = @path;
         this.@label = @label;
         this.@recursive = @recursive;
@@ -85,15 +85,15 @@ class SourceConfig:
 
     /// <summary>
     /// Equals compares this type token, so an instance of a derived class that overrides it never
-    /// equals a plain SourceConfig, even when every field matches.
+    /// equals a plain SearchHit, even when every field matches.
     /// </summary>
     protected virtual Type EqualityContract {
-        get { return typeof(SourceConfig); }
+        get { return typeof(SearchHit); }
     }
     
     /// <summary>
     /// The init accessors write the readonly backing fields, which is only allowed during
-    /// construction or in an object initializer such as new SourceConfig(...) { Label = "x" }.
+    /// construction or in an object initializer such as new SearchHit(...) { Label = "x" }.
     /// </summary>
     public string @Path {
         get => @path;
@@ -259,10 +259,10 @@ class SourceConfig:
     /// Handles null on the left without throwing: two nulls are equal, and null against an instance
     /// is unequal. Otherwise it defers to the typed Equals.
     /// </summary>
-    public static bool operator ==(SourceConfig left, SourceConfig right) {
+    public static bool operator ==(SearchHit left, SearchHit right) {
         return left is null ? right is null : left.Equals(right);
     }
-    public static bool operator !=(SourceConfig left, SourceConfig right) {
+    public static bool operator !=(SearchHit left, SearchHit right) {
         return !(left == right);
     }
     
@@ -295,18 +295,18 @@ class SourceConfig:
     }
 
     /// <summary>
-    /// The as cast yields null for any object that is not a SourceConfig, so the typed Equals
+    /// The as cast yields null for any object that is not a SearchHit, so the typed Equals
     /// returns false for it.
     /// </summary>
     public override bool Equals(object obj) {
-        return Equals(obj as SourceConfig);
+        return Equals(obj as SearchHit);
     }
 
     /// <summary>
     /// Returns true at once for the same reference. Otherwise every field must match under its
     /// type's default comparer.
     /// </summary>
-    public virtual bool Equals(SourceConfig other) {
+    public virtual bool Equals(SearchHit other) {
         if (ReferenceEquals(this, other)) {
             return true;
         }
@@ -331,13 +331,13 @@ class SourceConfig:
     
 
     // Creates a shallow copy of this record
-    public virtual SourceConfig Clone() {
+    public virtual SearchHit Clone() {
         // The copy shares the same Items list and string instances as the original. Only the field
         // slots are new.
-        return new SourceConfig(this);
+        return new SearchHit(this);
     }
     // Creates a shallow copy of the provided record instance
-    protected SourceConfig(SourceConfig _original) {
+    protected SearchHit(SearchHit _original) {
         // This copy constructor is protected, so outside code copies through Clone. It assigns
         // fields directly rather than going through the init accessors.
         @path = _original.@path;
@@ -379,11 +379,11 @@ class SourceConfig:
 
 
 /// <summary>
-/// Holds one indexed file's details as an immutable value. It follows the same equality, hashing,
-/// printing and copy rules as SourceConfig, over eight fields.
+/// Holds the answer to a search as an immutable value. It follows the same equality, hashing,
+/// printing and copy rules as SearchHit, over eight fields.
 /// </summary>
-class FileRecord:
-    System.IEquatable<FileRecord>
+class SearchSummary:
+    System.IEquatable<SearchSummary>
 {
     
     
@@ -410,7 +410,7 @@ class FileRecord:
     /// Takes the arguments in field order and stores them unchecked. A null name or hash is allowed
     /// and prints as empty text.
     /// </summary>
-    public FileRecord(string @name, ulong @size, ulong @modified, bool @isHidden, uint @attributes, bool @isReadOnly, bool @isLink, string @hash) {
+    public SearchSummary(string @name, ulong @size, ulong @modified, bool @isHidden, uint @attributes, bool @isReadOnly, bool @isLink, string @hash) {
         this.@name = @name;
         this.@size = @size;
         this.@modified = @modified;
@@ -423,10 +423,10 @@ class FileRecord:
 
     /// <summary>
     /// Gives the same guard against a derived type being equal to a base instance as in
-    /// SourceConfig.
+    /// SearchHit.
     /// </summary>
     protected virtual Type EqualityContract {
-        get { return typeof(FileRecord); }
+        get { return typeof(SearchSummary); }
     }
     
     public string @Name {
@@ -475,7 +475,7 @@ class FileRecord:
         __builder.Append("{");
 
         // The result is always true, so the text ends with a space before "}", e.g.
-        // FileRecord{Name=a.txt, Size=10, ..., Hash=x }.
+        // SearchSummary{Name=a.txt, Size=10, ..., Hash=x }.
         if (PrintMembers(__builder))
         {
             __builder.Append(' ');
@@ -540,13 +540,13 @@ class FileRecord:
     }
 
     /// <summary>
-    /// Two null FileRecord references are equal. A null against a non-null reference is never
+    /// Two null SearchSummary references are equal. A null against a non-null reference is never
     /// equal.
     /// </summary>
-    public static bool operator ==(FileRecord left, FileRecord right) {
+    public static bool operator ==(SearchSummary left, SearchSummary right) {
         return left is null ? right is null : left.Equals(right);
     }
-    public static bool operator !=(FileRecord left, FileRecord right) {
+    public static bool operator !=(SearchSummary left, SearchSummary right) {
         return !(left == right);
     }
     
@@ -570,13 +570,13 @@ class FileRecord:
     }
 
     /// <summary>
-    /// Any argument that is not a FileRecord, including null, ends up as false.
+    /// Any argument that is not a SearchSummary, including null, ends up as false.
     /// </summary>
     public override bool Equals(object obj) {
-        return Equals(obj as FileRecord);
+        return Equals(obj as SearchSummary);
     }
 
-    public virtual bool Equals(FileRecord other) {
+    public virtual bool Equals(SearchSummary other) {
         if (ReferenceEquals(this, other)) {
             return true;
         }
@@ -597,13 +597,13 @@ class FileRecord:
     
 
     // Creates a shallow copy of this record
-    public virtual FileRecord Clone() {
+    public virtual SearchSummary Clone() {
         // Every field is either a value type or a string, so this shallow copy shares no mutable
         // state with the original.
-        return new FileRecord(this);
+        return new SearchSummary(this);
     }
     // Creates a shallow copy of the provided record instance
-    protected FileRecord(FileRecord _original) {
+    protected SearchSummary(SearchSummary _original) {
         @name = _original.@name;
         @size = _original.@size;
         @modified = _original.@modified;

@@ -131,8 +131,8 @@ namespace uniffi.zenmevel_engine {
                     (ref RustCallStatus status) => ZenmevelEngineNative.GetIndexerDiagnostics(pointer, NullableStringConverter.Instance.Lower(sourceId), ref status))));
         }
 
-        public SearchRequest GetSearchResults(string requestId, PageRequest range) {
-            return InvokeWithHandleResult(pointer => SearchRequestConverter.Instance.Lift(
+        public SearchResultsPage GetSearchResults(string requestId, PageRequest range) {
+            return InvokeWithHandleResult(pointer => SearchResultsPageConverter.Instance.Lift(
                 RustCallHelper.CallRust<RustBuffer, EngineError>(EngineErrorConverter.Instance,
                     (ref RustCallStatus status) => ZenmevelEngineNative.GetSearchResults(pointer, StringConverter.Instance.Lower(requestId), PageRequestConverter.Instance.Lower(range), ref status))));
         }
@@ -194,8 +194,8 @@ namespace uniffi.zenmevel_engine {
                 (ref RustCallStatus status) => ZenmevelEngineNative.SaveSources(pointer, ref status)));
         }
 
-        public FileRecord SetEntryValue(string sessionId, SearchQuery query) {
-            return InvokeWithHandleResult(pointer => FileRecordConverter.Instance.Lift(
+        public SearchSummary SetEntryValue(string sessionId, SearchQuery query) {
+            return InvokeWithHandleResult(pointer => SearchSummaryConverter.Instance.Lift(
                 RustCallHelper.CallRust<RustBuffer, EngineError>(EngineErrorConverter.Instance,
                     (ref RustCallStatus status) => ZenmevelEngineNative.Search(pointer, StringConverter.Instance.Lower(sessionId), SearchQueryConverter.Instance.Lower(query), ref status))));
         }

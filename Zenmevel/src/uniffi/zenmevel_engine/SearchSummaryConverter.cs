@@ -2,11 +2,11 @@ namespace uniffi.zenmevel_engine;
 
 using System;
 
-internal class FileRecordConverter: FfiConverterRustBuffer<FileRecord> {
-    public static FileRecordConverter Instance = new FileRecordConverter();
+internal class SearchSummaryConverter: FfiConverterRustBuffer<SearchSummary> {
+    public static SearchSummaryConverter Instance = new SearchSummaryConverter();
 
-    public override FileRecord Read(FfiBuffer buf) {
-      return new FileRecord(
+    public override SearchSummary Read(FfiBuffer buf) {
+      return new SearchSummary(
       StringConverter.Instance.Read(buf),
       UInt64Converter.Instance.Read(buf),
       UInt64Converter.Instance.Read(buf),
@@ -17,7 +17,7 @@ internal class FileRecordConverter: FfiConverterRustBuffer<FileRecord> {
       NullableStringConverter.Instance.Read(buf));
     }
 
-    public override int SizeOf(FileRecord value) {
+    public override int SizeOf(SearchSummary value) {
       return 
       StringConverter.Instance.SizeOf(value.Name) +
       UInt64Converter.Instance.SizeOf(value.Size) +
@@ -29,7 +29,7 @@ internal class FileRecordConverter: FfiConverterRustBuffer<FileRecord> {
       NullableStringConverter.Instance.SizeOf(value.Hash);
     }
 
-    public override void Write(FileRecord value, FfiBuffer buf) {
+    public override void Write(SearchSummary value, FfiBuffer buf) {
       StringConverter.Instance.Write(value.Name, buf);
       UInt64Converter.Instance.Write(value.Size, buf);
       UInt64Converter.Instance.Write(value.Modified, buf);

@@ -1,11 +1,11 @@
 namespace uniffi.zenmevel_engine;
 
 
-internal class SourceConfigConverter: FfiConverterRustBuffer<SourceConfig> {
-    public static SourceConfigConverter Instance = new SourceConfigConverter();
+internal class SearchHitConverter: FfiConverterRustBuffer<SearchHit> {
+    public static SearchHitConverter Instance = new SearchHitConverter();
 
-    public override SourceConfig Read(FfiBuffer buf) {
-      return new SourceConfig(
+    public override SearchHit Read(FfiBuffer buf) {
+      return new SearchHit(
       StringConverter.Instance.Read(buf),
       StringConverter.Instance.Read(buf),
       BooleanConverter.Instance.Read(buf),
@@ -20,7 +20,7 @@ internal class SourceConfigConverter: FfiConverterRustBuffer<SourceConfig> {
       ListConverters.ConfigItems.Read(buf));
     }
 
-    public override int SizeOf(SourceConfig value) {
+    public override int SizeOf(SearchHit value) {
       return 
       StringConverter.Instance.SizeOf(value.Path) +
       StringConverter.Instance.SizeOf(value.Label) +
@@ -36,7 +36,7 @@ internal class SourceConfigConverter: FfiConverterRustBuffer<SourceConfig> {
       ListConverters.ConfigItems.SizeOf(value.Items);
     }
 
-    public override void Write(SourceConfig value, FfiBuffer buf) {
+    public override void Write(SearchHit value, FfiBuffer buf) {
       StringConverter.Instance.Write(value.Path, buf);
       StringConverter.Instance.Write(value.Label, buf);
       BooleanConverter.Instance.Write(value.Recursive, buf);

@@ -1,5 +1,5 @@
 /*
- * Carries a query string with paging, case and scope settings and a list of SourceConfig hits, as
+ * Carries a query string with paging, case and scope settings and a list of SearchHit hits, as
  * an immutable value object. The constructor and `init` accessors set the readonly fields once.
  * Equals, GetHashCode and the operators compare all six fields plus EqualityContract. The hits
  * list is compared and copied by reference, not by its contents. ToString frames PrintMembers
@@ -11,7 +11,7 @@ using System.Runtime.CompilerServices;
 using System.Collections.Generic;
 
 namespace uniffi.zenmevel_engine {
-    internal class SearchRequest: System.IEquatable<SearchRequest> {
+    internal class SearchResultsPage: System.IEquatable<SearchResultsPage> {
         
         readonly string _query;
         readonly ulong _offset;
@@ -22,13 +22,13 @@ namespace uniffi.zenmevel_engine {
         /// The reference is readonly but the List itself is not, so items added to or removed from
         /// it after construction show up through Hits.
         /// </summary>
-        readonly List<SourceConfig> _hits;
+        readonly List<SearchHit> _hits;
 
         /// <summary>
         /// Keeps the caller's list object itself, without copying its items, so the caller and this
         /// instance share it.
         /// </summary>
-        public SearchRequest(string query, ulong offset, ulong limit, bool caseSensitive, string scope, List<SourceConfig> hits) {
+        public SearchResultsPage(string query, ulong offset, ulong limit, bool caseSensitive, string scope, List<SearchHit> hits) {
             this._query = query;
             this._offset = offset;
             this._limit = limit;
@@ -39,7 +39,7 @@ namespace uniffi.zenmevel_engine {
 
         protected virtual Type EqualityContract {
             get {
-                return typeof(SearchRequest);
+                return typeof(SearchResultsPage);
             }
         }
 
@@ -68,7 +68,7 @@ namespace uniffi.zenmevel_engine {
             init => _scope = value;
         }
 
-        public List<SourceConfig> Hits {
+        public List<SearchHit> Hits {
             get => _hits;
             // Replacing Hits in an object initializer swaps in a different list object; it never
             // merges the items.
@@ -107,11 +107,11 @@ namespace uniffi.zenmevel_engine {
             return true;
         }
         
-        public static bool operator !=(SearchRequest left, SearchRequest right) => !(left == right);
+        public static bool operator !=(SearchResultsPage left, SearchResultsPage right) => !(left == right);
         /// <summary>
         /// Null on both sides is equal; null on one side only is unequal.
         /// </summary>
-        public static bool operator ==(SearchRequest left, SearchRequest right) {
+        public static bool operator ==(SearchResultsPage left, SearchResultsPage right) {
             return ReferenceEquals(left, right)
                 || (left is not null
                     && left.Equals(right));
@@ -128,21 +128,21 @@ namespace uniffi.zenmevel_engine {
                 hash = (hash * -1521134295) + EqualityComparer<string>.Default.GetHashCode(Scope);
                 // The list hashes by identity, so two requests with distinct lists holding the
                 // same items usually hash differently.
-                hash = (hash * -1521134295) + EqualityComparer<List<SourceConfig>>.Default.GetHashCode(Hits);
+                hash = (hash * -1521134295) + EqualityComparer<List<SearchHit>>.Default.GetHashCode(Hits);
                 return hash;
             }
         }
 
         public override bool Equals(object obj) {
-            // Non-SearchRequest arguments turn into null through `as` and yield false.
-            return this.Equals(obj as SearchRequest);
+            // Non-SearchResultsPage arguments turn into null through `as` and yield false.
+            return this.Equals(obj as SearchResultsPage);
         }
 
         /// <summary>
         /// The final check compares the hits lists by reference: equal only if both hold the same
         /// list object, or both are null.
         /// </summary>
-        public virtual bool Equals(SearchRequest obj) {
+        public virtual bool Equals(SearchResultsPage obj) {
             return ReferenceEquals(this, obj)
                 || (obj is not null
                     && EqualityContract == obj.EqualityContract
@@ -151,21 +151,21 @@ namespace uniffi.zenmevel_engine {
                     && EqualityComparer<ulong>.Default.Equals(this._limit, obj._limit)
                     && EqualityComparer<bool>.Default.Equals(this._caseSensitive, obj._caseSensitive)
                     && EqualityComparer<string>.Default.Equals(this._scope, obj._scope)
-                    && EqualityComparer<List<SourceConfig>>.Default.Equals(this._hits, obj._hits));
+                    && EqualityComparer<List<SearchHit>>.Default.Equals(this._hits, obj._hits));
         }
 
         /// <summary>
         /// The copy shares the hits list with the original, so a change to the list through either
         /// one shows in both.
         /// </summary>
-        public virtual SearchRequest Clone() {
-            return new SearchRequest(this);
+        public virtual SearchResultsPage Clone() {
+            return new SearchResultsPage(this);
         }
 
         /// <summary>
         /// Copies field by field; _hits copies only the reference.
         /// </summary>
-        protected SearchRequest(SearchRequest original) {
+        protected SearchResultsPage(SearchResultsPage original) {
             this._query = original._query;
             this._offset = original._offset;
             this._limit = original._limit;
@@ -177,7 +177,7 @@ namespace uniffi.zenmevel_engine {
         /// <summary>
         /// Deconstruction hands out the same list object that the instance holds, not a copy.
         /// </summary>
-        public void Deconstruct(out string query, out ulong offset, out ulong limit, out bool caseSensitive, out string scope, out List<SourceConfig> hits) {
+        public void Deconstruct(out string query, out ulong offset, out ulong limit, out bool caseSensitive, out string scope, out List<SearchHit> hits) {
             query = this.Query;
             offset = this.Offset;
             limit = this.Limit;
