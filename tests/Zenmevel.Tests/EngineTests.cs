@@ -26,10 +26,10 @@ namespace Zenmevel.Tests
             File.WriteAllText(Path.Combine(root, "other.txt"), "dddd");
             File.WriteAllText(Path.Combine(root, "reports", "report4.txt"), "eeeee");
             engine = new ZenmevelEngine("test-user", Path.Combine(root, "engine.log"), root);
-            var snapshot = engine.GetRecordByQuery(new CustomFolderSpec(root, NoWeights(), new List<string>(), CustomIndexUpdateType.Never, 0, 0, 0, false));
+            var snapshot = engine.AddFolderSourceWithOptions(new CustomFolderSpec(root, NoWeights(), new List<string>(), CustomIndexUpdateType.Never, 0, 0, 0, false));
             Assert.Equal(SourceState.Ready, snapshot.State);
             Assert.Equal(6u, snapshot.ItemCount);
-            engine.DeletePage("s1");
+            engine.OpenSession("s1");
         }
 
         public void Dispose()
@@ -74,7 +74,7 @@ namespace Zenmevel.Tests
         [Fact]
         public void KeywordSearchPagesWithTheSessionCursor()
         {
-            var summary = engine.SetEntryValue("s1", Query("REPORT"));
+            var summary = engine.Search("s1", Query("REPORT"));
             Assert.Equal("s1", summary.Name);
             Assert.Equal(5ul, summary.Modified);
 
@@ -95,8 +95,8 @@ namespace Zenmevel.Tests
         [Fact]
         public void StaleCursorIsAnsweredWithTheCurrentOne()
         {
-            var first = engine.SetEntryValue("s1", Query("report"));
-            var second = engine.SetEntryValue("s1", Query("other"));
+            var first = engine.Search("s1", Query("report"));
+            var second = engine.Search("s1", Query("other"));
             var error = Assert.Throws<EngineError.NumberFailure>(() => engine.GetSearchResults("s1", new PageRequest(first.Size, 0, 10)));
             Assert.Equal(second.Size, error.Value);
             Assert.Equal("other.txt", All(second).Single().Label);
@@ -105,10 +105,10 @@ namespace Zenmevel.Tests
         [Fact]
         public void ExtensionAndFoldersOnlyFiltersNarrowTheHits()
         {
-            var txt = All(engine.SetEntryValue("s1", Query("report", extensions: new List<string> { ".txt" })));
+            var txt = All(engine.Search("s1", Query("report", extensions: new List<string> { ".txt" })));
             Assert.Equal(new[] { "report1.txt", "report2.txt", "report4.txt" }, txt.Select(h => h.Label).OrderBy(n => n));
 
-            var folders = All(engine.SetEntryValue("s1", Query("report", files: false)));
+            var folders = All(engine.Search("s1", Query("report", files: false)));
             Assert.Equal("reports", folders.Single().Label);
             Assert.True(folders.Single().Recursive);
             Assert.Null(folders.Single().MaxBytes);
@@ -117,18 +117,18 @@ namespace Zenmevel.Tests
         [Fact]
         public void SortsByNameAndSize()
         {
-            var byName = All(engine.SetEntryValue("s1", Query("report", sortBy: SortBy.FileName, descending: true)));
+            var byName = All(engine.Search("s1", Query("report", sortBy: SortBy.FileName, descending: true)));
             Assert.Equal(new[] { "reports", "report4.txt", "report3.md", "report2.txt", "report1.txt" }, byName.Select(h => h.Label));
 
-            var bySize = All(engine.SetEntryValue("s1", Query("report", folders: false, sortBy: SortBy.Size)));
+            var bySize = All(engine.Search("s1", Query("report", folders: false, sortBy: SortBy.Size)));
             Assert.Equal(new[] { "report1.txt", "report2.txt", "report3.md", "report4.txt" }, bySize.Select(h => h.Label));
         }
 
         [Fact]
         public void FacetSummaryCountsResultsPerExtension()
         {
-            var summary = engine.SetEntryValue("s1", Query("report"));
-            var facets = engine.UpdateRecord("s1", new FacetSummaryRequest(summary.Size, "facet-1", new List<FacetGroup>(), null, false));
+            var summary = engine.Search("s1", Query("report"));
+            var facets = engine.GetFacetSummary("s1", new FacetSummaryRequest(summary.Size, "facet-1", new List<FacetGroup>(), null, false));
             Assert.True(facets.IsReady);
             Assert.Equal(4ul, facets.fileCount);
             Assert.Equal(1ul + 2 + 3 + 5, facets.IndexedSize);
@@ -136,7 +136,7 @@ namespace Zenmevel.Tests
             Assert.Equal(3ul, perExtension["txt"]);
             Assert.Equal(1ul, perExtension["md"]);
 
-            var grouped = engine.UpdateRecord("s1", new FacetSummaryRequest(summary.Size, "facet-2",
+            var grouped = engine.GetFacetSummary("s1", new FacetSummaryRequest(summary.Size, "facet-2",
                 new List<FacetGroup> { new FacetGroup("documents", new List<string> { "md" }) },
                 new FacetFilter(includeFiles: true, includeFolders: false, includedPaths: new List<string> { "md" }, excludedPaths: new List<string>()), false));
             Assert.Equal(1ul, grouped.Added.Single(p => p.Path == "documents").Size);
@@ -146,15 +146,15 @@ namespace Zenmevel.Tests
         [Fact]
         public void SourcesAndDiagnosticsNameTheIndexedFolder()
         {
-            var source = engine.ListRecords().Single();
+            var source = engine.GetSourceInfos().Single();
             Assert.Equal(root, source.Root);
             Assert.Equal(SourceKind.Folder, source.Kind);
-            Assert.Contains(root, engine.GetDisplayText(null));
-            Assert.Contains(root, engine.GetDisplayText(root));
-            Assert.DoesNotContain(root, engine.GetDisplayText("/no/such/source"));
+            Assert.Contains(root, engine.GetIndexerDiagnostics(null));
+            Assert.Contains(root, engine.GetIndexerDiagnostics(root));
+            Assert.DoesNotContain(root, engine.GetIndexerDiagnostics("/no/such/source"));
 
-            Assert.True(engine.HasEntry(root));
-            Assert.Empty(engine.ListRecords());
+            Assert.True(engine.RemoveSource(root));
+            Assert.Empty(engine.GetSourceInfos());
         }
 
         [Fact]
@@ -165,9 +165,9 @@ namespace Zenmevel.Tests
                 new List<PriorityRank>(),
                 new List<PriorityEntry> { new PriorityEntry(Priority.Ignored, "\\.md$", false, true) },
                 new List<PriorityLabel>());
-            engine.UpdateSettings(rules, new List<string> { Path.Combine(root, "other.txt") });
+            engine.UpdatePriorityRules(rules, new List<string> { Path.Combine(root, "other.txt") });
 
-            var hits = All(engine.SetEntryValue("s1", Query("r", folders: false)));
+            var hits = All(engine.Search("s1", Query("r", folders: false)));
             Assert.Equal("report4.txt", hits.First().Label);
             Assert.DoesNotContain(hits, h => h.Label == "report3.md" || h.Label == "other.txt");
         }
@@ -175,19 +175,19 @@ namespace Zenmevel.Tests
         [Fact]
         public void SearchOnAReleasedSessionFailsWithUnitFailure()
         {
-            engine.RemoveEntry("s1");
-            Assert.Throws<EngineError.UnitFailure>(() => engine.SetEntryValue("s1", Query("report")));
-            Assert.Throws<EngineError.UnitFailure>(() => engine.RemoveEntry("s1"));
+            engine.ReleaseSession("s1");
+            Assert.Throws<EngineError.UnitFailure>(() => engine.Search("s1", Query("report")));
+            Assert.Throws<EngineError.UnitFailure>(() => engine.ReleaseSession("s1"));
         }
 
         [Fact]
         public void MissingFolderIsReportedAsASourceInError()
         {
             var missing = Path.Combine(root, "missing");
-            var snapshot = engine.GetRecordByQuery(new CustomFolderSpec(missing, NoWeights(), new List<string>(), CustomIndexUpdateType.Never, 0, 0, 0, false));
+            var snapshot = engine.AddFolderSourceWithOptions(new CustomFolderSpec(missing, NoWeights(), new List<string>(), CustomIndexUpdateType.Never, 0, 0, 0, false));
             Assert.Equal(SourceState.Error, snapshot.State);
             Assert.NotNull(snapshot.LastError);
-            Assert.Throws<EngineError.TextFailure>(() => engine.GetPageByPath(Path.Combine(root, "never-added")));
+            Assert.Throws<EngineError.TextFailure>(() => engine.RebuildFolderSource(Path.Combine(root, "never-added")));
         }
     }
 }
@@ -294,7 +294,7 @@ namespace Zenmevel.Tests.Engine
             Assert.Equal(Path.Combine(root, "reports", "report4.txt"), report4.Path);
             Assert.Equal(5ul, report4.Size);
             Assert.True(seen.Single(h => h.FileName == "reports").IsFolder);
-            raw.ClearAll(); // as ApplyIndexChanges ends, without an engine error
+            raw.SaveSources(); // as ApplyIndexChanges ends, without an engine error
         }
 
         [Fact]
@@ -373,7 +373,7 @@ namespace Zenmevel.Tests.Engine
             Assert.Empty(await search.GetSearchResults(token, 0, 10));
             // Queued behind the release on the engine's exclusive scheduler.
             await search.SearchByScore(Param("other"), new SearchSessionToken());
-            Assert.Throws<uniffi.zenmevel_engine.EngineError.UnitFailure>(() => raw.RemoveEntry(summary.SessionId));
+            Assert.Throws<uniffi.zenmevel_engine.EngineError.UnitFailure>(() => raw.ReleaseSession(summary.SessionId));
         }
 
         [Fact]
@@ -381,7 +381,7 @@ namespace Zenmevel.Tests.Engine
         {
             var token = new SearchSessionToken();
             var first = await search.SearchByScore(Param("report"), token);
-            raw.RemoveEntry(first.SessionId);
+            raw.ReleaseSession(first.SessionId);
 
             var lost = await search.SearchByScore(Param("report"), token);
             Assert.Equal(0, lost.TotalCount);

@@ -260,7 +260,7 @@ namespace Zenmevel.Tests
             System.IO.File.WriteAllText(System.IO.Path.Combine(root, "other.txt"), "dddd");
             System.IO.File.WriteAllText(System.IO.Path.Combine(root, "reports", "report4.txt"), "eee");
             engine = new uniffi.zenmevel_engine.ZenmevelEngine("test-user", System.IO.Path.Combine(root, "engine.log"), root);
-            engine.GetRecordByQuery(new uniffi.zenmevel_engine.CustomFolderSpec(root,
+            engine.AddFolderSourceWithOptions(new uniffi.zenmevel_engine.CustomFolderSpec(root,
                 new uniffi.zenmevel_engine.ScoringWeights(new List<uniffi.zenmevel_engine.PriorityNote>(), new List<uniffi.zenmevel_engine.PriorityRank>(),
                     new List<uniffi.zenmevel_engine.PriorityEntry>(), new List<uniffi.zenmevel_engine.PriorityLabel>()),
                 new List<string>(), uniffi.zenmevel_engine.CustomIndexUpdateType.Never, 0, 0, 0, false));

@@ -175,7 +175,7 @@ internal class FileSearchEngine : IEngineTestService
         // never watches a volume the engine rejected.
         try
         {
-          var snapshot = engine.GetRecordByFilter(BuildVolumeRequest(volume));
+          var snapshot = engine.AddNtfsSourceWithOptions(BuildVolumeRequest(volume));
           UpdateSourceState(StringResources.GetString(57676), snapshot);
         }
         catch (uniffi.zenmevel_engine.EngineError e)
@@ -199,7 +199,7 @@ internal class FileSearchEngine : IEngineTestService
       {
         try
         {
-          var snapshot = engine.GetRecordByQuery(BuildCustomIndexRequest(custom));
+          var snapshot = engine.AddFolderSourceWithOptions(BuildCustomIndexRequest(custom));
           UpdateSourceState(StringResources.GetString(58002), snapshot);
         }
         catch (uniffi.zenmevel_engine.EngineError e)
@@ -245,9 +245,9 @@ internal class FileSearchEngine : IEngineTestService
   {
     try
     {
-      // Blank or whitespace input is passed to GetDisplayText as null; the result is null when no
+      // Blank or whitespace input is passed to GetIndexerDiagnostics as null; the result is null when no
       // engine runs, on engine errors, or after disposal.
-      return engine?.GetDisplayText(string.IsNullOrWhiteSpace(directoryOrDriveLetter) ? null : directoryOrDriveLetter);
+      return engine?.GetIndexerDiagnostics(string.IsNullOrWhiteSpace(directoryOrDriveLetter) ? null : directoryOrDriveLetter);
     }
     catch (uniffi.zenmevel_engine.EngineError ex)
     {
@@ -261,7 +261,7 @@ internal class FileSearchEngine : IEngineTestService
   }
 
   /// <summary>
-  /// Normalizes each path, drops empty results and case-only duplicates, then calls HasEntry once
+  /// Normalizes each path, drops empty results and case-only duplicates, then calls RemoveSource once
   /// per remaining path; e.g. "d:" and "D:" yield a single call. An engine error on one path is
   /// logged and the rest still run; disposal ends the loop.
   /// </summary>
@@ -277,7 +277,7 @@ internal class FileSearchEngine : IEngineTestService
     {
       try
       {
-        engine.HasEntry(path);
+        engine.RemoveSource(path);
       }
       catch (uniffi.zenmevel_engine.EngineError e)
       {
@@ -291,7 +291,7 @@ internal class FileSearchEngine : IEngineTestService
   }
 
   /// <summary>
-  /// Returns the engine's PageExists answer for the given index path; false when no engine runs, on
+  /// Returns the engine's PollSource answer for the given index path; false when no engine runs, on
   /// engine error or after disposal.
   /// </summary>
   private bool TryRemoveSource(string indexPath)
@@ -304,7 +304,7 @@ internal class FileSearchEngine : IEngineTestService
 
     try
     {
-      return engine.PageExists(indexPath);
+      return engine.PollSource(indexPath);
     }
     catch (uniffi.zenmevel_engine.EngineError e)
     {
@@ -372,7 +372,7 @@ internal class FileSearchEngine : IEngineTestService
 
     var volumeRoot = NormalizeIndexPath(volume.Name, IndexerType.Ntfs);
     var stopwatch = Stopwatch.StartNew();
-    // Runs HasEntry for the volume root on the exclusive scheduler and blocks with Wait, so this
+    // Runs RemoveSource for the volume root on the exclusive scheduler and blocks with Wait, so this
     // handler returns only after the engine call finished, and its duration can be logged.
     Task.Factory.StartNew(
       () => RescanPaths(new[] { volumeRoot }),
@@ -413,7 +413,7 @@ internal class FileSearchEngine : IEngineTestService
         {
           try
           {
-            engine.GetRecordByFilter(BuildVolumeRequest(volume));
+            engine.AddNtfsSourceWithOptions(BuildVolumeRequest(volume));
             return true;
           }
           catch (uniffi.zenmevel_engine.EngineError.LabelFailure)
@@ -469,11 +469,11 @@ internal class FileSearchEngine : IEngineTestService
       return;
     }
 
-    // An engine error from ClearAll is logged and shutdown continues; a disposed engine means it
+    // An engine error from SaveSources is logged and shutdown continues; a disposed engine means it
     // is already gone, so the remaining steps are skipped.
     try
     {
-      engine.ClearAll();
+      engine.SaveSources();
     }
     catch (uniffi.zenmevel_engine.EngineError e)
     {
@@ -556,11 +556,11 @@ internal class FileSearchEngine : IEngineTestService
 
     try
     {
-      // NTFS sources go through GetPageByName, all others through GetPageByPath.
+      // NTFS sources go through RebuildNtfsSource, all others through RebuildFolderSource.
       if (type == IndexerType.Ntfs)
-        engine.GetPageByName(normalizedPath);
+        engine.RebuildNtfsSource(normalizedPath);
       else
-        engine.GetPageByPath(normalizedPath);
+        engine.RebuildFolderSource(normalizedPath);
 
       // True only when the wait for this path settled and no restart swapped the engine in the
       // meantime.
@@ -595,7 +595,7 @@ internal class FileSearchEngine : IEngineTestService
     var removedCustomFolderList = removedCustomFolders?.ToList() ?? new List<CustomFolderIndex>();
 
     // Waits without a timeout for StartEngine or another ApplyIndexChanges to finish; everything
-    // through the final ClearAll runs under this lock.
+    // through the final SaveSources runs under this lock.
     await serviceOperationLock.WaitAsync();
     var engineMissing = false;
     try
@@ -615,7 +615,7 @@ internal class FileSearchEngine : IEngineTestService
           .Concat(excludePathList.Select(p => NormalizeIndexPath(p, IndexerType.Ntfs)))
           .ToList();
         // Settings and default excludes are built only when rebuildEngine is set; null here skips
-        // the UpdateSettings step below.
+        // the UpdatePriorityRules step below.
         var indexerSettings = rebuildEngine ? BuildEngineSettings() : null;
         var excludedPaths = rebuildEngine ? GetDefaultExcludes() : null;
         var customIndexes = removedCustomFolderList.Select(BuildCustomIndexRequest).ToList();
@@ -636,7 +636,7 @@ internal class FileSearchEngine : IEngineTestService
           }
         }
 
-        // Engine calls run on the thread pool in a fixed order: HasEntry pass, UpdateSettings,
+        // Engine calls run on the thread pool in a fixed order: RemoveSource pass, UpdatePriorityRules,
         // removed custom folders, volumes, added custom folders. Each step logs its own errors and
         // moves on; disposal ends the batch but keeps the paths collected so far.
         var addedPaths = await Task.Run(() =>
@@ -653,7 +653,7 @@ internal class FileSearchEngine : IEngineTestService
             {
               try
               {
-                engine.UpdateSettings(indexerSettings, excludedPaths);
+                engine.UpdatePriorityRules(indexerSettings, excludedPaths);
               }
               catch (uniffi.zenmevel_engine.EngineError e)
               {
@@ -665,7 +665,7 @@ internal class FileSearchEngine : IEngineTestService
             {
               try
               {
-                UpdateSourceState(StringResources.GetString(56592), engine.GetPageByQuery(spec));
+                UpdateSourceState(StringResources.GetString(56592), engine.UpdateFolderSourceOptions(spec));
               }
               catch (uniffi.zenmevel_engine.EngineError e)
               {
@@ -677,7 +677,7 @@ internal class FileSearchEngine : IEngineTestService
             {
               try
               {
-                UpdateSourceState(StringResources.GetString(56991), engine.GetRecordByFilter(request));
+                UpdateSourceState(StringResources.GetString(56991), engine.AddNtfsSourceWithOptions(request));
                 // Only paths whose engine call succeeded are collected, so the wait below covers
                 // just those sources; LabelFailure is logged at debug level and the path left out.
                 results.Add(NormalizeIndexPath(path, IndexerType.Ntfs));
@@ -696,7 +696,7 @@ internal class FileSearchEngine : IEngineTestService
             {
               try
               {
-                UpdateSourceState(StringResources.GetString(55881), engine.GetRecordByQuery(request));
+                UpdateSourceState(StringResources.GetString(55881), engine.AddFolderSourceWithOptions(request));
                 results.Add(NormalizeIndexPath(path, IndexerType.Other));
               }
               catch (uniffi.zenmevel_engine.EngineError.LabelFailure)
@@ -717,14 +717,14 @@ internal class FileSearchEngine : IEngineTestService
           return results;
         });
 
-        // The wait result is not checked; an empty list returns true at once, so ClearAll then
+        // The wait result is not checked; an empty list returns true at once, so SaveSources then
         // follows without any wait.
         await WaitForEngineIdle(engine, addedPaths);
         await Task.Run(() =>
         {
           try
           {
-            engine.ClearAll();
+            engine.SaveSources();
           }
           catch (uniffi.zenmevel_engine.EngineError e)
           {
@@ -753,7 +753,7 @@ internal class FileSearchEngine : IEngineTestService
   public async Task RemoveCustomFolderIndex(string path)
   {
     // Only the first configured custom folder whose path matches, ignoring case, is acted on.
-    // PageExists runs on the thread pool and a false answer is logged as a warning; no match at
+    // PollSource runs on the thread pool and a false answer is logged as a warning; no match at
     // all is logged as an error.
     foreach (var custom in settings.CustomFolderIndexes)
     {
@@ -810,7 +810,7 @@ internal class FileSearchEngine : IEngineTestService
 
     try
     {
-      var records = engine.ListRecords();
+      var records = engine.GetSourceInfos();
       return new AllIndexerInfo
       {
         Indexers = records.Select(ToIndexerInfo).ToList()
@@ -878,12 +878,12 @@ internal class FileSearchEngine : IEngineTestService
   {
     try
     {
-      // Each WaitForAllIdle or HasAnyTag call blocks for at most IndexerQueryTimeoutMs. A false
+      // Each WaitForSources or WaitForSourceIds call blocks for at most IndexerQueryTimeoutMs. A false
       // answer repeats the call, and between calls a replaced engine ends the wait with false.
       // There is no overall limit: this returns only when idle, replaced or disposed.
       while (paths == null
-        ? !engine.WaitForAllIdle(IndexerQueryTimeoutMs)
-        : !engine.HasAnyTag(paths, IndexerQueryTimeoutMs))
+        ? !engine.WaitForSources(IndexerQueryTimeoutMs)
+        : !engine.WaitForSourceIds(paths, IndexerQueryTimeoutMs))
       {
         if (this.engine != engine)
         {
@@ -961,7 +961,7 @@ internal class FileSearchEngine : IEngineTestService
     List<uniffi.zenmevel_engine.SourceSnapshot> records;
     try
     {
-      records = engine.ListRecords();
+      records = engine.GetSourceInfos();
     }
     catch (uniffi.zenmevel_engine.EngineError e)
     {
@@ -1039,22 +1039,22 @@ internal class FileSearchEngine : IEngineTestService
 
       try
       {
-        // canRetry holds the isNew flag from AcquireSessionHandle, so DeletePage is called only
+        // canRetry holds the isNew flag from AcquireSessionHandle, so OpenSession is called only
         // for a freshly created session id.
         if (canRetry)
         {
-          engine.DeletePage(session.SessionId);
+          engine.OpenSession(session.SessionId);
         }
 
         searchParams.CancellationToken.ThrowIfCancellationRequested();
         // A fresh id per search lets the cancellation callback name exactly this request in
-        // RemovePath; the registration is removed as soon as SetEntryValue returns.
+        // CancelRequest; the registration is removed as soon as Search returns.
         var searchId = Guid.NewGuid().ToString();
         using (searchParams.CancellationToken.Register(() =>
           {
             try
             {
-              engine.RemovePath(searchId);
+              engine.CancelRequest(searchId);
             }
             catch (uniffi.zenmevel_engine.EngineError e)
             {
@@ -1065,7 +1065,7 @@ internal class FileSearchEngine : IEngineTestService
             }
           }))
         {
-          var record = engine.SetEntryValue(session.SessionId, BuildSearchRequest(searchParams, searchId, sortBy, sortDirection));
+          var record = engine.Search(session.SessionId, BuildSearchRequest(searchParams, searchId, sortBy, sortDirection));
           // The record's Size becomes the session cursor for later paging and facet calls.
           // Modified is the hit count, capped to int.MaxValue, e.g. 5,000,000,000 becomes
           // 2,147,483,647.
@@ -1154,7 +1154,7 @@ internal class FileSearchEngine : IEngineTestService
           {
             try
             {
-              engine.RemovePath(requestId);
+              engine.CancelRequest(requestId);
             }
             catch (uniffi.zenmevel_engine.EngineError e)
             {
@@ -1170,12 +1170,12 @@ internal class FileSearchEngine : IEngineTestService
           {
             // NumberFailure carries a replacement cursor in Value; it is stored on the session and
             // the call retried once, and a second failure goes to the outer handlers.
-            entry = engine.UpdateRecord(session.SessionId, BuildFacetRequest(session.Cursor, requestId));
+            entry = engine.GetFacetSummary(session.SessionId, BuildFacetRequest(session.Cursor, requestId));
           }
           catch (uniffi.zenmevel_engine.EngineError.NumberFailure e)
           {
             session.Cursor = e.Value;
-            entry = engine.UpdateRecord(session.SessionId, BuildFacetRequest(session.Cursor, requestId));
+            entry = engine.GetFacetSummary(session.SessionId, BuildFacetRequest(session.Cursor, requestId));
           }
 
           // Until IsReady is set no statistics are returned. Then Added pairs become extension
@@ -1730,7 +1730,7 @@ internal class FileSearchEngine : IEngineTestService
   /// <summary>
   /// Returns the existing session with isNew false, or creates one with a new GUID id and hooks the
   /// token's SessionDisposed event. That handler removes the entry and, if it was still present and
-  /// an engine runs, queues RemoveEntry on the exclusive scheduler; a session already dropped
+  /// an engine runs, queues ReleaseSession on the exclusive scheduler; a session already dropped
   /// elsewhere causes no engine call.
   /// </summary>
   private SearchSession AcquireSessionHandle(SearchSessionToken token, out bool isNew)
@@ -1758,7 +1758,7 @@ internal class FileSearchEngine : IEngineTestService
           {
             try
             {
-              currentEngine.RemoveEntry(archivedSession.SessionId);
+              currentEngine.ReleaseSession(archivedSession.SessionId);
             }
             catch (uniffi.zenmevel_engine.EngineError e)
             {
@@ -1806,7 +1806,7 @@ internal class FileSearchEngine : IEngineTestService
   }
 
   /// <summary>
-  /// Empties the map under the lock, then calls RemoveEntry outside it so no engine call runs while
+  /// Empties the map under the lock, then calls ReleaseSession outside it so no engine call runs while
   /// sessionsLock is held. It reads this.engine, so it must run before the engine is swapped out;
   /// disposal stops the loop.
   /// </summary>
@@ -1829,7 +1829,7 @@ internal class FileSearchEngine : IEngineTestService
     {
       try
       {
-        currentEngine.RemoveEntry(session.SessionId);
+        currentEngine.ReleaseSession(session.SessionId);
       }
       catch (uniffi.zenmevel_engine.EngineError ex)
       {
@@ -1996,7 +1996,7 @@ internal class FileSearchEngine : IEngineTestService
     {
       try
       {
-        var matchingIndexer = currentEngine.ListRecords().FirstOrDefault(indexer =>
+        var matchingIndexer = currentEngine.GetSourceInfos().FirstOrDefault(indexer =>
           string.Equals(indexer.Name, targetName, StringComparison.OrdinalIgnoreCase));
         if (matchingIndexer != null)
         {

@@ -10,25 +10,25 @@ namespace uniffi.zenmevel_engine {
     /// library.
     /// </summary>
     internal interface ObjectBase : IDisposable {
-        SourceSnapshot GetRecordByFilter(AddNtfsVolumePayload options);
-        SourceSnapshot GetRecordByQuery(CustomFolderSpec spec);
-        SourceSnapshot GetPageByQuery(CustomFolderSpec spec);
-        SourceSnapshot GetPageByName(string volume);
-        SourceSnapshot GetPageByPath(string path);
-        bool HasEntry(string sourceId);
-        bool PageExists(string sourceId);
-        List<SourceSnapshot> ListRecords();
-        string GetDisplayText(string sourceId);
-        void UpdateSettings(ScoringWeights rules, List<string> paths);
-        bool WaitForAllIdle(ulong timeoutMs);
-        bool HasAnyTag(List<string> sourceIds, ulong timeoutMs);
-        void DeletePage(string sessionId);
-        void RemoveEntry(string sessionId);
-        SearchSummary SetEntryValue(string sessionId, SearchQuery query);
+        SourceSnapshot AddNtfsSourceWithOptions(AddNtfsVolumePayload options);
+        SourceSnapshot AddFolderSourceWithOptions(CustomFolderSpec spec);
+        SourceSnapshot UpdateFolderSourceOptions(CustomFolderSpec spec);
+        SourceSnapshot RebuildNtfsSource(string volume);
+        SourceSnapshot RebuildFolderSource(string path);
+        bool RemoveSource(string sourceId);
+        bool PollSource(string sourceId);
+        List<SourceSnapshot> GetSourceInfos();
+        string GetIndexerDiagnostics(string sourceId);
+        void UpdatePriorityRules(ScoringWeights rules, List<string> paths);
+        bool WaitForSources(ulong timeoutMs);
+        bool WaitForSourceIds(List<string> sourceIds, ulong timeoutMs);
+        void OpenSession(string sessionId);
+        void ReleaseSession(string sessionId);
+        SearchSummary Search(string sessionId, SearchQuery query);
         SearchResultsPage GetSearchResults(string sessionId, PageRequest range);
-        FacetSummary UpdateRecord(string sessionId, FacetSummaryRequest query);
-        void RemovePath(string requestId);
-        void ClearAll();
+        FacetSummary GetFacetSummary(string sessionId, FacetSummaryRequest query);
+        void CancelRequest(string requestId);
+        void SaveSources();
         void Shutdown();
     }
 

@@ -79,13 +79,13 @@ namespace uniffi.zenmevel_engine {
             }
         }
 
-        public SourceSnapshot GetRecordByPath(string path) {
+        public SourceSnapshot AddFolderSource(string path) {
             return InvokeWithHandleResult(pointer => SourceSnapshotConverter.Instance.Lift(
                 RustCallHelper.CallRust<RustBuffer, EngineError>(EngineErrorConverter.Instance,
                     (ref RustCallStatus status) => ZenmevelEngineNative.AddFolderSource(pointer, StringConverter.Instance.Lower(path), ref status))));
         }
 
-        public SourceSnapshot GetRecordByQuery(CustomFolderSpec state) {
+        public SourceSnapshot AddFolderSourceWithOptions(CustomFolderSpec state) {
             return InvokeWithHandleResult(pointer => SourceSnapshotConverter.Instance.Lift(
                 RustCallHelper.CallRust<RustBuffer, EngineError>(EngineErrorConverter.Instance,
                     (ref RustCallStatus status) => ZenmevelEngineNative.AddFolderSourceWithOptions(pointer, CustomFolderSpecConverter.Instance.Lower(state), ref status))));
@@ -97,35 +97,35 @@ namespace uniffi.zenmevel_engine {
                     (ref RustCallStatus status) => ZenmevelEngineNative.AddNtfsSource(pointer, StringConverter.Instance.Lower(volume), ref status))));
         }
 
-        public SourceSnapshot GetRecordByFilter(AddNtfsVolumePayload options) {
+        public SourceSnapshot AddNtfsSourceWithOptions(AddNtfsVolumePayload options) {
             return InvokeWithHandleResult(pointer => SourceSnapshotConverter.Instance.Lift(
                 RustCallHelper.CallRust<RustBuffer, EngineError>(EngineErrorConverter.Instance,
                     (ref RustCallStatus status) => ZenmevelEngineNative.AddNtfsSourceWithOptions(pointer, AddNtfsVolumePayloadConverter.Instance.Lower(options), ref status))));
         }
 
-        public SourceSnapshot GetRecordByOptions(PersistedSource options) {
+        public SourceSnapshot AddPersistedSource(PersistedSource options) {
             return InvokeWithHandleResult(pointer => SourceSnapshotConverter.Instance.Lift(
                 RustCallHelper.CallRust<RustBuffer, EngineError>(EngineErrorConverter.Instance,
                     (ref RustCallStatus status) => ZenmevelEngineNative.AddPersistedSource(pointer, PersistedSourceConverter.Instance.Lower(options), ref status))));
         }
 
-        public void RemovePath(string requestId) {
+        public void CancelRequest(string requestId) {
             InvokeWithHandle(pointer => RustCallHelper.CallRustVoidDefault(
                 (ref RustCallStatus status) => ZenmevelEngineNative.CancelRequest(pointer, StringConverter.Instance.Lower(requestId), ref status)));
         }
 
-        public void RemoveName(string path) {
+        public void DumpSourcesRaw(string path) {
             InvokeWithHandle(pointer => RustCallHelper.CallRustVoid<EngineError>(EngineErrorConverter.Instance,
                 (ref RustCallStatus status) => ZenmevelEngineNative.DumpSourcesRaw(pointer, StringConverter.Instance.Lower(path), ref status)));
         }
 
-        public FacetSummary UpdateRecord(string query, FacetSummaryRequest options) {
+        public FacetSummary GetFacetSummary(string query, FacetSummaryRequest options) {
             return InvokeWithHandleResult(pointer => FacetSummaryConverter.Instance.Lift(
                 RustCallHelper.CallRust<RustBuffer, EngineError>(EngineErrorConverter.Instance,
                     (ref RustCallStatus status) => ZenmevelEngineNative.GetFacetSummary(pointer, StringConverter.Instance.Lower(query), FacetSummaryRequestConverter.Instance.Lower(options), ref status))));
         }
 
-        public string GetDisplayText(string sourceId) {
+        public string GetIndexerDiagnostics(string sourceId) {
             return InvokeWithHandleResult(pointer => StringConverter.Instance.Lift(
                 RustCallHelper.CallRust<RustBuffer, EngineError>(EngineErrorConverter.Instance,
                     (ref RustCallStatus status) => ZenmevelEngineNative.GetIndexerDiagnostics(pointer, NullableStringConverter.Instance.Lower(sourceId), ref status))));
@@ -137,64 +137,64 @@ namespace uniffi.zenmevel_engine {
                     (ref RustCallStatus status) => ZenmevelEngineNative.GetSearchResults(pointer, StringConverter.Instance.Lower(requestId), PageRequestConverter.Instance.Lower(range), ref status))));
         }
 
-        public List<SourceInfo> ListPages() {
+        public List<SourceInfo> GetSourceDebugInfos() {
             return InvokeWithHandleResult(pointer => ListConverters.SourceInfos.Lift(
                 RustCallHelper.CallRust<RustBuffer, EngineError>(EngineErrorConverter.Instance,
                     (ref RustCallStatus status) => ZenmevelEngineNative.GetSourceDebugInfos(pointer, ref status))));
         }
 
-        public List<SourceSnapshot> ListRecords() {
+        public List<SourceSnapshot> GetSourceInfos() {
             return InvokeWithHandleResult(pointer => ListConverters.SourceSnapshots.Lift(
                 RustCallHelper.CallRust<RustBuffer, EngineError>(EngineErrorConverter.Instance,
                     (ref RustCallStatus status) => ZenmevelEngineNative.GetSourceInfos(pointer, ref status))));
         }
 
-        public ItemRecord SetPageTitle(string path, SingleInt depth) {
+        public ItemRecord GetTree(string path, SingleInt depth) {
             return InvokeWithHandleResult(pointer => ItemRecordConverter.Instance.Lift(
                 RustCallHelper.CallRust<RustBuffer, EngineError>(EngineErrorConverter.Instance,
                     (ref RustCallStatus status) => ZenmevelEngineNative.GetTree(pointer, StringConverter.Instance.Lower(path), SingleIntConverter.Instance.Lower(depth), ref status))));
         }
 
-        public void DeletePage(string sessionId) {
+        public void OpenSession(string sessionId) {
             InvokeWithHandle(pointer => RustCallHelper.CallRustVoid<EngineError>(EngineErrorConverter.Instance,
                 (ref RustCallStatus status) => ZenmevelEngineNative.OpenSession(pointer, StringConverter.Instance.Lower(sessionId), ref status)));
         }
 
-        public bool PageExists(string sourceId) {
+        public bool PollSource(string sourceId) {
             return InvokeWithHandleResult(pointer => BooleanConverter.Instance.Lift(
                 RustCallHelper.CallRust<sbyte, EngineError>(EngineErrorConverter.Instance,
                     (ref RustCallStatus status) => ZenmevelEngineNative.PollSource(pointer, StringConverter.Instance.Lower(sourceId), ref status))));
         }
 
-        public SourceSnapshot GetPageByPath(string path) {
+        public SourceSnapshot RebuildFolderSource(string path) {
             return InvokeWithHandleResult(pointer => SourceSnapshotConverter.Instance.Lift(
                 RustCallHelper.CallRust<RustBuffer, EngineError>(EngineErrorConverter.Instance,
                     (ref RustCallStatus status) => ZenmevelEngineNative.RebuildFolderSource(pointer, StringConverter.Instance.Lower(path), ref status))));
         }
 
-        public SourceSnapshot GetPageByName(string volume) {
+        public SourceSnapshot RebuildNtfsSource(string volume) {
             return InvokeWithHandleResult(pointer => SourceSnapshotConverter.Instance.Lift(
                 RustCallHelper.CallRust<RustBuffer, EngineError>(EngineErrorConverter.Instance,
                     (ref RustCallStatus status) => ZenmevelEngineNative.RebuildNtfsSource(pointer, StringConverter.Instance.Lower(volume), ref status))));
         }
 
-        public void RemoveEntry(string sessionId) {
+        public void ReleaseSession(string sessionId) {
             InvokeWithHandle(pointer => RustCallHelper.CallRustVoid<EngineError>(EngineErrorConverter.Instance,
                 (ref RustCallStatus status) => ZenmevelEngineNative.ReleaseSession(pointer, StringConverter.Instance.Lower(sessionId), ref status)));
         }
 
-        public bool HasEntry(string sourceId) {
+        public bool RemoveSource(string sourceId) {
             return InvokeWithHandleResult(pointer => BooleanConverter.Instance.Lift(
                 RustCallHelper.CallRust<sbyte, EngineError>(EngineErrorConverter.Instance,
                     (ref RustCallStatus status) => ZenmevelEngineNative.RemoveSource(pointer, StringConverter.Instance.Lower(sourceId), ref status))));
         }
 
-        public void ClearAll() {
+        public void SaveSources() {
             InvokeWithHandle(pointer => RustCallHelper.CallRustVoid<EngineError>(EngineErrorConverter.Instance,
                 (ref RustCallStatus status) => ZenmevelEngineNative.SaveSources(pointer, ref status)));
         }
 
-        public SearchSummary SetEntryValue(string sessionId, SearchQuery query) {
+        public SearchSummary Search(string sessionId, SearchQuery query) {
             return InvokeWithHandleResult(pointer => SearchSummaryConverter.Instance.Lift(
                 RustCallHelper.CallRust<RustBuffer, EngineError>(EngineErrorConverter.Instance,
                     (ref RustCallStatus status) => ZenmevelEngineNative.Search(pointer, StringConverter.Instance.Lower(sessionId), SearchQueryConverter.Instance.Lower(query), ref status))));
@@ -211,24 +211,24 @@ namespace uniffi.zenmevel_engine {
                 (ref RustCallStatus status) => ZenmevelEngineNative.Shutdown(pointer, ref status)));
         }
 
-        public SourceSnapshot GetPageByQuery(CustomFolderSpec state) {
+        public SourceSnapshot UpdateFolderSourceOptions(CustomFolderSpec state) {
             return InvokeWithHandleResult(pointer => SourceSnapshotConverter.Instance.Lift(
                 RustCallHelper.CallRust<RustBuffer, EngineError>(EngineErrorConverter.Instance,
                     (ref RustCallStatus status) => ZenmevelEngineNative.UpdateFolderSourceOptions(pointer, CustomFolderSpecConverter.Instance.Lower(state), ref status))));
         }
 
-        public void UpdateSettings(ScoringWeights rules, List<string> paths) {
+        public void UpdatePriorityRules(ScoringWeights rules, List<string> paths) {
             InvokeWithHandle(pointer => RustCallHelper.CallRustVoid<EngineError>(EngineErrorConverter.Instance,
                 (ref RustCallStatus status) => ZenmevelEngineNative.UpdatePriorityRules(pointer, ScoringWeightsConverter.Instance.Lower(rules), ListConverters.Strings.Lower(paths), ref status)));
         }
 
-        public bool HasAnyTag(List<string> sourceIds, ulong timeoutMs) {
+        public bool WaitForSourceIds(List<string> sourceIds, ulong timeoutMs) {
             return InvokeWithHandleResult(pointer => BooleanConverter.Instance.Lift(
                 RustCallHelper.CallRust<sbyte, EngineError>(EngineErrorConverter.Instance,
                     (ref RustCallStatus status) => ZenmevelEngineNative.WaitForSourceIds(pointer, ListConverters.Strings.Lower(sourceIds), UInt64Converter.Instance.Lower(timeoutMs), ref status))));
         }
 
-        public bool WaitForAllIdle(ulong timeoutMs) {
+        public bool WaitForSources(ulong timeoutMs) {
             return InvokeWithHandleResult(pointer => BooleanConverter.Instance.Lift(
                 RustCallHelper.CallRust<sbyte, EngineError>(EngineErrorConverter.Instance,
                     (ref RustCallStatus status) => ZenmevelEngineNative.WaitForSources(pointer, UInt64Converter.Instance.Lower(timeoutMs), ref status))));
