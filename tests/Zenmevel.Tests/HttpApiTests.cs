@@ -58,11 +58,11 @@ namespace Zenmevel.Tests
         private static Task<HttpApiResult> Echo(HttpRequest request, CancellationToken token) =>
             Task.FromResult(new HttpApiResult(200, new JObject
             {
-                ["method"] = request.qnn,
+                ["method"] = request.Method,
                 ["path"]   = request.Path,
                 ["body"]   = Encoding.UTF8.GetString(request.Body),
-                ["json"]   = request.mlp(),
-                ["refuse"] = request.mlo()
+                ["json"]   = request.IsJsonContent(),
+                ["refuse"] = request.IsCrossOrigin()
             }.ToString()));
 
         [Fact]

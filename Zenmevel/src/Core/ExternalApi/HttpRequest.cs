@@ -10,14 +10,14 @@ internal class HttpRequest
 {
     public HttpRequest(string method, string path, IDictionary<string, string> headers, byte[] body)
     {
-        qnn     = method;
+        Method  = method;
         Path    = path;
         Headers = new Dictionary<string, string>(headers, StringComparer.OrdinalIgnoreCase);
         Body    = body;
     }
 
     /// <summary>请求方法</summary>
-    public string qnn { get; }
+    public string Method { get; }
 
     public string Path { get; }
 
@@ -28,10 +28,10 @@ internal class HttpRequest
     /// <summary>
     /// 是否拒绝：带 Origin 头的请求来自浏览器页面（跨源），接口不支持 CORS。
     /// </summary>
-    public bool mlo() => Headers.ContainsKey("Origin");
+    public bool IsCrossOrigin() => Headers.ContainsKey("Origin");
 
     /// <summary>Content-Type 是否为 application/json（允许带 charset 等参数）。</summary>
-    public bool mlp()
+    public bool IsJsonContent()
     {
         if (!Headers.TryGetValue("Content-Type", out string? contentType))
             return false;

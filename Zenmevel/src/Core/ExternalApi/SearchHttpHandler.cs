@@ -19,7 +19,7 @@ internal class SearchHttpHandler
 	{
 		try
 		{
-			if (request.mlo() || string.Equals(request.qnn, StringResources.GetString(59612), StringComparison.OrdinalIgnoreCase))
+			if (request.IsCrossOrigin() || string.Equals(request.Method, StringResources.GetString(59612), StringComparison.OrdinalIgnoreCase))
 			{
 				return CreateError(HttpApiErrorCode.FORBIDDEN, StringResources.GetString(59586));
 			}
@@ -27,11 +27,11 @@ internal class SearchHttpHandler
 			{
 				return CreateError(HttpApiErrorCode.RESOURCE_NOT_FOUND, StringResources.GetString(59518));
 			}
-			if (!string.Equals(request.qnn, StringResources.GetString(59473), StringComparison.OrdinalIgnoreCase))
+			if (!string.Equals(request.Method, StringResources.GetString(59473), StringComparison.OrdinalIgnoreCase))
 			{
 				return CreateError(HttpApiErrorCode.METHOD_NOT_ALLOWED, StringResources.GetString(59902));
 			}
-			if (!request.mlp())
+			if (!request.IsJsonContent())
 			{
 				return CreateError(HttpApiErrorCode.UNSUPPORTED_MEDIA_TYPE, StringResources.GetString(62755));
 			}
