@@ -9,7 +9,7 @@ namespace Zenmevel.Core.FileSearch
     ///     内存中的 ISearchSessionSearcher。AddPath 记录路径条目，
     ///     SearchAsync 始终返回空结果。
     /// </summary>
-    internal class FileSearchProvider2 : ISearchSessionSearcher
+    internal class InMemorySessionSearcher : ISearchSessionSearcher
     {
         private readonly List<PathEntry> _entries = new();
 
