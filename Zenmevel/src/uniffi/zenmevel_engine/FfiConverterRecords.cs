@@ -5,14 +5,14 @@ internal class SlotStatisticsConverter : FfiConverterRustBuffer<SlotStatistics>
     public override SlotStatistics Read(FfiBuffer buf)
     {
         ulong slotCount = UInt64Converter.Instance.Read(buf);
-        ulong psn = UInt64Converter.Instance.Read(buf);
-        ulong pso = UInt64Converter.Instance.Read(buf);
-        ulong psp = UInt64Converter.Instance.Read(buf);
-        ulong psq = UInt64Converter.Instance.Read(buf);
-        ulong psr = UInt64Converter.Instance.Read(buf);
-        ulong pss = UInt64Converter.Instance.Read(buf);
-        ulong pst = UInt64Converter.Instance.Read(buf);
-        return new SlotStatistics(slotCount, psn, pso, psp, psq, psr, pss, pst);
+        ulong byteLength = UInt64Converter.Instance.Read(buf);
+        ulong generation = UInt64Converter.Instance.Read(buf);
+        ulong firstIndex = UInt64Converter.Instance.Read(buf);
+        ulong lastIndex = UInt64Converter.Instance.Read(buf);
+        ulong capacity = UInt64Converter.Instance.Read(buf);
+        ulong checksum = UInt64Converter.Instance.Read(buf);
+        ulong revision = UInt64Converter.Instance.Read(buf);
+        return new SlotStatistics(slotCount, byteLength, generation, firstIndex, lastIndex, capacity, checksum, revision);
     }
 
     public override int SizeOf(SlotStatistics value)
@@ -82,13 +82,13 @@ internal class SearchResultsPageConverter : FfiConverterRustBuffer<SearchResults
 {
     public override SearchResultsPage Read(FfiBuffer buf)
     {
-        var ptb = StringConverter.Instance.Read(buf);
-        ulong ptc = UInt64Converter.Instance.Read(buf);
-        ulong ptd = UInt64Converter.Instance.Read(buf);
-        bool pte = BooleanConverter.Instance.Read(buf);
-        string ptf = NullableStringConverter.Instance.Read(buf);
-        var ptg = ListConverters.SearchHits.Read(buf);
-        return new SearchResultsPage(ptb, ptc, ptd, pte, ptf, ptg);
+        var query = StringConverter.Instance.Read(buf);
+        ulong offset = UInt64Converter.Instance.Read(buf);
+        ulong limit = UInt64Converter.Instance.Read(buf);
+        bool caseSensitive = BooleanConverter.Instance.Read(buf);
+        string scope = NullableStringConverter.Instance.Read(buf);
+        var hits = ListConverters.SearchHits.Read(buf);
+        return new SearchResultsPage(query, offset, limit, caseSensitive, scope, hits);
     }
 
     public override int SizeOf(SearchResultsPage value)
