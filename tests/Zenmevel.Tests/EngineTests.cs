@@ -338,7 +338,7 @@ namespace Zenmevel.Tests.Engine
             var provider = new Zenmevel.Core.FileSearch.FileSearchProvider(search, Task.FromResult(prior), 3, settings);
             using (var session = new SearchSessionManager())
             {
-                var items = (await provider.Search(new SearchQuery("report"), CancellationToken.None, session)).Cast<PathSearchItem2>().ToList();
+                var items = (await provider.Search(new SearchQuery("report"), CancellationToken.None, session)).Cast<FileSystemSearchItem>().ToList();
                 Assert.Equal(3, items.Count);
                 Assert.Equal(new[] { "report4.txt", "reports" }, items.Take(2).Select(i => i.DisplayName).OrderBy(n => n, StringComparer.Ordinal));
                 Assert.All(items.Take(2), i => Assert.True(i.InPriorFolder));

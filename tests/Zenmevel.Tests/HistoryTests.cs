@@ -216,7 +216,7 @@ namespace Zenmevel.Tests
         public void ChosenResult_IsRecorded_AndTheRecordLookupSeesWhenItWasOpened()
         {
             var manager = NewManager();
-            var item = new Zenmevel.Core.Search.PathSearchItem2(@"C:\Docs\Plan.txt", false, "Plan.txt", "plan");
+            var item = new Zenmevel.Core.Search.FileSystemSearchItem(@"C:\Docs\Plan.txt", false, "Plan.txt", "plan");
             new SearchHistoryRecorder(manager, null, manager.Ledger).ReportResult(item, "pl", 0, "launcher");
 
             var reloaded = NewManager();

@@ -215,7 +215,7 @@ esac
             var path = Path.Combine(Path.GetTempPath(), "report.txt");
 
             Assert.Null(await mode.CreateActionModeAsync(new TitledSearchItem("no path")));
-            var actions = await mode.CreateActionModeAsync(new PathSearchItem2(path, false, path, "rep"));
+            var actions = await mode.CreateActionModeAsync(new FileSystemSearchItem(path, false, path, "rep"));
             Assert.Equal(SearchModeKind.Action, actions.Kind);
             await actions.SearchAsync("");
 
@@ -279,7 +279,7 @@ esac
             var items = bar.ActiveMode.Results.Select(r => r.SearchItem).ToList();
             Assert.Equal("Report Designer", Assert.Single(items.OfType<LauncherSearchItem>()).LauncherItem.Name);
             Assert.Equal("reportgen", Assert.Single(items.OfType<Zenmevel.Core.Commands.CommandSearchItem>()).AutoCompletionKeyword);
-            Assert.Contains(items.OfType<PathSearchItem2>(), i => i.Path == Path.Combine(files.Root, "report1.txt"));
+            Assert.Contains(items.OfType<FileSystemSearchItem>(), i => i.Path == Path.Combine(files.Root, "report1.txt"));
             // The extension without a keyword answers in the default mode.
             Assert.Equal(new[] { "rep memo", "rep note" }, items.OfType<NodeExtensionSearchItem>().Select(i => i.Title).OrderBy(t => t));
         }

@@ -39,7 +39,7 @@ namespace Zenmevel.Tests
             public Provider(Func<SearchQuery, CancellationToken, Task<List<ISearchItem>>> search) => this.search = search;
 
             public Provider(params (string Path, int Score)[] hits) : this((q, t) => Task.FromResult(
-                hits.Select(h => (ISearchItem)new PathSearchItem2(h.Path, false, h.Path, q.Query) { MatchScore = h.Score }).ToList()))
+                hits.Select(h => (ISearchItem)new FileSystemSearchItem(h.Path, false, h.Path, q.Query) { MatchScore = h.Score }).ToList()))
             {
             }
 
@@ -56,7 +56,7 @@ namespace Zenmevel.Tests
             public IDeadPathReporter DeadPaths;
 
             public ISearchItemViewModel CreateViewModel(ISearchItem item) =>
-                new PathSearchItemViewModel((PathSearchItem2)item, null, OpenFile, DeadPaths);
+                new PathSearchItemViewModel((FileSystemSearchItem)item, null, OpenFile, DeadPaths);
         }
 
         private sealed class Fallback : IZeroResultsFallbackProvider
@@ -134,7 +134,7 @@ namespace Zenmevel.Tests
                     using (token.Register(() => slowCancelled.TrySetResult(true)))
                         await slowCancelled.Task;
                 }
-                return new List<ISearchItem> { new PathSearchItem2("/d/" + q.Query, false, q.Query, q.Query) };
+                return new List<ISearchItem> { new FileSystemSearchItem("/d/" + q.Query, false, q.Query, q.Query) };
             });
             var mode = RankedMode(new Rows(), provider);
 
@@ -160,7 +160,7 @@ namespace Zenmevel.Tests
             Assert.False(mode.Results[0].IsSelectable);
             Assert.Null(mode.SelectedItem);
 
-            hits.Add(new PathSearchItem2("/d/zzz.txt", false, "zzz.txt", "zzz"));
+            hits.Add(new FileSystemSearchItem("/d/zzz.txt", false, "zzz.txt", "zzz"));
             await mode.SearchAsync("zzz");
 
             Assert.Equal("zzz.txt", Assert.Single(mode.Results).Title);
@@ -303,8 +303,8 @@ namespace Zenmevel.Tests
             var files = new Opener { Result = true };
             var factory = new SearchItemViewModelFactory(folders, files, new PathSearchItemFactory(new NotPro()), new Recorder(), true);
 
-            await factory.CreateViewModel(new PathSearchItem2("/d/docs", true, "docs", "do")).Execute();
-            await factory.CreateViewModel(new PathSearchItem2("/d/docs/a.txt", false, "a.txt", "a")).Execute();
+            await factory.CreateViewModel(new FileSystemSearchItem("/d/docs", true, "docs", "do")).Execute();
+            await factory.CreateViewModel(new FileSystemSearchItem("/d/docs/a.txt", false, "a.txt", "a")).Execute();
 
             Assert.Equal(new[] { "/d/docs" }, folders.Opened);
             Assert.Equal(new[] { "/d/docs/a.txt" }, files.Opened);
@@ -318,7 +318,7 @@ namespace Zenmevel.Tests
             var factory = new SearchItemViewModelFactory(new FolderOpener(), files, new PathSearchItemFactory(pro), new Recorder(), true);
 
             var row = (PathSearchItemViewModel)factory.CreateViewModel(
-                new PathSearchItem2("/d/a.txt", false, "a.txt", "a") { IndexerType = Zenmevel.Common.IndexerType.Other });
+                new FileSystemSearchItem("/d/a.txt", false, "a.txt", "a") { IndexerType = Zenmevel.Common.IndexerType.Other });
             await row.Execute();
 
             Assert.True(row.IsProResult);

@@ -27,15 +27,15 @@ namespace Zenmevel.Tests
             public void ClearAll() { }
         }
 
-        private static PathSearchItem2 Path(string path, int score, ulong combined = 0)
+        private static FileSystemSearchItem Path(string path, int score, ulong combined = 0)
         {
-            return new PathSearchItem2(new PathDbSearchResult { Path = path, FileName = System.IO.Path.GetFileName(path), MatchScore = score, CombinedScore = combined }, null);
+            return new FileSystemSearchItem(new PathDbSearchResult { Path = path, FileName = System.IO.Path.GetFileName(path), MatchScore = score, CombinedScore = combined }, null);
         }
 
         private static List<string> Ranked(FakeHistory history, params ISearchItem[] items)
         {
             var results = new ResultRanker(history, 100).FilterAsync(items.ToList(), CancellationToken.None).Result;
-            return results.Select(i => ((PathSearchItem2)i).Path).ToList();
+            return results.Select(i => ((FileSystemSearchItem)i).Path).ToList();
         }
 
         [Fact]
@@ -69,14 +69,14 @@ namespace Zenmevel.Tests
             var items = new List<ISearchItem> { Path(@"C:\a", 0, 5), Path(@"C:\b", 0, 50), Path(@"C:\c", 0, 20) };
             var results = new ResultRanker(new FakeHistory(), 2).FilterAsync(items, CancellationToken.None).Result;
 
-            Assert.Equal(new[] { @"C:\b", @"C:\c" }, results.Select(i => ((PathSearchItem2)i).Path));
+            Assert.Equal(new[] { @"C:\b", @"C:\c" }, results.Select(i => ((FileSystemSearchItem)i).Path));
         }
 
         [Fact]
         public void PathItemMerger_MergesSamePathFromTwoSources()
         {
-            var fromIndex = new PathSearchItem2(new PathDbSearchResult { Path = @"C:\Work\Report.txt", FileName = "Report.txt", MatchScore = 5, IndexerType = IndexerType.Ntfs, DateModified = new DateTime(2020, 1, 1) }, null);
-            var fromHistory = new PathSearchItem2(@"c:\work\report.TXT", false, "My report", "rep") { MatchScore = 9, DateModified = new DateTime(2024, 1, 1) };
+            var fromIndex = new FileSystemSearchItem(new PathDbSearchResult { Path = @"C:\Work\Report.txt", FileName = "Report.txt", MatchScore = 5, IndexerType = IndexerType.Ntfs, DateModified = new DateTime(2020, 1, 1) }, null);
+            var fromHistory = new FileSystemSearchItem(@"c:\work\report.TXT", false, "My report", "rep") { MatchScore = 9, DateModified = new DateTime(2024, 1, 1) };
 
             var merger = new PathItemMerger();
             merger.Register(fromIndex);

@@ -136,9 +136,9 @@ internal class FileSearchProvider : ISearchProvider
                 priorResults = results;
             }
 
-            return priorResults.Where(r => !r.IsDeleted).Select(r => new PathSearchItem2(r, search){SecondaryText = prioritizedFolderPath, StringMatcher = param.StringMatcher}).ToList<ISearchItem>();
+            return priorResults.Where(r => !r.IsDeleted).Select(r => new FileSystemSearchItem(r, search){SecondaryText = prioritizedFolderPath, StringMatcher = param.StringMatcher}).ToList<ISearchItem>();
         }
 
-        return (await _database.SearchPathDb(param, context.GetTokenFor(this))).Where(r => !r.IsDeleted).Select(r => new PathSearchItem2(r, search){SecondaryText = prioritizedFolderPath, StringMatcher = param.StringMatcher}).ToList<ISearchItem>();
+        return (await _database.SearchPathDb(param, context.GetTokenFor(this))).Where(r => !r.IsDeleted).Select(r => new FileSystemSearchItem(r, search){SecondaryText = prioritizedFolderPath, StringMatcher = param.StringMatcher}).ToList<ISearchItem>();
     }
 }

@@ -292,7 +292,7 @@ public sealed class FileSearchWindowVM : INotifyPropertyChanged, IDisposable
 
     private PathSearchItemViewModel CreateItem(PathDbSearchResult result, string query, int index)
     {
-        return _itemFactory.Create(new PathSearchItem2(result, query), _opener, _opener, _deadPathReporter, Selection, index);
+        return _itemFactory.Create(new FileSystemSearchItem(result, query), _opener, _opener, _deadPathReporter, Selection, index);
     }
 
     private Task<List<PathDbSearchResult>> FetchPageAsync(int offset, int length, CancellationToken cancellationToken)

@@ -10,7 +10,7 @@ using Zenmevel.Views.Icons;
 
 namespace Zenmevel.Core.Gety
 {
-    internal sealed class GetyPathSearchItem : PathSearchItem2
+    internal sealed class GetyPathSearchItem : FileSystemSearchItem
     {
         private readonly GetyContentHit _hit;
         private readonly string _query;
@@ -42,7 +42,7 @@ namespace Zenmevel.Core.Gety
         private readonly Action<string> _openDeepLink;
         private readonly IReadOnlyList<ISearchItemInlineAction> _inlineActions;
 
-        internal GetyContentSearchItemViewModel(PathSearchItem2 searchItem, GetyContentHit hit, string query,
+        internal GetyContentSearchItemViewModel(FileSystemSearchItem searchItem, GetyContentHit hit, string query,
             IOpenFolder openFolder, IOpenFile openFile, IDeadPathReporter deadPathReporter,
             ITrackingEventHub tracking, Action<string> openDeepLink)
             : base(searchItem, openFolder, openFile, deadPathReporter)

@@ -151,7 +151,7 @@ public class GetyZeroResultsHandoffProvider : IZeroResultsFallbackProvider
         var items = new List<ISearchItemViewModel> { new GroupTitleSearchItemViewModel(new TitledSearchItem(ShowInlineNotice())) };
         foreach (GetyContentHit hit in hits)
         {
-            var searchResult = new PathSearchItem2(hit.Path, false, GetyPathSearchItem.GetFileName(hit.Path), null);
+            var searchResult = new FileSystemSearchItem(hit.Path, false, GetyPathSearchItem.GetFileName(hit.Path), null);
             items.Add(new GetyContentSearchItemViewModel(searchResult, hit, query, _openFolder, _openFile, _deadPathReporter, _trackingEventHub, _openUrl));
         }
         // When there are more hits than shown, a row tells the total count.

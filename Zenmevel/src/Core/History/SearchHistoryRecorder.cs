@@ -36,7 +36,7 @@ namespace Zenmevel.Core.History
                 _accessStore?.SetLastAccess(key, now);
             }
 
-            if (item is PathSearchItem2 folder)
+            if (item is FileSystemSearchItem folder)
             {
                 _pathHistory?.AddPath(
                     folder.Path,
@@ -50,7 +50,7 @@ namespace Zenmevel.Core.History
             LedgerItem ledgerItem = null;
 
             if (!string.IsNullOrEmpty(key?.Id)) {
-                var filePath = item as PathSearchItem2;
+                var filePath = item as FileSystemSearchItem;
                 ledgerItem = new LedgerItem {
                     Type = filePath != null
                         ? (filePath.IsFolder ? StringResources.GetString(51634) : StringResources.GetString(51275))

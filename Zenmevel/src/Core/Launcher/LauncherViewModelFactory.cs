@@ -254,7 +254,7 @@ namespace Zenmevel.Core.Launcher
 
         private IEnumerable<ISearchProvider> ResolveGetyProviders(ISearchItem item, string query)
         {
-            var pathItem = item as PathSearchItem2;
+            var pathItem = item as FileSystemSearchItem;
             if (pathItem == null || !pathItem.IsFolder || !_getyIntegrationService.GetInstallation().IsInstalled)
                 return null;
 

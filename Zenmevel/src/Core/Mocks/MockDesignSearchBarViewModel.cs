@@ -14,7 +14,7 @@ namespace Zenmevel.Core.Mocks
 
         protected void AddPathResult(string path)
         {
-            var item = new PathSearchItem2(path, false, Path.GetFileName(path), null);
+            var item = new FileSystemSearchItem(path, false, Path.GetFileName(path), null);
             ActiveMode.Results.Add(new PathSearchItemViewModel(item, null, null, null));
         }
     }

@@ -7,7 +7,7 @@ using Zenmevel.Core.Search;
 using Zenmevel.Views.Icons;
 
 namespace Zenmevel.Core.Recommendations {
-	internal sealed class RecommendationItem : PathSearchItem2, ISearchProviderSource {
+	internal sealed class RecommendationItem : FileSystemSearchItem, ISearchProviderSource {
 		private RecommendationSettings settings;
 
 		private Action onChanged;

@@ -1,6 +1,6 @@
 namespace Zenmevel.Core.Search
 {
-    class AutoCompletionSearchItem : PathSearchItem2, IKeyedSearchItem, IKeywordAutoCompletion
+    class AutoCompletionSearchItem : FileSystemSearchItem, IKeyedSearchItem, IKeywordAutoCompletion
     {
         private readonly string _query;
         private readonly string _autoCompletionKeyword;

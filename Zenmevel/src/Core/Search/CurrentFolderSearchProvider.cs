@@ -47,7 +47,7 @@ namespace Zenmevel.Core.Search
                         string title = name + StringResources.GetString(2302) +
                                        activeWindow!.FilePlugin.Manifest.DisplayName + StringResources.GetString(2267);
 
-                        PathSearchItem2 searchResult = new PathSearchItem2(
+                        FileSystemSearchItem searchResult = new FileSystemSearchItem(
                             folder,
                             true,
                             title,

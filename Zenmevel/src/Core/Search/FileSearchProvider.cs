@@ -45,7 +45,7 @@ namespace Zenmevel.Core.Search
             }
             var results = file_indexer.SearchPathDb(searchParam);
             return results.Select(result =>
-                        new PathSearchItem2(result, query.Query)
+                        new FileSystemSearchItem(result, query.Query)
                         {
                             SecondaryText = priorFolder,
                             StringMatcher = matcher

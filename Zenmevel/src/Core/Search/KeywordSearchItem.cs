@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 
 namespace Zenmevel.Core.Search {
-	internal class KeywordSearchItem : PathSearchItem2, RankedItem, ISearchItem, IRankedSearchItem, IMatcherHolder {
+	internal class KeywordSearchItem : FileSystemSearchItem, RankedItem, ISearchItem, IRankedSearchItem, IMatcherHolder {
 		private readonly IReadOnlyCollection<string> keywords;
 
 		public KeywordSearchItem(String path, String title, String subTitle) : this (path, title, subTitle, null) {

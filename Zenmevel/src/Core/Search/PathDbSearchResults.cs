@@ -8,7 +8,7 @@ using System.Linq;
 
 namespace Zenmevel.Core.Search
 {
-    class PathSearchItem2 : SearchItemBase, IPathItem, IMatcherHolder, IRankedSearchItem
+    class FileSystemSearchItem : SearchItemBase, IPathItem, IMatcherHolder, IRankedSearchItem
     {
         private bool _hasCustomDisplayName;
         private string _displayName;
@@ -16,7 +16,7 @@ namespace Zenmevel.Core.Search
         private readonly bool _isFolder;
         private string _usedKeyword;
 
-        public PathSearchItem2(string path, bool isFolder, string displayName, string usedKeyword)
+        public FileSystemSearchItem(string path, bool isFolder, string displayName, string usedKeyword)
         {
             _path = path;
             _isFolder = isFolder;
@@ -25,7 +25,7 @@ namespace Zenmevel.Core.Search
             _hasCustomDisplayName = true;
         }
 
-        public PathSearchItem2(PathDbSearchResult result, string usedKeyword) :
+        public FileSystemSearchItem(PathDbSearchResult result, string usedKeyword) :
             this(result.Path, result.IsFolder, result.FileName, usedKeyword)
         {
             _hasCustomDisplayName = false;
@@ -63,9 +63,9 @@ namespace Zenmevel.Core.Search
 
         public bool IsDeleted { get; set; }
 
-        internal PathSearchItem2 CloneAsDeleted()
+        internal FileSystemSearchItem CloneAsDeleted()
         {
-            return new PathSearchItem2(Path, IsFolder, DisplayName, UsedKeyword)
+            return new FileSystemSearchItem(Path, IsFolder, DisplayName, UsedKeyword)
             {
                 _hasCustomDisplayName = _hasCustomDisplayName,
                 StringMatcher = StringMatcher,
@@ -98,9 +98,9 @@ namespace Zenmevel.Core.Search
 
     class PathItemMerger
     {
-        private readonly Dictionary<string, PathSearchItem2> _resultsDict = new Dictionary<string, PathSearchItem2>();
+        private readonly Dictionary<string, FileSystemSearchItem> _resultsDict = new Dictionary<string, FileSystemSearchItem>();
 
-        public void Register(PathSearchItem2 sr)
+        public void Register(FileSystemSearchItem sr)
         {
             var normalizedPaths = GetAllNeighboringPaths(sr).ToList();
             var existingResults = normalizedPaths.Select(Find).Where(r => r != null).Distinct().ToList();
@@ -123,9 +123,9 @@ namespace Zenmevel.Core.Search
             }
         }
 
-        public IEnumerable<PathSearchItem2> Items => _resultsDict.Values.Distinct();
+        public IEnumerable<FileSystemSearchItem> Items => _resultsDict.Values.Distinct();
 
-        private static PathSearchItem2 Merge(PathSearchItem2 x, PathSearchItem2 y)
+        private static FileSystemSearchItem Merge(FileSystemSearchItem x, FileSystemSearchItem y)
         {
             var sr1 = x;
             var sr2 = y;
@@ -161,7 +161,7 @@ namespace Zenmevel.Core.Search
             return sr1;
         }
 
-        private static bool ShouldMergeResult(PathSearchItem2 interest, PathSearchItem2 @new)
+        private static bool ShouldMergeResult(FileSystemSearchItem interest, FileSystemSearchItem @new)
         {
             if (interest is KeywordSearchItem &&
                 !(@new is KeywordSearchItem))
@@ -187,7 +187,7 @@ namespace Zenmevel.Core.Search
             return false;
         }
 
-        private static IEnumerable<string> GetAllNeighboringPaths(PathSearchItem2 sr)
+        private static IEnumerable<string> GetAllNeighboringPaths(FileSystemSearchItem sr)
         {
             var normalizedPath = Normalize(sr.Path);
             yield return normalizedPath;
@@ -205,7 +205,7 @@ namespace Zenmevel.Core.Search
             return path.ToLowerInvariant();
         }
 
-        private PathSearchItem2 Find(string normalizedPath)
+        private FileSystemSearchItem Find(string normalizedPath)
         {
             if (!_resultsDict.TryGetValue(normalizedPath, out var result))
             {

@@ -37,7 +37,7 @@ namespace Zenmevel.Core.Search
                     continue;
                 }
 
-                if (searchItem is PathSearchItem2 processListItem)
+                if (searchItem is FileSystemSearchItem processListItem)
                 {
                     merger.Register(processListItem);
                 }
@@ -164,7 +164,7 @@ namespace Zenmevel.Core.Search
 
         internal static ulong GetSortScore(HistorySearcher.HistoryEntry item)
         {
-            if (item.Item is PathSearchItem2 pathSearchItem && pathSearchItem.CombinedScore != 0)
+            if (item.Item is FileSystemSearchItem pathSearchItem && pathSearchItem.CombinedScore != 0)
             {
                 return pathSearchItem.CombinedScore;
             }

@@ -41,9 +41,9 @@ namespace Zenmevel.Core.Search
                     else
                         pathResults.Add(pathItem);
                 }
-                else if (item is IKeyedSearchItem && !(item is PathSearchItem2))
+                else if (item is IKeyedSearchItem && !(item is FileSystemSearchItem))
                     keyedItems.Add(item);
-                else if (item is PathSearchItem2 mergeable)
+                else if (item is FileSystemSearchItem mergeable)
                     merger.Register(mergeable);
                 else
                     otherItems.Add(item);
@@ -51,8 +51,8 @@ namespace Zenmevel.Core.Search
 
             HashSet<string> hashSet = await QueryExistingPathStrings(pinnedResults.Concat(pathResults));
 
-            IEnumerable<PathSearchItem2> items =
-                merger.Items.Where((PathSearchItem2 t) => !hashSet.Contains(t.Path.ToLowerInvariant()));
+            IEnumerable<FileSystemSearchItem> items =
+                merger.Items.Where((FileSystemSearchItem t) => !hashSet.Contains(t.Path.ToLowerInvariant()));
 
             IEnumerable<ISearchItem> pinned = pinnedResults;
 
@@ -90,17 +90,17 @@ namespace Zenmevel.Core.Search
             return concat.Select((HistorySearcher.HistoryEntry tran) => tran.Item);
         }
 
-        private async Task<IEnumerable<ISearchItem>> PartitionByCurrentFolder(IEnumerable<PathSearchItem2> results)
+        private async Task<IEnumerable<ISearchItem>> PartitionByCurrentFolder(IEnumerable<FileSystemSearchItem> results)
         {
             string? folder = null;
             if (currentFolder != null)
                 folder = await currentFolder;
 
-            List<PathSearchItem2> equalCurrentFolder = new List<PathSearchItem2>();
-            List<PathSearchItem2> priorFolder = new List<PathSearchItem2>();
-            List<PathSearchItem2> other = new List<PathSearchItem2>();
+            List<FileSystemSearchItem> equalCurrentFolder = new List<FileSystemSearchItem>();
+            List<FileSystemSearchItem> priorFolder = new List<FileSystemSearchItem>();
+            List<FileSystemSearchItem> other = new List<FileSystemSearchItem>();
 
-            foreach (PathSearchItem2 item in results)
+            foreach (FileSystemSearchItem item in results)
             {
                 if (item.InPriorFolder)
                 {

@@ -7,7 +7,7 @@ namespace Zenmevel.Core.ViewModels
 {
     public class AppPathSearchItemViewModel : PathSearchItemViewModel
     {
-        internal AppPathSearchItemViewModel(PathSearchItem2 item)
+        internal AppPathSearchItemViewModel(FileSystemSearchItem item)
             : base(item, null, null, null)
         {
         }

@@ -12,7 +12,7 @@ using Zenmevel.Views.ViewModels;
 internal class PathSearchItemFactory(IProBadgeViewModel proBadgeViewModel)
 {
     public PathSearchItemViewModel Create(
-        PathSearchItem2   result,
+        FileSystemSearchItem   result,
         IOpenFolder       openFolder,
         IOpenFile         openFile,
         IDeadPathReporter deadPathReporter,

@@ -15,7 +15,7 @@ namespace Zenmevel.Core.ViewModels
         private readonly IOpenFile openFile;
         private readonly IDeadPathReporter deadPathReporter;
 
-        internal PathSearchItemViewModel(PathSearchItem2 item, IOpenFolder openFolder, IOpenFile openFile,
+        internal PathSearchItemViewModel(FileSystemSearchItem item, IOpenFolder openFolder, IOpenFile openFile,
             IDeadPathReporter deadPathReporter) : base(item)
         {
             this.openFolder = openFolder;
@@ -23,7 +23,7 @@ namespace Zenmevel.Core.ViewModels
             this.deadPathReporter = deadPathReporter;
         }
 
-        internal new PathSearchItem2 SearchItem => (PathSearchItem2)base.SearchItem;
+        internal new FileSystemSearchItem SearchItem => (FileSystemSearchItem)base.SearchItem;
 
         public string Path => SearchItem.Path;
 

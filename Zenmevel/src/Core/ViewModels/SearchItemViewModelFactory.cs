@@ -30,7 +30,7 @@ namespace Zenmevel.Core.ViewModels
         {
             switch (item)
             {
-                case PathSearchItem2 path:
+                case FileSystemSearchItem path:
                     return _pathSearchItemFactory.Create(path, _openFolder, _openFile, _deadPathReporter, null, -1);
 
                 case CommandSearchItem command:

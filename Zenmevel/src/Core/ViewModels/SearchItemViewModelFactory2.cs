@@ -41,7 +41,7 @@ namespace Zenmevel.Core.ViewModels
                     keywordSearchItem);
             }
 
-            if (item is PathSearchItem2 pathSearchItem)
+            if (item is FileSystemSearchItem pathSearchItem)
             {
                 return _pathSearchItemFactory.Create(
                     pathSearchItem,
