@@ -134,7 +134,7 @@ namespace Zenmevel.Core.Launcher
             Func<SearchMode> defaultSubMode = () =>
             {
                 var subMode = new SearchMode(new ResultRanker(_historyAccessStore, MaxCountPerSearchProvider),
-                    new SearchItemViewModelFactory2(_extensionHost, _shellOpener,
+                    new LauncherSearchItemViewModelFactory(_extensionHost, _shellOpener,
                         _pathSearchItemFactory, _deadPathReporter))
                 {
                     Kind = SearchModeKind.Launcher
@@ -189,7 +189,7 @@ namespace Zenmevel.Core.Launcher
             Func<SearchMode> defaultRecentFileSubMode = () =>
             {
                 var subMode = new SearchMode(new PassThroughFilter(),
-                    new SearchItemViewModelFactory2(_extensionHost, _shellOpener,
+                    new LauncherSearchItemViewModelFactory(_extensionHost, _shellOpener,
                         _pathSearchItemFactory, _deadPathReporter))
                 {
                     Kind = SearchModeKind.RecentFiles
@@ -282,7 +282,7 @@ namespace Zenmevel.Core.Launcher
         public SearchMode CreateExtensionSearchMode(ISearchExtension extension)
         {
             var subMode = new SearchMode(new ResultRanker(_historyAccessStore, MaxCountPerSearchProvider),
-                new SearchItemViewModelFactory2(_extensionHost, _shellOpener,
+                new LauncherSearchItemViewModelFactory(_extensionHost, _shellOpener,
                     _pathSearchItemFactory, null))
             {
                 ShowPreview = extension.ShowPreview,

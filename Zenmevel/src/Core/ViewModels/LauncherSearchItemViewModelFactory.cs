@@ -7,14 +7,14 @@ using System;
 
 namespace Zenmevel.Core.ViewModels
 {
-    class SearchItemViewModelFactory2 : ISearchItemViewModelFactory
+    class LauncherSearchItemViewModelFactory : ISearchItemViewModelFactory
     {
         private readonly ExtensionHost _extensionHost;
         private readonly ShellOpener _shellOpener;
         private readonly PathSearchItemFactory _pathSearchItemFactory;
         private readonly IDeadPathReporter _deadPathReporter;
 
-        public SearchItemViewModelFactory2(ExtensionHost extensionHost, ShellOpener shellOpener, PathSearchItemFactory pathSearchItemFactory, IDeadPathReporter deadPathReporter)
+        public LauncherSearchItemViewModelFactory(ExtensionHost extensionHost, ShellOpener shellOpener, PathSearchItemFactory pathSearchItemFactory, IDeadPathReporter deadPathReporter)
         {
             _extensionHost = extensionHost;
             _shellOpener = shellOpener;
