@@ -38,7 +38,7 @@ namespace Zenmevel.Core.PathRules
         {
             return new PathRuleMatch
             {
-                IsBlocked = PathRules2.IsExcluded(path),
+                IsBlocked = SystemPathRules.IsExcluded(path),
                 IsExcluded = _recommendations != null && _recommendations.IsExcluded(path),
                 IsIgnored = IsPathExcluded(path, isFolder)
             };

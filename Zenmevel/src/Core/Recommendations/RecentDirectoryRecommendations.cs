@@ -21,7 +21,7 @@ internal static class RecentDirectoryRecommendations
             .Where((IndexedFile item) => HasContent(item))
             .Where((IndexedFile item) => IsRecent(item, candidate, now))
             .Where((IndexedFile item) => IsWithinDepth(item.Path, candidate))
-            .Where((IndexedFile item) => !PathRules2.IsExcluded(item.Path))
+            .Where((IndexedFile item) => !SystemPathRules.IsExcluded(item.Path))
             .ToList())
             .OrderByDescending((IndexedFile item) => item.DateModified)
             .Select((IndexedFile item) => new RecommendationItem(item.Path, candidate.Key, RecommendationSourceKind.DirectoryRecent, candidate.Name, item.DateModified, candidate.Priority))

@@ -10,7 +10,7 @@ using System.Linq;
 
 namespace Zenmevel.Core.Recommendations
 {
-    internal static class PathRules2
+    internal static class SystemPathRules
     {
         public static IReadOnlyList<string> ExcludedPrefixes { get; } = new[]
         {
