@@ -30,7 +30,7 @@ namespace Zenmevel.Tests
             var settings = (RecommendationSettings)FormatterServices.GetUninitializedObject(typeof(RecommendationSettings));
             settings.Enabled = true;
             settings.Exclusions = new PathFilter();
-            settings.RecentFiles = new RecommendationSettings2();
+            settings.RecentFiles = new RecentFilesSettings();
             // The sources' keys are hidden tokens; the user's source list names the same tokens.
             foreach (var id in new[] { HistoryRecommendationSource.Zenmevel(null).SourceKey, new DocumentFoldersSource(() => null).SourceId })
                 settings.RecentFiles.Sources.Items.Add(new RecommendationSourceSetting { Id = id });

@@ -13,7 +13,7 @@ namespace Zenmevel.Core.Recommendations {
 
 		private PathFilter exclusions = new PathFilter();
 
-		private RecommendationSettings2 recentFiles = new RecommendationSettings2();
+		private RecentFilesSettings recentFiles = new RecentFilesSettings();
 
 		[JsonProperty("Enabled")]
 		[DefaultValue(true)]
@@ -60,7 +60,7 @@ namespace Zenmevel.Core.Recommendations {
 		}
 
 		[JsonProperty("RecentFiles", NullValueHandling = NullValueHandling.Ignore)]
-		public RecommendationSettings2 RecentFiles {
+		public RecentFilesSettings RecentFiles {
 			get {
 				return recentFiles;
 			}

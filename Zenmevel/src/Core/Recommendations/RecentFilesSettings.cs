@@ -12,7 +12,7 @@ using Zenmevel.Core.Settings;
 
 namespace Zenmevel.Core.Recommendations
 {
-    internal sealed class RecommendationSettings2
+    internal sealed class RecentFilesSettings
     {
         [JsonProperty("Enabled")]
         [DefaultValue(true)]
