@@ -2,11 +2,11 @@ using Zenmevel.Core.Services;
 
 namespace Zenmevel.Core.Search
 {
-    internal class KeywordSearchItem2 : SearchItemBase
+    internal class KeywordItemSearchItem : SearchItemBase
     {
         private readonly IKeywordItem keywordItem;
 
-        public KeywordSearchItem2(IKeywordItem keywordItem)
+        public KeywordItemSearchItem(IKeywordItem keywordItem)
         {
             this.keywordItem = keywordItem;
         }
