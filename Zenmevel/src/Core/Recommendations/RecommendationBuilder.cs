@@ -22,13 +22,13 @@ namespace Zenmevel.Core.Recommendations {
 					return true;
 				})
 				.GroupBy((RecommendationItem x) => x.Path, StringComparer.OrdinalIgnoreCase)
-				.Select((IGrouping<string, RecommendationItem> x) => x.OrderByDescending((RecommendationItem t) => t.Rank2).ThenByDescending((RecommendationItem t) => t.ModifiedDate).First()).ToList();
+				.Select((IGrouping<string, RecommendationItem> x) => x.OrderByDescending((RecommendationItem t) => t.Rank).ThenByDescending((RecommendationItem t) => t.ModifiedDate).First()).ToList();
 			List<RecommendationItem> result = new List<RecommendationItem>();
 			HashSet<string> selectedPaths = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
 			Dictionary<string, int> sourceCounts = new Dictionary<string, int>(StringComparer.Ordinal);
 			int directoryRecentCount = 0;
 			foreach (RecommendationItem item in from x in candidates
-				orderby x.ModifiedDate descending, x.Rank2 descending
+				orderby x.ModifiedDate descending, x.Rank descending
 				select x) {
 				if (result.Count >= maxCount) {
 					break;
@@ -61,7 +61,7 @@ namespace Zenmevel.Core.Recommendations {
 					selectedPaths.Add(item2.Path);
 				}
 			}
-			return result.OrderByDescending((RecommendationItem x) => x.ModifiedDate).ThenByDescending((RecommendationItem x) => x.Rank2).Take(maxCount).ToList();
+			return result.OrderByDescending((RecommendationItem x) => x.ModifiedDate).ThenByDescending((RecommendationItem x) => x.Rank).Take(maxCount).ToList();
 		}
 
 		private static int GetSourceLimit(RecommendationItem item, bool isDirectoryRecent, IReadOnlyDictionary<string, int> sourceLimits, int defaultLimit) {

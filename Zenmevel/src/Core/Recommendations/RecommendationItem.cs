@@ -30,7 +30,7 @@ namespace Zenmevel.Core.Recommendations {
 
 		public DateTime ModifiedDate => modifiedDate;
 
-		public int Rank2 => rank;
+		public int Rank => rank;
 
 		public bool IsActionable {
 			get {
