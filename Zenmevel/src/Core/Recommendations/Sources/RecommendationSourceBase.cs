@@ -21,7 +21,7 @@ namespace Zenmevel.Core.Recommendations.Sources
 
         public virtual object Icon => null;
 
-        public virtual bool IsEnabled2 => true;
+        public virtual bool IsEnabled => true;
 
         public abstract int Tier { get; }
 
@@ -43,7 +43,7 @@ namespace Zenmevel.Core.Recommendations.Sources
 
         System.TimeSpan IRecommendationCandidate.Age => CacheDuration;
 
-        bool IRecommendationCandidate.IsEnabled => IsEnabled2;
+        bool IRecommendationCandidate.IsEnabled => IsEnabled;
 
         IReadOnlyList<string> IRecommendationCandidate.Tags => Paths;
 
