@@ -33,7 +33,7 @@ namespace Zenmevel.Core.Recommendations.Sources
 
         public int Limit => Priority;
 
-        public bool IsAvailable => IsAvailable3;
+        public bool IsAvailable => HasHistoryDatabase;
 
         public string KindLabel => _startWithFileType ? StringResources.GetString(6957) : StringResources.GetString(7111);
 
@@ -43,7 +43,7 @@ namespace Zenmevel.Core.Recommendations.Sources
 
         public int Priority => 100;
 
-        public bool IsAvailable3 => _historyDb != null;
+        public bool HasHistoryDatabase => _historyDb != null;
 
         public Task LoadAsync(CancellationToken token = default) => Task.CompletedTask;
 
