@@ -79,9 +79,9 @@ namespace Zenmevel.Core.Search
 
 		int IRankedSearchItem.Rank => MatchScore;
 
-		IStringMatcher IMatcherHolder.Matcher => Matcher3;
+		IStringMatcher IMatcherHolder.Matcher => StringMatcher;
 
-		public IStringMatcher Matcher3
+		public IStringMatcher StringMatcher
 		{
 			get
 			{

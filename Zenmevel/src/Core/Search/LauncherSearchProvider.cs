@@ -34,7 +34,7 @@ namespace Zenmevel.Core.Search
 					{
 						LauncherItem = app,
 						MatchScore = score,
-						Matcher3 = matcher,
+						StringMatcher = matcher,
 						HistoryRecord = new HistoryKey
 						{
 							Type = StringResources.GetString(7947),

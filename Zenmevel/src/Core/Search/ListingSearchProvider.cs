@@ -39,7 +39,7 @@ namespace Zenmevel.Core.Search
                 var searchItem = new PathSearchItem(aliasItem)
                 {
                     IsPinned = isFirstMatch,
-                    Matcher2 = stringMatcher
+                    StringMatcher = stringMatcher
                 };
 
                 if (isFirstMatch)

@@ -18,8 +18,8 @@ namespace Zenmevel.Core.Search
 
         public IHookedListItem HookedItem { get => hookedItem; set => hookedItem = value; }
         public bool IsPinned { get => isPinned; set => isPinned = value; }
-        public IStringMatcher Matcher2 { get => matcher; set => matcher = value; }
-        IStringMatcher IMatcherHolder.Matcher => Matcher2;
+        public IStringMatcher StringMatcher { get => matcher; set => matcher = value; }
+        IStringMatcher IMatcherHolder.Matcher => StringMatcher;
 
         public Task<string> GetPath()
         {
