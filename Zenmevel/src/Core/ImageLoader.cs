@@ -22,9 +22,9 @@ internal class ImageLoader
         Executable
     }
 
-    public static ImageLoader Default2 { get; } = new ImageLoader();
+    public static ImageLoader Default { get; } = new ImageLoader();
 
-    public Task<ImageSource> enb(ShellItem item, int width, int height, ImageKind kind)
+    public Task<ImageSource> GetIcon(ShellItem item, int width, int height, ImageKind kind)
     {
         return Task.Factory.StartNew<ImageSource>(() =>
         {

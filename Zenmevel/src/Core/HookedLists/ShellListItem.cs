@@ -88,7 +88,7 @@ internal class ShellListItem : IHookedListItem
         iconLoaded = true;
         Logger.Debug(StringResources.GetString(53215) + Name);
         var image =
-            await ImageLoader.Default2.enb(fullItem.Value, size, size, ImageLoader.ImageKind.Icon);
+            await ImageLoader.Default.GetIcon(fullItem.Value, size, size, ImageLoader.ImageKind.Icon);
         icon = image;
         Logger.Debug(string.Format(StringResources.GetString(53042), Name, icon));
         return icon;

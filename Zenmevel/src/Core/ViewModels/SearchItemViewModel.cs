@@ -36,7 +36,7 @@ internal class SearchItemViewModel : DynamicIconSizeSearchItemViewModelBase
 
     protected override async Task<IIcon> LoadIcon()
     {
-        var image = await ImageLoader.Default2.enb(_item.LauncherItem.IdList, IconSize, IconSize,
+        var image = await ImageLoader.Default.GetIcon(_item.LauncherItem.IdList, IconSize, IconSize,
             ImageLoader.ImageKind.Executable);
         return new ImageIcon(image);
     }

@@ -90,7 +90,7 @@ namespace Zenmevel.Core.Menus.ViewModels
         {
             if (ShellItem != null)
             {
-                var source = await ImageLoader.Default2.enb(ShellItem, IconSize, IconSize,
+                var source = await ImageLoader.Default.GetIcon(ShellItem, IconSize, IconSize,
                     ImageLoader.ImageKind.pwu);
 
                 return new ImageIcon(source);

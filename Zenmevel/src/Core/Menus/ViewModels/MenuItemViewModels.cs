@@ -67,7 +67,7 @@ namespace Zenmevel.Core.Menus.ViewModels
 
         protected override async Task<IIcon> LoadIcon()
         {
-            var icon = await ImageLoader.Default2.GetIconByPath(Path, IconSize, IconSize, ImageLoader.ImageKind.FilesystemImage);
+            var icon = await ImageLoader.Default.GetIconByPath(Path, IconSize, IconSize, ImageLoader.ImageKind.FilesystemImage);
             return new ImageIcon(icon);
         }
     }
