@@ -79,7 +79,7 @@ namespace Zenmevel.Core.Launcher
 		{
 			ShowLauncher(null,"Press Tab");
 			var searchMode = viewModelFactory.CreateExtensionSearchMode(extension);
-			searchBar.exz(searchMode);
+			searchBar.EnterSearchMode(searchMode);
 		}
 
 		public void ResetLauncher()

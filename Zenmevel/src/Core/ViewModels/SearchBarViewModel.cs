@@ -173,7 +173,7 @@ namespace Zenmevel.Core.ViewModels
         }
 
         /// <summary>Enters a mode on top of the current one (an extension's mode, an action mode) with an empty query.</summary>
-        public void exz(SearchMode mode)
+        public void EnterSearchMode(SearchMode mode)
         {
             EnterMode(mode, string.Empty);
         }
