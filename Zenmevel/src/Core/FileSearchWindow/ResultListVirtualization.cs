@@ -72,7 +72,7 @@ static class ItemPathReplacer
 			if (pathExists(item))
 				continue;
 
-			if (loadedItems.TryReplaceLoadedItem(index, item.euv()))
+			if (loadedItems.TryReplaceLoadedItem(index, item.CloneAsDeleted()))
 				replaced++;
 		}
 

@@ -69,7 +69,7 @@ namespace Zenmevel.Core.ViewModels
         }
 
         /// <summary>The same row for a path that no longer exists.</summary>
-        internal PathSearchItemViewModel euv()
+        internal PathSearchItemViewModel CloneAsDeleted()
         {
             return new PathSearchItemViewModel(SearchItem.CloneAsDeleted(), openFolder, openFile, deadPathReporter)
             {
