@@ -82,9 +82,8 @@ internal sealed class RecommendationEngine
 
             try
             {
-                List<RecommendationItem> target = results;
                 IReadOnlyList<RecommendationItem> collection = await recent.FetchItemsAsync(maxResults, since, token).ConfigureAwait(continueOnCapturedContext: false);
-                target.AddRange(collection);
+                results.AddRange(collection);
             }
             catch (OperationCanceledException)
             {
