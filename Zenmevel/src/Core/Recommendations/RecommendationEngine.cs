@@ -51,7 +51,7 @@ internal sealed class RecommendationEngine
         }
     }
 
-    public async Task<IReadOnlyList<RecommendationItem>> GetRecommendationsAsync(CancellationToken token, int maxResults = 4)
+    public async Task<IReadOnlyList<RecommendationItem>> GetRecommendationsAsync(CancellationToken token, int maxResults = DefaultMaxResults)
     {
         if (_settings != null && !_settings.IsActive)
         {
@@ -112,7 +112,7 @@ internal sealed class RecommendationEngine
             try
             {
                 string filter = (candidate.IsEnabled ? recentFilesKey : null);
-                IReadOnlyList<IndexedFile> files = await _ranker.QueryRecentFilesAsync(candidate.Tags, candidate.Age, filter, candidate.UseCount + 10, now, token).ConfigureAwait(continueOnCapturedContext: false);
+                IReadOnlyList<IndexedFile> files = await _ranker.QueryRecentFilesAsync(candidate.Tags, candidate.Age, filter, candidate.UseCount + ExtraResults, now, token).ConfigureAwait(continueOnCapturedContext: false);
                 results.AddRange(RecentDirectoryRecommendations.GetRecentDirectoryRecommendations(files, candidate, now));
             }
             catch (OperationCanceledException)
