@@ -77,17 +77,17 @@ namespace Zenmevel.Core.StringMatcher
                 PolyphonicReadings = new ushort[读音字典的长度][];
                 for (int i = 0; i < 读音字典的长度; i++)
                 {
-                    int jjj = binreader.ReadByte();
-                    PolyphonicReadings[i] = new ushort[jjj];
-                    for (int j = 0; j < jjj; j++)
+                    int readingCount = binreader.ReadByte();
+                    PolyphonicReadings[i] = new ushort[readingCount];
+                    for (int j = 0; j < readingCount; j++)
                     {
                         PolyphonicReadings[i][j] = binreader.ReadUInt16();
                     }
                 }
 
-                int kkk = binreader.ReadUInt16();
-                ReadingIndexes = new short[kkk];
-                for (int k = 0; k < kkk; k++)
+                int indexCount = binreader.ReadUInt16();
+                ReadingIndexes = new short[indexCount];
+                for (int k = 0; k < indexCount; k++)
                 {
                     ReadingIndexes[k] = binreader.ReadInt16();
                 }
