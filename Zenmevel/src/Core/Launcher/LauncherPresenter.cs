@@ -398,12 +398,12 @@ namespace Zenmevel.Core.Launcher
 
 	public class LauncherFooterHintRotation
 	{
-		private bool ini;
+		private bool previewHintTurn;
 
 		public bool NextIsPreviewHintTurn()
 		{
-			ini = !ini;
-			return ini;
+			previewHintTurn = !previewHintTurn;
+			return previewHintTurn;
 		}
 	}
 }
