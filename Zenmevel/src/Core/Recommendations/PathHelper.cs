@@ -2,43 +2,43 @@ using System;
 
 namespace Zenmevel.Core.Recommendations {
 	internal static class PathHelper {
-		public static string NormalizePath(string a) {
-			if (string.IsNullOrWhiteSpace(a)) {
+		public static string NormalizePath(string path) {
+			if (string.IsNullOrWhiteSpace(path)) {
 				return null;
 			}
-			return a.Trim().TrimEnd('\\');
+			return path.Trim().TrimEnd('\\');
 		}
 
-		public static bool IsSameOrChildPath(string a, string b) {
-			string text = NormalizePath(a);
-			string text2 = NormalizePath(b);
-			if (text == null || text2 == null) {
+		public static bool IsSameOrChildPath(string path, string folder) {
+			string normalizedPath = NormalizePath(path);
+			string normalizedFolder = NormalizePath(folder);
+			if (normalizedPath == null || normalizedFolder == null) {
 				return false;
 			}
-			if (string.Equals(text, text2, StringComparison.OrdinalIgnoreCase)) {
+			if (string.Equals(normalizedPath, normalizedFolder, StringComparison.OrdinalIgnoreCase)) {
 				return true;
 			}
-			return text.StartsWith(text2.TrimEnd('\\') + StringResources.GetString(6645), StringComparison.OrdinalIgnoreCase);
+			return normalizedPath.StartsWith(normalizedFolder.TrimEnd('\\') + StringResources.GetString(6645), StringComparison.OrdinalIgnoreCase);
 		}
 
-		public static string GetExtension(string a) {
-			if (string.IsNullOrWhiteSpace(a)) {
+		public static string GetExtension(string path) {
+			if (string.IsNullOrWhiteSpace(path)) {
 				return null;
 			}
-			string text = a.Trim();
-			int num = Math.Max(text.LastIndexOf('\\'), text.LastIndexOf('/'));
-			int num2 = text.LastIndexOf('.');
-			if (num2 <= num || num2 == text.Length - 1) {
+			string text = path.Trim();
+			int separatorIndex = Math.Max(text.LastIndexOf('\\'), text.LastIndexOf('/'));
+			int dotIndex = text.LastIndexOf('.');
+			if (dotIndex <= separatorIndex || dotIndex == text.Length - 1) {
 				return null;
 			}
-			return NormalizeExtension(text.Substring(num2 + 1));
+			return NormalizeExtension(text.Substring(dotIndex + 1));
 		}
 
-		public static string NormalizeExtension(string a) {
-			if (string.IsNullOrWhiteSpace(a)) {
+		public static string NormalizeExtension(string extension) {
+			if (string.IsNullOrWhiteSpace(extension)) {
 				return null;
 			}
-			string text = a.Trim().TrimStart('.').ToLowerInvariant();
+			string text = extension.Trim().TrimStart('.').ToLowerInvariant();
 			if (text.Length != 0) {
 				return text;
 			}
