@@ -96,13 +96,13 @@ namespace Zenmevel.Core.Recommendations {
 			return Task.CompletedTask;
 		}
 
-		private static string GetDisplayName(string a) {
-			if (string.IsNullOrWhiteSpace(a)) {
-				return a;
+		private static string GetDisplayName(string path) {
+			if (string.IsNullOrWhiteSpace(path)) {
+				return path;
 			}
-			string fileName = System.IO.Path.GetFileName(a);
+			string fileName = System.IO.Path.GetFileName(path);
 			if (string.IsNullOrEmpty(fileName)) {
-				return a;
+				return path;
 			}
 			return fileName;
 		}

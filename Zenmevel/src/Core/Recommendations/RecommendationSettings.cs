@@ -81,15 +81,15 @@ namespace Zenmevel.Core.Recommendations {
 			: base(StringResources.GetString(6848)) {
 		}
 
-		public bool ShouldRecommend(string a, System.Collections.Generic.IEnumerable<string> b) {
+		public bool ShouldRecommend(string sourceId, System.Collections.Generic.IEnumerable<string> includedKinds) {
 			if (!IsActive) {
 				return false;
 			}
-			return RecentFiles.IsSourceEnabled(a, b);
+			return RecentFiles.IsSourceEnabled(sourceId, includedKinds);
 		}
 
-		public bool IsExcluded(string a) {
-			return Exclusions.IsExcluded(a);
+		public bool IsExcluded(string path) {
+			return Exclusions.IsExcluded(path);
 		}
 	}
 }
