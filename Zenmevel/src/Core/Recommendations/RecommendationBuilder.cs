@@ -50,15 +50,15 @@ namespace Zenmevel.Core.Recommendations {
 				}
 			}
 			if (result.Count < maxCount) {
-				foreach (RecommendationItem item2 in from x in candidates
+				foreach (RecommendationItem remaining in from x in candidates
 					where !selectedPaths.Contains(x.Path)
 					orderby x.ModifiedDate descending
 					select x) {
 					if (result.Count >= maxCount) {
 						break;
 					}
-					result.Add(item2);
-					selectedPaths.Add(item2.Path);
+					result.Add(remaining);
+					selectedPaths.Add(remaining.Path);
 				}
 			}
 			return result.OrderByDescending((RecommendationItem x) => x.ModifiedDate).ThenByDescending((RecommendationItem x) => x.Rank).Take(maxCount).ToList();

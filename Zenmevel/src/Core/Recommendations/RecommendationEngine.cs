@@ -45,9 +45,9 @@ internal sealed class RecommendationEngine
             item.RefreshAsync(default(CancellationToken));
         }
 
-        foreach (IRecommendationProvider item2 in _providers)
+        foreach (IRecommendationProvider provider in _providers)
         {
-            item2.LoadAsync(default(CancellationToken));
+            provider.LoadAsync(default(CancellationToken));
         }
     }
 
@@ -135,9 +135,9 @@ internal sealed class RecommendationEngine
             tasks.Add(item.RefreshAsync(token));
         }
 
-        foreach (IRecommendationProvider item2 in _providers)
+        foreach (IRecommendationProvider provider in _providers)
         {
-            tasks.Add(item2.LoadAsync(token));
+            tasks.Add(provider.LoadAsync(token));
         }
 
         try

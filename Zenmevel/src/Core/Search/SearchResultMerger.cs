@@ -58,11 +58,11 @@ namespace Zenmevel.Core.Search
 
             IEnumerable<ISearchItem> collection = await ConvertToSearchResultItems(keyedItems);
 
-            IEnumerable<ISearchItem> item2 = pinned.Concat(collection).Concat(pathResults).Concat(otherItems);
+            IEnumerable<ISearchItem> leadingItems = pinned.Concat(collection).Concat(pathResults).Concat(otherItems);
 
-            IEnumerable<ISearchItem> collection2 = await PartitionByCurrentFolder(items);
+            IEnumerable<ISearchItem> fileSystemItems = await PartitionByCurrentFolder(items);
 
-            return item2.Concat(collection2).Take(maxResultCount).ToList();
+            return leadingItems.Concat(fileSystemItems).Take(maxResultCount).ToList();
         }
 
         private async Task<HashSet<string>> QueryExistingPathStrings(IEnumerable<PathSearchItem> results)
