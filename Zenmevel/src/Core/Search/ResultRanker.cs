@@ -13,13 +13,13 @@ namespace Zenmevel.Core.Search
     internal class ResultRanker : ISearchFilter
     {
         private const int TopUnrankedCount = 10;
-        private readonly IHistoryAccessStore history_analyzer;
-        private readonly int max_results;
+        private readonly IHistoryAccessStore historyStore;
+        private readonly int maxResults;
 
-        public ResultRanker(IHistoryAccessStore history_analyzer, int max_results)
+        public ResultRanker(IHistoryAccessStore historyStore, int maxResults)
         {
-            this.history_analyzer = history_analyzer;
-            this.max_results = max_results;
+            this.historyStore = historyStore;
+            this.maxResults = maxResults;
         }
 
         public async Task<List<ISearchItem>> FilterAsync(List<ISearchItem> results, CancellationToken cancellationToken)
@@ -37,9 +37,9 @@ namespace Zenmevel.Core.Search
                     continue;
                 }
 
-                if (searchItem is FileSystemSearchItem processListItem)
+                if (searchItem is FileSystemSearchItem pathItem)
                 {
-                    merger.Register(processListItem);
+                    merger.Register(pathItem);
                 }
                 else
                 {
@@ -47,7 +47,7 @@ namespace Zenmevel.Core.Search
                 }
             }
 
-            var entries = await new HistorySearcher(history_analyzer).LoadHistoryAsync(otherItems.Concat(merger.Items));
+            var entries = await new HistorySearcher(historyStore).LoadHistoryAsync(otherItems.Concat(merger.Items));
 
             var lastOpened = new List<HistorySearcher.HistoryEntry>();
             var lastUsed = new List<HistorySearcher.HistoryEntry>();
@@ -95,9 +95,9 @@ namespace Zenmevel.Core.Search
                     continue;
                 }
 
-                if (item.Item is RankedItem processListItem)
+                if (item.Item is RankedItem rankedItem)
                 {
-                    if (StringMatchScoreRules.IsGoodMatch(processListItem.Rank))
+                    if (StringMatchScoreRules.IsGoodMatch(rankedItem.Rank))
                     {
                         goodRanked.Add(item);
                     }
@@ -129,9 +129,9 @@ namespace Zenmevel.Core.Search
 
             var finalResults = leadingItems.Concat(extensionItems).Concat(rankedItems).ToList();
 
-            if (finalResults.Count > max_results)
+            if (finalResults.Count > maxResults)
             {
-                finalResults = finalResults.Take(max_results).ToList();
+                finalResults = finalResults.Take(maxResults).ToList();
             }
 
             return finalResults;
