@@ -11,14 +11,14 @@ namespace Zenmevel.Core.Search
 {
     internal class FileSearchProvider : ISearchProvider
     {
-        private readonly IHistoryPathDatabase file_indexer;
+        private readonly IHistoryPathDatabase historyPathDatabase;
         private readonly Task<string> prior_folder_task;
         private readonly int max_results_total;
         private readonly FileSearchSettings file_search_settings;
 
-        public FileSearchProvider(IHistoryPathDatabase pathdb_indexer, Task<string> prior_folder_task, int max_results_total, FileSearchSettings file_search_settings)
+        public FileSearchProvider(IHistoryPathDatabase historyPathDatabase, Task<string> prior_folder_task, int max_results_total, FileSearchSettings file_search_settings)
         {
-            this.file_indexer = pathdb_indexer;
+            this.historyPathDatabase = historyPathDatabase;
             this.prior_folder_task = prior_folder_task;
             this.max_results_total = max_results_total;
             this.file_search_settings = file_search_settings;
@@ -43,7 +43,7 @@ namespace Zenmevel.Core.Search
             {
                 searchParam.PriorFolders = new List<string> { priorFolder };
             }
-            var results = file_indexer.SearchPathDb(searchParam);
+            var results = historyPathDatabase.SearchPathDb(searchParam);
             return results.Select(result =>
                         new FileSystemSearchItem(result, query.Query)
                         {
