@@ -8,7 +8,7 @@ namespace Zenmevel.Core.Actions
     class CommandSearchItem : SearchItemBase, IMatcherHolder
     {
         private ICommandViewModel _cmdVm;
-        private IStringMatcher _map;
+        private IStringMatcher _matcher;
         private bool _isEnabled;
 
         public CommandSearchItem(ICommandViewModel cmdVm)
@@ -17,7 +17,7 @@ namespace Zenmevel.Core.Actions
         }
 
         public ICommandViewModel CommandViewModel { get => _cmdVm; set => _cmdVm = value; }
-        public IStringMatcher StringMatcher { get => _map; set => _map = value; }
+        public IStringMatcher StringMatcher { get => _matcher; set => _matcher = value; }
         IStringMatcher IMatcherHolder.Matcher => StringMatcher;
         public bool IsEnabled { get => _isEnabled; set => _isEnabled = value; }
 
