@@ -79,7 +79,7 @@ namespace Zenmevel.Core.Launcher
 		{
 			ShowLauncher(null,"Press Tab");
 			var searchMode = viewModelFactory.CreateExtensionSearchMode(extension);
-			searchBar.exz(searchMode);
+			searchBar.EnterSearchMode(searchMode);
 		}
 
 		public void ResetLauncher()
@@ -398,12 +398,12 @@ namespace Zenmevel.Core.Launcher
 
 	public class LauncherFooterHintRotation
 	{
-		private bool ini;
+		private bool previewHintTurn;
 
 		public bool NextIsPreviewHintTurn()
 		{
-			ini = !ini;
-			return ini;
+			previewHintTurn = !previewHintTurn;
+			return previewHintTurn;
 		}
 	}
 }

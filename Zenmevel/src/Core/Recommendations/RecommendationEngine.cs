@@ -45,13 +45,13 @@ internal sealed class RecommendationEngine
             item.RefreshAsync(default(CancellationToken));
         }
 
-        foreach (IRecommendationProvider item2 in _providers)
+        foreach (IRecommendationProvider provider in _providers)
         {
-            item2.LoadAsync(default(CancellationToken));
+            provider.LoadAsync(default(CancellationToken));
         }
     }
 
-    public async Task<IReadOnlyList<RecommendationItem>> GetRecommendationsAsync(CancellationToken token, int maxResults = 4)
+    public async Task<IReadOnlyList<RecommendationItem>> GetRecommendationsAsync(CancellationToken token, int maxResults = DefaultMaxResults)
     {
         if (_settings != null && !_settings.IsActive)
         {
@@ -82,9 +82,8 @@ internal sealed class RecommendationEngine
 
             try
             {
-                List<RecommendationItem> target = results;
                 IReadOnlyList<RecommendationItem> collection = await recent.FetchItemsAsync(maxResults, since, token).ConfigureAwait(continueOnCapturedContext: false);
-                target.AddRange(collection);
+                results.AddRange(collection);
             }
             catch (OperationCanceledException)
             {
@@ -113,7 +112,7 @@ internal sealed class RecommendationEngine
             try
             {
                 string filter = (candidate.IsEnabled ? recentFilesKey : null);
-                IReadOnlyList<IndexedFile> files = await _ranker.QueryRecentFilesAsync(candidate.Tags, candidate.Age, filter, candidate.UseCount + 10, now, token).ConfigureAwait(continueOnCapturedContext: false);
+                IReadOnlyList<IndexedFile> files = await _ranker.QueryRecentFilesAsync(candidate.Tags, candidate.Age, filter, candidate.UseCount + ExtraResults, now, token).ConfigureAwait(continueOnCapturedContext: false);
                 results.AddRange(RecentDirectoryRecommendations.GetRecentDirectoryRecommendations(files, candidate, now));
             }
             catch (OperationCanceledException)
@@ -136,9 +135,9 @@ internal sealed class RecommendationEngine
             tasks.Add(item.RefreshAsync(token));
         }
 
-        foreach (IRecommendationProvider item2 in _providers)
+        foreach (IRecommendationProvider provider in _providers)
         {
-            tasks.Add(item2.LoadAsync(token));
+            tasks.Add(provider.LoadAsync(token));
         }
 
         try

@@ -7,7 +7,7 @@ using Zenmevel.Core.Search;
 using Zenmevel.Views.Icons;
 
 namespace Zenmevel.Core.Recommendations {
-	internal sealed class RecommendationItem : PathSearchItem2, ISearchProviderSource {
+	internal sealed class RecommendationItem : FileSystemSearchItem, ISearchProviderSource {
 		private RecommendationSettings settings;
 
 		private Action onChanged;
@@ -30,7 +30,7 @@ namespace Zenmevel.Core.Recommendations {
 
 		public DateTime ModifiedDate => modifiedDate;
 
-		public int Rank2 => rank;
+		public int Rank => rank;
 
 		public bool IsActionable {
 			get {
@@ -96,13 +96,13 @@ namespace Zenmevel.Core.Recommendations {
 			return Task.CompletedTask;
 		}
 
-		private static string GetDisplayName(string a) {
-			if (string.IsNullOrWhiteSpace(a)) {
-				return a;
+		private static string GetDisplayName(string path) {
+			if (string.IsNullOrWhiteSpace(path)) {
+				return path;
 			}
-			string fileName = System.IO.Path.GetFileName(a);
+			string fileName = System.IO.Path.GetFileName(path);
 			if (string.IsNullOrEmpty(fileName)) {
-				return a;
+				return path;
 			}
 			return fileName;
 		}

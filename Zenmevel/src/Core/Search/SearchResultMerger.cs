@@ -41,9 +41,9 @@ namespace Zenmevel.Core.Search
                     else
                         pathResults.Add(pathItem);
                 }
-                else if (item is IKeyedSearchItem && !(item is PathSearchItem2))
+                else if (item is IKeyedSearchItem && !(item is FileSystemSearchItem))
                     keyedItems.Add(item);
-                else if (item is PathSearchItem2 mergeable)
+                else if (item is FileSystemSearchItem mergeable)
                     merger.Register(mergeable);
                 else
                     otherItems.Add(item);
@@ -51,18 +51,18 @@ namespace Zenmevel.Core.Search
 
             HashSet<string> hashSet = await QueryExistingPathStrings(pinnedResults.Concat(pathResults));
 
-            IEnumerable<PathSearchItem2> items =
-                merger.Items.Where((PathSearchItem2 t) => !hashSet.Contains(t.Path.ToLowerInvariant()));
+            IEnumerable<FileSystemSearchItem> items =
+                merger.Items.Where((FileSystemSearchItem t) => !hashSet.Contains(t.Path.ToLowerInvariant()));
 
             IEnumerable<ISearchItem> pinned = pinnedResults;
 
             IEnumerable<ISearchItem> collection = await ConvertToSearchResultItems(keyedItems);
 
-            IEnumerable<ISearchItem> item2 = pinned.Concat(collection).Concat(pathResults).Concat(otherItems);
+            IEnumerable<ISearchItem> leadingItems = pinned.Concat(collection).Concat(pathResults).Concat(otherItems);
 
-            IEnumerable<ISearchItem> collection2 = await PartitionByCurrentFolder(items);
+            IEnumerable<ISearchItem> fileSystemItems = await PartitionByCurrentFolder(items);
 
-            return item2.Concat(collection2).Take(maxResultCount).ToList();
+            return leadingItems.Concat(fileSystemItems).Take(maxResultCount).ToList();
         }
 
         private async Task<HashSet<string>> QueryExistingPathStrings(IEnumerable<PathSearchItem> results)
@@ -90,17 +90,17 @@ namespace Zenmevel.Core.Search
             return concat.Select((HistorySearcher.HistoryEntry tran) => tran.Item);
         }
 
-        private async Task<IEnumerable<ISearchItem>> PartitionByCurrentFolder(IEnumerable<PathSearchItem2> results)
+        private async Task<IEnumerable<ISearchItem>> PartitionByCurrentFolder(IEnumerable<FileSystemSearchItem> results)
         {
             string? folder = null;
             if (currentFolder != null)
                 folder = await currentFolder;
 
-            List<PathSearchItem2> equalCurrentFolder = new List<PathSearchItem2>();
-            List<PathSearchItem2> priorFolder = new List<PathSearchItem2>();
-            List<PathSearchItem2> other = new List<PathSearchItem2>();
+            List<FileSystemSearchItem> equalCurrentFolder = new List<FileSystemSearchItem>();
+            List<FileSystemSearchItem> priorFolder = new List<FileSystemSearchItem>();
+            List<FileSystemSearchItem> other = new List<FileSystemSearchItem>();
 
-            foreach (PathSearchItem2 item in results)
+            foreach (FileSystemSearchItem item in results)
             {
                 if (item.InPriorFolder)
                 {
