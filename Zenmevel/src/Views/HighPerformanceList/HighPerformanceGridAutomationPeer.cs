@@ -245,7 +245,7 @@ namespace Zenmevel.Views.HighPerformanceList
                 ItemCount = itemCount;
                 Name = name ?? string.Empty;
                 Bounds = bounds;
-                IsOffscreen2 = isOffscreen;
+                IsOffscreen = isOffscreen;
                 IsEnabled = isEnabled;
                 HasKeyboardFocus = hasKeyboardFocus;
                 IsSelected = isSelected;
@@ -257,7 +257,7 @@ namespace Zenmevel.Views.HighPerformanceList
             public int ItemCount { get; }
             public string Name { get; }
             public Rect Bounds { get; }
-            public bool IsOffscreen2 { get; }
+            public bool IsOffscreen { get; }
             public bool IsEnabled { get; }
             public bool HasKeyboardFocus { get; }
             public bool IsSelected { get; }
@@ -290,7 +290,7 @@ namespace Zenmevel.Views.HighPerformanceList
             {
                 return other != null && IsRealized == other.IsRealized && Item == other.Item && Index == other.Index &&
                        ItemCount == other.ItemCount && string.Equals(Name, other.Name, StringComparison.Ordinal) &&
-                       Bounds == other.Bounds && IsOffscreen2 == other.IsOffscreen2 &&
+                       Bounds == other.Bounds && IsOffscreen == other.IsOffscreen &&
                        IsEnabled == other.IsEnabled && HasKeyboardFocus == other.HasKeyboardFocus &&
                        IsSelected == other.IsSelected;
             }
@@ -408,7 +408,7 @@ namespace Zenmevel.Views.HighPerformanceList
 
             protected override bool IsOffscreenCore()
             {
-                return _state.IsOffscreen2;
+                return _state.IsOffscreen;
             }
 
             protected override AutomationOrientation GetOrientationCore()
