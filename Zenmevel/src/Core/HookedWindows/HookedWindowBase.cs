@@ -21,7 +21,7 @@ internal abstract class HookedWindowBase : IHookedListSource, IDisposable
     private static readonly ILogger _logger = LogManager.GetCurrentClassLogger();
     
     private readonly CancellationTokenSource _cancellationTokenSource = new();
-    private WindowState2 _appPathSharedState;
+    private SharedWindowState _appPathSharedState;
     private readonly ForegroundWindowMonitor _foregroundWindowMonitor;
     private readonly ITrackingEventHub _trackingEventHub;
 
@@ -153,7 +153,7 @@ internal abstract class HookedWindowBase : IHookedListSource, IDisposable
         Items.Clear();
     }
 
-    public void BindWindowState(WindowState2 appPathSharedState)
+    public void BindWindowState(SharedWindowState appPathSharedState)
     {
         _appPathSharedState = appPathSharedState;
 

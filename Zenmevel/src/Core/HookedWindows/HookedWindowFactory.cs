@@ -17,7 +17,7 @@ internal class HookedWindowFactory
     private IFileManagerSearchWindowFactory _fileManagerSearchWindowFactory;
     private IDialogSearchWindowFactory _dialogSearchWindowFactory;
     private IPopupMenuPresenter _popupMenuPresenter;
-    private WindowState2 _windowState;
+    private SharedWindowState _windowState;
     private HistoryRecorder _historyRecorder;
     private ShellOpener _shellOpener;
     private Func<CommandContext, PopupMenuBuilder> _menuBarFactory;
@@ -32,7 +32,7 @@ internal class HookedWindowFactory
         IFileManagerSearchWindowFactory fileManagerSearchWindowFactory,
         IDialogSearchWindowFactory dialogSearchWindowFactory,
         IPopupMenuPresenter popupMenuPresenter,
-        WindowState2 windowState,
+        SharedWindowState windowState,
         HistoryRecorder historyRecorder,
         ShellOpener shellOpener,
         Func<CommandContext, PopupMenuBuilder> menuBarFactory,

@@ -85,7 +85,7 @@ namespace Zenmevel.Core.Modules
 
             builder.RegisterType<HookedWindowManager>().SingleInstance();
             builder.RegisterType<HookedWindowFactory>().SingleInstance();
-            builder.RegisterType<WindowState2>().SingleInstance();
+            builder.RegisterType<SharedWindowState>().SingleInstance();
             builder.RegisterType<AppConfigSettings>().SingleInstance().AsSelf()
                 .As<ISaveSetting>();
 

@@ -13,9 +13,9 @@ namespace Zenmevel.Core.Search
     internal class CurrentFolderSearchProvider : ISearchProvider
     {
         private readonly ZenmevelSettings settings;
-        private readonly WindowState2 windowState;
+        private readonly SharedWindowState windowState;
 
-        public CurrentFolderSearchProvider(ZenmevelSettings settings, WindowState2 windowState)
+        public CurrentFolderSearchProvider(ZenmevelSettings settings, SharedWindowState windowState)
         {
             this.settings = settings;
             this.windowState = windowState;

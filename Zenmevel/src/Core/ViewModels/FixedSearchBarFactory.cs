@@ -11,12 +11,12 @@ namespace Zenmevel.Core.ViewModels
     {
         private readonly SearchModeFactory _searchModeFactory;
         private readonly ZenmevelSettings _settings;
-        private readonly WindowState2 _windowState;
+        private readonly SharedWindowState _windowState;
         private readonly CommandCatalog _commandCatalog;
         private readonly IFileDialogDefaultItemsProviderFactory _providerFactory;
 
         public FixedSearchBarFactory(SearchModeFactory searchModeFactory,
-            ZenmevelSettings settings, CommandCatalog commandCatalog, WindowState2 windowState,
+            ZenmevelSettings settings, CommandCatalog commandCatalog, SharedWindowState windowState,
             IFileDialogDefaultItemsProviderFactory providerFactory = null)
         {
             _settings = settings;

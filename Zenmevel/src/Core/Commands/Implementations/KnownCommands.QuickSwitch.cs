@@ -6,9 +6,9 @@ using Zenmevel.Views.Icons;
 
 namespace Zenmevel.Core.Commands.Implementations {
     internal class QuickSwitchCommand : ClipboardCommandBase {
-        private HookedWindows.WindowState2 m_windowWatcher;
+        private HookedWindows.SharedWindowState m_windowWatcher;
 
-        public QuickSwitchCommand(HookedWindows.WindowState2 windowWatcher)
+        public QuickSwitchCommand(HookedWindows.SharedWindowState windowWatcher)
             : base(
                 BuiltinCommandType.QuickSwitch,
                 Loc.Get(LocKey.KnownCommand_QuickSwitch),

@@ -1,9 +1,9 @@
 namespace Zenmevel.Core.HookedWindows;
 
-internal class WindowState2
+internal class SharedWindowState
 {
     private HookedWindowBase _window;
-    private bool _smartNavigationDisabled;
+    private bool _isPending;
 
     public HookedWindowBase CurrentWindow
     {
@@ -17,7 +17,7 @@ internal class WindowState2
 
     public bool IsPending
     {
-        get => _smartNavigationDisabled;
-        set => _smartNavigationDisabled = value;
+        get => _isPending;
+        set => _isPending = value;
     }
 }
