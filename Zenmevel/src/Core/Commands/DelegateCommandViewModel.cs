@@ -6,9 +6,9 @@ namespace Zenmevel.Core.Commands
 
     internal class DelegateCommandViewModel : CommandViewModelBase
     {
-        private readonly Func<Task> nex;
+        private readonly Func<Task> onExecute;
 
-        private readonly string ney;
+        private readonly string title;
 
         public DelegateCommandViewModel(
             string text,
@@ -16,15 +16,15 @@ namespace Zenmevel.Core.Commands
             Func<Task> onExecute)
             : base(icon)
         {
-            this.ney = text;
-            this.nex = onExecute;
+            this.title = text;
+            this.onExecute = onExecute;
         }
 
-        public override string Title => this.ney;
+        public override string Title => this.title;
 
         public override Task Execute()
         {
-            return this.nex();
+            return this.onExecute();
         }
     }
 }
