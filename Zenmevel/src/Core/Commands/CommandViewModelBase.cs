@@ -5,18 +5,18 @@ namespace Zenmevel.Core.Commands
 
     internal abstract class CommandViewModelBase : ICommandViewModel
     {
-        private readonly PackIconKind nez;
+        private readonly PackIconKind icon;
 
         protected CommandViewModelBase(PackIconKind icon)
         {
-            this.nez = icon;
+            this.icon = icon;
         }
 
         public abstract string Title { get; }
 
         public Task<IIcon> LoadIcon(int size)
         {
-            return Task.FromResult<IIcon>(new PackIcon(this.nez));
+            return Task.FromResult<IIcon>(new PackIcon(this.icon));
         }
 
         public abstract Task Execute();

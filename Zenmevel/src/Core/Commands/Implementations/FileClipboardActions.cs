@@ -16,7 +16,7 @@ namespace Zenmevel.Core.Commands.Implementations
 
     internal class FileClipboardActions
     {
-        private static readonly ILogger nfg = LogManager
+        private static readonly ILogger Logger = LogManager
             .GetCurrentClassLogger();
 
         public static async Task CopyPathAsync(
@@ -48,7 +48,7 @@ namespace Zenmevel.Core.Commands.Implementations
                 }
                 catch (Exception e)
                 {
-                    nfg.Info(e);
+                    Logger.Info(e);
                 }
             }
         }
@@ -122,7 +122,7 @@ namespace Zenmevel.Core.Commands.Implementations
             }
             catch (Exception e)
             {
-                nfg.Info(e);
+                Logger.Info(e);
             }
         }
 

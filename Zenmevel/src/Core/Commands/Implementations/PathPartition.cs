@@ -5,22 +5,22 @@ namespace Zenmevel.Core.Commands.Implementations
 
     internal readonly struct PathPartition
     {
-        private readonly IReadOnlyList<string> nfc;
+        private readonly IReadOnlyList<string> valid;
 
-        private readonly IReadOnlyList<string> nfd;
+        private readonly IReadOnlyList<string> invalid;
 
         public PathPartition(
             IReadOnlyList<string> paths,
             IReadOnlyList<string> skippedPaths)
         {
-            this.nfc = paths
+            this.valid = paths
                 ?? throw new ArgumentNullException(nameof(paths));
-            this.nfd = skippedPaths
+            this.invalid = skippedPaths
                 ?? throw new ArgumentNullException(nameof(skippedPaths));
         }
 
-        public IReadOnlyList<string> Valid => this.nfc;
+        public IReadOnlyList<string> Valid => this.valid;
 
-        public IReadOnlyList<string> Invalid => this.nfd;
+        public IReadOnlyList<string> Invalid => this.invalid;
     }
 }
