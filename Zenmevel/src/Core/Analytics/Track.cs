@@ -243,13 +243,13 @@ public class DeviceIdHelper
             using var processors = searcher.Get();
             foreach (ManagementObject item in processors)
             {
-                string str1 = "";
+                string processorId = "";
                 if (item != null && item["ProcessorId"] != null)
                 {
-                    str1 = item["ProcessorId"].ToString();
+                    processorId = item["ProcessorId"].ToString();
                 }
 
-                sb.Append(str1);
+                sb.Append(processorId);
             }
 
             return sb.ToString();

@@ -33,13 +33,13 @@ internal class ShellFolderList : HookedListBase, IWindowTextReader
     {
         var list = new List<IHookedListItem>();
         ShellItem parent = null;
-        var list2 = new List<ShellItem>();
-        if (!hook.TryReadList(viewHandle, 2147483650U, ref parent, list2))
+        var childItems = new List<ShellItem>();
+        if (!hook.TryReadList(viewHandle, 2147483650U, ref parent, childItems))
             return list;
         var shellFolder = PidlHelpers.GetShellFolder(parent);
         if (shellFolder == null)
             return list;
-        foreach (var ppidl in list2) {
+        foreach (var ppidl in childItems) {
             var name = PidlHelpers.GetName(shellFolder, ppidl, 1U);
             if (!string.IsNullOrEmpty(name)) {
                 var item = new ShellListItem(windowHandle, viewHandle, hook, parent, ppidl, name);

@@ -51,8 +51,8 @@ internal class AppConfigSettings : Zenmevel.Core.Settings.ISaveSetting
         if (processPath != null &&
             PathConfigs.Data.TryGetValue(processPath.ToLowerInvariant(), out var value))
             return value.Copy();
-        if (TypeConfigs.Data.TryGetValue(processName, out var value2))
-            return value2.Copy();
+        if (TypeConfigs.Data.TryGetValue(processName, out var typeConfig))
+            return typeConfig.Copy();
         return new AppConfig();
     }
 

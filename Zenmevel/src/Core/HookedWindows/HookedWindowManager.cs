@@ -119,9 +119,9 @@ internal class HookedWindowManager : IDisposable
             if (fileWindow != null)
             {
                 plugin = p;
-                if (fileWindow is FileWindow gp)
+                if (fileWindow is FileWindow internalFileWindow)
                 {
-                    provider = gp.window;
+                    provider = internalFileWindow.window;
                     break;
                 }
 
@@ -146,12 +146,12 @@ internal class HookedWindowManager : IDisposable
 
         if (provider.AttachToWindow(hwnd, _hookClient))
         {
-            var window2 = _hookedWindowProviderFactory
+            var hookedWindow = _hookedWindowProviderFactory
                 .CreateWindow(provider, fileWindow, window.Path, plugin, config);
-            _hookedWindows[hwnd] = window2;
+            _hookedWindows[hwnd] = hookedWindow;
 
-            window2.ContextChanged += (_, __) => DestroyWindow(window2);
-            return window2;
+            hookedWindow.ContextChanged += (_, __) => DestroyWindow(hookedWindow);
+            return hookedWindow;
         }
 
         provider.Dispose();
