@@ -22,25 +22,25 @@ internal class TotalCommanderBridge
     
     internal bool SendPathToTotalCommander(IntPtr window, string sourcePath, string targetPath = null, bool leftRight = false, bool newTab = false)
     {
-        bool num;
+        bool sent;
         if (window == IntPtr.Zero || string.IsNullOrEmpty(sourcePath) && string.IsNullOrEmpty(targetPath))
-            num = false;
+            sent = false;
         else {
-            var numArray = new byte[Math.Max(1040, Encoding.UTF8.GetByteCount(sourcePath ?? string.Empty) + Encoding.UTF8.GetByteCount(targetPath ?? string.Empty) + 16)];
+            var buffer = new byte[Math.Max(1040, Encoding.UTF8.GetByteCount(sourcePath ?? string.Empty) + Encoding.UTF8.GetByteCount(targetPath ?? string.Empty) + 16)];
             var startIndex = 0;
-            AppendPath(sourcePath, numArray, ref startIndex);
-            numArray[startIndex++] = 13;
-            AppendPath(targetPath, numArray, ref startIndex);
-            numArray[startIndex++] = 0;
+            AppendPath(sourcePath, buffer, ref startIndex);
+            buffer[startIndex++] = 13;
+            AppendPath(targetPath, buffer, ref startIndex);
+            buffer[startIndex++] = 0;
             if (!leftRight)
-                numArray[startIndex++] = 83;
+                buffer[startIndex++] = 83;
             if (newTab)
-                numArray[startIndex++] = 84;
-            numArray[startIndex++] = 0;
-            hook.SendCopyData(window, IntPtr.Zero, new IntPtr(17475), startIndex, numArray, 0u);
-            num = true;
+                buffer[startIndex++] = 84;
+            buffer[startIndex++] = 0;
+            hook.SendCopyData(window, IntPtr.Zero, new IntPtr(17475), startIndex, buffer, 0u);
+            sent = true;
         }
-        return num;
+        return sent;
     }
     
     internal string GetCurrentPath(IntPtr window)
@@ -63,10 +63,10 @@ internal class TotalCommanderBridge
         if (string.IsNullOrEmpty(name)) {
             var typeList = FindPathControl(window);
             if (typeList != IntPtr.Zero) {
-                hook.SendMessage(window, 1075u, new IntPtr(0x7D4), IntPtr.Zero);
-                hook.SendMessage(window, 1075u, new IntPtr(2019), IntPtr.Zero);
+                hook.SendMessage(window, CommandMessage, new IntPtr(CommandC), IntPtr.Zero);
+                hook.SendMessage(window, CommandMessage, new IntPtr(2019), IntPtr.Zero);
                 name = hook.GetWindowText(typeList);
-                hook.SendMessage(window, 1075u, new IntPtr(0x7D4), IntPtr.Zero);
+                hook.SendMessage(window, CommandMessage, new IntPtr(CommandC), IntPtr.Zero);
             }
         }
         return name;
