@@ -50,9 +50,9 @@ class SharedMemoryListReader
 
     private int ReadInt()
     {
-        int num = Marshal.ReadInt32(this.mem, this.curOffset);
+        int value = Marshal.ReadInt32(this.mem, this.curOffset);
         this.curOffset += 4;
-        return num;
+        return value;
     }
 }
 

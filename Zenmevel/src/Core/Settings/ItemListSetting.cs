@@ -21,11 +21,11 @@ namespace Zenmevel.Core.Settings
 
 		public virtual void LoadSetting(JToken token)
 		{
-			if (!(token is JObject obj) || !(obj[StringResources.GetString(1890)] is JObject obj2))
+			if (!(token is JObject obj) || !(obj[StringResources.GetString(1890)] is JObject itemsDiff))
 			{
 				return;
 			}
-			Items.LoadDiff(obj2);
+			Items.LoadDiff(itemsDiff);
 		}
 
 		public virtual JToken SaveSetting()
