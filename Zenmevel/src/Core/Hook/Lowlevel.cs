@@ -203,7 +203,7 @@ internal class HookHelperLauncher
         }
         catch (Exception ex)
         {
-            L.Info(string.Format(StringResources.GetString(58443), (object) this.executablePath, (object) ex));
+            L.Info(string.Format(StringResources.GetString(58443), this.executablePath, ex));
         }
     }
 }
@@ -273,14 +273,14 @@ internal partial class HookClient : IDisposable
     public unsafe bool SendText(IntPtr hWnd, string msgText)
     {
         fixed (char* ptr = msgText)
-            return this.SendRaw(true, hWnd, 12U, IntPtr.Zero, (IntPtr) (void*) ptr, HookClient.MessageDataKind.Text, 2 * (1 + msgText.Length)) != IntPtr.Zero;
+            return this.SendRaw(true, hWnd, 12U, IntPtr.Zero, (IntPtr) ptr, HookClient.MessageDataKind.Text, 2 * (1 + msgText.Length)) != IntPtr.Zero;
     }
 
     public unsafe bool SetWindowState(IntPtr toolbarWindowHwnd, IntPtr hwndFrom, IntPtr hDroppedData, WND_MAINTYPE mainType, WND_SUBTYPE subType)
     {
         lock (this.syncRoot)
         {
-            this.PointerToDataBase->Bounds.Left = (uint) (int) (IntPtr) hDroppedData;
+            this.PointerToDataBase->Bounds.Left = (uint) (int) hDroppedData;
             this.PointerToDataBase->Bounds.Top = CombineWords((uint) mainType, (uint) subType);
             this.PointerToDataBase->Bounds.Right = 0;
             Win32.SendMessage(toolbarWindowHwnd, HookConstants.WindowMessageId, (IntPtr) 33569, hwndFrom);
@@ -310,7 +310,7 @@ internal partial class HookClient : IDisposable
             {
                 dwData = data_dwData,
                 cbData = data_cbData,
-                lpData = (IntPtr) (void*) lpData
+                lpData = (IntPtr) lpData
             };
             return this.SendRaw(true, targetWindow, 74U, fromWindow, (IntPtr) (void*) &cds, HookClient.MessageDataKind.CopyData, 0);
         }
@@ -380,7 +380,7 @@ internal partial class HookClient : IDisposable
 
     private static uint CombineWords(uint low, uint high)
     {
-        return (uint) ((int) low & (int) ushort.MaxValue | ((int) high & (int) ushort.MaxValue) << 16);
+        return low & ushort.MaxValue | (high & ushort.MaxValue) << 16;
     }
 
     #region SendRaw Definition
@@ -417,7 +417,7 @@ internal partial class HookClient : IDisposable
 
         fixed (byte* bufferPtr = new byte[size])
         {
-            IntPtr ptr = (IntPtr) (void*) bufferPtr;
+            IntPtr ptr = (IntPtr) bufferPtr;
             Marshal.WriteInt32(ptr, returnResult ? 1 : 0);
             IntPtr windowField = ptr + 4;
             Marshal.WriteIntPtr(windowField, targetWindow);
@@ -451,7 +451,7 @@ internal partial class HookClient : IDisposable
             {
                 dwData = (IntPtr) 18055,
                 cbData = size,
-                lpData = (IntPtr) (void*) bufferPtr
+                lpData = (IntPtr) bufferPtr
             };
 
             return Win32.SendMessage(zenmevelHookHwnd, 74U, IntPtr.Zero, (IntPtr) (void*) &lParam);

@@ -33,9 +33,9 @@ namespace Zenmevel.Core.Hook
         private unsafe IntPtr WndProc(
             IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam, ref bool handled)
         {
-            if ((long) (uint) msg == HookConstants.WindowMessageId && this.MessageReceived != null)
+            if ((uint) msg == HookConstants.WindowMessageId && this.MessageReceived != null)
             {
-                HookEventArgs e = new HookEventArgs((int) (IntPtr) wParam, lParam);
+                HookEventArgs e = new HookEventArgs((int) wParam, lParam);
                 foreach (EventHandler<HookEventArgs> invocation in this.MessageReceived.GetInvocationList())
                 {
                     invocation(null, e);

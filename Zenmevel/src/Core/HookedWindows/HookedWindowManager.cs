@@ -53,7 +53,7 @@ internal class HookedWindowManager : IDisposable
         {
             if (e.Message.KeyboardModifiers != 0) // Modifiers Keys Not Empty
             {
-                var realHwnd = WindowUtils.GetRootWindow((IntPtr)(long)e.Message.Hwnd);
+                var realHwnd = WindowUtils.GetRootWindow((IntPtr)e.Message.Hwnd);
                 var window = GetOrCreateWindow(realHwnd, false);
                 var key = (e.Message.KeyboardModifiers << 8) + e.Message.WParam;
                 if (window?.TryInvokeHotkey(key) == true)

@@ -66,7 +66,7 @@ namespace Zenmevel.Core.Menus.ViewModels
             {
                 Logger.Info(
                     string.Format(StringResources.GetString(15007),
-                        (object) ex));
+                        ex));
             }
         }
 
