@@ -28,16 +28,15 @@ internal class SearchBarWindowHost : HookedWindowBase
         HistoryRecorder history, ForegroundWindowMonitor foregroundMonitor, ITrackingEventHub trackingHub)
         : base(hookedWindow, fileWindow, processName, pluginHost, config, foregroundMonitor, trackingHub)
     {
-        var commandHistoryManager = history;
         if (hookedWindow is ITextChangeNotifier notifier)
         {
             notifier.TitleChanged += file =>
             {
-                commandHistoryManager.Record(file, true, DateTime.Now, Path.GetFileName(processName));
+                history.Record(file, true, DateTime.Now, Path.GetFileName(processName));
             };
             notifier.PathChanged += file =>
             {
-                commandHistoryManager.Record(file, false, DateTime.Now, Path.GetFileName(processName));
+                history.Record(file, false, DateTime.Now, Path.GetFileName(processName));
             };
         }
     }

@@ -18,15 +18,14 @@ namespace Zenmevel.Core.HookedWindows.Implementations
 
         public virtual Task<bool> NavigateToPathAsync(string path)
         {
-            var pathMaybe = path;
-            Log.Debug(StringResources.GetString(60332) + pathMaybe + StringResources.GetString(62590));
+            Log.Debug(StringResources.GetString(60332) + path + StringResources.GetString(62590));
 
             return Task.Factory.StartNew(() =>
             {
-                var pidl = PidlHelpers.GetPidlFromPath(pathMaybe);
+                var pidl = PidlHelpers.GetPidlFromPath(path);
 
-                if (pidl == null && pathMaybe.StartsWith(StringResources.GetString(49689), StringComparison.InvariantCulture))
-                    pidl = PidlHelpers.GetPidlFromPath(StringResources.GetString(49694) + pathMaybe);
+                if (pidl == null && path.StartsWith(StringResources.GetString(49689), StringComparison.InvariantCulture))
+                    pidl = PidlHelpers.GetPidlFromPath(StringResources.GetString(49694) + path);
 
                 if (pidl == null)
                     return false;
