@@ -104,9 +104,9 @@ namespace Zenmevel.Views.Utils
 
             bool highContrast = SystemParameters.HighContrast;
             SetAttribute(20, GetImmersiveDarkModeValue(ViewUtils.ActualTheme, highContrast));
-            SetAttribute(35, highContrast ? -1 : GetColorRef("OptionsTitleBarCaptionColor"));
-            SetAttribute(36, highContrast ? -1 : GetColorRef("OptionsTitleBarTextColor"));
-            SetAttribute(34, highContrast ? -1 : GetColorRef("OptionsTitleBarBorderColor"));
+            SetAttribute(CaptionColorAttribute, highContrast ? -1 : GetColorRef("OptionsTitleBarCaptionColor"));
+            SetAttribute(TextColorAttribute, highContrast ? -1 : GetColorRef("OptionsTitleBarTextColor"));
+            SetAttribute(BorderColorAttribute, highContrast ? -1 : GetColorRef("OptionsTitleBarBorderColor"));
         }
 
         private int GetColorRef(string resourceKey)
