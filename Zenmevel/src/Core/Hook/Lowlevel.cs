@@ -283,7 +283,7 @@ internal partial class HookClient : IDisposable
             this.PointerToDataBase->Bounds.Left = (uint) (int) hDroppedData;
             this.PointerToDataBase->Bounds.Top = CombineWords((uint) mainType, (uint) subType);
             this.PointerToDataBase->Bounds.Right = 0;
-            Win32.SendMessage(toolbarWindowHwnd, HookConstants.WindowMessageId, (IntPtr) 33569, hwndFrom);
+            Win32.SendMessage(toolbarWindowHwnd, HookConstants.WindowMessageId, (IntPtr) HookConstants.SetWindowStateCode, hwndFrom);
             int dragDropProcessed = this.PointerToDataBase->Bounds.Right;
             return dragDropProcessed != 0;
         }
@@ -291,7 +291,7 @@ internal partial class HookClient : IDisposable
 
     public void ReleaseWindow(IntPtr toolbarWindowHwnd)
     {
-        this.SendMessage(toolbarWindowHwnd, HookConstants.WindowMessageId, (IntPtr) 33570, IntPtr.Zero);
+        this.SendMessage(toolbarWindowHwnd, HookConstants.WindowMessageId, (IntPtr) HookConstants.ReleaseWindowCode, IntPtr.Zero);
     }
 
     public string GetWindowText(IntPtr toolbarWindowHwnd)
@@ -335,7 +335,7 @@ internal partial class HookClient : IDisposable
 
     internal void RequestClose(IntPtr toolbarWindowHwnd)
     {
-        this.SendMessage(toolbarWindowHwnd, HookConstants.WindowMessageId, (IntPtr) 33176, IntPtr.Zero);
+        this.SendMessage(toolbarWindowHwnd, HookConstants.WindowMessageId, (IntPtr) HookConstants.CloseWindowCode, IntPtr.Zero);
     }
 
     internal void ActivateWindow(IntPtr windowHwnd, IntPtr explorerHwnd)
@@ -343,7 +343,7 @@ internal partial class HookClient : IDisposable
         if (!Win32.IsWindow(windowHwnd))
             return;
         WindowUtils.ForceForegroundWindow(explorerHwnd, default(Win32.MouseFlag));
-        this.SendMessage(explorerHwnd, HookConstants.WindowMessageId, (IntPtr) 33269, windowHwnd);
+        this.SendMessage(explorerHwnd, HookConstants.WindowMessageId, (IntPtr) HookConstants.ActivateWindowCode, windowHwnd);
         this.TrySendMessage(windowHwnd, 256U, (IntPtr) 13, IntPtr.Zero);
         this.TrySendMessage(windowHwnd, 257U, (IntPtr) 13, IntPtr.Zero);
     }
@@ -352,7 +352,7 @@ internal partial class HookClient : IDisposable
     {
         lock (this.syncRoot)
         {
-            if (this.SendMessage(dialogHwnd, HookConstants.WindowMessageId, (IntPtr) 33172, (IntPtr) (int) dialogCookie) == IntPtr.Zero)
+            if (this.SendMessage(dialogHwnd, HookConstants.WindowMessageId, (IntPtr) HookConstants.ReadListCode, (IntPtr) (int) dialogCookie) == IntPtr.Zero)
                 return false;
             using (HookClient.MappedViewHandle mappedView = new HookClient.MappedViewHandle(this.PointerToDataBase))
             {
@@ -449,7 +449,7 @@ internal partial class HookClient : IDisposable
 
             Win32.COPYDATASTRUCT lParam = new Win32.COPYDATASTRUCT
             {
-                dwData = (IntPtr) 18055,
+                dwData = (IntPtr) HookConstants.CopyDataSignature,
                 cbData = size,
                 lpData = (IntPtr) bufferPtr
             };

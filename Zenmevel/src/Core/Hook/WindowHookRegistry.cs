@@ -54,7 +54,7 @@ internal class WindowHookRegistry
                 ThreadId = query.ThreadId
             };
             entry.Result = sendToHost(targetWindow,
-                (IntPtr)HookConstants.PackWords(33571, (uint)query.ItemKey),
+                (IntPtr)HookConstants.PackWords(HookConstants.SetWindowFlagCode, (uint)query.ItemKey),
                 (IntPtr)query.ThreadId);
             if (entry.Result == IntPtr.Zero) return false;
             entries.Add(entry);
@@ -72,7 +72,7 @@ internal class WindowHookRegistry
         if (index < 0) return;
         query.Entry = entries[index];
         if (entries.Count(query.MatchesThreadAndKey) == 1)
-            sendToHost(query.Entry.TargetWindow, new IntPtr(33572), query.Entry.Result);
+            sendToHost(query.Entry.TargetWindow, new IntPtr(HookConstants.ClearWindowFlagCode), query.Entry.Result);
         entries.RemoveAt(index);
     }
 

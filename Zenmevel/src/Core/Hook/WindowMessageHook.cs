@@ -49,7 +49,7 @@ namespace Zenmevel.Core.Hook
             else if (msg == 74)
             {
                 Win32.COPYDATASTRUCT copydatastruct = Marshal.PtrToStructure<Win32.COPYDATASTRUCT>(lParam);
-                if (copydatastruct.dwData == (IntPtr) 18001)
+                if (copydatastruct.dwData == (IntPtr) HookConstants.ComCallSignature)
                 {
                     if (this.CallCompleted == null || copydatastruct.cbData != sizeof (ListHookMessage))
                         return IntPtr.Zero;
