@@ -26,8 +26,8 @@ namespace Zenmevel.Core.Recommendations {
 					return;
 
 				enabled = value;
-				fxg(IndexerPropertyName.nzk);
-				fxg(IndexerPropertyName.Enabled);
+				RaisePropertyChanged(IndexerPropertyName.nzk);
+				RaisePropertyChanged(IndexerPropertyName.Enabled);
 			}
 		}
 
@@ -41,7 +41,7 @@ namespace Zenmevel.Core.Recommendations {
 					return;
 
 				hideFileHotkey = value;
-				fxg(IndexerPropertyName.HideFileHotkey);
+				RaisePropertyChanged(IndexerPropertyName.HideFileHotkey);
 			}
 		}
 
@@ -55,7 +55,7 @@ namespace Zenmevel.Core.Recommendations {
 					return;
 
 				exclusions = value;
-				fxg(IndexerPropertyName.nwv);
+				RaisePropertyChanged(IndexerPropertyName.nwv);
 			}
 		}
 
@@ -69,8 +69,8 @@ namespace Zenmevel.Core.Recommendations {
 					return;
 
 				recentFiles = value;
-				fxg(IndexerPropertyName.nzk);
-				fxg(IndexerPropertyName.nzd);
+				RaisePropertyChanged(IndexerPropertyName.nzk);
+				RaisePropertyChanged(IndexerPropertyName.nzd);
 			}
 		}
 

@@ -51,6 +51,6 @@ namespace Zenmevel.Core.Settings
         }
 
         /// <summary>The name RecommendationSettings calls for <see cref="OnPropertyChanged"/>.</summary>
-        protected void fxg(PropertyChangedEventArgs e) => OnPropertyChanged(e);
+        protected void RaisePropertyChanged(PropertyChangedEventArgs e) => OnPropertyChanged(e);
     }
 }
