@@ -22,7 +22,7 @@ internal class HookedWindowManager : IDisposable
     private ForegroundWindowMonitor _systemEventMonitor;
     private AppConfigSettings _appPreferences;
     private readonly PluginLoader _pluginLoader;
-    private InvisibleWindowCache _pairedHookedWindows = new InvisibleWindowCache(512);
+    private InvisibleWindowCache _skippedWindows = new InvisibleWindowCache(512);
     private InvisibleWindowCache _windowOpenedEventHappenedHookedWindows = new InvisibleWindowCache(512);
     private Dictionary<IntPtr, HookedWindowBase> _hookedWindows = new();
 
@@ -99,7 +99,7 @@ internal class HookedWindowManager : IDisposable
 
     public HookedWindowBase GetOrCreateWindow(IntPtr hwnd, bool create)
     {
-        if (_pairedHookedWindows.Contains(hwnd))
+        if (_skippedWindows.Contains(hwnd))
             return null; // Known bad window
 
         if (_hookedWindows.TryGetValue(hwnd, out var hw))
@@ -133,14 +133,14 @@ internal class HookedWindowManager : IDisposable
         if (fileWindow == null)
         {
             // unsupported window
-            _pairedHookedWindows.Track(hwnd);
+            _skippedWindows.Track(hwnd);
             return null;
         }
 
         var config = _appPreferences.GetConfig(plugin.Manifest.Id, window.Path);
         if (!config.Enabled)
         {
-            _pairedHookedWindows.Track(hwnd);
+            _skippedWindows.Track(hwnd);
             return null;
         }
 
@@ -175,7 +175,7 @@ internal class HookedWindowManager : IDisposable
             hookedWindow.Dispose();
         _hookedWindows.Clear();
         _windowOpenedEventHappenedHookedWindows.Clear();
-        _pairedHookedWindows.Clear();
+        _skippedWindows.Clear();
     }
 
     private void DestroyWindow(HookedWindowBase hookedWindow)
