@@ -50,9 +50,9 @@ class SharedMemoryListReader
 
     private int ReadInt()
     {
-        int num = Marshal.ReadInt32(this.mem, this.curOffset);
+        int value = Marshal.ReadInt32(this.mem, this.curOffset);
         this.curOffset += 4;
-        return num;
+        return value;
     }
 }
 
@@ -203,7 +203,7 @@ internal class HookHelperLauncher
         }
         catch (Exception ex)
         {
-            L.Info(string.Format(StringResources.GetString(58443), (object) this.executablePath, (object) ex));
+            L.Info(string.Format(StringResources.GetString(58443), this.executablePath, ex));
         }
     }
 }
@@ -273,17 +273,17 @@ internal partial class HookClient : IDisposable
     public unsafe bool SendText(IntPtr hWnd, string msgText)
     {
         fixed (char* ptr = msgText)
-            return this.SendRaw(true, hWnd, 12U, IntPtr.Zero, (IntPtr) (void*) ptr, HookClient.MessageDataKind.Text, 2 * (1 + msgText.Length)) != IntPtr.Zero;
+            return this.SendRaw(true, hWnd, 12U, IntPtr.Zero, (IntPtr) ptr, HookClient.MessageDataKind.Text, 2 * (1 + msgText.Length)) != IntPtr.Zero;
     }
 
     public unsafe bool SetWindowState(IntPtr toolbarWindowHwnd, IntPtr hwndFrom, IntPtr hDroppedData, WND_MAINTYPE mainType, WND_SUBTYPE subType)
     {
         lock (this.syncRoot)
         {
-            this.PointerToDataBase->Bounds.Left = (uint) (int) (IntPtr) hDroppedData;
+            this.PointerToDataBase->Bounds.Left = (uint) (int) hDroppedData;
             this.PointerToDataBase->Bounds.Top = CombineWords((uint) mainType, (uint) subType);
             this.PointerToDataBase->Bounds.Right = 0;
-            Win32.SendMessage(toolbarWindowHwnd, HookConstants.WindowMessageId, (IntPtr) 33569, hwndFrom);
+            Win32.SendMessage(toolbarWindowHwnd, HookConstants.WindowMessageId, (IntPtr) HookConstants.SetWindowStateCode, hwndFrom);
             int dragDropProcessed = this.PointerToDataBase->Bounds.Right;
             return dragDropProcessed != 0;
         }
@@ -291,7 +291,7 @@ internal partial class HookClient : IDisposable
 
     public void ReleaseWindow(IntPtr toolbarWindowHwnd)
     {
-        this.SendMessage(toolbarWindowHwnd, HookConstants.WindowMessageId, (IntPtr) 33570, IntPtr.Zero);
+        this.SendMessage(toolbarWindowHwnd, HookConstants.WindowMessageId, (IntPtr) HookConstants.ReleaseWindowCode, IntPtr.Zero);
     }
 
     public string GetWindowText(IntPtr toolbarWindowHwnd)
@@ -310,7 +310,7 @@ internal partial class HookClient : IDisposable
             {
                 dwData = data_dwData,
                 cbData = data_cbData,
-                lpData = (IntPtr) (void*) lpData
+                lpData = (IntPtr) lpData
             };
             return this.SendRaw(true, targetWindow, 74U, fromWindow, (IntPtr) (void*) &cds, HookClient.MessageDataKind.CopyData, 0);
         }
@@ -335,7 +335,7 @@ internal partial class HookClient : IDisposable
 
     internal void RequestClose(IntPtr toolbarWindowHwnd)
     {
-        this.SendMessage(toolbarWindowHwnd, HookConstants.WindowMessageId, (IntPtr) 33176, IntPtr.Zero);
+        this.SendMessage(toolbarWindowHwnd, HookConstants.WindowMessageId, (IntPtr) HookConstants.CloseWindowCode, IntPtr.Zero);
     }
 
     internal void ActivateWindow(IntPtr windowHwnd, IntPtr explorerHwnd)
@@ -343,7 +343,7 @@ internal partial class HookClient : IDisposable
         if (!Win32.IsWindow(windowHwnd))
             return;
         WindowUtils.ForceForegroundWindow(explorerHwnd, default(Win32.MouseFlag));
-        this.SendMessage(explorerHwnd, HookConstants.WindowMessageId, (IntPtr) 33269, windowHwnd);
+        this.SendMessage(explorerHwnd, HookConstants.WindowMessageId, (IntPtr) HookConstants.ActivateWindowCode, windowHwnd);
         this.TrySendMessage(windowHwnd, 256U, (IntPtr) 13, IntPtr.Zero);
         this.TrySendMessage(windowHwnd, 257U, (IntPtr) 13, IntPtr.Zero);
     }
@@ -352,7 +352,7 @@ internal partial class HookClient : IDisposable
     {
         lock (this.syncRoot)
         {
-            if (this.SendMessage(dialogHwnd, HookConstants.WindowMessageId, (IntPtr) 33172, (IntPtr) (int) dialogCookie) == IntPtr.Zero)
+            if (this.SendMessage(dialogHwnd, HookConstants.WindowMessageId, (IntPtr) HookConstants.ReadListCode, (IntPtr) (int) dialogCookie) == IntPtr.Zero)
                 return false;
             using (HookClient.MappedViewHandle mappedView = new HookClient.MappedViewHandle(this.PointerToDataBase))
             {
@@ -380,7 +380,7 @@ internal partial class HookClient : IDisposable
 
     private static uint CombineWords(uint low, uint high)
     {
-        return (uint) ((int) low & (int) ushort.MaxValue | ((int) high & (int) ushort.MaxValue) << 16);
+        return low & ushort.MaxValue | (high & ushort.MaxValue) << 16;
     }
 
     #region SendRaw Definition
@@ -417,7 +417,7 @@ internal partial class HookClient : IDisposable
 
         fixed (byte* bufferPtr = new byte[size])
         {
-            IntPtr ptr = (IntPtr) (void*) bufferPtr;
+            IntPtr ptr = (IntPtr) bufferPtr;
             Marshal.WriteInt32(ptr, returnResult ? 1 : 0);
             IntPtr windowField = ptr + 4;
             Marshal.WriteIntPtr(windowField, targetWindow);
@@ -449,9 +449,9 @@ internal partial class HookClient : IDisposable
 
             Win32.COPYDATASTRUCT lParam = new Win32.COPYDATASTRUCT
             {
-                dwData = (IntPtr) 18055,
+                dwData = (IntPtr) HookConstants.CopyDataSignature,
                 cbData = size,
-                lpData = (IntPtr) (void*) bufferPtr
+                lpData = (IntPtr) bufferPtr
             };
 
             return Win32.SendMessage(zenmevelHookHwnd, 74U, IntPtr.Zero, (IntPtr) (void*) &lParam);

@@ -22,7 +22,7 @@ internal class HookedWindowManager : IDisposable
     private ForegroundWindowMonitor _systemEventMonitor;
     private AppConfigSettings _appPreferences;
     private readonly PluginLoader _pluginLoader;
-    private InvisibleWindowCache _pairedHookedWindows = new InvisibleWindowCache(512);
+    private InvisibleWindowCache _skippedWindows = new InvisibleWindowCache(512);
     private InvisibleWindowCache _windowOpenedEventHappenedHookedWindows = new InvisibleWindowCache(512);
     private Dictionary<IntPtr, HookedWindowBase> _hookedWindows = new();
 
@@ -53,7 +53,7 @@ internal class HookedWindowManager : IDisposable
         {
             if (e.Message.KeyboardModifiers != 0) // Modifiers Keys Not Empty
             {
-                var realHwnd = WindowUtils.GetRootWindow((IntPtr)(long)e.Message.Hwnd);
+                var realHwnd = WindowUtils.GetRootWindow((IntPtr)e.Message.Hwnd);
                 var window = GetOrCreateWindow(realHwnd, false);
                 var key = (e.Message.KeyboardModifiers << 8) + e.Message.WParam;
                 if (window?.TryInvokeHotkey(key) == true)
@@ -99,7 +99,7 @@ internal class HookedWindowManager : IDisposable
 
     public HookedWindowBase GetOrCreateWindow(IntPtr hwnd, bool create)
     {
-        if (_pairedHookedWindows.Contains(hwnd))
+        if (_skippedWindows.Contains(hwnd))
             return null; // Known bad window
 
         if (_hookedWindows.TryGetValue(hwnd, out var hw))
@@ -119,9 +119,9 @@ internal class HookedWindowManager : IDisposable
             if (fileWindow != null)
             {
                 plugin = p;
-                if (fileWindow is FileWindow gp)
+                if (fileWindow is FileWindow internalFileWindow)
                 {
-                    provider = gp.window;
+                    provider = internalFileWindow.window;
                     break;
                 }
 
@@ -133,25 +133,25 @@ internal class HookedWindowManager : IDisposable
         if (fileWindow == null)
         {
             // unsupported window
-            _pairedHookedWindows.Track(hwnd);
+            _skippedWindows.Track(hwnd);
             return null;
         }
 
         var config = _appPreferences.GetConfig(plugin.Manifest.Id, window.Path);
         if (!config.Enabled)
         {
-            _pairedHookedWindows.Track(hwnd);
+            _skippedWindows.Track(hwnd);
             return null;
         }
 
         if (provider.AttachToWindow(hwnd, _hookClient))
         {
-            var window2 = _hookedWindowProviderFactory
+            var hookedWindow = _hookedWindowProviderFactory
                 .CreateWindow(provider, fileWindow, window.Path, plugin, config);
-            _hookedWindows[hwnd] = window2;
+            _hookedWindows[hwnd] = hookedWindow;
 
-            window2.ContextChanged += (_, __) => DestroyWindow(window2);
-            return window2;
+            hookedWindow.ContextChanged += (_, __) => DestroyWindow(hookedWindow);
+            return hookedWindow;
         }
 
         provider.Dispose();
@@ -175,7 +175,7 @@ internal class HookedWindowManager : IDisposable
             hookedWindow.Dispose();
         _hookedWindows.Clear();
         _windowOpenedEventHappenedHookedWindows.Clear();
-        _pairedHookedWindows.Clear();
+        _skippedWindows.Clear();
     }
 
     private void DestroyWindow(HookedWindowBase hookedWindow)
