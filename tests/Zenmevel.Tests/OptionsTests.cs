@@ -24,6 +24,8 @@ using Zenmevel.Core.WebSearch;
 
 namespace Zenmevel.Tests
 {
+    // Sets PathService.DataFolder, as SettingsFileManagerTests does: the two run one after the other.
+    [Collection("DataFolder")]
     public class OptionsWindowTests : IDisposable
     {
         private readonly string folder = Path.Combine(Path.GetTempPath(), "zm-options-" + Guid.NewGuid().ToString("N"));

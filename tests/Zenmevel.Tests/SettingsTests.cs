@@ -11,6 +11,7 @@ using Zenmevel.Core.Services;
 
 namespace Zenmevel.Tests
 {
+    [Collection("DataFolder")]
     public class SettingsFileManagerTests : IDisposable
     {
         private readonly string folder = Path.Combine(Path.GetTempPath(), "zm-settings-" + Guid.NewGuid().ToString("N"));
