@@ -13,8 +13,8 @@ namespace Zenmevel
         internal static readonly PropertyChangedEventArgs IndexingInfo = new("IndexingInfo");
         internal static readonly PropertyChangedEventArgs IsIndexFinished = new("IsIndexFinished");
         // RecommendationSettings raises these when Enabled, Exclusions or RecentFiles change.
-        internal static readonly PropertyChangedEventArgs nzk = new("IsActive");
-        internal static readonly PropertyChangedEventArgs nwv = new("Exclusions");
-        internal static readonly PropertyChangedEventArgs nzd = new("RecentFiles");
+        internal static readonly PropertyChangedEventArgs IsActive = new("IsActive");
+        internal static readonly PropertyChangedEventArgs Exclusions = new("Exclusions");
+        internal static readonly PropertyChangedEventArgs RecentFiles = new("RecentFiles");
     }
 }

@@ -26,7 +26,7 @@ namespace Zenmevel.Core.Recommendations {
 					return;
 
 				enabled = value;
-				RaisePropertyChanged(IndexerPropertyName.nzk);
+				RaisePropertyChanged(IndexerPropertyName.IsActive);
 				RaisePropertyChanged(IndexerPropertyName.Enabled);
 			}
 		}
@@ -55,7 +55,7 @@ namespace Zenmevel.Core.Recommendations {
 					return;
 
 				exclusions = value;
-				RaisePropertyChanged(IndexerPropertyName.nwv);
+				RaisePropertyChanged(IndexerPropertyName.Exclusions);
 			}
 		}
 
@@ -69,8 +69,8 @@ namespace Zenmevel.Core.Recommendations {
 					return;
 
 				recentFiles = value;
-				RaisePropertyChanged(IndexerPropertyName.nzk);
-				RaisePropertyChanged(IndexerPropertyName.nzd);
+				RaisePropertyChanged(IndexerPropertyName.IsActive);
+				RaisePropertyChanged(IndexerPropertyName.RecentFiles);
 			}
 		}
 
