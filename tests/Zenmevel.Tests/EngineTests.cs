@@ -68,25 +68,25 @@ namespace Zenmevel.Tests
 
         private List<SearchHit> All(SearchSummary summary)
         {
-            return engine.GetSearchResults(summary.Name, new PageRequest(summary.Size, 0, 100)).Hits;
+            return engine.GetSearchResults(summary.SessionId, new PageRequest(summary.Cursor, 0, 100)).Hits;
         }
 
         [Fact]
         public void KeywordSearchPagesWithTheSessionCursor()
         {
             var summary = engine.Search("s1", Query("REPORT"));
-            Assert.Equal("s1", summary.Name);
-            Assert.Equal(5ul, summary.Modified);
+            Assert.Equal("s1", summary.SessionId);
+            Assert.Equal(5ul, summary.HitCount);
 
             var seen = new List<string>();
             for (ulong offset = 0; offset < 5; offset += 2)
             {
-                var page = engine.GetSearchResults("s1", new PageRequest(summary.Size, offset, 2));
-                Assert.Equal(summary.Size, page.Offset);
+                var page = engine.GetSearchResults("s1", new PageRequest(summary.Cursor, offset, 2));
+                Assert.Equal(summary.Cursor, page.Offset);
                 seen.AddRange(page.Hits.Select(h => h.Label));
             }
             Assert.Equal(new[] { "report1.txt", "report2.txt", "report3.md", "report4.txt", "reports" }, seen.OrderBy(n => n, StringComparer.Ordinal));
-            var report4 = engine.GetSearchResults("s1", new PageRequest(summary.Size, 0, 5)).Hits.Single(h => h.Label == "report4.txt");
+            var report4 = engine.GetSearchResults("s1", new PageRequest(summary.Cursor, 0, 5)).Hits.Single(h => h.Label == "report4.txt");
             Assert.Equal(Path.Combine(root, "reports", "report4.txt"), report4.Path);
             Assert.Equal(5ul, report4.MaxBytes);
             Assert.False(report4.Recursive);
@@ -97,8 +97,8 @@ namespace Zenmevel.Tests
         {
             var first = engine.Search("s1", Query("report"));
             var second = engine.Search("s1", Query("other"));
-            var error = Assert.Throws<EngineError.NumberFailure>(() => engine.GetSearchResults("s1", new PageRequest(first.Size, 0, 10)));
-            Assert.Equal(second.Size, error.Value);
+            var error = Assert.Throws<EngineError.NumberFailure>(() => engine.GetSearchResults("s1", new PageRequest(first.Cursor, 0, 10)));
+            Assert.Equal(second.Cursor, error.Value);
             Assert.Equal("other.txt", All(second).Single().Label);
         }
 
@@ -128,7 +128,7 @@ namespace Zenmevel.Tests
         public void FacetSummaryCountsResultsPerExtension()
         {
             var summary = engine.Search("s1", Query("report"));
-            var facets = engine.GetFacetSummary("s1", new FacetSummaryRequest(summary.Size, "facet-1", new List<FacetGroup>(), null, false));
+            var facets = engine.GetFacetSummary("s1", new FacetSummaryRequest(summary.Cursor, "facet-1", new List<FacetGroup>(), null, false));
             Assert.True(facets.IsReady);
             Assert.Equal(4ul, facets.fileCount);
             Assert.Equal(1ul + 2 + 3 + 5, facets.IndexedSize);
@@ -136,7 +136,7 @@ namespace Zenmevel.Tests
             Assert.Equal(3ul, perExtension["txt"]);
             Assert.Equal(1ul, perExtension["md"]);
 
-            var grouped = engine.GetFacetSummary("s1", new FacetSummaryRequest(summary.Size, "facet-2",
+            var grouped = engine.GetFacetSummary("s1", new FacetSummaryRequest(summary.Cursor, "facet-2",
                 new List<FacetGroup> { new FacetGroup("documents", new List<string> { "md" }) },
                 new FacetFilter(includeFiles: true, includeFolders: false, includedPaths: new List<string> { "md" }, excludedPaths: new List<string>()), false));
             Assert.Equal(1ul, grouped.Added.Single(p => p.Path == "documents").Size);

@@ -1066,14 +1066,14 @@ internal class FileSearchEngine : IEngineTestService
           }))
         {
           var record = engine.Search(session.SessionId, BuildSearchRequest(searchParams, searchId, sortBy, sortDirection));
-          // The record's Size becomes the session cursor for later paging and facet calls.
-          // Modified is the hit count, capped to int.MaxValue, e.g. 5,000,000,000 becomes
+          // The record's Cursor becomes the session cursor for later paging and facet calls.
+          // HitCount, the hit count, is capped to int.MaxValue, e.g. 5,000,000,000 becomes
           // 2,147,483,647.
-          session.Cursor = record.Size;
+          session.Cursor = record.Cursor;
           return new SearchResultsSummary
           {
-            SessionId = record.Name,
-            TotalCount = (int)Math.Min(record.Modified, (ulong)int.MaxValue)
+            SessionId = record.SessionId,
+            TotalCount = (int)Math.Min(record.HitCount, (ulong)int.MaxValue)
           };
         }
       }

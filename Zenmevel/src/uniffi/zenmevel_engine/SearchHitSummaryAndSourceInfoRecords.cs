@@ -387,11 +387,11 @@ class SearchSummary:
 {
     
     
-    private readonly string @name;
+    private readonly string @sessionId;
     
-    private readonly ulong @size;
+    private readonly ulong @cursor;
     
-    private readonly ulong @modified;
+    private readonly ulong @hitCount;
     
     private readonly bool @isHidden;
     
@@ -407,13 +407,13 @@ class SearchSummary:
     private readonly string @hash;
 
     /// <summary>
-    /// Takes the arguments in field order and stores them unchecked. A null name or hash is allowed
+    /// Takes the arguments in field order and stores them unchecked. A null session id or hash is allowed
     /// and prints as empty text.
     /// </summary>
-    public SearchSummary(string @name, ulong @size, ulong @modified, bool @isHidden, uint @attributes, bool @isReadOnly, bool @isLink, string @hash) {
-        this.@name = @name;
-        this.@size = @size;
-        this.@modified = @modified;
+    public SearchSummary(string @sessionId, ulong @cursor, ulong @hitCount, bool @isHidden, uint @attributes, bool @isReadOnly, bool @isLink, string @hash) {
+        this.@sessionId = @sessionId;
+        this.@cursor = @cursor;
+        this.@hitCount = @hitCount;
         this.@isHidden = @isHidden;
         this.@attributes = @attributes;
         this.@isReadOnly = @isReadOnly;
@@ -429,19 +429,19 @@ class SearchSummary:
         get { return typeof(SearchSummary); }
     }
     
-    public string @Name {
-        get => @name;
-        init => @name = value;
+    public string @SessionId {
+        get => @sessionId;
+        init => @sessionId = value;
     }
     
-    public ulong @Size {
-        get => @size;
-        init => @size = value;
+    public ulong @Cursor {
+        get => @cursor;
+        init => @cursor = value;
     }
     
-    public ulong @Modified {
-        get => @modified;
-        init => @modified = value;
+    public ulong @HitCount {
+        get => @hitCount;
+        init => @hitCount = value;
     }
     
     public bool @IsHidden {
@@ -498,17 +498,17 @@ class SearchSummary:
         __builder.Append("=");
         // The value is appended raw, with no quoting or escaping. A name containing ", " can
         // therefore make the printed text ambiguous.
-        __builder.Append(@name);
+        __builder.Append(@sessionId);
         __builder.Append(", ");
         // Process field: Size
         __builder.Append("Size");
         __builder.Append("=");
-        __builder.Append(@size);
+        __builder.Append(@cursor);
         __builder.Append(", ");
         // Process field: Modified
         __builder.Append("Modified");
         __builder.Append("=");
-        __builder.Append(@modified);
+        __builder.Append(@hitCount);
         __builder.Append(", ");
         // Process field: IsHidden
         __builder.Append("IsHidden");
@@ -557,9 +557,9 @@ class SearchSummary:
     public override int GetHashCode() {
         unchecked {
             var hashCode = EqualityComparer<Type>.Default.GetHashCode(EqualityContract);
-            hashCode = (hashCode * -1521134295) + EqualityComparer<string>.Default.GetHashCode(@name);
-            hashCode = (hashCode * -1521134295) + EqualityComparer<ulong>.Default.GetHashCode(@size);
-            hashCode = (hashCode * -1521134295) + EqualityComparer<ulong>.Default.GetHashCode(@modified);
+            hashCode = (hashCode * -1521134295) + EqualityComparer<string>.Default.GetHashCode(@sessionId);
+            hashCode = (hashCode * -1521134295) + EqualityComparer<ulong>.Default.GetHashCode(@cursor);
+            hashCode = (hashCode * -1521134295) + EqualityComparer<ulong>.Default.GetHashCode(@hitCount);
             hashCode = (hashCode * -1521134295) + EqualityComparer<bool>.Default.GetHashCode(@isHidden);
             hashCode = (hashCode * -1521134295) + EqualityComparer<uint>.Default.GetHashCode(@attributes);
             hashCode = (hashCode * -1521134295) + EqualityComparer<bool>.Default.GetHashCode(@isReadOnly);
@@ -581,13 +581,13 @@ class SearchSummary:
             return true;
         }
 
-        // All fields take part. Records that differ only in Modified or Hash are therefore unequal
+        // All fields take part. Records that differ only in HitCount or Hash are therefore unequal
         // and usually hash apart.
         return other is not null && EqualityContract == other.EqualityContract &&
             
-            EqualityComparer<string>.Default.Equals(@name, other.@name) &&
-            EqualityComparer<ulong>.Default.Equals(@size, other.@size) &&
-            EqualityComparer<ulong>.Default.Equals(@modified, other.@modified) &&
+            EqualityComparer<string>.Default.Equals(@sessionId, other.@sessionId) &&
+            EqualityComparer<ulong>.Default.Equals(@cursor, other.@cursor) &&
+            EqualityComparer<ulong>.Default.Equals(@hitCount, other.@hitCount) &&
             EqualityComparer<bool>.Default.Equals(@isHidden, other.@isHidden) &&
             EqualityComparer<uint>.Default.Equals(@attributes, other.@attributes) &&
             EqualityComparer<bool>.Default.Equals(@isReadOnly, other.@isReadOnly) &&
@@ -604,9 +604,9 @@ class SearchSummary:
     }
     // Creates a shallow copy of the provided record instance
     protected SearchSummary(SearchSummary _original) {
-        @name = _original.@name;
-        @size = _original.@size;
-        @modified = _original.@modified;
+        @sessionId = _original.@sessionId;
+        @cursor = _original.@cursor;
+        @hitCount = _original.@hitCount;
         @isHidden = _original.@isHidden;
         @attributes = _original.@attributes;
         @isReadOnly = _original.@isReadOnly;
@@ -615,11 +615,11 @@ class SearchSummary:
     }
 
     // Deconstruction support for record
-    public void Deconstruct(out string @name, out ulong @size, out ulong @modified, out bool @isHidden, out uint @attributes, out bool @isReadOnly, out bool @isLink, out string @hash) {
+    public void Deconstruct(out string @sessionId, out ulong @cursor, out ulong @hitCount, out bool @isHidden, out uint @attributes, out bool @isReadOnly, out bool @isLink, out string @hash) {
         // Fills the out parameters in constructor order, matching positional deconstruction.
-        @name = this.@name;
-        @size = this.@size;
-        @modified = this.@modified;
+        @sessionId = this.@sessionId;
+        @cursor = this.@cursor;
+        @hitCount = this.@hitCount;
         @isHidden = this.@isHidden;
         @attributes = this.@attributes;
         @isReadOnly = this.@isReadOnly;

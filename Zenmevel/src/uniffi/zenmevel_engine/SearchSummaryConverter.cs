@@ -19,9 +19,9 @@ internal class SearchSummaryConverter: FfiConverterRustBuffer<SearchSummary> {
 
     public override int SizeOf(SearchSummary value) {
       return 
-      StringConverter.Instance.SizeOf(value.Name) +
-      UInt64Converter.Instance.SizeOf(value.Size) +
-      UInt64Converter.Instance.SizeOf(value.Modified) +
+      StringConverter.Instance.SizeOf(value.SessionId) +
+      UInt64Converter.Instance.SizeOf(value.Cursor) +
+      UInt64Converter.Instance.SizeOf(value.HitCount) +
       BooleanConverter.Instance.SizeOf(value.IsHidden) +
       UInt32Converter.Instance.SizeOf(value.Attributes) +
       BooleanConverter.Instance.SizeOf(value.IsReadOnly) +
@@ -30,9 +30,9 @@ internal class SearchSummaryConverter: FfiConverterRustBuffer<SearchSummary> {
     }
 
     public override void Write(SearchSummary value, FfiBuffer buf) {
-      StringConverter.Instance.Write(value.Name, buf);
-      UInt64Converter.Instance.Write(value.Size, buf);
-      UInt64Converter.Instance.Write(value.Modified, buf);
+      StringConverter.Instance.Write(value.SessionId, buf);
+      UInt64Converter.Instance.Write(value.Cursor, buf);
+      UInt64Converter.Instance.Write(value.HitCount, buf);
       BooleanConverter.Instance.Write(value.IsHidden, buf);
       UInt32Converter.Instance.Write(value.Attributes, buf);
       BooleanConverter.Instance.Write(value.IsReadOnly, buf);
