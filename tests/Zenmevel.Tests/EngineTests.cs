@@ -82,7 +82,7 @@ namespace Zenmevel.Tests
             for (ulong offset = 0; offset < 5; offset += 2)
             {
                 var page = engine.GetSearchResults("s1", new PageRequest(summary.Cursor, offset, 2));
-                Assert.Equal(summary.Cursor, page.Offset);
+                Assert.Equal(summary.Cursor, page.Cursor);
                 seen.AddRange(page.Hits.Select(h => h.Label));
             }
             Assert.Equal(new[] { "report1.txt", "report2.txt", "report3.md", "report4.txt", "reports" }, seen.OrderBy(n => n, StringComparer.Ordinal));

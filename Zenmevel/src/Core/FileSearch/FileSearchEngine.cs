@@ -1256,8 +1256,8 @@ internal class FileSearchEngine : IEngineTestService
           page = engine.GetSearchResults(session.SessionId, BuildPaging(session.Cursor));
         }
 
-        // The page's Offset is kept as the cursor for the next page or facet call.
-        session.Cursor = page.Offset;
+        // The page's Cursor is kept for the next page or facet call.
+        session.Cursor = page.Cursor;
         return page.Hits.Select(hit => ToSearchResult(hit, onlyPriorFolders)).ToList();
       }
       catch (uniffi.zenmevel_engine.EngineError.UnitFailure)

@@ -82,21 +82,21 @@ internal class SearchResultsPageConverter : FfiConverterRustBuffer<SearchResults
 {
     public override SearchResultsPage Read(FfiBuffer buf)
     {
-        var query = StringConverter.Instance.Read(buf);
-        ulong offset = UInt64Converter.Instance.Read(buf);
-        ulong limit = UInt64Converter.Instance.Read(buf);
+        var sessionId = StringConverter.Instance.Read(buf);
+        ulong cursor = UInt64Converter.Instance.Read(buf);
+        ulong hitCount = UInt64Converter.Instance.Read(buf);
         bool caseSensitive = BooleanConverter.Instance.Read(buf);
         string scope = NullableStringConverter.Instance.Read(buf);
         var hits = ListConverters.SearchHits.Read(buf);
-        return new SearchResultsPage(query, offset, limit, caseSensitive, scope, hits);
+        return new SearchResultsPage(sessionId, cursor, hitCount, caseSensitive, scope, hits);
     }
 
     public override int SizeOf(SearchResultsPage value)
     {
         return
-              StringConverter.Instance.SizeOf(value.Query)
-            + UInt64Converter.Instance.SizeOf(value.Offset)
-            + UInt64Converter.Instance.SizeOf(value.Limit)
+              StringConverter.Instance.SizeOf(value.SessionId)
+            + UInt64Converter.Instance.SizeOf(value.Cursor)
+            + UInt64Converter.Instance.SizeOf(value.HitCount)
             + BooleanConverter.Instance.SizeOf(value.CaseSensitive)
             + NullableStringConverter.Instance.SizeOf(value.Scope)
             + ListConverters.SearchHits.SizeOf(value.Hits);
@@ -104,9 +104,9 @@ internal class SearchResultsPageConverter : FfiConverterRustBuffer<SearchResults
 
     public override void Write(SearchResultsPage value, FfiBuffer buf)
     {
-        StringConverter.Instance.Write(value.Query, buf);
-        UInt64Converter.Instance.Write(value.Offset, buf);
-        UInt64Converter.Instance.Write(value.Limit, buf);
+        StringConverter.Instance.Write(value.SessionId, buf);
+        UInt64Converter.Instance.Write(value.Cursor, buf);
+        UInt64Converter.Instance.Write(value.HitCount, buf);
         BooleanConverter.Instance.Write(value.CaseSensitive, buf);
         NullableStringConverter.Instance.Write(value.Scope, buf);
         ListConverters.SearchHits.Write(value.Hits, buf);

@@ -1,5 +1,5 @@
 /*
- * Carries a query string with paging, case and scope settings and a list of SearchHit hits, as
+ * Carries a session id, cursor, hit count, case and scope settings and a list of SearchHit hits, as
  * an immutable value object. The constructor and `init` accessors set the readonly fields once.
  * Equals, GetHashCode and the operators compare all six fields plus EqualityContract. The hits
  * list is compared and copied by reference, not by its contents. ToString frames PrintMembers
@@ -13,9 +13,9 @@ using System.Collections.Generic;
 namespace uniffi.zenmevel_engine {
     internal class SearchResultsPage: System.IEquatable<SearchResultsPage> {
         
-        readonly string _query;
-        readonly ulong _offset;
-        readonly ulong _limit;
+        readonly string _sessionId;
+        readonly ulong _cursor;
+        readonly ulong _hitCount;
         readonly bool _caseSensitive;
         readonly string _scope;
         /// <summary>
@@ -28,10 +28,10 @@ namespace uniffi.zenmevel_engine {
         /// Keeps the caller's list object itself, without copying its items, so the caller and this
         /// instance share it.
         /// </summary>
-        public SearchResultsPage(string query, ulong offset, ulong limit, bool caseSensitive, string scope, List<SearchHit> hits) {
-            this._query = query;
-            this._offset = offset;
-            this._limit = limit;
+        public SearchResultsPage(string sessionId, ulong cursor, ulong hitCount, bool caseSensitive, string scope, List<SearchHit> hits) {
+            this._sessionId = sessionId;
+            this._cursor = cursor;
+            this._hitCount = hitCount;
             this._caseSensitive = caseSensitive;
             this._scope = scope;
             this._hits = hits;
@@ -43,19 +43,19 @@ namespace uniffi.zenmevel_engine {
             }
         }
 
-        public string Query {
-            get => _query;
-            init => _query = value;
+        public string SessionId {
+            get => _sessionId;
+            init => _sessionId = value;
         }
 
-        public ulong Offset {
-            get => _offset;
-            init => _offset = value;
+        public ulong Cursor {
+            get => _cursor;
+            init => _cursor = value;
         }
 
-        public ulong Limit {
-            get => _limit;
-            init => _limit = value;
+        public ulong HitCount {
+            get => _hitCount;
+            init => _hitCount = value;
         }
 
         public bool CaseSensitive {
@@ -91,11 +91,11 @@ namespace uniffi.zenmevel_engine {
             // Guards against stack exhaustion when members print other objects that print in turn.
             RuntimeHelpers.EnsureSufficientExecutionStack();
             builder.Append(MessageCatalog.GetString(51320));
-            builder.Append($@"{Query}");
+            builder.Append($@"{SessionId}");
             builder.Append(MessageCatalog.GetString(51305));
-            builder.Append($@"{Offset}");
+            builder.Append($@"{Cursor}");
             builder.Append(MessageCatalog.GetString(51291));
-            builder.Append($@"{Limit}");
+            builder.Append($@"{HitCount}");
             builder.Append(MessageCatalog.GetString(51278));
             builder.Append($@"{CaseSensitive}");
             builder.Append(MessageCatalog.GetString(51627));
@@ -121,9 +121,9 @@ namespace uniffi.zenmevel_engine {
 
             unchecked {
                 var hash = EqualityComparer<Type>.Default.GetHashCode(EqualityContract);
-                hash = (hash * -1521134295) + EqualityComparer<string>.Default.GetHashCode(Query);
-                hash = (hash * -1521134295) + EqualityComparer<ulong>.Default.GetHashCode(Offset);
-                hash = (hash * -1521134295) + EqualityComparer<ulong>.Default.GetHashCode(Limit);
+                hash = (hash * -1521134295) + EqualityComparer<string>.Default.GetHashCode(SessionId);
+                hash = (hash * -1521134295) + EqualityComparer<ulong>.Default.GetHashCode(Cursor);
+                hash = (hash * -1521134295) + EqualityComparer<ulong>.Default.GetHashCode(HitCount);
                 hash = (hash * -1521134295) + EqualityComparer<bool>.Default.GetHashCode(CaseSensitive);
                 hash = (hash * -1521134295) + EqualityComparer<string>.Default.GetHashCode(Scope);
                 // The list hashes by identity, so two requests with distinct lists holding the
@@ -146,9 +146,9 @@ namespace uniffi.zenmevel_engine {
             return ReferenceEquals(this, obj)
                 || (obj is not null
                     && EqualityContract == obj.EqualityContract
-                    && EqualityComparer<string>.Default.Equals(this._query, obj._query)
-                    && EqualityComparer<ulong>.Default.Equals(this._offset, obj._offset)
-                    && EqualityComparer<ulong>.Default.Equals(this._limit, obj._limit)
+                    && EqualityComparer<string>.Default.Equals(this._sessionId, obj._sessionId)
+                    && EqualityComparer<ulong>.Default.Equals(this._cursor, obj._cursor)
+                    && EqualityComparer<ulong>.Default.Equals(this._hitCount, obj._hitCount)
                     && EqualityComparer<bool>.Default.Equals(this._caseSensitive, obj._caseSensitive)
                     && EqualityComparer<string>.Default.Equals(this._scope, obj._scope)
                     && EqualityComparer<List<SearchHit>>.Default.Equals(this._hits, obj._hits));
@@ -166,9 +166,9 @@ namespace uniffi.zenmevel_engine {
         /// Copies field by field; _hits copies only the reference.
         /// </summary>
         protected SearchResultsPage(SearchResultsPage original) {
-            this._query = original._query;
-            this._offset = original._offset;
-            this._limit = original._limit;
+            this._sessionId = original._sessionId;
+            this._cursor = original._cursor;
+            this._hitCount = original._hitCount;
             this._caseSensitive = original._caseSensitive;
             this._scope = original._scope;
             this._hits = original._hits;
@@ -177,10 +177,10 @@ namespace uniffi.zenmevel_engine {
         /// <summary>
         /// Deconstruction hands out the same list object that the instance holds, not a copy.
         /// </summary>
-        public void Deconstruct(out string query, out ulong offset, out ulong limit, out bool caseSensitive, out string scope, out List<SearchHit> hits) {
-            query = this.Query;
-            offset = this.Offset;
-            limit = this.Limit;
+        public void Deconstruct(out string sessionId, out ulong cursor, out ulong hitCount, out bool caseSensitive, out string scope, out List<SearchHit> hits) {
+            sessionId = this.SessionId;
+            cursor = this.Cursor;
+            hitCount = this.HitCount;
             caseSensitive = this.CaseSensitive;
             scope = this.Scope;
             hits = this.Hits;
