@@ -83,13 +83,13 @@ namespace Zenmevel.Tests
             {
                 var page = engine.GetSearchResults("s1", new PageRequest(summary.Cursor, offset, 2));
                 Assert.Equal(summary.Cursor, page.Cursor);
-                seen.AddRange(page.Hits.Select(h => h.Label));
+                seen.AddRange(page.Hits.Select(h => h.FileName));
             }
             Assert.Equal(new[] { "report1.txt", "report2.txt", "report3.md", "report4.txt", "reports" }, seen.OrderBy(n => n, StringComparer.Ordinal));
-            var report4 = engine.GetSearchResults("s1", new PageRequest(summary.Cursor, 0, 5)).Hits.Single(h => h.Label == "report4.txt");
+            var report4 = engine.GetSearchResults("s1", new PageRequest(summary.Cursor, 0, 5)).Hits.Single(h => h.FileName == "report4.txt");
             Assert.Equal(Path.Combine(root, "reports", "report4.txt"), report4.Path);
-            Assert.Equal(5ul, report4.MaxBytes);
-            Assert.False(report4.Recursive);
+            Assert.Equal(5ul, report4.Size);
+            Assert.False(report4.IsFolder);
         }
 
         [Fact]
@@ -99,29 +99,29 @@ namespace Zenmevel.Tests
             var second = engine.Search("s1", Query("other"));
             var error = Assert.Throws<EngineError.NumberFailure>(() => engine.GetSearchResults("s1", new PageRequest(first.Cursor, 0, 10)));
             Assert.Equal(second.Cursor, error.Value);
-            Assert.Equal("other.txt", All(second).Single().Label);
+            Assert.Equal("other.txt", All(second).Single().FileName);
         }
 
         [Fact]
         public void ExtensionAndFoldersOnlyFiltersNarrowTheHits()
         {
             var txt = All(engine.Search("s1", Query("report", extensions: new List<string> { ".txt" })));
-            Assert.Equal(new[] { "report1.txt", "report2.txt", "report4.txt" }, txt.Select(h => h.Label).OrderBy(n => n));
+            Assert.Equal(new[] { "report1.txt", "report2.txt", "report4.txt" }, txt.Select(h => h.FileName).OrderBy(n => n));
 
             var folders = All(engine.Search("s1", Query("report", files: false)));
-            Assert.Equal("reports", folders.Single().Label);
-            Assert.True(folders.Single().Recursive);
-            Assert.Null(folders.Single().MaxBytes);
+            Assert.Equal("reports", folders.Single().FileName);
+            Assert.True(folders.Single().IsFolder);
+            Assert.Null(folders.Single().Size);
         }
 
         [Fact]
         public void SortsByNameAndSize()
         {
             var byName = All(engine.Search("s1", Query("report", sortBy: SortBy.FileName, descending: true)));
-            Assert.Equal(new[] { "reports", "report4.txt", "report3.md", "report2.txt", "report1.txt" }, byName.Select(h => h.Label));
+            Assert.Equal(new[] { "reports", "report4.txt", "report3.md", "report2.txt", "report1.txt" }, byName.Select(h => h.FileName));
 
             var bySize = All(engine.Search("s1", Query("report", folders: false, sortBy: SortBy.Size)));
-            Assert.Equal(new[] { "report1.txt", "report2.txt", "report3.md", "report4.txt" }, bySize.Select(h => h.Label));
+            Assert.Equal(new[] { "report1.txt", "report2.txt", "report3.md", "report4.txt" }, bySize.Select(h => h.FileName));
         }
 
         [Fact]
@@ -168,8 +168,8 @@ namespace Zenmevel.Tests
             engine.UpdatePriorityRules(rules, new List<string> { Path.Combine(root, "other.txt") });
 
             var hits = All(engine.Search("s1", Query("r", folders: false)));
-            Assert.Equal("report4.txt", hits.First().Label);
-            Assert.DoesNotContain(hits, h => h.Label == "report3.md" || h.Label == "other.txt");
+            Assert.Equal("report4.txt", hits.First().FileName);
+            Assert.DoesNotContain(hits, h => h.FileName == "report3.md" || h.FileName == "other.txt");
         }
 
         [Fact]

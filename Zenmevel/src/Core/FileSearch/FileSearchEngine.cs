@@ -1593,21 +1593,20 @@ internal class FileSearchEngine : IEngineTestService
 
   internal PathDbSearchResult ToSearchResult(uniffi.zenmevel_engine.SearchHit r, bool inPriorFolder)
   {
-    // DateModified comes from Unix milliseconds in Offset; .DateTime keeps the UTC clock value
-    // with Unspecified kind. Other fields map as written: Recursive to IsFolder, Label to
-    // FileName, MaxBytes to Size, Limit and Seed to the two scores, FollowLinks to IsDeleted.
+    // DateModified comes from Unix milliseconds in DateModifiedMs; .DateTime keeps the UTC clock value
+    // with Unspecified kind. Other fields map to the members of the same name.
     return new PathDbSearchResult
     {
       Path = r.Path,
-      IsFolder = r.Recursive,
-      FileName = r.Label,
-      Size = r.MaxBytes,
-      DateModified = DateTimeOffset.FromUnixTimeMilliseconds((long)r.Offset).DateTime,
-      MatchScore = r.Limit,
-      CombinedScore = r.Seed,
+      IsFolder = r.IsFolder,
+      FileName = r.FileName,
+      Size = r.Size,
+      DateModified = DateTimeOffset.FromUnixTimeMilliseconds((long)r.DateModifiedMs).DateTime,
+      MatchScore = r.MatchScore,
+      CombinedScore = r.CombinedScore,
       InPriorFolder = inPriorFolder,
       IndexerType = ToIndexerType(r.Kind),
-      IsDeleted = r.FollowLinks,
+      IsDeleted = r.IsDeleted,
     };
   }
 

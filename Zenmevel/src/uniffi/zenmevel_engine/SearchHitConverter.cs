@@ -23,30 +23,30 @@ internal class SearchHitConverter: FfiConverterRustBuffer<SearchHit> {
     public override int SizeOf(SearchHit value) {
       return 
       StringConverter.Instance.SizeOf(value.Path) +
-      StringConverter.Instance.SizeOf(value.Label) +
-      BooleanConverter.Instance.SizeOf(value.Recursive) +
-      BooleanConverter.Instance.SizeOf(value.FollowLinks) +
-      NullableUInt64Converter.Instance.SizeOf(value.MaxBytes) +
-      UInt64Converter.Instance.SizeOf(value.Offset) +
+      StringConverter.Instance.SizeOf(value.FileName) +
+      BooleanConverter.Instance.SizeOf(value.IsFolder) +
+      BooleanConverter.Instance.SizeOf(value.IsDeleted) +
+      NullableUInt64Converter.Instance.SizeOf(value.Size) +
+      UInt64Converter.Instance.SizeOf(value.DateModifiedMs) +
       ByteConverter.Instance.SizeOf(value.Priority) +
       Int32Converter.Instance.SizeOf(value.Depth) +
-      Int32Converter.Instance.SizeOf(value.Limit) +
-      UInt64Converter.Instance.SizeOf(value.Seed) +
+      Int32Converter.Instance.SizeOf(value.MatchScore) +
+      UInt64Converter.Instance.SizeOf(value.CombinedScore) +
       SourceKindConverter.Instance.SizeOf(value.Kind) +
       ListConverters.ConfigItems.SizeOf(value.Items);
     }
 
     public override void Write(SearchHit value, FfiBuffer buf) {
       StringConverter.Instance.Write(value.Path, buf);
-      StringConverter.Instance.Write(value.Label, buf);
-      BooleanConverter.Instance.Write(value.Recursive, buf);
-      BooleanConverter.Instance.Write(value.FollowLinks, buf);
-      NullableUInt64Converter.Instance.Write(value.MaxBytes, buf);
-      UInt64Converter.Instance.Write(value.Offset, buf);
+      StringConverter.Instance.Write(value.FileName, buf);
+      BooleanConverter.Instance.Write(value.IsFolder, buf);
+      BooleanConverter.Instance.Write(value.IsDeleted, buf);
+      NullableUInt64Converter.Instance.Write(value.Size, buf);
+      UInt64Converter.Instance.Write(value.DateModifiedMs, buf);
       ByteConverter.Instance.Write(value.Priority, buf);
       Int32Converter.Instance.Write(value.Depth, buf);
-      Int32Converter.Instance.Write(value.Limit, buf);
-      UInt64Converter.Instance.Write(value.Seed, buf);
+      Int32Converter.Instance.Write(value.MatchScore, buf);
+      UInt64Converter.Instance.Write(value.CombinedScore, buf);
       SourceKindConverter.Instance.Write(value.Kind, buf);
       ListConverters.ConfigItems.Write(value.Items, buf);
     }

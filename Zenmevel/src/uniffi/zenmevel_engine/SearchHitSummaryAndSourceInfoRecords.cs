@@ -34,27 +34,27 @@ class SearchHit:
     /// </summary>
     private readonly string @path;
     
-    private readonly string @label;
+    private readonly string @fileName;
     
-    private readonly bool @recursive;
+    private readonly bool @isFolder;
     
-    private readonly bool @followLinks;
+    private readonly bool @isDeleted;
     
     /// <summary>
-    /// Null is a separate value here: Equals treats a null MaxBytes as different from any number,
+    /// Null is a separate value here: Equals treats a null Size as different from any number,
     /// and ToString prints nothing after "MaxBytes=".
     /// </summary>
-    private readonly ulong? @maxBytes;
+    private readonly ulong? @size;
     
-    private readonly ulong @offset;
+    private readonly ulong @dateModifiedMs;
     
     private readonly byte @priority;
     
     private readonly int @depth;
     
-    private readonly int @limit;
+    private readonly int @matchScore;
     
-    private readonly ulong @seed;
+    private readonly ulong @combinedScore;
     
     private readonly SourceKind @kind;
     
@@ -66,19 +66,19 @@ class SearchHit:
 
     /// <summary>
     /// Stores each argument exactly as given, with no checks on null, range or sign. For example,
-    /// depth and limit may be negative and items may be null.
+    /// depth and matchScore may be negative and items may be null.
     /// </summary>
-    public SearchHit(string @path, string @label, bool @recursive, bool @followLinks, ulong? @maxBytes, ulong @offset, byte @priority, int @depth, int @limit, ulong @seed, SourceKind @kind, List<ConfigItem> @items) {
+    public SearchHit(string @path, string @fileName, bool @isFolder, bool @isDeleted, ulong? @size, ulong @dateModifiedMs, byte @priority, int @depth, int @matchScore, ulong @combinedScore, SourceKind @kind, List<ConfigItem> @items) {
         this.@path = @path;
-        this.@label = @label;
-        this.@recursive = @recursive;
-        this.@followLinks = @followLinks;
-        this.@maxBytes = @maxBytes;
-        this.@offset = @offset;
+        this.@fileName = @fileName;
+        this.@isFolder = @isFolder;
+        this.@isDeleted = @isDeleted;
+        this.@size = @size;
+        this.@dateModifiedMs = @dateModifiedMs;
         this.@priority = @priority;
         this.@depth = @depth;
-        this.@limit = @limit;
-        this.@seed = @seed;
+        this.@matchScore = @matchScore;
+        this.@combinedScore = @combinedScore;
         this.@kind = @kind;
         this.@items = @items;
     }
@@ -93,36 +93,36 @@ class SearchHit:
     
     /// <summary>
     /// The init accessors write the readonly backing fields, which is only allowed during
-    /// construction or in an object initializer such as new SearchHit(...) { Label = "x" }.
+    /// construction or in an object initializer such as new SearchHit(...) { FileName = "x" }.
     /// </summary>
     public string @Path {
         get => @path;
         init => @path = value;
     }
     
-    public string @Label {
-        get => @label;
-        init => @label = value;
+    public string @FileName {
+        get => @fileName;
+        init => @fileName = value;
     }
     
-    public bool @Recursive {
-        get => @recursive;
-        init => @recursive = value;
+    public bool @IsFolder {
+        get => @isFolder;
+        init => @isFolder = value;
     }
     
-    public bool @FollowLinks {
-        get => @followLinks;
-        init => @followLinks = value;
+    public bool @IsDeleted {
+        get => @isDeleted;
+        init => @isDeleted = value;
     }
     
-    public ulong? @MaxBytes {
-        get => @maxBytes;
-        init => @maxBytes = value;
+    public ulong? @Size {
+        get => @size;
+        init => @size = value;
     }
     
-    public ulong @Offset {
-        get => @offset;
-        init => @offset = value;
+    public ulong @DateModifiedMs {
+        get => @dateModifiedMs;
+        init => @dateModifiedMs = value;
     }
     
     public byte @Priority {
@@ -135,14 +135,14 @@ class SearchHit:
         init => @depth = value;
     }
     
-    public int @Limit {
-        get => @limit;
-        init => @limit = value;
+    public int @MatchScore {
+        get => @matchScore;
+        init => @matchScore = value;
     }
     
-    public ulong @Seed {
-        get => @seed;
-        init => @seed = value;
+    public ulong @CombinedScore {
+        get => @combinedScore;
+        init => @combinedScore = value;
     }
     
     public SourceKind @Kind {
@@ -194,30 +194,30 @@ class SearchHit:
         // Process field: Label
         __builder.Append("Label");
         __builder.Append("=");
-        __builder.Append(@label);
+        __builder.Append(@fileName);
         __builder.Append(", ");
         // Process field: Recursive
         __builder.Append("Recursive");
         __builder.Append("=");
         // Booleans print as True or False, following bool.ToString.
-        __builder.Append(@recursive);
+        __builder.Append(@isFolder);
         __builder.Append(", ");
         // Process field: FollowLinks
         __builder.Append("FollowLinks");
         __builder.Append("=");
-        __builder.Append(@followLinks);
+        __builder.Append(@isDeleted);
         __builder.Append(", ");
         // Process field: MaxBytes
         __builder.Append("MaxBytes");
         __builder.Append("=");
         // The nullable value is boxed. When it has no value, the box is null and nothing is
         // appended after the equals sign.
-        __builder.Append(@maxBytes);
+        __builder.Append(@size);
         __builder.Append(", ");
         // Process field: Offset
         __builder.Append("Offset");
         __builder.Append("=");
-        __builder.Append(@offset);
+        __builder.Append(@dateModifiedMs);
         __builder.Append(", ");
         // Process field: Priority
         __builder.Append("Priority");
@@ -232,12 +232,12 @@ class SearchHit:
         // Process field: Limit
         __builder.Append("Limit");
         __builder.Append("=");
-        __builder.Append(@limit);
+        __builder.Append(@matchScore);
         __builder.Append(", ");
         // Process field: Seed
         __builder.Append("Seed");
         __builder.Append("=");
-        __builder.Append(@seed);
+        __builder.Append(@combinedScore);
         __builder.Append(", ");
         // Process field: Kind
         __builder.Append("Kind");
@@ -277,15 +277,15 @@ class SearchHit:
             // Each step computes hash = hash * -1521134295 + fieldHash. Changing the field order
             // changes the result, though not equality.
             hashCode = (hashCode * -1521134295) + EqualityComparer<string>.Default.GetHashCode(@path);
-            hashCode = (hashCode * -1521134295) + EqualityComparer<string>.Default.GetHashCode(@label);
-            hashCode = (hashCode * -1521134295) + EqualityComparer<bool>.Default.GetHashCode(@recursive);
-            hashCode = (hashCode * -1521134295) + EqualityComparer<bool>.Default.GetHashCode(@followLinks);
-            hashCode = (hashCode * -1521134295) + EqualityComparer<ulong?>.Default.GetHashCode(@maxBytes);
-            hashCode = (hashCode * -1521134295) + EqualityComparer<ulong>.Default.GetHashCode(@offset);
+            hashCode = (hashCode * -1521134295) + EqualityComparer<string>.Default.GetHashCode(@fileName);
+            hashCode = (hashCode * -1521134295) + EqualityComparer<bool>.Default.GetHashCode(@isFolder);
+            hashCode = (hashCode * -1521134295) + EqualityComparer<bool>.Default.GetHashCode(@isDeleted);
+            hashCode = (hashCode * -1521134295) + EqualityComparer<ulong?>.Default.GetHashCode(@size);
+            hashCode = (hashCode * -1521134295) + EqualityComparer<ulong>.Default.GetHashCode(@dateModifiedMs);
             hashCode = (hashCode * -1521134295) + EqualityComparer<byte>.Default.GetHashCode(@priority);
             hashCode = (hashCode * -1521134295) + EqualityComparer<int>.Default.GetHashCode(@depth);
-            hashCode = (hashCode * -1521134295) + EqualityComparer<int>.Default.GetHashCode(@limit);
-            hashCode = (hashCode * -1521134295) + EqualityComparer<ulong>.Default.GetHashCode(@seed);
+            hashCode = (hashCode * -1521134295) + EqualityComparer<int>.Default.GetHashCode(@matchScore);
+            hashCode = (hashCode * -1521134295) + EqualityComparer<ulong>.Default.GetHashCode(@combinedScore);
             hashCode = (hashCode * -1521134295) + EqualityComparer<SourceKind>.Default.GetHashCode(@kind);
             // The default comparer for List uses reference identity, so two configs whose lists
             // have the same contents but are different instances usually hash differently.
@@ -316,15 +316,15 @@ class SearchHit:
         return other is not null && EqualityContract == other.EqualityContract &&
             
             EqualityComparer<string>.Default.Equals(@path, other.@path) &&
-            EqualityComparer<string>.Default.Equals(@label, other.@label) &&
-            EqualityComparer<bool>.Default.Equals(@recursive, other.@recursive) &&
-            EqualityComparer<bool>.Default.Equals(@followLinks, other.@followLinks) &&
-            EqualityComparer<ulong?>.Default.Equals(@maxBytes, other.@maxBytes) &&
-            EqualityComparer<ulong>.Default.Equals(@offset, other.@offset) &&
+            EqualityComparer<string>.Default.Equals(@fileName, other.@fileName) &&
+            EqualityComparer<bool>.Default.Equals(@isFolder, other.@isFolder) &&
+            EqualityComparer<bool>.Default.Equals(@isDeleted, other.@isDeleted) &&
+            EqualityComparer<ulong?>.Default.Equals(@size, other.@size) &&
+            EqualityComparer<ulong>.Default.Equals(@dateModifiedMs, other.@dateModifiedMs) &&
             EqualityComparer<byte>.Default.Equals(@priority, other.@priority) &&
             EqualityComparer<int>.Default.Equals(@depth, other.@depth) &&
-            EqualityComparer<int>.Default.Equals(@limit, other.@limit) &&
-            EqualityComparer<ulong>.Default.Equals(@seed, other.@seed) &&
+            EqualityComparer<int>.Default.Equals(@matchScore, other.@matchScore) &&
+            EqualityComparer<ulong>.Default.Equals(@combinedScore, other.@combinedScore) &&
             EqualityComparer<SourceKind>.Default.Equals(@kind, other.@kind) &&
             EqualityComparer<List<ConfigItem>>.Default.Equals(@items, other.@items);
     }
@@ -341,15 +341,15 @@ class SearchHit:
         // This copy constructor is protected, so outside code copies through Clone. It assigns
         // fields directly rather than going through the init accessors.
         @path = _original.@path;
-        @label = _original.@label;
-        @recursive = _original.@recursive;
-        @followLinks = _original.@followLinks;
-        @maxBytes = _original.@maxBytes;
-        @offset = _original.@offset;
+        @fileName = _original.@fileName;
+        @isFolder = _original.@isFolder;
+        @isDeleted = _original.@isDeleted;
+        @size = _original.@size;
+        @dateModifiedMs = _original.@dateModifiedMs;
         @priority = _original.@priority;
         @depth = _original.@depth;
-        @limit = _original.@limit;
-        @seed = _original.@seed;
+        @matchScore = _original.@matchScore;
+        @combinedScore = _original.@combinedScore;
         @kind = _original.@kind;
         // The list reference is copied, not the list, so the copy equals the original until either
         // one's list is replaced.
@@ -357,19 +357,19 @@ class SearchHit:
     }
 
     // Deconstruction support for record
-    public void Deconstruct(out string @path, out string @label, out bool @recursive, out bool @followLinks, out ulong? @maxBytes, out ulong @offset, out byte @priority, out int @depth, out int @limit, out ulong @seed, out SourceKind @kind, out List<ConfigItem> @items) {
+    public void Deconstruct(out string @path, out string @fileName, out bool @isFolder, out bool @isDeleted, out ulong? @size, out ulong @dateModifiedMs, out byte @priority, out int @depth, out int @matchScore, out ulong @combinedScore, out SourceKind @kind, out List<ConfigItem> @items) {
         // Order matches the constructor, so var (p, l, r, f, m, o, pr, d, li, s, k, i) = config;
         // receives the fields positionally.
         @path = this.@path;
-        @label = this.@label;
-        @recursive = this.@recursive;
-        @followLinks = this.@followLinks;
-        @maxBytes = this.@maxBytes;
-        @offset = this.@offset;
+        @fileName = this.@fileName;
+        @isFolder = this.@isFolder;
+        @isDeleted = this.@isDeleted;
+        @size = this.@size;
+        @dateModifiedMs = this.@dateModifiedMs;
         @priority = this.@priority;
         @depth = this.@depth;
-        @limit = this.@limit;
-        @seed = this.@seed;
+        @matchScore = this.@matchScore;
+        @combinedScore = this.@combinedScore;
         @kind = this.@kind;
         @items = this.@items;
     }
