@@ -132,14 +132,14 @@ namespace Zenmevel.Tests
             Assert.True(facets.IsReady);
             Assert.Equal(4ul, facets.fileCount);
             Assert.Equal(1ul + 2 + 3 + 5, facets.IndexedSize);
-            var perExtension = facets.Added.ToDictionary(p => p.Path, p => p.Size);
+            var perExtension = facets.ExtensionCounts.ToDictionary(p => p.Key, p => p.Count);
             Assert.Equal(3ul, perExtension["txt"]);
             Assert.Equal(1ul, perExtension["md"]);
 
             var grouped = engine.GetFacetSummary("s1", new FacetSummaryRequest(summary.Cursor, "facet-2",
                 new List<FacetGroup> { new FacetGroup("documents", new List<string> { "md" }) },
                 new FacetFilter(includeFiles: true, includeFolders: false, includedPaths: new List<string> { "md" }, excludedPaths: new List<string>()), false));
-            Assert.Equal(1ul, grouped.Added.Single(p => p.Path == "documents").Size);
+            Assert.Equal(1ul, grouped.ExtensionCounts.Single(p => p.Key == "documents").Count);
             Assert.Equal(1ul, grouped.fileCount);
         }
 

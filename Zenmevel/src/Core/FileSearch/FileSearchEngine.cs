@@ -1178,8 +1178,8 @@ internal class FileSearchEngine : IEngineTestService
             entry = engine.GetFacetSummary(session.SessionId, BuildFacetRequest(session.Cursor, requestId));
           }
 
-          // Until IsReady is set no statistics are returned. Then Added pairs become extension
-          // counts and Removed pairs folder counts, keyed by Path with Size as the count.
+          // Until IsReady is set no statistics are returned. Then the extension and folder count
+          // pairs become dictionaries, keyed by Key with Count as the count.
           if (!entry.IsReady)
           {
             return null;
@@ -1189,8 +1189,8 @@ internal class FileSearchEngine : IEngineTestService
           {
             TotalSize = entry.IndexedSize,
             FileCount = entry.fileCount,
-            ExtensionCounts = entry.Added.ToDictionary(pair => pair.Path, pair => pair.Size),
-            FolderCounts = entry.Removed.ToDictionary(pair => pair.Path, pair => pair.Size)
+            ExtensionCounts = entry.ExtensionCounts.ToDictionary(pair => pair.Key, pair => pair.Count),
+            FolderCounts = entry.FolderCounts.ToDictionary(pair => pair.Key, pair => pair.Count)
           };
         }
       }

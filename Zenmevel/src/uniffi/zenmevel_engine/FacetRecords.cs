@@ -1,5 +1,5 @@
 /*
- * Four record-like classes carry values to and from the native engine: a path with a size, a name
+ * Four record-like classes carry values to and from the native engine: a key with a count, a name
  * with a string list, a filter made of flags, path lists and an optional TimeBucket, and an index
  * status that holds three lists of the first kind. They all follow one shape. Readonly fields are
  * set by a constructor or by init setters, and a protected copy constructor sits behind Clone.
@@ -15,17 +15,17 @@ using System.Runtime.CompilerServices;
 
 namespace uniffi.zenmevel_engine {
     /// <summary>
-    /// Pairs a path string with an unsigned 64-bit size, and FacetSummary keeps lists of these.
-    /// Neither value is checked. A null path is stored as given and still hashes and compares,
+    /// Pairs a key string with an unsigned 64-bit count, and FacetSummary keeps lists of these.
+    /// Neither value is checked. A null key is stored as given and still hashes and compares,
     /// because EqualityComparer&lt;string&gt;.Default treats two nulls as equal.
     /// </summary>
     internal class ValuePair : System.IEquatable<ValuePair> {
-        private readonly string path;
-        private readonly ulong size;
+        private readonly string key;
+        private readonly ulong count;
 
-        public ValuePair(string path, ulong size) {
-            this.path = path;
-            this.size = size;
+        public ValuePair(string key, ulong count) {
+            this.key = key;
+            this.count = count;
         }
 
         /// <summary>
@@ -37,26 +37,26 @@ namespace uniffi.zenmevel_engine {
             get { return typeof(ValuePair); }
         }
         /// <summary>
-        /// An object initializer such as new ValuePair(p, s) { Path = q } runs this init setter
+        /// An object initializer such as new ValuePair(p, s) { Key = q } runs this init setter
         /// after the constructor and overwrites the readonly field. Once initialization ends, that
         /// is no longer possible.
         /// </summary>
-        public string Path {
+        public string Key {
             get {
-                return this.path;
+                return this.key;
             }
             init {
                 // Silences warnings on 'init' props without initializers.
-                path = value;
+                key = value;
             }
         }
-        public ulong Size {
+        public ulong Count {
             get {
-                return this.size;
+                return this.count;
             }
             init {
                 // Silences warnings on 'init' props without initializers.
-                size = value;
+                count = value;
             }
         }
 
@@ -87,9 +87,9 @@ namespace uniffi.zenmevel_engine {
             RuntimeHelpers.EnsureSufficientExecutionStack();
 
             builder.Append(StringResources.GetString(24235));
-            builder.Append(this.Path);
+            builder.Append(this.Key);
             builder.Append(StringResources.GetString(24236));
-            builder.Append(this.Size);
+            builder.Append(this.Count);
 
             return true;
         }
@@ -109,14 +109,14 @@ namespace uniffi.zenmevel_engine {
         // See https://github.com/dotnet/csharplang/blob/main/proposals/records.md#sample-implementation-translation
         public override int GetHashCode() {
             // Each field hash is folded in as h = h * -1521134295 + next, and int overflow wraps
-            // silently in the default unchecked context. The ulong size contributes its low and
-            // high 32-bit halves XORed together. So a size of 5 hashes to 5, while 4294967297,
+            // silently in the default unchecked context. The ulong count contributes its low and
+            // high 32-bit halves XORed together. So a count of 5 hashes to 5, while 4294967297,
             // whose halves are both 1, hashes to 0. Equal records always get equal hashes because
             // the same fields feed Equals.
             return
                 (EqualityComparer<System.Type>.Default.GetHashCode(this.EqualityType) * -1521134295 +
-                EqualityComparer<string>.Default.GetHashCode(this.path)) * -1521134295 +
-                EqualityComparer<ulong>.Default.GetHashCode(this.size);
+                EqualityComparer<string>.Default.GetHashCode(this.key)) * -1521134295 +
+                EqualityComparer<ulong>.Default.GetHashCode(this.count);
         }
 
         /// <summary>
@@ -130,12 +130,12 @@ namespace uniffi.zenmevel_engine {
 
         /// <summary>
         /// This is virtual so a subclass can compare extra fields of its own. It short-circuits in
-        /// order: same reference, then non-null, then same EqualityType, then path, then size.
+        /// order: same reference, then non-null, then same EqualityType, then key, then count.
         /// </summary>
         virtual public bool Equals(ValuePair other) {
             return ReferenceEquals(this, other) ||
                 other != null &&
-                this.EqualityType == other.EqualityType && EqualityComparer<string>.Default.Equals(this.path, other.path) && EqualityComparer<ulong>.Default.Equals(this.size, other.size);
+                this.EqualityType == other.EqualityType && EqualityComparer<string>.Default.Equals(this.key, other.key) && EqualityComparer<ulong>.Default.Equals(this.count, other.count);
         }
 
         /// <summary>
@@ -151,16 +151,16 @@ namespace uniffi.zenmevel_engine {
         /// fields directly and throws NullReferenceException if original is null.
         /// </summary>
         protected ValuePair(ValuePair original) {
-            this.path = original.path;
-            this.size = original.size;
+            this.key = original.key;
+            this.count = original.count;
         }
         /// <summary>
-        /// Allows var (path, size) = pair. The values come from the properties, which return the
+        /// Allows var (key, count) = pair. The values come from the properties, which return the
         /// stored fields unchanged.
         /// </summary>
-        public void Deconstruct(out string path, out ulong size) {
-            path = this.Path;
-            size = this.Size;
+        public void Deconstruct(out string key, out ulong count) {
+            key = this.Key;
+            count = this.Count;
         }
     }
 
@@ -469,21 +469,21 @@ namespace uniffi.zenmevel_engine {
         /// assignment there therefore writes the parameter straight into this field.
         /// </summary>
         private readonly ulong fileCountValue;
-        private readonly System.Collections.Generic.List<ValuePair> added;
-        private readonly System.Collections.Generic.List<ValuePair> removed;
+        private readonly System.Collections.Generic.List<ValuePair> extensionCounts;
+        private readonly System.Collections.Generic.List<ValuePair> folderCounts;
         private readonly System.Collections.Generic.List<ValuePair> changed;
 
         /// <summary>
         /// None of the arguments is checked, and any of the three lists may be null. Each list is
         /// kept by reference.
         /// </summary>
-        public FacetSummary(bool isReady, ulong totalSize, ulong indexedSize, ulong fileCount, System.Collections.Generic.List<ValuePair> added, System.Collections.Generic.List<ValuePair> removed, System.Collections.Generic.List<ValuePair> changed) {
+        public FacetSummary(bool isReady, ulong totalSize, ulong indexedSize, ulong fileCount, System.Collections.Generic.List<ValuePair> extensionCounts, System.Collections.Generic.List<ValuePair> folderCounts, System.Collections.Generic.List<ValuePair> changed) {
             this.isReady = isReady;
             this.totalSize = totalSize;
             this.indexedSize = indexedSize;
             this.fileCountValue = fileCount;
-            this.added = added;
-            this.removed = removed;
+            this.extensionCounts = extensionCounts;
+            this.folderCounts = folderCounts;
             this.changed = changed;
         }
 
@@ -531,22 +531,22 @@ namespace uniffi.zenmevel_engine {
                 fileCountValue = value;
             }
         }
-        public System.Collections.Generic.List<ValuePair> Added {
+        public System.Collections.Generic.List<ValuePair> ExtensionCounts {
             get {
-                return this.added;
+                return this.extensionCounts;
             }
             init {
                 // Silences warnings on 'init' props without initializers.
-                added = value;
+                extensionCounts = value;
             }
         }
-        public System.Collections.Generic.List<ValuePair> Removed {
+        public System.Collections.Generic.List<ValuePair> FolderCounts {
             get {
-                return this.removed;
+                return this.folderCounts;
             }
             init {
                 // Silences warnings on 'init' props without initializers.
-                removed = value;
+                folderCounts = value;
             }
         }
         public System.Collections.Generic.List<ValuePair> Changed {
@@ -588,9 +588,9 @@ namespace uniffi.zenmevel_engine {
             builder.Append(StringResources.GetString(31450));
             builder.Append(this.fileCount);
             builder.Append(StringResources.GetString(31427));
-            builder.Append(this.Added);
+            builder.Append(this.ExtensionCounts);
             builder.Append(StringResources.GetString(31283));
-            builder.Append(this.Removed);
+            builder.Append(this.FolderCounts);
             builder.Append(StringResources.GetString(31267));
             builder.Append(this.Changed);
 
@@ -615,8 +615,8 @@ namespace uniffi.zenmevel_engine {
                 EqualityComparer<ulong>.Default.GetHashCode(this.totalSize)) * -1521134295 +
                 EqualityComparer<ulong>.Default.GetHashCode(this.indexedSize)) * -1521134295 +
                 EqualityComparer<ulong>.Default.GetHashCode(this.fileCountValue)) * -1521134295 +
-                EqualityComparer<System.Collections.Generic.List<ValuePair>>.Default.GetHashCode(this.added)) * -1521134295 +
-                EqualityComparer<System.Collections.Generic.List<ValuePair>>.Default.GetHashCode(this.removed)) * -1521134295 +
+                EqualityComparer<System.Collections.Generic.List<ValuePair>>.Default.GetHashCode(this.extensionCounts)) * -1521134295 +
+                EqualityComparer<System.Collections.Generic.List<ValuePair>>.Default.GetHashCode(this.folderCounts)) * -1521134295 +
                 EqualityComparer<System.Collections.Generic.List<ValuePair>>.Default.GetHashCode(this.changed);
         }
 
@@ -630,11 +630,11 @@ namespace uniffi.zenmevel_engine {
             // the ValuePair elements inside would compare equal by value.
             return ReferenceEquals(this, other) ||
                 other != null &&
-                this.EqualityType == other.EqualityType && EqualityComparer<bool>.Default.Equals(this.isReady, other.isReady) && EqualityComparer<ulong>.Default.Equals(this.totalSize, other.totalSize) && EqualityComparer<ulong>.Default.Equals(this.indexedSize, other.indexedSize) && EqualityComparer<ulong>.Default.Equals(this.fileCountValue, other.fileCountValue) && EqualityComparer<System.Collections.Generic.List<ValuePair>>.Default.Equals(this.added, other.added) && EqualityComparer<System.Collections.Generic.List<ValuePair>>.Default.Equals(this.removed, other.removed) && EqualityComparer<System.Collections.Generic.List<ValuePair>>.Default.Equals(this.changed, other.changed);
+                this.EqualityType == other.EqualityType && EqualityComparer<bool>.Default.Equals(this.isReady, other.isReady) && EqualityComparer<ulong>.Default.Equals(this.totalSize, other.totalSize) && EqualityComparer<ulong>.Default.Equals(this.indexedSize, other.indexedSize) && EqualityComparer<ulong>.Default.Equals(this.fileCountValue, other.fileCountValue) && EqualityComparer<System.Collections.Generic.List<ValuePair>>.Default.Equals(this.extensionCounts, other.extensionCounts) && EqualityComparer<System.Collections.Generic.List<ValuePair>>.Default.Equals(this.folderCounts, other.folderCounts) && EqualityComparer<System.Collections.Generic.List<ValuePair>>.Default.Equals(this.changed, other.changed);
         }
 
         /// <summary>
-        /// The clone shares the added, removed and changed lists with the original. Modifying one
+        /// The clone shares the three lists with the original. Modifying one
         /// of them changes what both entries report.
         /// </summary>
         virtual public FacetSummary Clone() {
@@ -646,21 +646,21 @@ namespace uniffi.zenmevel_engine {
             this.totalSize = original.totalSize;
             this.indexedSize = original.indexedSize;
             this.fileCountValue = original.fileCountValue;
-            this.added = original.added;
-            this.removed = original.removed;
+            this.extensionCounts = original.extensionCounts;
+            this.folderCounts = original.folderCounts;
             this.changed = original.changed;
         }
         /// <summary>
         /// The fourth out parameter is named fileCount and is filled from the property of that name
         /// through this, so the order matches the constructor's parameters.
         /// </summary>
-        public void Deconstruct(out bool isReady, out ulong totalSize, out ulong indexedSize, out ulong fileCount, out System.Collections.Generic.List<ValuePair> added, out System.Collections.Generic.List<ValuePair> removed, out System.Collections.Generic.List<ValuePair> changed) {
+        public void Deconstruct(out bool isReady, out ulong totalSize, out ulong indexedSize, out ulong fileCount, out System.Collections.Generic.List<ValuePair> extensionCounts, out System.Collections.Generic.List<ValuePair> folderCounts, out System.Collections.Generic.List<ValuePair> changed) {
             isReady = this.IsReady;
             totalSize = this.TotalSize;
             indexedSize = this.IndexedSize;
             fileCount = this.fileCount;
-            added = this.Added;
-            removed = this.Removed;
+            extensionCounts = this.ExtensionCounts;
+            folderCounts = this.FolderCounts;
             changed = this.Changed;
         }
     }

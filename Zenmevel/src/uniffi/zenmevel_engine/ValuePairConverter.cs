@@ -10,13 +10,13 @@ internal class ValuePairConverter : FfiConverterRustBuffer<ValuePair> {
         }
 
         public override int SizeOf(ValuePair value) {
-            return StringConverter.Instance.SizeOf(value.Path) +
-                UInt64Converter.Instance.SizeOf(value.Size);
+            return StringConverter.Instance.SizeOf(value.Key) +
+                UInt64Converter.Instance.SizeOf(value.Count);
         }
 
         public override void Write(ValuePair value, FfiBuffer stream) {
-            StringConverter.Instance.Write(value.Path, stream);
-            UInt64Converter.Instance.Write(value.Size, stream);
+            StringConverter.Instance.Write(value.Key, stream);
+            UInt64Converter.Instance.Write(value.Count, stream);
         }
     }
     internal class FacetGroupConverter : FfiConverterRustBuffer<FacetGroup> {
@@ -88,8 +88,8 @@ internal class ValuePairConverter : FfiConverterRustBuffer<ValuePair> {
                 UInt64Converter.Instance.SizeOf(value.TotalSize) +
                 UInt64Converter.Instance.SizeOf(value.IndexedSize) +
                 UInt64Converter.Instance.SizeOf(value.fileCount) +
-                ListConverters.ValuePairs.SizeOf(value.Added) +
-                ListConverters.ValuePairs.SizeOf(value.Removed) +
+                ListConverters.ValuePairs.SizeOf(value.ExtensionCounts) +
+                ListConverters.ValuePairs.SizeOf(value.FolderCounts) +
                 ListConverters.ValuePairs.SizeOf(value.Changed);
         }
 
@@ -98,8 +98,8 @@ internal class ValuePairConverter : FfiConverterRustBuffer<ValuePair> {
             UInt64Converter.Instance.Write(value.TotalSize, stream);
             UInt64Converter.Instance.Write(value.IndexedSize, stream);
             UInt64Converter.Instance.Write(value.fileCount, stream);
-            ListConverters.ValuePairs.Write(value.Added, stream);
-            ListConverters.ValuePairs.Write(value.Removed, stream);
+            ListConverters.ValuePairs.Write(value.ExtensionCounts, stream);
+            ListConverters.ValuePairs.Write(value.FolderCounts, stream);
             ListConverters.ValuePairs.Write(value.Changed, stream);
         }
     }
