@@ -138,7 +138,7 @@ namespace Zenmevel.Tests
 
             var grouped = engine.GetFacetSummary("s1", new FacetSummaryRequest(summary.Cursor, "facet-2",
                 new List<FacetGroup> { new FacetGroup("documents", new List<string> { "md" }) },
-                new FacetFilter(includeFiles: true, includeFolders: false, includedPaths: new List<string> { "md" }, excludedPaths: new List<string>()), false));
+                new FacetFilter(includeFiles: true, includeFolders: false, extensions: new List<string> { "md" }, otherFilesExcluding: new List<string>()), false));
             Assert.Equal(1ul, grouped.ExtensionCounts.Single(p => p.Key == "documents").Count);
             Assert.Equal(1ul, grouped.fileCount);
         }

@@ -1493,8 +1493,8 @@ internal class FileSearchEngine : IEngineTestService
     return new uniffi.zenmevel_engine.FacetFilter(
       includeFiles: filters.IncludeFiles,
       includeFolders: filters.IncludeFolders,
-      includedPaths: filters.Extensions ?? new List<string>(),
-      excludedPaths: filters.OtherFilesExcluding ?? new List<string>(),
+      extensions: filters.Extensions ?? new List<string>(),
+      otherFilesExcluding: filters.OtherFilesExcluding ?? new List<string>(),
       timeFilter: ConvertTimeBucket(filters.TimeBucket));
   }
 

@@ -1,6 +1,6 @@
 /*
  * Four record-like classes carry values to and from the native engine: a key with a count, a name
- * with a string list, a filter made of flags, path lists and an optional TimeBucket, and an index
+ * with a string list, a filter made of flags, extension lists and an optional TimeBucket, and an index
  * status that holds three lists of the first kind. They all follow one shape. Readonly fields are
  * set by a constructor or by init setters, and a protected copy constructor sits behind Clone.
  * Each class also has a Deconstruct and type-aware value equality. ToString wraps PrintMembers
@@ -166,16 +166,16 @@ namespace uniffi.zenmevel_engine {
 
     /// <summary>
     /// Pairs a name with a list of strings. The list is held by reference, never copied. A change
-    /// made to it by whoever passed it in, or through Items, is seen by this record and by all its
+    /// made to it by whoever passed it in, or through Extensions, is seen by this record and by all its
     /// clones.
     /// </summary>
     internal class FacetGroup : System.IEquatable<FacetGroup> {
         private readonly string name;
-        private readonly System.Collections.Generic.List<string> items;
+        private readonly System.Collections.Generic.List<string> extensions;
 
-        public FacetGroup(string name, System.Collections.Generic.List<string> items) {
+        public FacetGroup(string name, System.Collections.Generic.List<string> extensions) {
             this.name = name;
-            this.items = items;
+            this.extensions = extensions;
         }
 
         virtual protected System.Type EqualityType {
@@ -194,13 +194,13 @@ namespace uniffi.zenmevel_engine {
         /// This returns the stored list itself. Adding to it changes what the record holds without
         /// changing its hash or equality, because both use only the list's identity.
         /// </summary>
-        public System.Collections.Generic.List<string> Items {
+        public System.Collections.Generic.List<string> Extensions {
             get {
-                return this.items;
+                return this.extensions;
             }
             init {
                 // Silences warnings on 'init' props without initializers.
-                items = value;
+                extensions = value;
             }
         }
 
@@ -227,7 +227,7 @@ namespace uniffi.zenmevel_engine {
             builder.Append(StringResources.GetString(24100));
             builder.Append(this.Name);
             builder.Append(StringResources.GetString(22896));
-            builder.Append(this.Items);
+            builder.Append(this.Extensions);
 
             return true;
         }
@@ -241,13 +241,13 @@ namespace uniffi.zenmevel_engine {
         // Note the 'Record' pattern-matching trick for overriding equality.
         // See https://github.com/dotnet/csharplang/blob/main/proposals/records.md#sample-implementation-translation
         public override int GetHashCode() {
-            // List<string> does not override GetHashCode, so the items field contributes an
+            // List<string> does not override GetHashCode, so the extensions field contributes an
             // identity hash. Two FacetGroup objects with the same name and separately built lists
             // holding the same strings will usually hash differently.
             return
                 (EqualityComparer<System.Type>.Default.GetHashCode(this.EqualityType) * -1521134295 +
                 EqualityComparer<string>.Default.GetHashCode(this.name)) * -1521134295 +
-                EqualityComparer<System.Collections.Generic.List<string>>.Default.GetHashCode(this.items);
+                EqualityComparer<System.Collections.Generic.List<string>>.Default.GetHashCode(this.extensions);
         }
 
         public override bool Equals(object obj) {
@@ -261,11 +261,11 @@ namespace uniffi.zenmevel_engine {
         virtual public bool Equals(FacetGroup other) {
             return ReferenceEquals(this, other) ||
                 other != null &&
-                this.EqualityType == other.EqualityType && EqualityComparer<string>.Default.Equals(this.name, other.name) && EqualityComparer<System.Collections.Generic.List<string>>.Default.Equals(this.items, other.items);
+                this.EqualityType == other.EqualityType && EqualityComparer<string>.Default.Equals(this.name, other.name) && EqualityComparer<System.Collections.Generic.List<string>>.Default.Equals(this.extensions, other.extensions);
         }
 
         /// <summary>
-        /// The clone shares the Items list with the original. The two stay equal, and any change to
+        /// The clone shares the Extensions list with the original. The two stay equal, and any change to
         /// the list shows up in both.
         /// </summary>
         virtual public FacetGroup Clone() {
@@ -274,23 +274,23 @@ namespace uniffi.zenmevel_engine {
 
         protected FacetGroup(FacetGroup original) {
             this.name = original.name;
-            this.items = original.items;
+            this.extensions = original.extensions;
         }
-        public void Deconstruct(out string name, out System.Collections.Generic.List<string> items) {
+        public void Deconstruct(out string name, out System.Collections.Generic.List<string> extensions) {
             name = this.Name;
-            items = this.Items;
+            extensions = this.Extensions;
         }
     }
 
     /// <summary>
-    /// Holds two inclusion flags, two path lists and an optional TimeBucket. The class only stores,
+    /// Holds two inclusion flags, two extension lists and an optional TimeBucket. The class only stores,
     /// prints and compares these values and applies none of them.
     /// </summary>
     internal class FacetFilter : System.IEquatable<FacetFilter> {
         private readonly bool includeFiles;
         private readonly bool includeFolders;
-        private readonly System.Collections.Generic.List<string> includedPaths;
-        private readonly System.Collections.Generic.List<string> excludedPaths;
+        private readonly System.Collections.Generic.List<string> extensions;
+        private readonly System.Collections.Generic.List<string> otherFilesExcluding;
         /// <summary>
         /// A null value means no time value was given. Equality treats two nulls as equal, treats
         /// null as unequal to any value, and a null contributes 0 to the hash.
@@ -299,14 +299,14 @@ namespace uniffi.zenmevel_engine {
 
         /// <summary>
         /// Every parameter is optional. new FacetFilter() gives IncludeFiles = true,
-        /// IncludeFolders = true, both path lists null and TimeFilter null. Passing empty lists
+        /// IncludeFolders = true, both extension lists null and TimeFilter null. Passing empty lists
         /// instead gives a record that is not Equal to that default one.
         /// </summary>
-        public FacetFilter(bool includeFiles = true, bool includeFolders = true, System.Collections.Generic.List<string> includedPaths = null, System.Collections.Generic.List<string> excludedPaths = null, TimeBucket? timeFilter = default) {
+        public FacetFilter(bool includeFiles = true, bool includeFolders = true, System.Collections.Generic.List<string> extensions = null, System.Collections.Generic.List<string> otherFilesExcluding = null, TimeBucket? timeFilter = default) {
             this.includeFiles = includeFiles;
             this.includeFolders = includeFolders;
-            this.includedPaths = includedPaths;
-            this.excludedPaths = excludedPaths;
+            this.extensions = extensions;
+            this.otherFilesExcluding = otherFilesExcluding;
             this.timeFilter = timeFilter;
         }
 
@@ -331,22 +331,22 @@ namespace uniffi.zenmevel_engine {
                 includeFolders = value;
             }
         }
-        public System.Collections.Generic.List<string> IncludedPaths {
+        public System.Collections.Generic.List<string> Extensions {
             get {
-                return this.includedPaths;
+                return this.extensions;
             }
             init {
                 // Silences warnings on 'init' props without initializers.
-                includedPaths = value;
+                extensions = value;
             }
         }
-        public System.Collections.Generic.List<string> ExcludedPaths {
+        public System.Collections.Generic.List<string> OtherFilesExcluding {
             get {
-                return this.excludedPaths;
+                return this.otherFilesExcluding;
             }
             init {
                 // Silences warnings on 'init' props without initializers.
-                excludedPaths = value;
+                otherFilesExcluding = value;
             }
         }
         public TimeBucket? TimeFilter {
@@ -385,9 +385,9 @@ namespace uniffi.zenmevel_engine {
             builder.Append(StringResources.GetString(1691));
             builder.Append(this.IncludeFolders);
             builder.Append(StringResources.GetString(1673));
-            builder.Append(this.IncludedPaths);
+            builder.Append(this.Extensions);
             builder.Append(StringResources.GetString(557));
-            builder.Append(this.ExcludedPaths);
+            builder.Append(this.OtherFilesExcluding);
             builder.Append(StringResources.GetString(532));
             builder.Append(this.TimeFilter);
 
@@ -410,8 +410,8 @@ namespace uniffi.zenmevel_engine {
                 ((((EqualityComparer<System.Type>.Default.GetHashCode(this.EqualityType) * -1521134295 +
                 EqualityComparer<bool>.Default.GetHashCode(this.includeFiles)) * -1521134295 +
                 EqualityComparer<bool>.Default.GetHashCode(this.includeFolders)) * -1521134295 +
-                EqualityComparer<System.Collections.Generic.List<string>>.Default.GetHashCode(this.includedPaths)) * -1521134295 +
-                EqualityComparer<System.Collections.Generic.List<string>>.Default.GetHashCode(this.excludedPaths)) * -1521134295 +
+                EqualityComparer<System.Collections.Generic.List<string>>.Default.GetHashCode(this.extensions)) * -1521134295 +
+                EqualityComparer<System.Collections.Generic.List<string>>.Default.GetHashCode(this.otherFilesExcluding)) * -1521134295 +
                 EqualityComparer<TimeBucket?>.Default.GetHashCode(this.timeFilter);
         }
 
@@ -424,11 +424,11 @@ namespace uniffi.zenmevel_engine {
             // finally the TimeFilter, stopping at the first mismatch.
             return ReferenceEquals(this, other) ||
                 other != null &&
-                this.EqualityType == other.EqualityType && EqualityComparer<bool>.Default.Equals(this.includeFiles, other.includeFiles) && EqualityComparer<bool>.Default.Equals(this.includeFolders, other.includeFolders) && EqualityComparer<System.Collections.Generic.List<string>>.Default.Equals(this.includedPaths, other.includedPaths) && EqualityComparer<System.Collections.Generic.List<string>>.Default.Equals(this.excludedPaths, other.excludedPaths) && EqualityComparer<TimeBucket?>.Default.Equals(this.timeFilter, other.timeFilter);
+                this.EqualityType == other.EqualityType && EqualityComparer<bool>.Default.Equals(this.includeFiles, other.includeFiles) && EqualityComparer<bool>.Default.Equals(this.includeFolders, other.includeFolders) && EqualityComparer<System.Collections.Generic.List<string>>.Default.Equals(this.extensions, other.extensions) && EqualityComparer<System.Collections.Generic.List<string>>.Default.Equals(this.otherFilesExcluding, other.otherFilesExcluding) && EqualityComparer<TimeBucket?>.Default.Equals(this.timeFilter, other.timeFilter);
         }
 
         /// <summary>
-        /// The clone shares both path lists with the original, so a later change to either list
+        /// The clone shares both extension lists with the original, so a later change to either list
         /// affects both records.
         /// </summary>
         virtual public FacetFilter Clone() {
@@ -438,19 +438,19 @@ namespace uniffi.zenmevel_engine {
         protected FacetFilter(FacetFilter original) {
             this.includeFiles = original.includeFiles;
             this.includeFolders = original.includeFolders;
-            this.includedPaths = original.includedPaths;
-            this.excludedPaths = original.excludedPaths;
+            this.extensions = original.extensions;
+            this.otherFilesExcluding = original.otherFilesExcluding;
             this.timeFilter = original.timeFilter;
         }
         /// <summary>
         /// Returns all five values in constructor order, so the tuple can be passed back to the
         /// constructor to rebuild an equal record.
         /// </summary>
-        public void Deconstruct(out bool includeFiles, out bool includeFolders, out System.Collections.Generic.List<string> includedPaths, out System.Collections.Generic.List<string> excludedPaths, out TimeBucket? timeFilter) {
+        public void Deconstruct(out bool includeFiles, out bool includeFolders, out System.Collections.Generic.List<string> extensions, out System.Collections.Generic.List<string> otherFilesExcluding, out TimeBucket? timeFilter) {
             includeFiles = this.IncludeFiles;
             includeFolders = this.IncludeFolders;
-            includedPaths = this.IncludedPaths;
-            excludedPaths = this.ExcludedPaths;
+            extensions = this.Extensions;
+            otherFilesExcluding = this.OtherFilesExcluding;
             timeFilter = this.TimeFilter;
         }
     }

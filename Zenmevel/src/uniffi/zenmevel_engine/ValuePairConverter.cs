@@ -31,12 +31,12 @@ internal class ValuePairConverter : FfiConverterRustBuffer<ValuePair> {
 
         public override int SizeOf(FacetGroup value) {
             return StringConverter.Instance.SizeOf(value.Name) +
-                ListConverters.Strings.SizeOf(value.Items);
+                ListConverters.Strings.SizeOf(value.Extensions);
         }
 
         public override void Write(FacetGroup value, FfiBuffer stream) {
             StringConverter.Instance.Write(value.Name, stream);
-            ListConverters.Strings.Write(value.Items, stream);
+            ListConverters.Strings.Write(value.Extensions, stream);
         }
     }
     internal class FacetFilterConverter : FfiConverterRustBuffer<FacetFilter> {
@@ -55,16 +55,16 @@ internal class ValuePairConverter : FfiConverterRustBuffer<ValuePair> {
         public override int SizeOf(FacetFilter value) {
             return BooleanConverter.Instance.SizeOf(value.IncludeFiles) +
                 BooleanConverter.Instance.SizeOf(value.IncludeFolders) +
-                ListConverters.Strings.SizeOf(value.IncludedPaths) +
-                ListConverters.Strings.SizeOf(value.ExcludedPaths) +
+                ListConverters.Strings.SizeOf(value.Extensions) +
+                ListConverters.Strings.SizeOf(value.OtherFilesExcluding) +
                 NullableTimeBucketConverter.Instance.SizeOf(value.TimeFilter);
         }
 
         public override void Write(FacetFilter value, FfiBuffer stream) {
             BooleanConverter.Instance.Write(value.IncludeFiles, stream);
             BooleanConverter.Instance.Write(value.IncludeFolders, stream);
-            ListConverters.Strings.Write(value.IncludedPaths, stream);
-            ListConverters.Strings.Write(value.ExcludedPaths, stream);
+            ListConverters.Strings.Write(value.Extensions, stream);
+            ListConverters.Strings.Write(value.OtherFilesExcluding, stream);
             NullableTimeBucketConverter.Instance.Write(value.TimeFilter, stream);
         }
     }
