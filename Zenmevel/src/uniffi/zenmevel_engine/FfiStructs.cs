@@ -12,16 +12,16 @@ namespace uniffi.zenmevel_engine {
             );
         }
         public override int SizeOf(FacetSummaryRequest value) {
-            return UInt64Converter.Instance.SizeOf(value.Id) +
-                NullableStringConverter.Instance.SizeOf(value.Name) +
-                ListConverters.FacetGroups.SizeOf(value.Items) +
+            return UInt64Converter.Instance.SizeOf(value.Cursor) +
+                NullableStringConverter.Instance.SizeOf(value.RequestId) +
+                ListConverters.FacetGroups.SizeOf(value.Groups) +
                 NullableFacetFilterConverter.Instance.SizeOf(value.Filter) +
                 BooleanConverter.Instance.SizeOf(value.Enabled);
         }
         public override void Write(FacetSummaryRequest value, FfiBuffer stream) {
-            UInt64Converter.Instance.Write(value.Id, stream);
-            NullableStringConverter.Instance.Write(value.Name, stream);
-            ListConverters.FacetGroups.Write(value.Items, stream);
+            UInt64Converter.Instance.Write(value.Cursor, stream);
+            NullableStringConverter.Instance.Write(value.RequestId, stream);
+            ListConverters.FacetGroups.Write(value.Groups, stream);
             NullableFacetFilterConverter.Instance.Write(value.Filter, stream);
             BooleanConverter.Instance.Write(value.Enabled, stream);
         }
