@@ -47,7 +47,7 @@ namespace Zenmevel.Tests
         private static SearchQuery Query(string keyword, bool files = true, bool folders = true, List<string> extensions = null, SortBy sortBy = SortBy.CombinedScore, bool descending = false)
         {
             return new SearchQuery(
-                pattern: "request-1",
+                requestId: "request-1",
                 queryTokens: new List<PathFilter> { new PathFilter(keyword, QueryTokenKind.Keyword, false) },
                 matcherType: StringMatcherType.Keyword,
                 maxResults: null,

@@ -1447,7 +1447,6 @@ internal class FileSearchEngine : IEngineTestService
     var fileExts = ParseExtensions(param.FileExtensions);
     var excludeExts = ParseExtensions(param.ExcludeExtensions);
 
-    var q = searchId;
     var tokens = BuildQueryTokens(param);
     var matcherType = RustStringMatcherType(param.StringMatcher);
 
@@ -1461,7 +1460,7 @@ internal class FileSearchEngine : IEngineTestService
     var timeMin = UnixSecondsFromDateTimeOffset(param.DateModifiedRange?.Item1);
     var timeMax = UnixSecondsFromDateTimeOffset(param.DateModifiedRange?.Item2);
     return new uniffi.zenmevel_engine.SearchQuery(
-      pattern: q,
+      requestId: searchId,
       queryTokens: tokens,
       matcherType: matcherType,
       maxResults: maxResults,

@@ -14,7 +14,7 @@ namespace uniffi.zenmevel_engine;
 /// through every instance sharing the list.
 /// </summary>
 internal class SearchQuery : System.IEquatable<uniffi.zenmevel_engine.SearchQuery> {
-    readonly string _pattern;
+    readonly string _requestId;
     /// <summary>
     /// The five List fields (path, name, attribute, extension and exclude-extension filters) are
     /// compared and hashed by reference through EqualityComparer&lt;List&lt;T&gt;&gt;.Default,
@@ -49,12 +49,12 @@ internal class SearchQuery : System.IEquatable<uniffi.zenmevel_engine.SearchQuer
     readonly uniffi.zenmevel_engine.FacetFilter _facetFilter;
     /// <summary>
     /// Stores each argument exactly as given, with no validation. Null lists, a MinSize larger than
-    /// MaxSize or an empty pattern are all accepted. The passed lists are kept rather than copied,
+    /// MaxSize or an empty requestId are all accepted. The passed lists are kept rather than copied,
     /// so the caller's later edits show through. When omitted, fullPathSearch is false and facetFilter is
     /// null.
     /// </summary>
-    public SearchQuery(string pattern, System.Collections.Generic.List<uniffi.zenmevel_engine.PathFilter> queryTokens, uniffi.zenmevel_engine.StringMatcherType matcherType, ulong? maxResults, System.Collections.Generic.List<string> priorFolders, System.Collections.Generic.List<uniffi.zenmevel_engine.AttributeFilter> folderMatchers, bool includeFiles, bool includeFolders, ulong? minSize, ulong? maxSize, System.Collections.Generic.List<string> fileExtensions, System.Collections.Generic.List<string> excludeExtensions, ulong? modifiedAfter, ulong? modifiedBefore, bool onlyMatchBaseName, uniffi.zenmevel_engine.SortBy sortBy, bool sortDescending, bool fullPathSearch = false, uniffi.zenmevel_engine.FacetFilter facetFilter = null) {
-        this._pattern = pattern;
+    public SearchQuery(string requestId, System.Collections.Generic.List<uniffi.zenmevel_engine.PathFilter> queryTokens, uniffi.zenmevel_engine.StringMatcherType matcherType, ulong? maxResults, System.Collections.Generic.List<string> priorFolders, System.Collections.Generic.List<uniffi.zenmevel_engine.AttributeFilter> folderMatchers, bool includeFiles, bool includeFolders, ulong? minSize, ulong? maxSize, System.Collections.Generic.List<string> fileExtensions, System.Collections.Generic.List<string> excludeExtensions, ulong? modifiedAfter, ulong? modifiedBefore, bool onlyMatchBaseName, uniffi.zenmevel_engine.SortBy sortBy, bool sortDescending, bool fullPathSearch = false, uniffi.zenmevel_engine.FacetFilter facetFilter = null) {
+        this._requestId = requestId;
         this._queryTokens = queryTokens;
         this._matcherType = matcherType;
         this._maxResults = maxResults;
@@ -86,12 +86,12 @@ internal class SearchQuery : System.IEquatable<uniffi.zenmevel_engine.SearchQuer
     }
     /// <summary>
     /// Each init accessor writes its readonly backing field and can only run during construction or
-    /// in an object initializer, so every property can be set in `new SearchQuery(...) { Pattern =
+    /// in an object initializer, so every property can be set in `new SearchQuery(...) { RequestId =
     /// p }` without the object becoming mutable afterwards.
     /// </summary>
-    public string Pattern {
-        get { return this._pattern; }
-        init { this._pattern = value; }
+    public string RequestId {
+        get { return this._requestId; }
+        init { this._requestId = value; }
     }
     public System.Collections.Generic.List<uniffi.zenmevel_engine.PathFilter> QueryTokens {
         get { return this._queryTokens; }
@@ -192,7 +192,7 @@ internal class SearchQuery : System.IEquatable<uniffi.zenmevel_engine.SearchQuer
         // for example through FacetFilter's own ToString, overflow the stack.
         System.Runtime.CompilerServices.RuntimeHelpers.EnsureSufficientExecutionStack();
         builder.Append(MessageCatalog.GetString(51671));
-        builder.Append(this.Pattern);
+        builder.Append(this.RequestId);
         builder.Append(MessageCatalog.GetString(51650));
         // StringBuilder.Append(object) calls List<T>.ToString, which yields the list's type name
         // and not its items, so filter contents never appear in the output. A null list appends
@@ -263,7 +263,7 @@ internal class SearchQuery : System.IEquatable<uniffi.zenmevel_engine.SearchQuer
     /// be added here and in Equals together.
     /// </summary>
     public override int GetHashCode() {
-        return ((((((((((((((((((System.Collections.Generic.EqualityComparer<System.Type>.Default.GetHashCode(this.EqualityContract) * -1521134295 + System.Collections.Generic.EqualityComparer<string>.Default.GetHashCode(this._pattern)) * -1521134295 + System.Collections.Generic.EqualityComparer<System.Collections.Generic.List<uniffi.zenmevel_engine.PathFilter>>.Default.GetHashCode(this._queryTokens)) * -1521134295 + System.Collections.Generic.EqualityComparer<uniffi.zenmevel_engine.StringMatcherType>.Default.GetHashCode(this._matcherType)) * -1521134295 + System.Collections.Generic.EqualityComparer<ulong?>.Default.GetHashCode(this._maxResults)) * -1521134295 + System.Collections.Generic.EqualityComparer<System.Collections.Generic.List<string>>.Default.GetHashCode(this._priorFolders)) * -1521134295 + System.Collections.Generic.EqualityComparer<System.Collections.Generic.List<uniffi.zenmevel_engine.AttributeFilter>>.Default.GetHashCode(this._folderMatchers)) * -1521134295 + System.Collections.Generic.EqualityComparer<bool>.Default.GetHashCode(this._includeFiles)) * -1521134295 + System.Collections.Generic.EqualityComparer<bool>.Default.GetHashCode(this._includeFolders)) * -1521134295 + System.Collections.Generic.EqualityComparer<ulong?>.Default.GetHashCode(this._minSize)) * -1521134295 + System.Collections.Generic.EqualityComparer<ulong?>.Default.GetHashCode(this._maxSize)) * -1521134295 + System.Collections.Generic.EqualityComparer<System.Collections.Generic.List<string>>.Default.GetHashCode(this._fileExtensions)) * -1521134295 + System.Collections.Generic.EqualityComparer<System.Collections.Generic.List<string>>.Default.GetHashCode(this._excludeExtensions)) * -1521134295 + System.Collections.Generic.EqualityComparer<ulong?>.Default.GetHashCode(this._modifiedAfter)) * -1521134295 + System.Collections.Generic.EqualityComparer<ulong?>.Default.GetHashCode(this._modifiedBefore)) * -1521134295 + System.Collections.Generic.EqualityComparer<bool>.Default.GetHashCode(this._onlyMatchBaseName)) * -1521134295 + System.Collections.Generic.EqualityComparer<uniffi.zenmevel_engine.SortBy>.Default.GetHashCode(this._sortBy)) * -1521134295 + System.Collections.Generic.EqualityComparer<bool>.Default.GetHashCode(this._sortDescending)) * -1521134295 + System.Collections.Generic.EqualityComparer<bool>.Default.GetHashCode(this._fullPathSearch)) * -1521134295 + System.Collections.Generic.EqualityComparer<uniffi.zenmevel_engine.FacetFilter>.Default.GetHashCode(this._facetFilter);
+        return ((((((((((((((((((System.Collections.Generic.EqualityComparer<System.Type>.Default.GetHashCode(this.EqualityContract) * -1521134295 + System.Collections.Generic.EqualityComparer<string>.Default.GetHashCode(this._requestId)) * -1521134295 + System.Collections.Generic.EqualityComparer<System.Collections.Generic.List<uniffi.zenmevel_engine.PathFilter>>.Default.GetHashCode(this._queryTokens)) * -1521134295 + System.Collections.Generic.EqualityComparer<uniffi.zenmevel_engine.StringMatcherType>.Default.GetHashCode(this._matcherType)) * -1521134295 + System.Collections.Generic.EqualityComparer<ulong?>.Default.GetHashCode(this._maxResults)) * -1521134295 + System.Collections.Generic.EqualityComparer<System.Collections.Generic.List<string>>.Default.GetHashCode(this._priorFolders)) * -1521134295 + System.Collections.Generic.EqualityComparer<System.Collections.Generic.List<uniffi.zenmevel_engine.AttributeFilter>>.Default.GetHashCode(this._folderMatchers)) * -1521134295 + System.Collections.Generic.EqualityComparer<bool>.Default.GetHashCode(this._includeFiles)) * -1521134295 + System.Collections.Generic.EqualityComparer<bool>.Default.GetHashCode(this._includeFolders)) * -1521134295 + System.Collections.Generic.EqualityComparer<ulong?>.Default.GetHashCode(this._minSize)) * -1521134295 + System.Collections.Generic.EqualityComparer<ulong?>.Default.GetHashCode(this._maxSize)) * -1521134295 + System.Collections.Generic.EqualityComparer<System.Collections.Generic.List<string>>.Default.GetHashCode(this._fileExtensions)) * -1521134295 + System.Collections.Generic.EqualityComparer<System.Collections.Generic.List<string>>.Default.GetHashCode(this._excludeExtensions)) * -1521134295 + System.Collections.Generic.EqualityComparer<ulong?>.Default.GetHashCode(this._modifiedAfter)) * -1521134295 + System.Collections.Generic.EqualityComparer<ulong?>.Default.GetHashCode(this._modifiedBefore)) * -1521134295 + System.Collections.Generic.EqualityComparer<bool>.Default.GetHashCode(this._onlyMatchBaseName)) * -1521134295 + System.Collections.Generic.EqualityComparer<uniffi.zenmevel_engine.SortBy>.Default.GetHashCode(this._sortBy)) * -1521134295 + System.Collections.Generic.EqualityComparer<bool>.Default.GetHashCode(this._sortDescending)) * -1521134295 + System.Collections.Generic.EqualityComparer<bool>.Default.GetHashCode(this._fullPathSearch)) * -1521134295 + System.Collections.Generic.EqualityComparer<uniffi.zenmevel_engine.FacetFilter>.Default.GetHashCode(this._facetFilter);
     }
 
     /// <summary>
@@ -281,7 +281,7 @@ internal class SearchQuery : System.IEquatable<uniffi.zenmevel_engine.SearchQuer
     /// null, and lists match only when they are the same instance.
     /// </summary>
     public virtual bool Equals(uniffi.zenmevel_engine.SearchQuery other) {
-        return object.ReferenceEquals(this, other) || (other is object && this.EqualityContract == other.EqualityContract && System.Collections.Generic.EqualityComparer<string>.Default.Equals(this._pattern, other._pattern) && System.Collections.Generic.EqualityComparer<System.Collections.Generic.List<uniffi.zenmevel_engine.PathFilter>>.Default.Equals(this._queryTokens, other._queryTokens) && System.Collections.Generic.EqualityComparer<uniffi.zenmevel_engine.StringMatcherType>.Default.Equals(this._matcherType, other._matcherType) && System.Collections.Generic.EqualityComparer<ulong?>.Default.Equals(this._maxResults, other._maxResults) && System.Collections.Generic.EqualityComparer<System.Collections.Generic.List<string>>.Default.Equals(this._priorFolders, other._priorFolders) && System.Collections.Generic.EqualityComparer<System.Collections.Generic.List<uniffi.zenmevel_engine.AttributeFilter>>.Default.Equals(this._folderMatchers, other._folderMatchers) && System.Collections.Generic.EqualityComparer<bool>.Default.Equals(this._includeFiles, other._includeFiles) && System.Collections.Generic.EqualityComparer<bool>.Default.Equals(this._includeFolders, other._includeFolders) && System.Collections.Generic.EqualityComparer<ulong?>.Default.Equals(this._minSize, other._minSize) && System.Collections.Generic.EqualityComparer<ulong?>.Default.Equals(this._maxSize, other._maxSize) && System.Collections.Generic.EqualityComparer<System.Collections.Generic.List<string>>.Default.Equals(this._fileExtensions, other._fileExtensions) && System.Collections.Generic.EqualityComparer<System.Collections.Generic.List<string>>.Default.Equals(this._excludeExtensions, other._excludeExtensions) && System.Collections.Generic.EqualityComparer<ulong?>.Default.Equals(this._modifiedAfter, other._modifiedAfter) && System.Collections.Generic.EqualityComparer<ulong?>.Default.Equals(this._modifiedBefore, other._modifiedBefore) && System.Collections.Generic.EqualityComparer<bool>.Default.Equals(this._onlyMatchBaseName, other._onlyMatchBaseName) && System.Collections.Generic.EqualityComparer<uniffi.zenmevel_engine.SortBy>.Default.Equals(this._sortBy, other._sortBy) && System.Collections.Generic.EqualityComparer<bool>.Default.Equals(this._sortDescending, other._sortDescending) && System.Collections.Generic.EqualityComparer<bool>.Default.Equals(this._fullPathSearch, other._fullPathSearch) && System.Collections.Generic.EqualityComparer<uniffi.zenmevel_engine.FacetFilter>.Default.Equals(this._facetFilter, other._facetFilter));
+        return object.ReferenceEquals(this, other) || (other is object && this.EqualityContract == other.EqualityContract && System.Collections.Generic.EqualityComparer<string>.Default.Equals(this._requestId, other._requestId) && System.Collections.Generic.EqualityComparer<System.Collections.Generic.List<uniffi.zenmevel_engine.PathFilter>>.Default.Equals(this._queryTokens, other._queryTokens) && System.Collections.Generic.EqualityComparer<uniffi.zenmevel_engine.StringMatcherType>.Default.Equals(this._matcherType, other._matcherType) && System.Collections.Generic.EqualityComparer<ulong?>.Default.Equals(this._maxResults, other._maxResults) && System.Collections.Generic.EqualityComparer<System.Collections.Generic.List<string>>.Default.Equals(this._priorFolders, other._priorFolders) && System.Collections.Generic.EqualityComparer<System.Collections.Generic.List<uniffi.zenmevel_engine.AttributeFilter>>.Default.Equals(this._folderMatchers, other._folderMatchers) && System.Collections.Generic.EqualityComparer<bool>.Default.Equals(this._includeFiles, other._includeFiles) && System.Collections.Generic.EqualityComparer<bool>.Default.Equals(this._includeFolders, other._includeFolders) && System.Collections.Generic.EqualityComparer<ulong?>.Default.Equals(this._minSize, other._minSize) && System.Collections.Generic.EqualityComparer<ulong?>.Default.Equals(this._maxSize, other._maxSize) && System.Collections.Generic.EqualityComparer<System.Collections.Generic.List<string>>.Default.Equals(this._fileExtensions, other._fileExtensions) && System.Collections.Generic.EqualityComparer<System.Collections.Generic.List<string>>.Default.Equals(this._excludeExtensions, other._excludeExtensions) && System.Collections.Generic.EqualityComparer<ulong?>.Default.Equals(this._modifiedAfter, other._modifiedAfter) && System.Collections.Generic.EqualityComparer<ulong?>.Default.Equals(this._modifiedBefore, other._modifiedBefore) && System.Collections.Generic.EqualityComparer<bool>.Default.Equals(this._onlyMatchBaseName, other._onlyMatchBaseName) && System.Collections.Generic.EqualityComparer<uniffi.zenmevel_engine.SortBy>.Default.Equals(this._sortBy, other._sortBy) && System.Collections.Generic.EqualityComparer<bool>.Default.Equals(this._sortDescending, other._sortDescending) && System.Collections.Generic.EqualityComparer<bool>.Default.Equals(this._fullPathSearch, other._fullPathSearch) && System.Collections.Generic.EqualityComparer<uniffi.zenmevel_engine.FacetFilter>.Default.Equals(this._facetFilter, other._facetFilter));
     }
 
     /// <summary>
@@ -299,7 +299,7 @@ internal class SearchQuery : System.IEquatable<uniffi.zenmevel_engine.SearchQuer
     /// NullReferenceException otherwise.
     /// </summary>
     protected SearchQuery(SearchQuery original) {
-        this._pattern = original._pattern;
+        this._requestId = original._requestId;
         // Only the reference is copied here, so both instances point to the same QueryTokens list.
         this._queryTokens = original._queryTokens;
         this._matcherType = original._matcherType;
@@ -323,12 +323,12 @@ internal class SearchQuery : System.IEquatable<uniffi.zenmevel_engine.SearchQuer
 
     /// <summary>
     /// The out parameters follow the public constructor's parameter order, so positional
-    /// deconstruction such as `var (pattern, paths, mode, ...) = query` yields values that can be
+    /// deconstruction such as `var (requestId, paths, mode, ...) = query` yields values that can be
     /// passed straight back to the constructor. Like Clone, it hands out the stored list
     /// references, not copies.
     /// </summary>
-    public void Deconstruct(out string pattern, out System.Collections.Generic.List<uniffi.zenmevel_engine.PathFilter> queryTokens, out uniffi.zenmevel_engine.StringMatcherType matcherType, out ulong? maxResults, out System.Collections.Generic.List<string> priorFolders, out System.Collections.Generic.List<uniffi.zenmevel_engine.AttributeFilter> folderMatchers, out bool includeFiles, out bool includeFolders, out ulong? minSize, out ulong? maxSize, out System.Collections.Generic.List<string> fileExtensions, out System.Collections.Generic.List<string> excludeExtensions, out ulong? modifiedAfter, out ulong? modifiedBefore, out bool onlyMatchBaseName, out uniffi.zenmevel_engine.SortBy sortBy, out bool sortDescending, out bool fullPathSearch, out uniffi.zenmevel_engine.FacetFilter facetFilter) {
-        pattern = this.Pattern;
+    public void Deconstruct(out string requestId, out System.Collections.Generic.List<uniffi.zenmevel_engine.PathFilter> queryTokens, out uniffi.zenmevel_engine.StringMatcherType matcherType, out ulong? maxResults, out System.Collections.Generic.List<string> priorFolders, out System.Collections.Generic.List<uniffi.zenmevel_engine.AttributeFilter> folderMatchers, out bool includeFiles, out bool includeFolders, out ulong? minSize, out ulong? maxSize, out System.Collections.Generic.List<string> fileExtensions, out System.Collections.Generic.List<string> excludeExtensions, out ulong? modifiedAfter, out ulong? modifiedBefore, out bool onlyMatchBaseName, out uniffi.zenmevel_engine.SortBy sortBy, out bool sortDescending, out bool fullPathSearch, out uniffi.zenmevel_engine.FacetFilter facetFilter) {
+        requestId = this.RequestId;
         queryTokens = this.QueryTokens;
         matcherType = this.MatcherType;
         maxResults = this.maxResults;

@@ -34,7 +34,7 @@ namespace uniffi.zenmevel_engine {
 
         public override int SizeOf(SearchQuery value) {
             return
-                NullableStringConverter.Instance.SizeOf(value.Pattern) +
+                NullableStringConverter.Instance.SizeOf(value.RequestId) +
                 ListConverters.PathFilters.SizeOf(value.QueryTokens) +
                 StringMatcherTypeConverter.Instance.SizeOf(value.MatcherType) +
                 NullableUInt64Converter.Instance.SizeOf(value.maxResults) +
@@ -56,7 +56,7 @@ namespace uniffi.zenmevel_engine {
         }
 
         public override void Write(SearchQuery value, FfiBuffer stream) {
-            NullableStringConverter.Instance.Write(value.Pattern, stream);
+            NullableStringConverter.Instance.Write(value.RequestId, stream);
             ListConverters.PathFilters.Write(value.QueryTokens, stream);
             StringMatcherTypeConverter.Instance.Write(value.MatcherType, stream);
             NullableUInt64Converter.Instance.Write(value.maxResults, stream);
