@@ -78,15 +78,15 @@ namespace uniffi.zenmevel_engine {
         }
         public override int SizeOf(PriorityEntry value) {
             return PriorityConverter.Instance.SizeOf(value.Level) +
-                StringConverter.Instance.SizeOf(value.Label) +
-                BooleanConverter.Instance.SizeOf(value.IsPinned) +
-                BooleanConverter.Instance.SizeOf(value.IsHidden);
+                StringConverter.Instance.SizeOf(value.Pattern) +
+                BooleanConverter.Instance.SizeOf(value.ApplyToFolders) +
+                BooleanConverter.Instance.SizeOf(value.ApplyToFiles);
         }
         public override void Write(PriorityEntry value, FfiBuffer stream) {
             PriorityConverter.Instance.Write(value.Level, stream);
-            StringConverter.Instance.Write(value.Label, stream);
-            BooleanConverter.Instance.Write(value.IsPinned, stream);
-            BooleanConverter.Instance.Write(value.IsHidden, stream);
+            StringConverter.Instance.Write(value.Pattern, stream);
+            BooleanConverter.Instance.Write(value.ApplyToFolders, stream);
+            BooleanConverter.Instance.Write(value.ApplyToFiles, stream);
         }
 
         public static PriorityEntryConverter Instance = new PriorityEntryConverter();

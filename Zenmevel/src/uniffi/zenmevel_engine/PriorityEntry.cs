@@ -1,5 +1,5 @@
 /*
- * Holds a Priority level, a label and two independent flags, pinned and hidden, as an immutable
+ * Holds a Priority level, a name pattern and two independent flags, for folders and files, as an immutable
  * value with equality, copying, deconstruction and a printed form. Equals, GetHashCode and the ==
  * operators compare EqualityType and then the four fields in one fixed order, so they stay
  * consistent. Clone copies through the protected copy constructor, and ToString prints through
@@ -15,19 +15,19 @@ using System.Linq;
 namespace uniffi.zenmevel_engine {
     internal class PriorityEntry : System.IEquatable<PriorityEntry> {
         private readonly Priority level;
-        private readonly string label;
-        private readonly bool isPinned;
-        private readonly bool isHidden;
+        private readonly string pattern;
+        private readonly bool applyToFolders;
+        private readonly bool applyToFiles;
 
         /// <summary>
         /// The two flags are stored independently, so the shown code accepts an entry that is both
-        /// pinned and hidden.
+        /// for folders and for files.
         /// </summary>
-        public PriorityEntry(Priority level, string label, bool isPinned, bool isHidden) {
+        public PriorityEntry(Priority level, string pattern, bool applyToFolders, bool applyToFiles) {
             this.level = level;
-            this.label = label;
-            this.isPinned = isPinned;
-            this.isHidden = isHidden;
+            this.pattern = pattern;
+            this.applyToFolders = applyToFolders;
+            this.applyToFiles = applyToFiles;
         }
 
         #region Equality
@@ -39,9 +39,9 @@ namespace uniffi.zenmevel_engine {
         protected virtual Type EqualityType => typeof(PriorityEntry);
 
         public Priority Level { get => level; init => level = value; }
-        public string Label { get => label; init => label = value; }
-        public bool IsPinned { get => isPinned; init => isPinned = value; }
-        public bool IsHidden { get => isHidden; init => isHidden = value; }
+        public string Pattern { get => pattern; init => pattern = value; }
+        public bool ApplyToFolders { get => applyToFolders; init => applyToFolders = value; }
+        public bool ApplyToFiles { get => applyToFiles; init => applyToFiles = value; }
         /// <summary>
         /// Prints a label and then the four members inside braces, with a space before the closing
         /// brace because AppendMembers returns true.
@@ -61,10 +61,10 @@ namespace uniffi.zenmevel_engine {
         protected virtual bool AppendMembers(System.Text.StringBuilder builder) {
             RuntimeHelpers.EnsureSufficientExecutionStack();
             builder.Append("Priority = "); builder.Append((object)Level);
-            builder.Append(", "); builder.Append("Pattern = "); builder.Append((object)Label);
+            builder.Append(", "); builder.Append("Pattern = "); builder.Append((object)Pattern);
             // Booleans print as True or False.
-            builder.Append(", "); builder.Append("CaseInsensitive = "); builder.Append((object)IsPinned);
-            builder.Append(", "); builder.Append("EnableCustomCase = "); builder.Append((object)IsHidden);
+            builder.Append(", "); builder.Append("CaseInsensitive = "); builder.Append((object)ApplyToFolders);
+            builder.Append(", "); builder.Append("EnableCustomCase = "); builder.Append((object)ApplyToFiles);
             return true;
         }
         #endregion
@@ -80,15 +80,15 @@ namespace uniffi.zenmevel_engine {
         }
 
         /// <summary>
-        /// bool hashes to 1 for true and 0 for false, so flipping IsHidden alone changes the final
-        /// hash by exactly one, and flipping IsPinned alone changes it by the multiplier.
+        /// bool hashes to 1 for true and 0 for false, so flipping ApplyToFiles alone changes the final
+        /// hash by exactly one, and flipping ApplyToFolders alone changes it by the multiplier.
         /// </summary>
         public override int GetHashCode() {
             var hashCode = EqualityComparer<Type>.Default.GetHashCode(EqualityType);
             hashCode = (hashCode*-1521134295) + EqualityComparer<Priority>.Default.GetHashCode(Level);
-            hashCode = (hashCode*-1521134295) + EqualityComparer<string>.Default.GetHashCode(Label);
-            hashCode = (hashCode*-1521134295) + EqualityComparer<bool>.Default.GetHashCode(IsPinned);
-            hashCode = (hashCode*-1521134295) + EqualityComparer<bool>.Default.GetHashCode(IsHidden);
+            hashCode = (hashCode*-1521134295) + EqualityComparer<string>.Default.GetHashCode(Pattern);
+            hashCode = (hashCode*-1521134295) + EqualityComparer<bool>.Default.GetHashCode(ApplyToFolders);
+            hashCode = (hashCode*-1521134295) + EqualityComparer<bool>.Default.GetHashCode(ApplyToFiles);
             return hashCode;
         }
 
@@ -98,18 +98,18 @@ namespace uniffi.zenmevel_engine {
 
         /// <summary>
         /// The comparison stops at the first member that differs, in the order listed, so Level and
-        /// Label are checked before the flags.
+        /// Pattern are checked before the flags.
         /// </summary>
         public virtual bool Equals(PriorityEntry? other) {
             return ((object?) this == other) || (other is not null &&
                 EqualityType == other.EqualityType &&
                 EqualityComparer<Priority>.Default.Equals(Level, other.Level) &&
-                EqualityComparer<string>.Default.Equals(Label, other.Label) &&
-                EqualityComparer<bool>.Default.Equals(IsPinned, other.IsPinned) &&
-                EqualityComparer<bool>.Default.Equals(IsHidden, other.IsHidden));
+                EqualityComparer<string>.Default.Equals(Pattern, other.Pattern) &&
+                EqualityComparer<bool>.Default.Equals(ApplyToFolders, other.ApplyToFolders) &&
+                EqualityComparer<bool>.Default.Equals(ApplyToFiles, other.ApplyToFiles));
         }
         /// <summary>
-        /// The copy shares the same label string and copies both flags by value; a subclass that
+        /// The copy shares the same pattern string and copies both flags by value; a subclass that
         /// overrides Clone keeps its own type.
         /// </summary>
         public virtual PriorityEntry Clone() {
@@ -117,19 +117,19 @@ namespace uniffi.zenmevel_engine {
         }
         protected PriorityEntry(PriorityEntry original) {
             level = original.level;
-            label = original.label;
-            isPinned = original.isPinned;
-            isHidden = original.isHidden;
+            pattern = original.pattern;
+            applyToFolders = original.applyToFolders;
+            applyToFiles = original.applyToFiles;
         }
         /// <summary>
         /// Outputs follow constructor order, so var (l, s, p, h) = e; new PriorityEntry(l, s, p, h)
         /// rebuilds an entry equal to e when e is exactly a PriorityEntry.
         /// </summary>
-        public void Deconstruct(out Priority level, out string label, out bool isPinned, out bool isHidden) {
+        public void Deconstruct(out Priority level, out string pattern, out bool applyToFolders, out bool applyToFiles) {
             level = this.Level;
-            label = this.Label;
-            isPinned = this.IsPinned;
-            isHidden = this.IsHidden;
+            pattern = this.Pattern;
+            applyToFolders = this.ApplyToFolders;
+            applyToFiles = this.ApplyToFiles;
         }
         #endregion
     }
