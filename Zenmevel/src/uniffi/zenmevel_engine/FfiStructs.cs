@@ -38,11 +38,11 @@ namespace uniffi.zenmevel_engine {
         }
         public override int SizeOf(PriorityRank value) {
             return PriorityConverter.Instance.SizeOf(value.Level) +
-                UInt32Converter.Instance.SizeOf(value.Rank);
+                UInt32Converter.Instance.SizeOf(value.Attribute);
         }
         public override void Write(PriorityRank value, FfiBuffer stream) {
             PriorityConverter.Instance.Write(value.Level, stream);
-            UInt32Converter.Instance.Write(value.Rank, stream);
+            UInt32Converter.Instance.Write(value.Attribute, stream);
         }
 
         public static PriorityRankConverter Instance = new PriorityRankConverter();
@@ -57,11 +57,11 @@ namespace uniffi.zenmevel_engine {
         }
         public override int SizeOf(PriorityNote value) {
             return PriorityConverter.Instance.SizeOf(value.Level) +
-                StringConverter.Instance.SizeOf(value.Text);
+                StringConverter.Instance.SizeOf(value.Folder);
         }
         public override void Write(PriorityNote value, FfiBuffer stream) {
             PriorityConverter.Instance.Write(value.Level, stream);
-            StringConverter.Instance.Write(value.Text, stream);
+            StringConverter.Instance.Write(value.Folder, stream);
         }
 
         public static PriorityNoteConverter Instance = new PriorityNoteConverter();

@@ -1,8 +1,8 @@
 /*
- * Pairs a Priority level with a text note and gives the pair value equality, copying,
+ * Pairs a Priority level with a folder path and gives the pair value equality, copying,
  * deconstruction and a printed form. The printed form takes its fixed pieces from StringResources
  * lookups by numeric id. Equals, GetHashCode and the == operators all check EqualityType and then
- * Level and Text in the same order, so equal notes always hash alike.
+ * Level and Folder in the same order, so equal notes always hash alike.
  */
 using System;
 using System.Collections.Generic;
@@ -14,11 +14,11 @@ using System.Linq;
 namespace uniffi.zenmevel_engine {
     internal class PriorityNote : System.IEquatable<PriorityNote> {
         private readonly Priority level;
-        private readonly string text;
+        private readonly string folder;
 
-        public PriorityNote(Priority level, string text) {
+        public PriorityNote(Priority level, string folder) {
             this.level = level;
-            this.text = text;
+            this.folder = folder;
         }
 
         #region Equality
@@ -30,7 +30,7 @@ namespace uniffi.zenmevel_engine {
         protected virtual Type EqualityType => typeof(PriorityNote);
 
         public Priority Level { get => level; init => level = value; }
-        public string Text { get => text; init => text = value; }
+        public string Folder { get => folder; init => folder = value; }
         /// <summary>
         /// The leading label, the opening fragment and the member labels come from StringResources
         /// by id, so the printed text depends on that table; only the trailing space and the
@@ -53,8 +53,8 @@ namespace uniffi.zenmevel_engine {
             // recurses too deeply.
             RuntimeHelpers.EnsureSufficientExecutionStack();
             builder.Append(StringResources.GetString(24328)); builder.Append((object)Level);
-            // Text is appended as is, between the fragments that StringResources returns.
-            builder.Append(StringResources.GetString(24442)); builder.Append((object)Text);
+            // Folder is appended as is, between the fragments that StringResources returns.
+            builder.Append(StringResources.GetString(24442)); builder.Append((object)Folder);
             return true;
         }
         #endregion
@@ -77,7 +77,7 @@ namespace uniffi.zenmevel_engine {
             hashCode = (hashCode*-1521134295) + EqualityComparer<Priority>.Default.GetHashCode(Level);
             // The string hash is content-based and case-sensitive, which matches the ordinal
             // comparison in Equals.
-            hashCode = (hashCode*-1521134295) + EqualityComparer<string>.Default.GetHashCode(Text);
+            hashCode = (hashCode*-1521134295) + EqualityComparer<string>.Default.GetHashCode(Folder);
             return hashCode;
         }
 
@@ -89,10 +89,10 @@ namespace uniffi.zenmevel_engine {
             return ((object?) this == other) || (other is not null &&
                 EqualityType == other.EqualityType &&
                 EqualityComparer<Priority>.Default.Equals(Level, other.Level) &&
-                EqualityComparer<string>.Default.Equals(Text, other.Text));
+                EqualityComparer<string>.Default.Equals(Folder, other.Folder));
         }
         /// <summary>
-        /// The copy shares the immutable Text string, and a subclass that overrides Clone keeps its
+        /// The copy shares the immutable Folder string, and a subclass that overrides Clone keeps its
         /// runtime type.
         /// </summary>
         public virtual PriorityNote Clone() {
@@ -100,14 +100,14 @@ namespace uniffi.zenmevel_engine {
         }
         protected PriorityNote(PriorityNote original) {
             level = original.level;
-            text = original.text;
+            folder = original.folder;
         }
         /// <summary>
-        /// Outputs follow constructor order: level, then text.
+        /// Outputs follow constructor order: level, then folder.
         /// </summary>
-        public void Deconstruct(out Priority level, out string text) {
+        public void Deconstruct(out Priority level, out string folder) {
             level = this.Level;
-            text = this.Text;
+            folder = this.Folder;
         }
         #endregion
     }

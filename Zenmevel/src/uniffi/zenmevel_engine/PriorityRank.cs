@@ -1,7 +1,7 @@
 /*
- * Pairs a Priority level with an unsigned rank and gives the pair value equality, copying,
+ * Pairs a Priority level with a file attribute bit and gives the pair value equality, copying,
  * deconstruction and a printed form. Equals, GetHashCode and the == operators all compare
- * EqualityType first and then Level and Rank in the same order, so the three stay consistent.
+ * EqualityType first and then Level and Attribute in the same order, so the three stay consistent.
  * Clone builds its copy through the protected copy constructor.
  */
 using System;
@@ -14,28 +14,28 @@ using System.Linq;
 namespace uniffi.zenmevel_engine {
     internal class PriorityRank : System.IEquatable<PriorityRank> {
         private readonly Priority level;
-        private readonly uint rank;
+        private readonly uint attribute;
 
         /// <summary>
         /// Any uint is accepted, including 0; neither argument is checked.
         /// </summary>
-        public PriorityRank(Priority level, uint rank) {
+        public PriorityRank(Priority level, uint attribute) {
             this.level = level;
-            this.rank = rank;
+            this.attribute = attribute;
         }
 
         #region Equality
 
         /// <summary>
         /// Because this is part of both Equals and the hash, a subclass that overrides it never
-        /// equals a base PriorityRank with the same level and rank.
+        /// equals a base PriorityRank with the same level and attribute.
         /// </summary>
         protected virtual Type EqualityType => typeof(PriorityRank);
 
         public Priority Level { get => level; init => level = value; }
-        public uint Rank { get => rank; init => rank = value; }
+        public uint Attribute { get => attribute; init => attribute = value; }
         /// <summary>
-        /// For a rank of 3 the output ends in Rank = 3 }, with Level shown through its own
+        /// For an attribute of 3 the output ends in Rank = 3 }, with Level shown through its own
         /// ToString.
         /// </summary>
         public override string ToString()
@@ -53,7 +53,7 @@ namespace uniffi.zenmevel_engine {
         protected virtual bool AppendMembers(System.Text.StringBuilder builder) {
             RuntimeHelpers.EnsureSufficientExecutionStack();
             builder.Append("Priority = "); builder.Append((object)Level);
-            builder.Append(", "); builder.Append("Rank = "); builder.Append((object)Rank);
+            builder.Append(", "); builder.Append("Rank = "); builder.Append((object)Attribute);
             return true;
         }
         #endregion
@@ -74,9 +74,9 @@ namespace uniffi.zenmevel_engine {
         public override int GetHashCode() {
             var hashCode = EqualityComparer<Type>.Default.GetHashCode(EqualityType);
             hashCode = (hashCode*-1521134295) + EqualityComparer<Priority>.Default.GetHashCode(Level);
-            // uint hashes to its own bits, so two ranks that differ by one, with everything else
+            // uint hashes to its own bits, so two attributes that differ by one, with everything else
             // equal, give hashes that differ by one.
-            hashCode = (hashCode*-1521134295) + EqualityComparer<uint>.Default.GetHashCode(Rank);
+            hashCode = (hashCode*-1521134295) + EqualityComparer<uint>.Default.GetHashCode(Attribute);
             return hashCode;
         }
 
@@ -88,7 +88,7 @@ namespace uniffi.zenmevel_engine {
             return ((object?) this == other) || (other is not null &&
                 EqualityType == other.EqualityType &&
                 EqualityComparer<Priority>.Default.Equals(Level, other.Level) &&
-                EqualityComparer<uint>.Default.Equals(Rank, other.Rank));
+                EqualityComparer<uint>.Default.Equals(Attribute, other.Attribute));
         }
         /// <summary>
         /// Clone is virtual, so a subclass that overrides it keeps its runtime type and its
@@ -99,15 +99,15 @@ namespace uniffi.zenmevel_engine {
         }
         protected PriorityRank(PriorityRank original) {
             level = original.level;
-            rank = original.rank;
+            attribute = original.attribute;
         }
         /// <summary>
         /// Outputs follow constructor order, so var (l, r) = x; new PriorityRank(l, r) rebuilds an
         /// equal value when x is exactly a PriorityRank.
         /// </summary>
-        public void Deconstruct(out Priority level, out uint rank) {
+        public void Deconstruct(out Priority level, out uint attribute) {
             level = this.Level;
-            rank = this.Rank;
+            attribute = this.Attribute;
         }
         #endregion
     }
