@@ -47,7 +47,7 @@ namespace Zenmevel.Tests
         private static SearchQuery Query(string keyword, bool files = true, bool folders = true, List<string> extensions = null, SortBy sortBy = SortBy.CombinedScore, bool descending = false)
         {
             return new SearchQuery(
-                pattern: "request-1",
+                requestId: "request-1",
                 queryTokens: new List<PathFilter> { new PathFilter(keyword, QueryTokenKind.Keyword, false) },
                 matcherType: StringMatcherType.Keyword,
                 maxResults: null,
@@ -68,28 +68,28 @@ namespace Zenmevel.Tests
 
         private List<SearchHit> All(SearchSummary summary)
         {
-            return engine.GetSearchResults(summary.Name, new PageRequest(summary.Size, 0, 100)).Hits;
+            return engine.GetSearchResults(summary.SessionId, new PageRequest(summary.Cursor, 0, 100)).Hits;
         }
 
         [Fact]
         public void KeywordSearchPagesWithTheSessionCursor()
         {
             var summary = engine.Search("s1", Query("REPORT"));
-            Assert.Equal("s1", summary.Name);
-            Assert.Equal(5ul, summary.Modified);
+            Assert.Equal("s1", summary.SessionId);
+            Assert.Equal(5ul, summary.HitCount);
 
             var seen = new List<string>();
             for (ulong offset = 0; offset < 5; offset += 2)
             {
-                var page = engine.GetSearchResults("s1", new PageRequest(summary.Size, offset, 2));
-                Assert.Equal(summary.Size, page.Offset);
-                seen.AddRange(page.Hits.Select(h => h.Label));
+                var page = engine.GetSearchResults("s1", new PageRequest(summary.Cursor, offset, 2));
+                Assert.Equal(summary.Cursor, page.Cursor);
+                seen.AddRange(page.Hits.Select(h => h.FileName));
             }
             Assert.Equal(new[] { "report1.txt", "report2.txt", "report3.md", "report4.txt", "reports" }, seen.OrderBy(n => n, StringComparer.Ordinal));
-            var report4 = engine.GetSearchResults("s1", new PageRequest(summary.Size, 0, 5)).Hits.Single(h => h.Label == "report4.txt");
+            var report4 = engine.GetSearchResults("s1", new PageRequest(summary.Cursor, 0, 5)).Hits.Single(h => h.FileName == "report4.txt");
             Assert.Equal(Path.Combine(root, "reports", "report4.txt"), report4.Path);
-            Assert.Equal(5ul, report4.MaxBytes);
-            Assert.False(report4.Recursive);
+            Assert.Equal(5ul, report4.Size);
+            Assert.False(report4.IsFolder);
         }
 
         [Fact]
@@ -97,49 +97,49 @@ namespace Zenmevel.Tests
         {
             var first = engine.Search("s1", Query("report"));
             var second = engine.Search("s1", Query("other"));
-            var error = Assert.Throws<EngineError.NumberFailure>(() => engine.GetSearchResults("s1", new PageRequest(first.Size, 0, 10)));
-            Assert.Equal(second.Size, error.Value);
-            Assert.Equal("other.txt", All(second).Single().Label);
+            var error = Assert.Throws<EngineError.NumberFailure>(() => engine.GetSearchResults("s1", new PageRequest(first.Cursor, 0, 10)));
+            Assert.Equal(second.Cursor, error.Value);
+            Assert.Equal("other.txt", All(second).Single().FileName);
         }
 
         [Fact]
         public void ExtensionAndFoldersOnlyFiltersNarrowTheHits()
         {
             var txt = All(engine.Search("s1", Query("report", extensions: new List<string> { ".txt" })));
-            Assert.Equal(new[] { "report1.txt", "report2.txt", "report4.txt" }, txt.Select(h => h.Label).OrderBy(n => n));
+            Assert.Equal(new[] { "report1.txt", "report2.txt", "report4.txt" }, txt.Select(h => h.FileName).OrderBy(n => n));
 
             var folders = All(engine.Search("s1", Query("report", files: false)));
-            Assert.Equal("reports", folders.Single().Label);
-            Assert.True(folders.Single().Recursive);
-            Assert.Null(folders.Single().MaxBytes);
+            Assert.Equal("reports", folders.Single().FileName);
+            Assert.True(folders.Single().IsFolder);
+            Assert.Null(folders.Single().Size);
         }
 
         [Fact]
         public void SortsByNameAndSize()
         {
             var byName = All(engine.Search("s1", Query("report", sortBy: SortBy.FileName, descending: true)));
-            Assert.Equal(new[] { "reports", "report4.txt", "report3.md", "report2.txt", "report1.txt" }, byName.Select(h => h.Label));
+            Assert.Equal(new[] { "reports", "report4.txt", "report3.md", "report2.txt", "report1.txt" }, byName.Select(h => h.FileName));
 
             var bySize = All(engine.Search("s1", Query("report", folders: false, sortBy: SortBy.Size)));
-            Assert.Equal(new[] { "report1.txt", "report2.txt", "report3.md", "report4.txt" }, bySize.Select(h => h.Label));
+            Assert.Equal(new[] { "report1.txt", "report2.txt", "report3.md", "report4.txt" }, bySize.Select(h => h.FileName));
         }
 
         [Fact]
         public void FacetSummaryCountsResultsPerExtension()
         {
             var summary = engine.Search("s1", Query("report"));
-            var facets = engine.GetFacetSummary("s1", new FacetSummaryRequest(summary.Size, "facet-1", new List<FacetGroup>(), null, false));
+            var facets = engine.GetFacetSummary("s1", new FacetSummaryRequest(summary.Cursor, "facet-1", new List<FacetGroup>(), null, false));
             Assert.True(facets.IsReady);
             Assert.Equal(4ul, facets.fileCount);
             Assert.Equal(1ul + 2 + 3 + 5, facets.IndexedSize);
-            var perExtension = facets.Added.ToDictionary(p => p.Path, p => p.Size);
+            var perExtension = facets.ExtensionCounts.ToDictionary(p => p.Key, p => p.Count);
             Assert.Equal(3ul, perExtension["txt"]);
             Assert.Equal(1ul, perExtension["md"]);
 
-            var grouped = engine.GetFacetSummary("s1", new FacetSummaryRequest(summary.Size, "facet-2",
+            var grouped = engine.GetFacetSummary("s1", new FacetSummaryRequest(summary.Cursor, "facet-2",
                 new List<FacetGroup> { new FacetGroup("documents", new List<string> { "md" }) },
-                new FacetFilter(includeFiles: true, includeFolders: false, includedPaths: new List<string> { "md" }, excludedPaths: new List<string>()), false));
-            Assert.Equal(1ul, grouped.Added.Single(p => p.Path == "documents").Size);
+                new FacetFilter(includeFiles: true, includeFolders: false, extensions: new List<string> { "md" }, otherFilesExcluding: new List<string>()), false));
+            Assert.Equal(1ul, grouped.ExtensionCounts.Single(p => p.Key == "documents").Count);
             Assert.Equal(1ul, grouped.fileCount);
         }
 
@@ -168,8 +168,8 @@ namespace Zenmevel.Tests
             engine.UpdatePriorityRules(rules, new List<string> { Path.Combine(root, "other.txt") });
 
             var hits = All(engine.Search("s1", Query("r", folders: false)));
-            Assert.Equal("report4.txt", hits.First().Label);
-            Assert.DoesNotContain(hits, h => h.Label == "report3.md" || h.Label == "other.txt");
+            Assert.Equal("report4.txt", hits.First().FileName);
+            Assert.DoesNotContain(hits, h => h.FileName == "report3.md" || h.FileName == "other.txt");
         }
 
         [Fact]

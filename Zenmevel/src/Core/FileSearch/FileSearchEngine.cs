@@ -1066,14 +1066,14 @@ internal class FileSearchEngine : IEngineTestService
           }))
         {
           var record = engine.Search(session.SessionId, BuildSearchRequest(searchParams, searchId, sortBy, sortDirection));
-          // The record's Size becomes the session cursor for later paging and facet calls.
-          // Modified is the hit count, capped to int.MaxValue, e.g. 5,000,000,000 becomes
+          // The record's Cursor becomes the session cursor for later paging and facet calls.
+          // HitCount, the hit count, is capped to int.MaxValue, e.g. 5,000,000,000 becomes
           // 2,147,483,647.
-          session.Cursor = record.Size;
+          session.Cursor = record.Cursor;
           return new SearchResultsSummary
           {
-            SessionId = record.Name,
-            TotalCount = (int)Math.Min(record.Modified, (ulong)int.MaxValue)
+            SessionId = record.SessionId,
+            TotalCount = (int)Math.Min(record.HitCount, (ulong)int.MaxValue)
           };
         }
       }
@@ -1178,8 +1178,8 @@ internal class FileSearchEngine : IEngineTestService
             entry = engine.GetFacetSummary(session.SessionId, BuildFacetRequest(session.Cursor, requestId));
           }
 
-          // Until IsReady is set no statistics are returned. Then Added pairs become extension
-          // counts and Removed pairs folder counts, keyed by Path with Size as the count.
+          // Until IsReady is set no statistics are returned. Then the extension and folder count
+          // pairs become dictionaries, keyed by Key with Count as the count.
           if (!entry.IsReady)
           {
             return null;
@@ -1189,8 +1189,8 @@ internal class FileSearchEngine : IEngineTestService
           {
             TotalSize = entry.IndexedSize,
             FileCount = entry.fileCount,
-            ExtensionCounts = entry.Added.ToDictionary(pair => pair.Path, pair => pair.Size),
-            FolderCounts = entry.Removed.ToDictionary(pair => pair.Path, pair => pair.Size)
+            ExtensionCounts = entry.ExtensionCounts.ToDictionary(pair => pair.Key, pair => pair.Count),
+            FolderCounts = entry.FolderCounts.ToDictionary(pair => pair.Key, pair => pair.Count)
           };
         }
       }
@@ -1256,8 +1256,8 @@ internal class FileSearchEngine : IEngineTestService
           page = engine.GetSearchResults(session.SessionId, BuildPaging(session.Cursor));
         }
 
-        // The page's Offset is kept as the cursor for the next page or facet call.
-        session.Cursor = page.Offset;
+        // The page's Cursor is kept for the next page or facet call.
+        session.Cursor = page.Cursor;
         return page.Hits.Select(hit => ToSearchResult(hit, onlyPriorFolders)).ToList();
       }
       catch (uniffi.zenmevel_engine.EngineError.UnitFailure)
@@ -1447,7 +1447,6 @@ internal class FileSearchEngine : IEngineTestService
     var fileExts = ParseExtensions(param.FileExtensions);
     var excludeExts = ParseExtensions(param.ExcludeExtensions);
 
-    var q = searchId;
     var tokens = BuildQueryTokens(param);
     var matcherType = RustStringMatcherType(param.StringMatcher);
 
@@ -1461,7 +1460,7 @@ internal class FileSearchEngine : IEngineTestService
     var timeMin = UnixSecondsFromDateTimeOffset(param.DateModifiedRange?.Item1);
     var timeMax = UnixSecondsFromDateTimeOffset(param.DateModifiedRange?.Item2);
     return new uniffi.zenmevel_engine.SearchQuery(
-      pattern: q,
+      requestId: searchId,
       queryTokens: tokens,
       matcherType: matcherType,
       maxResults: maxResults,
@@ -1493,8 +1492,8 @@ internal class FileSearchEngine : IEngineTestService
     return new uniffi.zenmevel_engine.FacetFilter(
       includeFiles: filters.IncludeFiles,
       includeFolders: filters.IncludeFolders,
-      includedPaths: filters.Extensions ?? new List<string>(),
-      excludedPaths: filters.OtherFilesExcluding ?? new List<string>(),
+      extensions: filters.Extensions ?? new List<string>(),
+      otherFilesExcluding: filters.OtherFilesExcluding ?? new List<string>(),
       timeFilter: ConvertTimeBucket(filters.TimeBucket));
   }
 
@@ -1593,21 +1592,20 @@ internal class FileSearchEngine : IEngineTestService
 
   internal PathDbSearchResult ToSearchResult(uniffi.zenmevel_engine.SearchHit r, bool inPriorFolder)
   {
-    // DateModified comes from Unix milliseconds in Offset; .DateTime keeps the UTC clock value
-    // with Unspecified kind. Other fields map as written: Recursive to IsFolder, Label to
-    // FileName, MaxBytes to Size, Limit and Seed to the two scores, FollowLinks to IsDeleted.
+    // DateModified comes from Unix milliseconds in DateModifiedMs; .DateTime keeps the UTC clock value
+    // with Unspecified kind. Other fields map to the members of the same name.
     return new PathDbSearchResult
     {
       Path = r.Path,
-      IsFolder = r.Recursive,
-      FileName = r.Label,
-      Size = r.MaxBytes,
-      DateModified = DateTimeOffset.FromUnixTimeMilliseconds((long)r.Offset).DateTime,
-      MatchScore = r.Limit,
-      CombinedScore = r.Seed,
+      IsFolder = r.IsFolder,
+      FileName = r.FileName,
+      Size = r.Size,
+      DateModified = DateTimeOffset.FromUnixTimeMilliseconds((long)r.DateModifiedMs).DateTime,
+      MatchScore = r.MatchScore,
+      CombinedScore = r.CombinedScore,
       InPriorFolder = inPriorFolder,
       IndexerType = ToIndexerType(r.Kind),
-      IsDeleted = r.FollowLinks,
+      IsDeleted = r.IsDeleted,
     };
   }
 

@@ -12,16 +12,16 @@ namespace uniffi.zenmevel_engine {
             );
         }
         public override int SizeOf(FacetSummaryRequest value) {
-            return UInt64Converter.Instance.SizeOf(value.Id) +
-                NullableStringConverter.Instance.SizeOf(value.Name) +
-                ListConverters.FacetGroups.SizeOf(value.Items) +
+            return UInt64Converter.Instance.SizeOf(value.Cursor) +
+                NullableStringConverter.Instance.SizeOf(value.RequestId) +
+                ListConverters.FacetGroups.SizeOf(value.Groups) +
                 NullableFacetFilterConverter.Instance.SizeOf(value.Filter) +
                 BooleanConverter.Instance.SizeOf(value.Enabled);
         }
         public override void Write(FacetSummaryRequest value, FfiBuffer stream) {
-            UInt64Converter.Instance.Write(value.Id, stream);
-            NullableStringConverter.Instance.Write(value.Name, stream);
-            ListConverters.FacetGroups.Write(value.Items, stream);
+            UInt64Converter.Instance.Write(value.Cursor, stream);
+            NullableStringConverter.Instance.Write(value.RequestId, stream);
+            ListConverters.FacetGroups.Write(value.Groups, stream);
             NullableFacetFilterConverter.Instance.Write(value.Filter, stream);
             BooleanConverter.Instance.Write(value.Enabled, stream);
         }
@@ -38,11 +38,11 @@ namespace uniffi.zenmevel_engine {
         }
         public override int SizeOf(PriorityRank value) {
             return PriorityConverter.Instance.SizeOf(value.Level) +
-                UInt32Converter.Instance.SizeOf(value.Rank);
+                UInt32Converter.Instance.SizeOf(value.Attribute);
         }
         public override void Write(PriorityRank value, FfiBuffer stream) {
             PriorityConverter.Instance.Write(value.Level, stream);
-            UInt32Converter.Instance.Write(value.Rank, stream);
+            UInt32Converter.Instance.Write(value.Attribute, stream);
         }
 
         public static PriorityRankConverter Instance = new PriorityRankConverter();
@@ -57,11 +57,11 @@ namespace uniffi.zenmevel_engine {
         }
         public override int SizeOf(PriorityNote value) {
             return PriorityConverter.Instance.SizeOf(value.Level) +
-                StringConverter.Instance.SizeOf(value.Text);
+                StringConverter.Instance.SizeOf(value.Folder);
         }
         public override void Write(PriorityNote value, FfiBuffer stream) {
             PriorityConverter.Instance.Write(value.Level, stream);
-            StringConverter.Instance.Write(value.Text, stream);
+            StringConverter.Instance.Write(value.Folder, stream);
         }
 
         public static PriorityNoteConverter Instance = new PriorityNoteConverter();
@@ -78,15 +78,15 @@ namespace uniffi.zenmevel_engine {
         }
         public override int SizeOf(PriorityEntry value) {
             return PriorityConverter.Instance.SizeOf(value.Level) +
-                StringConverter.Instance.SizeOf(value.Label) +
-                BooleanConverter.Instance.SizeOf(value.IsPinned) +
-                BooleanConverter.Instance.SizeOf(value.IsHidden);
+                StringConverter.Instance.SizeOf(value.Pattern) +
+                BooleanConverter.Instance.SizeOf(value.ApplyToFolders) +
+                BooleanConverter.Instance.SizeOf(value.ApplyToFiles);
         }
         public override void Write(PriorityEntry value, FfiBuffer stream) {
             PriorityConverter.Instance.Write(value.Level, stream);
-            StringConverter.Instance.Write(value.Label, stream);
-            BooleanConverter.Instance.Write(value.IsPinned, stream);
-            BooleanConverter.Instance.Write(value.IsHidden, stream);
+            StringConverter.Instance.Write(value.Pattern, stream);
+            BooleanConverter.Instance.Write(value.ApplyToFolders, stream);
+            BooleanConverter.Instance.Write(value.ApplyToFiles, stream);
         }
 
         public static PriorityEntryConverter Instance = new PriorityEntryConverter();

@@ -10,13 +10,13 @@ internal class ValuePairConverter : FfiConverterRustBuffer<ValuePair> {
         }
 
         public override int SizeOf(ValuePair value) {
-            return StringConverter.Instance.SizeOf(value.Path) +
-                UInt64Converter.Instance.SizeOf(value.Size);
+            return StringConverter.Instance.SizeOf(value.Key) +
+                UInt64Converter.Instance.SizeOf(value.Count);
         }
 
         public override void Write(ValuePair value, FfiBuffer stream) {
-            StringConverter.Instance.Write(value.Path, stream);
-            UInt64Converter.Instance.Write(value.Size, stream);
+            StringConverter.Instance.Write(value.Key, stream);
+            UInt64Converter.Instance.Write(value.Count, stream);
         }
     }
     internal class FacetGroupConverter : FfiConverterRustBuffer<FacetGroup> {
@@ -31,12 +31,12 @@ internal class ValuePairConverter : FfiConverterRustBuffer<ValuePair> {
 
         public override int SizeOf(FacetGroup value) {
             return StringConverter.Instance.SizeOf(value.Name) +
-                ListConverters.Strings.SizeOf(value.Items);
+                ListConverters.Strings.SizeOf(value.Extensions);
         }
 
         public override void Write(FacetGroup value, FfiBuffer stream) {
             StringConverter.Instance.Write(value.Name, stream);
-            ListConverters.Strings.Write(value.Items, stream);
+            ListConverters.Strings.Write(value.Extensions, stream);
         }
     }
     internal class FacetFilterConverter : FfiConverterRustBuffer<FacetFilter> {
@@ -55,16 +55,16 @@ internal class ValuePairConverter : FfiConverterRustBuffer<ValuePair> {
         public override int SizeOf(FacetFilter value) {
             return BooleanConverter.Instance.SizeOf(value.IncludeFiles) +
                 BooleanConverter.Instance.SizeOf(value.IncludeFolders) +
-                ListConverters.Strings.SizeOf(value.IncludedPaths) +
-                ListConverters.Strings.SizeOf(value.ExcludedPaths) +
+                ListConverters.Strings.SizeOf(value.Extensions) +
+                ListConverters.Strings.SizeOf(value.OtherFilesExcluding) +
                 NullableTimeBucketConverter.Instance.SizeOf(value.TimeFilter);
         }
 
         public override void Write(FacetFilter value, FfiBuffer stream) {
             BooleanConverter.Instance.Write(value.IncludeFiles, stream);
             BooleanConverter.Instance.Write(value.IncludeFolders, stream);
-            ListConverters.Strings.Write(value.IncludedPaths, stream);
-            ListConverters.Strings.Write(value.ExcludedPaths, stream);
+            ListConverters.Strings.Write(value.Extensions, stream);
+            ListConverters.Strings.Write(value.OtherFilesExcluding, stream);
             NullableTimeBucketConverter.Instance.Write(value.TimeFilter, stream);
         }
     }
@@ -88,8 +88,8 @@ internal class ValuePairConverter : FfiConverterRustBuffer<ValuePair> {
                 UInt64Converter.Instance.SizeOf(value.TotalSize) +
                 UInt64Converter.Instance.SizeOf(value.IndexedSize) +
                 UInt64Converter.Instance.SizeOf(value.fileCount) +
-                ListConverters.ValuePairs.SizeOf(value.Added) +
-                ListConverters.ValuePairs.SizeOf(value.Removed) +
+                ListConverters.ValuePairs.SizeOf(value.ExtensionCounts) +
+                ListConverters.ValuePairs.SizeOf(value.FolderCounts) +
                 ListConverters.ValuePairs.SizeOf(value.Changed);
         }
 
@@ -98,8 +98,8 @@ internal class ValuePairConverter : FfiConverterRustBuffer<ValuePair> {
             UInt64Converter.Instance.Write(value.TotalSize, stream);
             UInt64Converter.Instance.Write(value.IndexedSize, stream);
             UInt64Converter.Instance.Write(value.fileCount, stream);
-            ListConverters.ValuePairs.Write(value.Added, stream);
-            ListConverters.ValuePairs.Write(value.Removed, stream);
+            ListConverters.ValuePairs.Write(value.ExtensionCounts, stream);
+            ListConverters.ValuePairs.Write(value.FolderCounts, stream);
             ListConverters.ValuePairs.Write(value.Changed, stream);
         }
     }
