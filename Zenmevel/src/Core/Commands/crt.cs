@@ -26,6 +26,9 @@ namespace Zenmevel.Core.Commands
 
         public ISelectedFileSet SelectedFiles { get; set; }
 
+        /// <summary>A command takes the selected files when there are several, or when no window switcher names one.</summary>
+        public bool UsesSelectedFiles => SelectedFiles != null && (SelectedFiles.Count > 1 || WindowSwitcher == null);
+
         public Action<IReadOnlyCollection<string>> FileSelectionCallback { get; set; }
 
         public IOpenFile OpenFile { get; set; }

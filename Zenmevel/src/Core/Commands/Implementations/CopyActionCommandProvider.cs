@@ -21,7 +21,7 @@ namespace Zenmevel.Core.Commands.Implementations
 
         protected override Task ExecuteAsync(CommandContext activeAppInfo, string arg)
         {
-            if (activeAppInfo.SelectedFiles != null && (activeAppInfo.SelectedFiles.Count > 1 || activeAppInfo.WindowSwitcher == null))
+            if (activeAppInfo.UsesSelectedFiles)
                 return FileClipboardActions.CopySelectedFilesAsync(activeAppInfo.SelectedFiles, activeAppInfo.FileSelectionCallback, false);
 
             return FileClipboardActions.CopyPathAsync(activeAppInfo.WindowSwitcher, activeAppInfo.FileSelectionCallback, false);
@@ -95,7 +95,7 @@ namespace Zenmevel.Core.Commands.Implementations
         protected override async Task ExecuteAsync(CommandContext activeAppInfo, string arg)
         {
             // 多选的时候直接拷贝多个文件的路径
-            if (activeAppInfo.SelectedFiles != null && (activeAppInfo.SelectedFiles.Count > 1 || activeAppInfo.WindowSwitcher == null))
+            if (activeAppInfo.UsesSelectedFiles)
             {
                 await FileClipboardActions.CopySelectedPathsAsTextAsync(activeAppInfo.SelectedFiles, activeAppInfo.FileSelectionCallback);
                 return;

@@ -20,7 +20,7 @@ namespace Zenmevel.Core.Commands.Implementations
 
         protected override Task ExecuteAsync(CommandContext activeAppInfo, string arg)
         {
-            if (activeAppInfo.SelectedFiles != null && (activeAppInfo.SelectedFiles.Count > 1 || activeAppInfo.WindowSwitcher == null))
+            if (activeAppInfo.UsesSelectedFiles)
                 return FileClipboardActions.CopySelectedFilesAsync(activeAppInfo.SelectedFiles, activeAppInfo.FileSelectionCallback, true);
 
             return FileClipboardActions.CopyPathAsync(activeAppInfo.WindowSwitcher, activeAppInfo.FileSelectionCallback, true);

@@ -116,7 +116,7 @@ namespace Zenmevel.Core.Commands.Implementations {
         }
 
         private async Task<List<string>> GetSelectedFilesAsync(CommandContext commandArgs) {
-            if (commandArgs.SelectedFiles != null && (commandArgs.SelectedFiles.Count > 1 || commandArgs.WindowSwitcher == null)) {
+            if (commandArgs.UsesSelectedFiles) {
                 ISelectedFileSet selectedFiles = commandArgs.SelectedFiles;
                 if (selectedFiles.Count > MaxSelectedFiles) {
                     s_logger.Debug(string.Format(StringResources.GetString(72153), selectedFiles.Count));
