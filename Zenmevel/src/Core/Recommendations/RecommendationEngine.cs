@@ -40,15 +40,7 @@ internal sealed class RecommendationEngine
 
     public void RefreshAll()
     {
-        foreach (IRecommendationCandidate item in _candidates)
-        {
-            item.RefreshAsync(default(CancellationToken));
-        }
-
-        foreach (IRecommendationProvider provider in _providers)
-        {
-            provider.LoadAsync(default(CancellationToken));
-        }
+        _ = RefreshAllAsync(default(CancellationToken));
     }
 
     public async Task<IReadOnlyList<RecommendationItem>> GetRecommendationsAsync(CancellationToken token, int maxResults = DefaultMaxResults)
