@@ -295,7 +295,6 @@ public class DeviceIdHelper
             if (disk["VolumeSerialNumber"] != null)
             {
                 hardDiskInfo = disk["VolumeSerialNumber"].ToString();
-                disk.Dispose();
             }
 
             return hardDiskInfo;
