@@ -323,20 +323,28 @@ namespace Zenmevel.Core.ViewModels
                     {
                         Logger.Debug(ex, "Preview handler unload failed");
                     }
-
-                    previewHandler = null;
                 }
 
-                ReleaseComObject(ref handlerObject);
-                ReleaseComObject(ref previewStream);
-
+                // 看门狗若已触发，这些字段已属于新线程的预览，旧句柄由看门狗释放。
+                object localHandler;
+                IStream localStream;
                 lock (syncRoot)
                 {
-                    if (expectedViewGeneration == viewGeneration)
+                    if (expectedViewGeneration != viewGeneration)
                     {
-                        loadedPath = null;
+                        return;
                     }
+
+                    previewHandler = null;
+                    localHandler = handlerObject;
+                    localStream = previewStream;
+                    handlerObject = null;
+                    previewStream = null;
+                    loadedPath = null;
                 }
+
+                ReleaseComObject(ref localHandler);
+                ReleaseComObject(ref localStream);
             }
             finally
             {
